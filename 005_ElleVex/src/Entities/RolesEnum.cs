@@ -1,0 +1,14 @@
+namespace ElleVex.Entities
+{
+    /// <summary>
+    /// Numbered one to five in ascending order of rank.
+    /// </summary>
+    public enum RolesEnum
+    {
+        Empleado = 1,
+        Cajero = 2,
+        Supervisor = 3,
+        GerenteSucursal = 4,
+        Duenio = 5
+    }
+}
