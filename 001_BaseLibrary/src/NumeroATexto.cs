@@ -19,7 +19,7 @@ namespace BaseLibrary
             Int32 Decimal = Convert.ToInt32(Math.Round((nro - entero) * 100, 2));
 
             if (Decimal > 0)
-                decimales = "con " + Decimal.ToString() + "/100";
+                decimales = " con " + Decimal.ToString() + "/100";
             
             return Convertir(Convert.ToDouble(entero)) +  decimales;
         }

@@ -199,18 +199,8 @@ namespace BaseLibrary.MELI
             // parameters only take effect if the path holds matching {name} placeholders.
             IRestResponse restResponse = mErcadoLibre.Get(string.Format("/users/{0}/classifieds_promotion_packs?category_id={1}&access_token={2}", myUser.id, this.id, mELIAuthentication.AccessToken), new List<Parameter>()
             {
-                new Parameter()
-                {
-                    Name = "category_id",
-                    Value = this.id,
-                    Type = ParameterType.UrlSegment
-                },
-                new Parameter()
-                {
-                    Name = "access_token",
-                    Value = mELIAuthentication.AccessToken,
-                    Type = ParameterType.UrlSegment
-                }
+                new Parameter("category_id", this.id, ParameterType.UrlSegment),
+                new Parameter("access_token", mELIAuthentication.AccessToken, ParameterType.UrlSegment)
             });
             // Any status other than 200 throws rather than returning null, unlike the static
             // lookups below. The exception text carries the status code, transport exception,

@@ -491,7 +491,7 @@ namespace BaseLibrary.MELI
 
             // The request body is the expando object built above, so only the fields copied in
             // GetAnonymousListing are sent.
-            IRestResponse response = meli.Post("/items", new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, anonymous);
+            IRestResponse response = meli.Post("/items", new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, anonymous);
 
             // Only 201 Created counts as success. Any other status throws with the response body
             // as the message.
@@ -639,7 +639,7 @@ namespace BaseLibrary.MELI
 
                 dynamic anonymous = GetAnonymousListing(listing);
 
-                IRestResponse response = meli.Post("/items/validate", new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, anonymous);
+                IRestResponse response = meli.Post("/items/validate", new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, anonymous);
 
                 // The validate endpoint answers 204 for a valid listing. Any other status is
                 // treated as failure, and its raw response body becomes the validation message.
@@ -664,7 +664,7 @@ namespace BaseLibrary.MELI
             // The fee lookup is made without an access token.
             Meli meli = MELIAuthentication.GetMeliAPI();
 
-            IRestResponse response = meli.Get(String.Format("sites/{0}/listing_prices", site), new List<Parameter>() { new Parameter() { Name = "price", Type = ParameterType.UrlSegment, Value = priceAsRequestString }, new Parameter() { Name = "listing_type_id", Type = ParameterType.UrlSegment, Value = listing_type_id } });
+            IRestResponse response = meli.Get(String.Format("sites/{0}/listing_prices", site), new List<Parameter>() { new Parameter("price", priceAsRequestString, ParameterType.UrlSegment), new Parameter("listing_type_id", listing_type_id, ParameterType.UrlSegment) });
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
@@ -713,21 +713,21 @@ namespace BaseLibrary.MELI
             // Make a PUT for item update
             Meli meli = new MELIAuthentication().GetMeliAPI();
             // The token goes as a request parameter, while the client is created without one.
-            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, new { status = "paused" });
+            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, new { status = "paused" });
         }
 
         static public IRestResponse Reactivate(string access_token, string item_id)
         {
             // Make a PUT for item update
             Meli meli = new MELIAuthentication().GetMeliAPI();
-            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, new { status = "active" });
+            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, new { status = "active" });
         }
 
         static public IRestResponse Finalize(string access_token, string item_id)
         {
             // Make a PUT for item update
             Meli meli = new MELIAuthentication().GetMeliAPI();
-            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, new { status = "closed" });
+            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, new { status = "closed" });
         }
 
         static public IRestResponse Modify(string access_token, string item_id, decimal price, uint available_quantity)
@@ -736,7 +736,7 @@ namespace BaseLibrary.MELI
             Meli meli = new MELIAuthentication().GetMeliAPI();
             // Price and quantity are always sent together, so a caller changing only one must pass
             // the current value of the other.
-            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, new { price = price, available_quantity = available_quantity });
+            return meli.Put("/items/" + item_id, new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, new { price = price, available_quantity = available_quantity });
         }
 
         static public IRestResponse ModifyDescription(string access_token, string item_id, string description)
@@ -745,7 +745,7 @@ namespace BaseLibrary.MELI
             Meli meli = new MELIAuthentication().GetMeliAPI();
             // The description is sent as plain_text to the item's description resource, separate
             // from the item itself.
-            return meli.Put("/items/" + item_id + "/description", new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, new { plain_text = description });
+            return meli.Put("/items/" + item_id + "/description", new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, new { plain_text = description });
         }
 
         // RELIST ITEM
@@ -760,7 +760,7 @@ namespace BaseLibrary.MELI
             Meli meli = new MELIAuthentication().GetMeliAPI(access_token);
             // The relist quantity is taken from available_quantity, and price and listing type are
             // sent as they are on the listing.
-            return meli.Post("/items/" + listing.id + "/relist", new List<Parameter>() { new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token } }, new { price = listing.price, quantity = listing.available_quantity, listing_type_id = listing.listing_type_id });
+            return meli.Post("/items/" + listing.id + "/relist", new List<Parameter>() { new Parameter("access_token", access_token, ParameterType.UrlSegment) }, new { price = listing.price, quantity = listing.available_quantity, listing_type_id = listing.listing_type_id });
         }
 
         // Get ITEM

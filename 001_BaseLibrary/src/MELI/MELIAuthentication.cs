@@ -67,12 +67,7 @@ namespace BaseLibrary.MELI
 
 			var parameters = new List<RestSharp.Parameter>();
 			// Sends the client's current token, which may be the one just assigned.
-			parameters.Add(new RestSharp.Parameter()
-			{
-				Name = "access_token",
-				Value = meli.AccessToken,
-				Type = RestSharp.ParameterType.UrlSegment
-			});
+			parameters.Add(new RestSharp.Parameter("access_token", meli.AccessToken, RestSharp.ParameterType.UrlSegment));
 
 			var response = meli.Get("/users/me", parameters);
 

@@ -60,12 +60,7 @@ namespace BaseLibrary.MELI
 		{
 			IRestResponse irResponse = new MELIAuthentication().GetMeliAPI().PostFile("/pictures",
 																					   new List<Parameter>() {
-																					   new Parameter()
-																					   {
-																						   Name="access_token",
-																						   Type = ParameterType.UrlSegment,
-																						   Value = access_token
-																					   }},
+																					   new Parameter("access_token", access_token, ParameterType.UrlSegment)},
 																					   pictureBytes, contentType);
 			if (irResponse.StatusCode == System.Net.HttpStatusCode.Created)
 			{
@@ -81,12 +76,7 @@ namespace BaseLibrary.MELI
 		{
 			new MELIAuthentication().GetMeliAPI().Post("/items/" + item_id + "/pictures",
 																					   new List<Parameter>() {
-																					   new Parameter()
-																					   {
-																						   Name="access_token",
-																						   Type = ParameterType.UrlSegment,
-																						   Value = access_token
-																					   }},
+																					   new Parameter("access_token", access_token, ParameterType.UrlSegment)},
 																					   new IdWrapper<string>(picture_id));
 		}
 		/// <summary>

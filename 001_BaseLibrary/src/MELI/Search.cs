@@ -92,14 +92,14 @@ namespace BaseLibrary.MELI
 
 				var newSearchUrl = $"/sites/{site}/search?";
 
-				var parameters = new List<Parameter>() { new Parameter() { Name = "q", Value = q } };
+				var parameters = new List<Parameter>() { new Parameter("q", q, ParameterType.GetOrPost) };
 
 				foreach (string key in filters.Keys)
 				{
 					// Skips the key-less entry that the query text itself parses to.
 					if (string.IsNullOrEmpty(key)) continue;
 
-					parameters.Add(new Parameter() { Name = key.ToString(), Value = filters[key.ToString()] });
+					parameters.Add(new Parameter(key.ToString(), filters[key.ToString()], ParameterType.GetOrPost));
 				}
 
 				var response = new MELIAuthentication().GetMeliAPI().Get(newSearchUrl, parameters);

@@ -25,7 +25,7 @@ namespace BaseLibrary.MELI
         {
             var parameters = new List<Parameter>()
             {
-                new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token }
+                new Parameter("access_token", access_token, ParameterType.UrlSegment)
             };
 
             IRestResponse response = new MELIAuthentication().GetMeliAPI().Get(String.Format("/users/{0}/items/search", id), parameters);
@@ -44,8 +44,8 @@ namespace BaseLibrary.MELI
         {
             var parameters = new List<Parameter>()
             {
-                new Parameter() { Name = "seller", Type = ParameterType.UrlSegment, Value = id },
-                new Parameter() { Name = "access_token", Type = ParameterType.UrlSegment, Value = access_token }
+                new Parameter("seller", id, ParameterType.UrlSegment),
+                new Parameter("access_token", access_token, ParameterType.UrlSegment)
             };
 
             IRestResponse response = new MELIAuthentication().GetMeliAPI().Get("orders/search", parameters);
