@@ -8,4 +8,99 @@ public sealed class ReportResources {
     
     internal ReportResources() {
     }
+    
+    internal static global::System.Resources.ResourceManager GetResourceManager() {
+        if (resourceMan == null) {
+            resourceMan = new global::System.Resources.ResourceManager("ReportResources", typeof(ReportResources).Assembly);
+        }
+        return resourceMan;
+    }
+    
+    internal static string AgregarPorNombreCodigo {
+        get {
+            return GetResourceManager().GetString("AgregarPorNombreCodigo", resourceCulture);
+        }
+    }
+    
+    internal static string ControlListasPrecios_txtNotaEdicion {
+        get {
+            return GetResourceManager().GetString("ControlListasPrecios_txtNotaEdicion", resourceCulture);
+        }
+    }
+    
+    internal static string EditorCuentas {
+        get {
+            return GetResourceManager().GetString("EditorCuentas", resourceCulture);
+        }
+    }
+    
+    internal static string EditorMateriales {
+        get {
+            return GetResourceManager().GetString("EditorMateriales", resourceCulture);
+        }
+    }
+    
+    internal static string EditorTalles {
+        get {
+            return GetResourceManager().GetString("EditorTalles", resourceCulture);
+        }
+    }
+    
+    internal static string GetHelpMessage() {
+        return GetResourceManager().GetString("GetHelpMessage", resourceCulture);
+    }
+    
+    internal static string NombreEmpresa() {
+        return GetResourceManager().GetString("NombreEmpresa", resourceCulture);
+    }
+    
+    internal static string SIMBOLOMONEDA {
+        get {
+            return GetResourceManager().GetString("SimboloMoneda", resourceCulture);
+        }
+    }
+    
+    internal static string SimboloMoneda {
+        get {
+            return GetResourceManager().GetString("SimboloMoneda", resourceCulture);
+        }
+    }
+    
+    internal static string StockDotUltimoDolar {
+        get {
+            return GetResourceManager().GetString("StockDotUltimoDolar", resourceCulture);
+        }
+    }
+    
+    internal static string TituloEstrategias {
+        get {
+            return GetResourceManager().GetString("TituloEstrategias", resourceCulture);
+        }
+    }
+    
+    internal static string Traslado {
+        get {
+            return GetResourceManager().GetString("Traslado", resourceCulture);
+        }
+    }
+    
+    internal static string bienVenida() {
+        return GetResourceManager().GetString("bienVenida", resourceCulture);
+    }
+    
+    internal static string ezm() {
+        return GetResourceManager().GetString("ezm", resourceCulture);
+    }
+    
+    internal static string kb() {
+        return GetResourceManager().GetString("kb", resourceCulture);
+    }
+    
+    internal static string ke() {
+        return GetResourceManager().GetString("ke", resourceCulture);
+    }
+    
+    internal static string kx() {
+        return GetResourceManager().GetString("kx", resourceCulture);
+    }
 }

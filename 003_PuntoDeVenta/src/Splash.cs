@@ -210,13 +210,13 @@ namespace PuntoDeVenta
             global::LicenseStatus estadoLicencia = global::LicenseManager.ValidateLicense();
             switch (estadoLicencia)
             {
-                case global::LicenseStatus.Expired:
+                case global::LicenseStatus.Invalid:
                     Util.ShowWarningTopMost(global::StringTable.Lookup(-210847404), global::StringTable.Lookup(-210847393));
                     SetError(true);
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => Close()));
                     return "No necesita ingresar a los operaciones generales de conexion";
 
-                case global::LicenseStatus.PendingActivation:
+                case global::LicenseStatus.Pending:
                     string codigoActivacion = global::LicenseManager.ReadActivationCode();
                     if (global::LicenseManager.ReadActivationStatus(false) == global::StringTable.Lookup(-210853574))
                     {
@@ -229,8 +229,8 @@ namespace PuntoDeVenta
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => Close()));
                     return "No necesita ingresar a los operaciones generales de conexion";
 
-                case global::LicenseStatus.Ok:
-                case global::LicenseStatus.Trial:
+                case global::LicenseStatus.Valid:
+                case global::LicenseStatus.Demo:
                     if (!ValidarLicencia(estadoLicencia))
                     {
                         SetError(true);
