@@ -33,7 +33,7 @@ namespace PuntoDeVenta
             try
             {             
                 InitializeComponent();
-                foreach (Sucursal sucursal in Sucursales.ObtenerSucursales())
+                foreach (Sucursal sucursal in ElleVex.Modelo.Sucursales.ObtenerSucursales())
                 {
                     BranchPanel.Children.Add(new System.Windows.Controls.CheckBox() { Content = sucursal.NombreSucursal,  CommandParameter = sucursal.Id.ToString(), Margin = new Thickness(5) });
                 }
@@ -122,7 +122,7 @@ namespace PuntoDeVenta
                 // success for the branches that did export.
                 try
                 {
-                    Sucursales.SeleccionarSucursal(id);
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(id);
 
                     String materia = manager.ExportarFacturasBejerman(fechaInicio, fechaFin, id, listaIdsFactura);
                     String alicuotas = manager.ExportarItemsFacturasBejerman(fechaInicio, fechaFin, listaIdsFactura);
@@ -141,7 +141,7 @@ namespace PuntoDeVenta
             // Must run after the loop to restore the original branch; an exception outside the
             // per-branch try would leave the other branch selected.
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(idSucursalOriginal);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(idSucursalOriginal);
 
             
             // A single empty id means one combined file set with all branches; the per-branch

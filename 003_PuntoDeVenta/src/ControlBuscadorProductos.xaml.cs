@@ -225,7 +225,7 @@ namespace PuntoDeVenta
                 });
             }
 
-            if (Sucursales.Habilitado)
+            if (ElleVex.Modelo.Sucursales.Habilitado)
             {
                 lista.Add(new Accion()
                 {
@@ -796,21 +796,21 @@ namespace PuntoDeVenta
             {
                 if (producto.Categoria != null && !categoriasEnviadas.Contains(producto.Categoria.id))
                 {
-                    productos.AppendLine(Sucursales.GenerarXML(producto.Categoria, AccionSucursales.Guardar, true));
+                    productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(producto.Categoria, AccionSucursales.Guardar, true));
                 }
                 if (producto.Proveedor != null && !proveedoresEnviados.Contains(producto.Proveedor.id))
                 {
-                    productos.AppendLine(Sucursales.GenerarXML(producto.Proveedor, AccionSucursales.Guardar, true));
+                    productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(producto.Proveedor, AccionSucursales.Guardar, true));
                 }
 
                 if (producto.Talle != null && !tallesEnviados.Contains(producto.Talle.id))
                 {
-                    productos.AppendLine(Sucursales.GenerarXML(producto.Talle, AccionSucursales.Guardar, true, null));
+                    productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(producto.Talle, AccionSucursales.Guardar, true, null));
                 }
 
                 if (producto.Color != null && !coloresEnviados.Contains(producto.Color.id))
                 {
-                    productos.AppendLine(Sucursales.GenerarXML(producto.Color, AccionSucursales.Guardar, true));
+                    productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(producto.Color, AccionSucursales.Guardar, true));
                 }
 
                 // For clothing, a variant's parent is emitted before the variant itself, and
@@ -823,12 +823,12 @@ namespace PuntoDeVenta
                     {
                         if (!productosPadresEnviados.Contains(producto.idProductoPadre.Value))
                         {
-                            productos.AppendLine(Sucursales.GenerarXML(Cache.GetProducto(producto.idProductoPadre.Value), AccionSucursales.Guardar, true, true));
+                            productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(Cache.GetProducto(producto.idProductoPadre.Value), AccionSucursales.Guardar, true, true));
                             productosPadresEnviados.Add(producto.idProductoPadre.Value);
                         }
                     }
                 }
-                productos.AppendLine(Sucursales.GenerarXML(producto, AccionSucursales.Guardar, false, true));
+                productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(producto, AccionSucursales.Guardar, false, true));
 
                 lista.AppendLine(string.Format("{0}     -     {1}    -    {2}", producto.codigo, producto.descripcion, producto.precio));
             }
@@ -843,7 +843,7 @@ namespace PuntoDeVenta
                 // Nothing is written or shown when branches are disabled or the XML is empty.
                 // DeleteAllSelected passes the string returned by EliminarProductos here as the
                 // XML.
-                if (Sucursales.Habilitado && !string.IsNullOrEmpty(xml))
+                if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(xml))
                 {
                     string archivo = "ListaExportacion.xml";
                     // AppendAllText adds to a fixed file in the working directory. The file is
@@ -1190,12 +1190,12 @@ namespace PuntoDeVenta
             }
 
             // Only rows that ActualizarPrecio returned are published to branches.
-            if (Sucursales.Habilitado && MessageBox.Show(StringTable.Lookup(-210815855), StringTable.Lookup(-210815776), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            if (ElleVex.Modelo.Sucursales.Habilitado && MessageBox.Show(StringTable.Lookup(-210815855), StringTable.Lookup(-210815776), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 StringBuilder productos = new StringBuilder();
                 foreach (var producto in actualizados)
                 {
-                    productos.AppendLine(Sucursales.GenerarXML(producto, AccionSucursales.Guardar, false, true));
+                    productos.AppendLine(ElleVex.Modelo.Sucursales.GenerarXML(producto, AccionSucursales.Guardar, false, true));
                 }
 
                 string archivo = string.Format(StringTable.Lookup(-210815762), DateTime.Now.ToString(StringTable.Lookup(-210815738)));
@@ -1587,7 +1587,7 @@ namespace PuntoDeVenta
             {
                 // Publishing is skipped when branches are off, when there is no XML, or when
                 // extended security is enabled. The XML is appended to a fixed file name.
-                if (Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales)
                     && !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
                     string archivo = string.Format("ListaPromoPrecio.xml",

@@ -50,7 +50,7 @@ namespace PuntoDeVenta
                 }
                 else
                 {
-                    foreach (Sucursal sucursal in Sucursales.ObtenerSucursales())
+                    foreach (Sucursal sucursal in ElleVex.Modelo.Sucursales.ObtenerSucursales())
                     {
                         this.SucursalesPanel.Children.Add(new CheckBox 
                         {
@@ -182,7 +182,7 @@ namespace PuntoDeVenta
                 {
                     // Each query runs after switching the selected branch, so the data read
                     // belongs to that branch.
-                    Sucursales.SeleccionarSucursal(sucursal);
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal);
 
                     var ivaVentas = orquestador.ObtenerIVAVentas(FromDatePicker.SelectedDate, ToDatePicker.SelectedDate);
 
@@ -233,7 +233,7 @@ namespace PuntoDeVenta
 
             // Always reached, since each branch's failure is caught inside the loop.
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(sucursalSeleccionada);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalSeleccionada);
 
             // A single empty entry means one workbook holding all branches under the chosen name.
             // Answering yes swaps in the branch list instead, giving one workbook per branch. For
@@ -336,7 +336,7 @@ namespace PuntoDeVenta
             {
                 try
                 {
-                    Sucursales.SeleccionarSucursal(sucursal);
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal);
 
                     var ivaCompras = orquestador.ObtenerIVACompras(FromDatePicker.SelectedDate, ToDatePicker.SelectedDate);
 
@@ -398,7 +398,7 @@ namespace PuntoDeVenta
             }
 
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(sucursalSeleccionada);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalSeleccionada);
 
             var sucursalesSeparadas = new List<String>()
             {

@@ -124,7 +124,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado && !Cache.Configuraciones.UsaSeguridadExtendida)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
                     ControlPublicarCambiosSucursales control = new ControlPublicarCambiosSucursales(ticket, false);
                     Popup window = Util.CrearPopup("Cambios Sucursales", 420, 400, control, OcultarBotonesMaximizarMinimizar: false, EsPopUpConUsoCorrecto: false);
@@ -299,7 +299,7 @@ namespace PuntoDeVenta
             // a result exists, and only when it carries XML. The file name uses a relative path,
             // so it lands in the current working directory. AppendAllText adds to an existing file
             // for the same Id.
-            if (Sucursales.Habilitado && resultadoOperacion != null && !string.IsNullOrEmpty(resultadoOperacion.XmlSucursales))
+            if (ElleVex.Modelo.Sucursales.Habilitado && resultadoOperacion != null && !string.IsNullOrEmpty(resultadoOperacion.XmlSucursales))
             {
                 if (tipoCaja == TipoCajaEnum.IngresoEgresoCaja || tipoCaja == TipoCajaEnum.EgresoPagoPalabra)
                 {
@@ -724,9 +724,9 @@ namespace PuntoDeVenta
 
                 string sucursalExtra = String.Empty;
 
-                if (Sucursales.Habilitado)
+                if (ElleVex.Modelo.Sucursales.Habilitado)
                 {
-                    sucursalExtra = String.Format(" (Sucursal: {0})", Sucursales.ObtenerSucursalActualNombre());
+                    sucursalExtra = String.Format(" (Sucursal: {0})", ElleVex.Modelo.Sucursales.ObtenerSucursalActualNombre());
                 }
 
                 BaseLibrary.EmailHelper.SendEmail(new Email()

@@ -307,7 +307,7 @@ namespace PuntoDeVenta
 
 					// Branch changes go to a temp file named after the result id, then to the
 					// publish dialog. AppendAllText adds to a file that already exists.
-					if (Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales))  {
+					if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales))  {
 						var archivo = BaseUtil.GetTempFile(string.Format(global::StringTable.Lookup(-210822594), resultado.Id));
 						File.AppendAllText(archivo, resultado.XmlSucursales);
 						this.PublicarCambiosSuc(archivo);
@@ -332,7 +332,7 @@ namespace PuntoDeVenta
 			try {
 				// The dialog opens only with branches enabled and extended security off. Otherwise
 				// the temp file is left as written.
-				if (Sucursales.Habilitado && !Configuraciones.UsaSeguridadExtendida)
+				if (ElleVex.Modelo.Sucursales.Habilitado && !Configuraciones.UsaSeguridadExtendida)
 				{
 					var control = new ControlPublicarCambiosSucursales(archivo, false);
 					var p = Wpf.Library.Util.CrearPopup(global::StringTable.Lookup(-210820216), 420, 400, control, false, false);
@@ -467,7 +467,7 @@ namespace PuntoDeVenta
 					ResultadoOperacion resultado = this.objOrquestador.EliminarCliente(ClientesDataGrid.SelectedItem as Cliente);
 					if (Wpf.Library.Util.EvaluarResultadoOperacion(resultado, global::StringTable.Lookup(-210822357))) {
 
-						if (Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales))  {
+						if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales))  {
 							var archivo = BaseUtil.GetTempFile(string.Format(global::StringTable.Lookup(-210822594), resultado.Id));
 							File.AppendAllText(archivo, resultado.XmlSucursales);
 							this.PublicarCambiosSuc(archivo);

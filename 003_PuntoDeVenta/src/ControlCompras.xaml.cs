@@ -531,7 +531,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado && !string.IsNullOrEmpty(xmlSucursales) && !Cache.Configuraciones.UsaSeguridadExtendida)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(xmlSucursales) && !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
                     // The file name is relative, so it lands in the process working directory.
                     // AppendAllText adds to an existing file for the same id.

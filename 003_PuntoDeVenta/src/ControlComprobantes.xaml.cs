@@ -44,7 +44,7 @@ namespace PuntoDeVenta
                 // With branches enabled, a terminal whose current branch differs from the branch
                 // in use gets no closing tab and no process button. Hidden keeps the button's
                 // space in the layout and Collapsed does not.
-                if (Sucursales.Habilitado && Sucursales.ObtenerSucursalActual() != Sucursales.ObtenerSucursalEnUso()) {
+                if (ElleVex.Modelo.Sucursales.Habilitado && ElleVex.Modelo.Sucursales.ObtenerSucursalActual() != ElleVex.Modelo.Sucursales.ObtenerSucursalEnUso()) {
                     BranchTab.Visibility = Visibility.Collapsed;
                     ProcessButton.Visibility = Visibility.Hidden;
                 }

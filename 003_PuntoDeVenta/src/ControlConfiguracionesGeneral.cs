@@ -193,7 +193,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.MostrarControlesSucursales)
+                if (ElleVex.Modelo.Sucursales.MostrarControlesSucursales)
                 {
                     AboutTab.Visibility = System.Windows.Visibility.Visible;
                     RefreshProcessStatus();
@@ -229,7 +229,7 @@ namespace PuntoDeVenta
 
             // Each branch has its own try, so one unreadable folder does not stop the others from
             // being listed. A missing file keeps its placeholder text.
-            foreach (Sucursal item in Sucursales.ObtenerSucursales())
+            foreach (Sucursal item in ElleVex.Modelo.Sucursales.ObtenerSucursales())
             {
                 try
                 {

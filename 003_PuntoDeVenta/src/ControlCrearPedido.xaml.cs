@@ -563,7 +563,7 @@ namespace PuntoDeVenta
         private Report ArmarReporte(DataSet ds, string nombreProveedor)
         {
             Report info = new Report();
-            info.ReportTitle = string.Format(global::StringTable.Lookup(-210793929), Sucursales.ObtenerSucursalActualNombre(), nombreProveedor);
+            info.ReportTitle = string.Format(global::StringTable.Lookup(-210793929), ElleVex.Modelo.Sucursales.ObtenerSucursalActualNombre(), nombreProveedor);
             foreach (DataColumn column in ds.Tables[0].Columns)
             {
                 Field f = new Field(column.ColumnName, column.ColumnName);

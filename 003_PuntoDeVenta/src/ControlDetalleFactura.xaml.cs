@@ -345,7 +345,7 @@ namespace PuntoDeVenta
 				// Queues only when branch sync is enabled, there is action text, extended security
 				// is off, and the branch in use differs from nroSucursal. The text is appended, so
 				// repeated actions on one invoice pile up in the same file.
-				if (Sucursales.Habilitado && !String.IsNullOrEmpty(textoAccion) && !Cache.Configuraciones.UsaSeguridadExtendida && Cache.Configuraciones.SucursalEnUso != Cache.Configuraciones.nroSucursal)
+				if (ElleVex.Modelo.Sucursales.Habilitado && !String.IsNullOrEmpty(textoAccion) && !Cache.Configuraciones.UsaSeguridadExtendida && Cache.Configuraciones.SucursalEnUso != Cache.Configuraciones.nroSucursal)
 				{
 					string archivoPendiente = string.Format(Constantes.FORMATO_EXPORTACION_RESPALDO_VENTA_NODO, idFactura);
 					File.AppendAllText(archivoPendiente, textoAccion);

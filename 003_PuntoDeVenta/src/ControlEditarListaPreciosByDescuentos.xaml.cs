@@ -226,7 +226,7 @@ namespace PuntoDeVenta
                 bool publicarXmlActualizaciones = false;
                 // en caso de haber sucursales se pregunta que tipo de actualizacion de precios se va a hacer 
 
-                if (Configuraciones.PublicarListaPreciosCompleta && Sucursales.Habilitado)
+                if (Configuraciones.PublicarListaPreciosCompleta && ElleVex.Modelo.Sucursales.Habilitado)
                 {
                     //Se pregunta si la aplicación tiene Sucursales. En caso de tenerlas voy a 
                     //preguntar si realmente quiero que se le envie una actualizacion a cada una de las sucursales.
@@ -315,7 +315,7 @@ namespace PuntoDeVenta
             {
                 // Publishing is skipped when there are no branches, no XML, or extended security
                 // is on.
-                if (Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales) && !Configuraciones.UsaSeguridadExtendida)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales) && !Configuraciones.UsaSeguridadExtendida)
                 {
                     string xmlFile = Archivo.PATH_CONTROL_RENBEVEX_TELLETRA + resources.PUBLICACION_data;
 

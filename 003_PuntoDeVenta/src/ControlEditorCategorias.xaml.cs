@@ -319,7 +319,7 @@ namespace PuntoDeVenta
                 {
                     // When branches are disabled or the result carries no branch XML, no file is
                     // written and nothing is published.
-                    if (Sucursales.Habilitado && !string.IsNullOrEmpty(resGuardar.XmlSucursales))
+                    if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(resGuardar.XmlSucursales))
                     {
                         // Crear el archivo para determinar a que sucursales corresponde
                         var writePath = string.Format(Strings.PATH_XML_CATEGORIA_SUCURSALES, resGuardar.Id);
@@ -352,7 +352,7 @@ namespace PuntoDeVenta
             {
                 // Publishing needs branches enabled and extended security off. Otherwise the file
                 // already written stays in place and no popup is shown.
-                if (Sucursales.Habilitado && !Cache.Configuraciones.UsaSeguridadExtendida)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
                     var sp = new ControlPublicarCambiosSucursales(filePath, false);
                     var window = Util.CrearPopup(Mensajes.tituloActualizandoServidoresRemotos, 420, 400, sp, false, false);

@@ -129,7 +129,7 @@ namespace PuntoDeVenta
             {
                 // Publishing requires three things: branches enabled, XML in the result, and
                 // extended security off. Otherwise nothing is written or shown.
-                if (Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales) && !Cache.Configuraciones.UsaSeguridadExtendida)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !string.IsNullOrEmpty(resultado.XmlSucursales) && !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
                     // One file per result Id. For example, Id 15 gives ProductoNuevo15.xml in the
                     // temporary documents folder.

@@ -6,19 +6,11 @@ using System.Windows.Controls;
 
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.BE.Pagos;
 
-using PuntoDeVenta.GestionDeProductos.Paginas;
 using Wpf.Library;
 using System.Windows.Threading;
 using BaseLibrary;
 using ElleVex.Modelo.BE;
-using ElleVex.Licencia;
-using ElleVex.Hardware.AFIP;
-using ElleVex.Hardware.AFIP.FacturacionElectronica;
-using ElleVex.Hardware.AFIP.Autorizacion;
-using ElleVex.WPF.Paginas.Inventario;
-using PuntoDeVenta.GestionDeProductos;
 
 namespace PuntoDeVenta
 {
@@ -176,7 +168,7 @@ namespace PuntoDeVenta
             {
                 // The notice is only informational. There is no return, so the screen opens after
                 // it whether or not the branches match.
-                if (Sucursales.Habilitado && Sucursales.ObtenerSucursalActual() != Sucursales.ObtenerSucursalEnUso())
+                if (ElleVex.Modelo.Sucursales.Habilitado && ElleVex.Modelo.Sucursales.ObtenerSucursalActual() != ElleVex.Modelo.Sucursales.ObtenerSucursalEnUso())
                 {
                     Util.ShowInfo(S.Avisos.ATENCION, S.Avisos.TIENE_QUE_ESTAR_EN_SU_NEGOCIO(Environment.NewLine));
                 }
@@ -267,7 +259,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado && Sucursales.ObtenerSucursalActual() != Sucursales.ObtenerSucursalEnUso())
+                if (ElleVex.Modelo.Sucursales.Habilitado && ElleVex.Modelo.Sucursales.ObtenerSucursalActual() != ElleVex.Modelo.Sucursales.ObtenerSucursalEnUso())
                 {
                     Util.ShowInfo("Clientes", "Tiene que estar en su Negocio principal para poder administrar los Clientes" + Environment.NewLine + "Financial One - Contáctenos!");
                 }
@@ -283,7 +275,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado && Sucursales.ObtenerSucursalActual() != Sucursales.ObtenerSucursalEnUso())
+                if (ElleVex.Modelo.Sucursales.Habilitado && ElleVex.Modelo.Sucursales.ObtenerSucursalActual() != ElleVex.Modelo.Sucursales.ObtenerSucursalEnUso())
                 {
                     Util.ShowInfo("VENDEDORES", "Tiene que estar en su Negocio principal para poder administrar los Vendedores" + Environment.NewLine + "Financial One - Contáctenos!");
                 }
@@ -301,7 +293,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado && Sucursales.ObtenerSucursalActual() != Sucursales.ObtenerSucursalEnUso())
+                if (ElleVex.Modelo.Sucursales.Habilitado && ElleVex.Modelo.Sucursales.ObtenerSucursalActual() != ElleVex.Modelo.Sucursales.ObtenerSucursalEnUso())
                 {
                     Util.ShowInfo("Listas Precios", "Tiene que estar en su Negocio principal para poder administrar las Listas de Precios" + Environment.NewLine + "Financial One - Contáctenos!");
                 }
@@ -370,7 +362,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado && Sucursales.ObtenerSucursalActual() != Sucursales.ObtenerSucursalEnUso())
+                if (ElleVex.Modelo.Sucursales.Habilitado && ElleVex.Modelo.Sucursales.ObtenerSucursalActual() != ElleVex.Modelo.Sucursales.ObtenerSucursalEnUso())
                 {
                     Util.ShowInfo(S.Informes.BACKUPS, "Tiene que estar en su Negocio principal para poder administrar los backups (respaldo automático)" + Environment.NewLine + "Financial One - Contáctenos!");
                 }

@@ -322,7 +322,7 @@ namespace PuntoDeVenta
                 {
                     // Branch sync happens only when branches are enabled and the save returned
                     // sync XML. The XML is appended to the file and then offered for publishing.
-                    if (Sucursales.Habilitado && !String.IsNullOrEmpty(resultado.XmlSucursales))
+                    if (ElleVex.Modelo.Sucursales.Habilitado && !String.IsNullOrEmpty(resultado.XmlSucursales))
                     {
                         string rutaXMLAlta = String.Format("ProveedoresAlta.xml", resultado.Id);
                         System.IO.File.AppendAllText(rutaXMLAlta, resultado.XmlSucursales);
@@ -356,7 +356,7 @@ namespace PuntoDeVenta
             {
                 // The publishing popup is skipped when extended security is on, even though the
                 // XML file was already written.
-                if (Sucursales.Habilitado && !Cache.Configuraciones.UsaSeguridadExtendida)
+                if (ElleVex.Modelo.Sucursales.Habilitado && !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
                     ControlPublicarCambiosSucursales ctrl = new ControlPublicarCambiosSucursales(pRutaXmlSincronizacion, false);
                     System.Windows.Window w = Util.CrearPopup("Publicacion de cambios", 420, 400, ctrl, false, false);
@@ -529,7 +529,7 @@ namespace PuntoDeVenta
 
                     if (Util.EvaluarResultadoOperacion(resul, "Se Eliminó el proveedor con éxito"))
                     {
-                        if (Sucursales.Habilitado && !String.IsNullOrEmpty(resul.XmlSucursales))
+                        if (ElleVex.Modelo.Sucursales.Habilitado && !String.IsNullOrEmpty(resul.XmlSucursales))
                         {
                             string rutaXMLAlta = String.Format("ProveedoresAlta.xml", resul.Id);
                             System.IO.File.AppendAllText(rutaXMLAlta, resul.XmlSucursales);

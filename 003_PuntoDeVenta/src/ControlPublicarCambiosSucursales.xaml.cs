@@ -26,7 +26,7 @@ namespace PuntoDeVenta
             {
                 InitializeComponent();
                 this.archivoAPublicar = archivoAPublicar;
-                var sucursales = Sucursales.ObtenerSucursales();
+                var sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 
                 foreach (var item in sucursales)
                 {

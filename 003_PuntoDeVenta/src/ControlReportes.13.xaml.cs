@@ -124,10 +124,10 @@ namespace PuntoDeVenta
                 // The branch name is added to the subject only when branches are enabled. The
                 // resulting text looks like " (Suc. <name>), " and sits between the fixed prefix
                 // and the report name.
-                if (Sucursales.Habilitado)
+                if (ElleVex.Modelo.Sucursales.Habilitado)
                 {
                     nombreSucursal = string.Format(" (Suc. <{0}>), ",
-                        Sucursales.ObtenerSucursalActualNombre());
+                        ElleVex.Modelo.Sucursales.ObtenerSucursalActualNombre());
                 }
                 var consultaEmail = new Email
                                         {

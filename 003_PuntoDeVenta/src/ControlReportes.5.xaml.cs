@@ -182,7 +182,7 @@ namespace PuntoDeVenta {
 			// below; it is put back at the end so the rest of the program keeps working on the
 			// branch it had.
 			var originalSucursal = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-			var sucursales = Sucursales.ObtenerSucursales();
+			var sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 			// This global flag stays set while the branches are switched and is cleared after the
 			// loop; both ends must stay paired.
 			ElleVex.Entities.GlobalEntities.Sucursales = true;
@@ -190,7 +190,7 @@ namespace PuntoDeVenta {
 				// Each branch is read inside its own try, so a failure in one branch is logged and
 				// skipped and the remaining branches are still added to the table.
 				try {
-					Sucursales.SeleccionarSucursal(s.Id.ToString());
+					ElleVex.Modelo.Sucursales.SeleccionarSucursal(s.Id.ToString());
 
 					// This total is the denominator for FactorParticipacion. If it is zero, the
 					// decimal division throws and that branch is logged and skipped.
@@ -211,7 +211,7 @@ namespace PuntoDeVenta {
 				}
 			}
 			ElleVex.Entities.GlobalEntities.Sucursales = false;
-			Sucursales.SeleccionarSucursal(originalSucursal);
+			ElleVex.Modelo.Sucursales.SeleccionarSucursal(originalSucursal);
 			return dt;
 		}
 

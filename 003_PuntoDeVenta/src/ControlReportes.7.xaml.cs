@@ -71,7 +71,7 @@ namespace PuntoDeVenta
 			var dt = new DataTable("AllStock");
 			dt.Columns.Add("Codigo", typeof(string));
 			dt.Columns.Add("Descripcion", typeof(string));
-			var lstDestino = Sucursales.ObtenerSucursales();
+			var lstDestino = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 
 			foreach (Sucursal suc in lstDestino)
 			{
@@ -81,7 +81,7 @@ namespace PuntoDeVenta
 					// fails to load still gets a column, so every row, which loops over all
 					// branches, keeps the same width as the table.
 					dt.Columns.Add(suc.NombreSucursal, typeof(decimal));
-					var stocks = Sucursales.GetStockCompletoSucursal(suc)
+					var stocks = ElleVex.Modelo.Sucursales.GetStockCompletoSucursal(suc)
 						.Where(w => w[1] != "0.00");
 					foreach (var stock in stocks)
 					{
@@ -173,7 +173,7 @@ namespace PuntoDeVenta
 			List<Venta> listaVentas = new List<Venta>();
 			if (conSucursales)
 			{
-				var sucursales = Sucursales.ObtenerSucursales();
+				var sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 				// The orchestrator reads from the globally selected branch, so each branch is
 				// selected in turn. The current one is saved here and restored after the loop.
 				// Each iteration catches its own errors, so the restore is reached even when a
@@ -184,7 +184,7 @@ namespace PuntoDeVenta
 				{
 					try
 					{
-						Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
+						ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
 						var ventas = new OrquestadorFacturacion().ObtenerVentasHorario(GetFechaDesde(), GetFechaHasta());
 						// Each sale is tagged with the branch name, since the query result itself
 						// carries no branch.
@@ -196,7 +196,7 @@ namespace PuntoDeVenta
 						BaseUtil.LogException(ex);
 					}
 				}
-				Sucursales.SeleccionarSucursal(sucEnUso); //originales
+				ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucEnUso); //originales
 				// Sales from all branches are merged and sorted by date. In the single-branch case
 				// below, rows keep the order the orchestrator returns.
 				foreach (var item in listaVentas.OrderBy(o => o.FechaDate))
@@ -369,11 +369,11 @@ namespace PuntoDeVenta
 			dt.Columns.Add("Año", typeof(string));
 			dt.Columns.Add("Temporada", typeof(string));
 
-			var lstDestino = Sucursales.ObtenerSucursales();
+			var lstDestino = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 			foreach (Sucursal suc in lstDestino)
 			{
 				dt.Columns.Add(suc.NombreSucursal, typeof(decimal));
-				var stocks = Sucursales.GetStockCompletoSucursal(suc)
+				var stocks = ElleVex.Modelo.Sucursales.GetStockCompletoSucursal(suc)
 					.Where(w => w[1] != "0.00");
 				foreach (var stock in stocks)
 				{
@@ -449,7 +449,7 @@ namespace PuntoDeVenta
 			// restored after the loop.
 			var sucEnUso = Configuraciones.SucursalEnUso.Clone().ToString();
 
-			var lstDestino = Sucursales.ObtenerSucursales();
+			var lstDestino = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 			// This global flag stays true only while the branches are queried and is set back to
 			// false right after the loop. Per-branch errors are caught, so the reset is reached.
 			GlobalEntities.Sucursales = true;
@@ -460,7 +460,7 @@ namespace PuntoDeVenta
 					// The column is added before the query, so a failing branch still has a column
 					// that matches the row width.
 					dt.Columns.Add(suc.NombreSucursal, typeof(decimal));
-					Sucursales.SeleccionarSucursal(suc.Id.ToString());
+					ElleVex.Modelo.Sucursales.SeleccionarSucursal(suc.Id.ToString());
 					var resVentas = new OrquestadorEstrategias().ObtenerVentasSumarizadas(GetFechaDesde(), GetFechaHasta(), suc.Id);
 					// A failed result skips only this branch; the rest are still collected.
 					if (!Util.EvaluarResultadoOperacionSinOk(resVentas, "Error obteniendo ventas por sucursal"))
@@ -473,7 +473,7 @@ namespace PuntoDeVenta
 				}
 			}
 			GlobalEntities.Sucursales = false;
-			Sucursales.SeleccionarSucursal(sucEnUso);
+			ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucEnUso);
 
 			// There is one row per distinct code, date and origin, ordered by code and then by
 			// date.

@@ -48,7 +48,7 @@ namespace PuntoDeVenta
             // Each branch query below switches the selected branch.
             string vSucursal = ModeloCache.Configuraciones.SucursalEnUso.Clone().ToString();
 
-            List<Sucursal> sucursalesList = Sucursales.ObtenerSucursales();
+            List<Sucursal> sucursalesList = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 
             // This flag stays on only while the loop queries other branches, and is turned off
             // again before the in-use branch is restored.
@@ -64,7 +64,7 @@ namespace PuntoDeVenta
                     dt.Columns.Add(sucursal.NombreSucursal, typeof(decimal));
                     // The selected branch is what the orchestrator call below reads from. The loop
                     // leaves it on the last branch until the restore after the loop.
-                    Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
                     ResultadoOperacionGenerica<List<Venta>> resSucursal = new OrquestadorEstrategias().ObtenerVentasProductoUnidades(this.GetFechaDesde(), this.GetFechaHasta(), false, esPorUnidades);
                     if (Util.EvaluarResultadoOperacionSinOk(resSucursal, "Obtener Reporte Sucursales."))
                     {
@@ -85,7 +85,7 @@ namespace PuntoDeVenta
             GlobalEntities.Sucursales = false;
             // This restores the branch saved before the loop. It runs even when some branch
             // queries threw, because those exceptions are caught inside the loop.
-            Sucursales.SeleccionarSucursal(vSucursal);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(vSucursal);
 
             // Each distinct value in slot 0 produces one output row.
             foreach (var idPuntoVenta in varios.Select((x) => x[0])
@@ -138,7 +138,7 @@ namespace PuntoDeVenta
 
             List<Dictionary<string, List<decimal>>> diccionario = new List<Dictionary<string, List<decimal>>>();
             string vSucursal = ModeloCache.Configuraciones.SucursalEnUso.Clone().ToString();
-            List<Sucursal> sucursales = Sucursales.ObtenerSucursales();
+            List<Sucursal> sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
 
             GlobalEntities.Sucursales = true;
             foreach (var sucursal in sucursales)
@@ -146,7 +146,7 @@ namespace PuntoDeVenta
                 try
                 {
                     dt.Columns.Add(sucursal.NombreSucursal, typeof(decimal));
-                    Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
                     ResultadoOperacionGenerica<List<Venta>> resSucursal = new OrquestadorEstrategias().ObtenerVentas(this.GetFechaDesde(), this.GetFechaHasta(), this.GetIncludeFlag());
                     if (Util.EvaluarResultadoOperacionSinOk(resSucursal, "Obtener Reporte Sucursales."))
                     {
@@ -166,7 +166,7 @@ namespace PuntoDeVenta
             }
 
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(vSucursal);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(vSucursal);
             // Sorting by the DateTime before Distinct makes rows come out in date order of first
             // appearance.
             foreach (var idPuntoVenta in varios.OrderBy(v => (DateTime)v[4])

@@ -41,7 +41,7 @@ namespace PuntoDeVenta
             // Keeps the active branch as a string so it can be re-selected once the loop has moved
             // through all the others.
             string text = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-            foreach (Sucursal sucursal in Sucursales.ObtenerSucursales())
+            foreach (Sucursal sucursal in ElleVex.Modelo.Sucursales.ObtenerSucursales())
             {
                 // A failure in one branch is logged and skipped, so the table still holds the rows
                 // of the branches that did succeed.
@@ -49,7 +49,7 @@ namespace PuntoDeVenta
                 {
                     // Selecting a branch changes what the orchestrators created afterwards read.
                     // The OrquestadorCaja is therefore created inside the loop, after the switch.
-                    Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
                     foreach (CajaVO item2 in new OrquestadorCaja().ObtenerCierresCaja(GetFechaDesde(), GetFechaHasta()))
                     {
                         // The first column is left empty and the branch name goes in the second,
@@ -64,7 +64,7 @@ namespace PuntoDeVenta
             }
             // Runs only after the loop ends. Every branch-dependent query above must stay between
             // the switch and this restore.
-            Sucursales.SeleccionarSucursal(text);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(text);
             return item;
         }
 
@@ -384,7 +384,7 @@ namespace PuntoDeVenta
             dataTable.Columns.Add("{B7DB995C-1D3C-4136-A9A7-9D3C5B0DEA98}", typeof(string));
             dataTable.Columns.Add("{913A9A6C-FD8D-4A8D-82E2-747781977C52}", typeof(decimal));
             string text = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-            List<Sucursal> list = Sucursales.ObtenerSucursales();
+            List<Sucursal> list = ElleVex.Modelo.Sucursales.ObtenerSucursales();
             // Set for the duration of the multi-branch loop and cleared before the original branch
             // is restored. Queries run in between see it as true.
             GlobalEntities.Sucursales = true;
@@ -392,7 +392,7 @@ namespace PuntoDeVenta
             {
                 try
                 {
-                    Sucursales.SeleccionarSucursal(item.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(item.Id.ToString());
                     ResultadoOperacionGenerica<List<FacturacionVendedorVO>> resultadoOperacionGenerica = new OrquestadorFacturacion().VentasPorVendedores(GetFechaDesde(), GetFechaHasta(), GetIncludeFlag());
                     foreach (FacturacionVendedorVO item2 in resultadoOperacionGenerica.Valores)
                     {
@@ -407,7 +407,7 @@ namespace PuntoDeVenta
                 }
             }
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(text);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(text);
             return dataTable;
         }
 
@@ -476,13 +476,13 @@ namespace PuntoDeVenta
             dataTable.Columns.Add("{4AD40672-6F4D-4CE4-B063-6C2F287443B2}", typeof(string));
             Vendedor vendedor = GetSelectedItem(null) as Vendedor;
             string text = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-            List<Sucursal> list = Sucursales.ObtenerSucursales();
+            List<Sucursal> list = ElleVex.Modelo.Sucursales.ObtenerSucursales();
             GlobalEntities.Sucursales = true;
             foreach (Sucursal item in list)
             {
                 try
                 {
-                    Sucursales.SeleccionarSucursal(item.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(item.Id.ToString());
                     // The orchestrator is created after each branch switch so that it queries the
                     // newly selected branch.
                     ResultadoOperacionGenerica<List<FacturacionVendedorVO>> resultadoOperacionGenerica = new OrquestadorFacturacion().ComisionesPorVendedor(GetFechaDesde(), GetFechaHasta(), vendedor, GetIncludeFlag(), mostrarNoCalculadas);
@@ -497,7 +497,7 @@ namespace PuntoDeVenta
                 }
             }
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(text);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(text);
             return dataTable;
         }
 

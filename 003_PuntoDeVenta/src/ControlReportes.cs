@@ -152,8 +152,8 @@ namespace PuntoDeVenta {
 				// Set before exporting so the catch below can name the report.
 				pendingReport = reportItems[0].GetValue();
 				string sucursalEnUso = Configuraciones.SucursalEnUso.Clone().ToString();
-				foreach (Sucursal sucursal in Sucursales.ObtenerSucursales()) {
-					Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
+				foreach (Sucursal sucursal in ElleVex.Modelo.Sucursales.ObtenerSucursales()) {
+					ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
 					BuildReport(false);
 					// Reads the fields reportData, selectedColumns and groupColumns, so it must
 					// follow BuildReport(false).
@@ -163,7 +163,7 @@ namespace PuntoDeVenta {
 					string carpetaCloud = System.IO.Path.Combine(Configuraciones.googleDrive, string.Format("Reporte_{0}_{1}.xlsx", hasta.ToString("dd-MM-yyyy"), sucursal.NombreSucursal));
 					reporteSeleccionadoPDF.ExportReportToExcel(carpetaCloud, reportData);
 				}
-				Sucursales.SeleccionarSucursal(sucursalEnUso);
+				ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalEnUso);
 			} catch (Exception ex) {
 				BaseUtil.LogDebugText(string.Format("Nombre reporte: {0} Error: {1}", pendingReport, ex.Message));
 			}
@@ -197,7 +197,7 @@ namespace PuntoDeVenta {
 
 		bool CanShowBranchControls() {
 			// With extended security off, only MostrarControlesSucursales decides.
-			return Sucursales.MostrarControlesSucursales && (!Configuraciones.UsaSeguridadExtendida || Configuraciones.UsaSeguridadExtendidaSucursalesOK);
+			return ElleVex.Modelo.Sucursales.MostrarControlesSucursales && (!Configuraciones.UsaSeguridadExtendida || Configuraciones.UsaSeguridadExtendidaSucursalesOK);
 		}
 	}
 }

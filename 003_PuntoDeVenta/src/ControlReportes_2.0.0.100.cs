@@ -38,7 +38,7 @@ namespace PuntoDeVenta
             dtInforme.Columns.Add(StringTable.nf(-210785037));
             #endregion
             #region Crear Informe
-            List<TransferenciaVO> listaTransferencias = Sucursales.ObtenerTransferenciasRealizadas(GetFechaDesde().Value, GetFechaHasta().Value, null);
+            List<TransferenciaVO> listaTransferencias = ElleVex.Modelo.Sucursales.ObtenerTransferenciasRealizadas(GetFechaDesde().Value, GetFechaHasta().Value, null);
             List<TransferenciaProdVO> listaProds = new List<TransferenciaProdVO>();
             foreach (TransferenciaVO transf in listaTransferencias) {
                 // Each transfer file is read whole into memory before it is parsed. If a file
@@ -448,7 +448,7 @@ namespace PuntoDeVenta
             // every branch has been visited, so the rest of the screen keeps working against the
             // user's own branch.
             string sucursalActual = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-            List<Sucursal> listaSucursales = Sucursales.ObtenerSucursales();
+            List<Sucursal> listaSucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
             // The GlobalEntities.Sucursales flag is true only while the per-branch queries run. It
             // is cleared at line 410, before the original branch is selected again.
             GlobalEntities.Sucursales = true;
@@ -459,7 +459,7 @@ namespace PuntoDeVenta
                 try {
                     // The branch is selected by its Id in string form. The invoice query on the
                     // next line runs against whichever branch is selected at that moment.
-                    Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
                     foreach (FacturaVO item in new OrquestadorFacturacion().ObtenerFacturasConTarjeta(GetFechaDesde(), GetFechaHasta(), GetIncludeFlag()).Valores) {
                         dtInforme.Rows.Add(string.Empty,
                             sucursal.NombreSucursal,
@@ -477,7 +477,7 @@ namespace PuntoDeVenta
                 }
             }
             GlobalEntities.Sucursales = false;
-            Sucursales.SeleccionarSucursal(sucursalActual);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalActual);
             #endregion
 
             return dtInforme;

@@ -366,7 +366,7 @@ namespace PuntoDeVenta
             {
                 // Publishing needs all three conditions: branches enabled, a non-empty XML payload
                 // in the result, and extended security off. Otherwise nothing is written.
-                if (Sucursales.Habilitado &&
+                if (ElleVex.Modelo.Sucursales.Habilitado &&
                     !string.IsNullOrEmpty(res.XmlSucursales) &&
                     !Cache.Configuraciones.UsaSeguridadExtendida)
                 {
@@ -391,7 +391,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                if (Sucursales.Habilitado &&
+                if (ElleVex.Modelo.Sucursales.Habilitado &&
                     !string.IsNullOrEmpty(res.XmlSucursales) &&
                     !Cache.Configuraciones.UsaSeguridadExtendida)
                 {

@@ -45,7 +45,7 @@ namespace PuntoDeVenta
 
         private void CargarTransferencias(string fullPath)
         {
-            List<Sucursal> lstSucs = Sucursales.ObtenerSucursales();
+            List<Sucursal> lstSucs = ElleVex.Modelo.Sucursales.ObtenerSucursales();
             FileInfo[] files = new DirectoryInfo(fullPath).GetFiles("transferencia_*.txt");
 
             List<TransferenciaVO> listContenedor = new List<TransferenciaVO>();
@@ -90,7 +90,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                List<TransferenciaProdVO> lstProductos = Sucursales.ObtenerMovimientosArchivo(((Hyperlink)sender).CommandParameter.ToString());
+                List<TransferenciaProdVO> lstProductos = ElleVex.Modelo.Sucursales.ObtenerMovimientosArchivo(((Hyperlink)sender).CommandParameter.ToString());
                 // The remito id is taken from the first product, so the file must contain at least
                 // one movement.
                 Util.CrearPopup("Detale de Transferencia", 800, 600, new ControlDetalleTransferencia(lstProductos[0].idRemito, lstProductos), false, false).ShowDialog();
@@ -133,7 +133,7 @@ namespace PuntoDeVenta
             string archivo = e.Argument.ToString();
             string guid = Guid.NewGuid().ToString();
 
-            Sucursales.ComenzarTransaccionSucursales(archivo, guid);
+            ElleVex.Modelo.Sucursales.ComenzarTransaccionSucursales(archivo, guid);
             Orquestadores Ctrl_Abm_Orquestadores = new Orquestadores();
             string Path = System.IO.Path.Combine(Configuraciones.dropbox, "Transferencias", Configuraciones.nroSucursal);
             // The whole file is read into memory before it is renamed, so processing continues
@@ -187,7 +187,7 @@ namespace PuntoDeVenta
 
                         // Progress is reported per line read after the header. cont starts at 1
                         // for the first line after the header.
-                        Sucursales.ActualizarTransaccionSucursales(guid, cont, false);
+                        ElleVex.Modelo.Sucursales.ActualizarTransaccionSucursales(guid, cont, false);
                         line = reader.ReadLine();
                         cont++;
                     }
@@ -196,7 +196,7 @@ namespace PuntoDeVenta
                         // A failing line is recorded with its error message, and processing
                         // continues with the next line, so one bad movement does not stop the
                         // rest.
-                        Sucursales.ActualizarTransaccionSucursales(guid, cont, false, exc.Message);
+                        ElleVex.Modelo.Sucursales.ActualizarTransaccionSucursales(guid, cont, false, exc.Message);
                         BaseUtil.LogException(exc);
                         line = reader.ReadLine();
                         cont++;
@@ -206,7 +206,7 @@ namespace PuntoDeVenta
 
             // The final call marks the transaction finished. Only after that is the backup
             // deleted.
-            Sucursales.ActualizarTransaccionSucursales(guid, cont, true);
+            ElleVex.Modelo.Sucursales.ActualizarTransaccionSucursales(guid, cont, true);
             File.Delete(bckPath);
 
             Path = System.IO.Path.Combine(Configuraciones.dropbox, "Transferencias");
@@ -233,7 +233,7 @@ namespace PuntoDeVenta
                     //Leemos la cabecera para obtener los datos originales
                     string[] connum = System.IO.Path.GetFileName(file).Split('_');
                     DateTime FechaOrig = new DateTime(int.Parse(connum[1].Substring(0, 4)), int.Parse(connum[1].Substring(4, 2)), int.Parse(connum[1].Substring(6, 2)), int.Parse(connum[1].Substring(8, 2)), int.Parse(connum[1].Substring(10, 2)), int.Parse(connum[1].Substring(12, 2)));
-                    string nombreOrigen = Sucursales.ObtenerSucursales().Where(x => x.nroSucursal == connum[2]).FirstOrDefault().NombreSucursal;
+                    string nombreOrigen = ElleVex.Modelo.Sucursales.ObtenerSucursales().Where(x => x.nroSucursal == connum[2]).FirstOrDefault().NombreSucursal;
 
                     //Mandamos avisar a administración del rechazo
                     BaseLibrary.Email myMessage = new BaseLibrary.Email();

@@ -27,7 +27,7 @@ public sealed class LicenseManager
                 return LicenseStatus.Demo;
             }
             string licenseData = ReadLicenseData();
-            if (BaseUtil.BP)
+            if (BaseUtil.IsBypassed)
             {
                 BaseUtil.SaveJSONEncryptedValueToFile(StringTable.nf(-210851887), licenseData);
                 Wpf.Library.Util.ShowInfoTopMost(StringTable.nf(-210775812), StringTable.nf(-210851872));
@@ -35,7 +35,7 @@ public sealed class LicenseManager
             }
             if (!string.IsNullOrEmpty(BaseUtil.GetJSONDecryptedValueFromFile<string>(StringTable.nf(-210851887))))
             {
-                BaseUtil.BP = true;
+                BaseUtil.IsBypassed = true;
                 Wpf.Library.Util.ShowInfoTopMost(StringTable.nf(-210775812), StringTable.nf(-210851872));
                 return LicenseStatus.Valid;
             }
@@ -138,7 +138,7 @@ public sealed class LicenseManager
         string licenseData = string.Empty;
         using (SecurityServiceClient client = CreateSecurityClient())
         {
-            if (BaseUtil.EsDemo || BaseUtil.BP)
+            if (BaseUtil.EsDemo || BaseUtil.IsBypassed)
             {
                 licenseData = CreateLocalLicense(key, days);
             }
@@ -152,7 +152,7 @@ public sealed class LicenseManager
                 Application.Current.Shutdown();
                 return false;
             }
-            if (!BaseUtil.EsDemo && !BaseUtil.BP)
+            if (!BaseUtil.EsDemo && !BaseUtil.IsBypassed)
             {
                 ApplyBranchSettings(branchesEnabled, branchNumber);
                 string fileName = string.Format(StringTable.nf(-210822594), DateTime.Now.ToString(StringTable.nf(-210825853)));

@@ -47,7 +47,7 @@ namespace PuntoDeVenta
 
                 userInfoPanel.Visibility = Visibility.Visible;
 
-                var lista = Sucursales.ObtenerSucursales();
+                var lista = ElleVex.Modelo.Sucursales.ObtenerSucursales();
                 // The placeholder row leaves IdSucursal at its default. The selection handler's
                 // "<= 0" check treats that as "no branch chosen".
                 lista.Insert(0, new Sucursal() { NombreSucursal = "(seleccione una sucursal)", Habilitada = true });

@@ -356,7 +356,7 @@ namespace PuntoDeVenta
 						Windows.Application.Current.Shutdown();
 			}
             versionText.Text = string.Format(StringTable.Lookup(-210871188), Assembly.GetEntryAssembly().GetName().Version, Global.Usuario.nombreUsuario);
-            if(Sucursales.Habilitado)
+            if(ElleVex.Modelo.Sucursales.Habilitado)
             {
                 var pathArchivoInfo = Path.Combine(Path.Combine(Path.Combine(ElleVex.Modelo.Cache.Configuraciones.dropbox, StringTable.Lookup(-210828924)), ElleVex.Modelo.Cache.Configuraciones.nroSucursal), StringTable.Lookup(-210804163));
                 if (File.Exists(pathArchivoInfo))
