@@ -1,5 +1,4 @@
 using BaseLibrary;
-using BaseLibrary.Validadores;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Media;
 using BaseLibrary;
-using BaseLibrary.UserControls;
 
 namespace Wpf.Library
 {
