@@ -38,7 +38,7 @@ namespace bpac
 		[System.Runtime.InteropServices.DispId(5)]
 		[System.Runtime.InteropServices.PreserveSig]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
-		object GetObject([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string objName);
+		bpac.Object GetObject([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string objName);
 
 		/// <summary>
 		/// Start Print
@@ -67,6 +67,25 @@ namespace bpac
 		[System.Runtime.InteropServices.DispId(31)]
 		[System.Runtime.InteropServices.PreserveSig]
 		bool SetMarginLeftRight(int left, int right);
+	}
+
+
+	/// <summary>
+	/// Object Interface: a named object of the label (text, barcode...)
+	/// </summary>
+	public interface IObject
+	{
+		/// <summary>
+		/// Text of the object
+		/// </summary>
+		string Text { get; set; }
+	}
+
+	/// <summary>
+	/// Object
+	/// </summary>
+	public interface Object : IObject
+	{
 	}
 
 
