@@ -8,6 +8,21 @@ namespace PuntoDeVenta
     /// </summary>
     public sealed partial class App : System.Windows.Application
     {
+        public const string TITULO_CTA_CTE_CLIENTE = "Cuenta corriente de clientes";
+        public const string TITULO_CTA_CTE_PROVEEDOR = "Cuenta corriente de proveedores";
+
+        public static class CommonStrings
+        {
+            public const string Cobranza = "Cobranza";
+            public const string Pago = "Pago";
+
+            public static class VentasPuntoDeVenta
+            {
+                public const string DetalleFactura = "Detalle de factura";
+                public const string DetallePago = "Detalle de pago";
+            }
+        }
+
         /// <summary>
         /// OnStartup
         /// </summary>
