@@ -1,13 +1,6 @@
 using ElleVex.Entities;
-using ElleVex.Entities.Relationships;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Business_Layer;
-using ElleVex.Modelo.Core;
-using ElleVex.Modelo.Core.DAO;
-using ElleVex.Modelo.Data;
-using ElleVex.Modelo.Data.Access_Layer;
-using ElleVex.Modelo.Models;
 using SpreadsheetLight;
 using System;
 using System.Collections.Generic;
@@ -17,10 +10,9 @@ using System.Data.Common;
 using System.Data.Objects;
 using System.Net.Mail;
 using System.ServiceProcess;
-using DataTypeValues = SpreadsheetLight.DataTypeValues;
 using SLDocument = SpreadsheetLight.SLDocument;
 
-public static class PriceTable
+public static partial class PriceTable
 {
   private static DateTime? lastUpdate;
   private static List<PriceRow> rows;
@@ -98,7 +90,7 @@ public sealed partial class PriceRow
   }
 }
 
-public sealed class AppSession
+public sealed partial class AppSession
 {
   public AppSession()
   {

@@ -1,0 +1,53 @@
+using BaseLibrary;
+using ElleVex.Modelo;
+using System;
+
+public static partial class PriceTable
+{
+  /// <summary>
+  /// The weekly backup: the timer asks every few hours, and the database is backed up into the
+  /// Backups folder when no backup was made in this run or the last one is a week old.
+  /// </summary>
+  public static void bh()
+  {
+    if (PriceTable.lastUpdate.HasValue && PriceTable.lastUpdate.Value.AddDays(7) > DateTime.Now)
+      return;
+    string archivo = new OrquestadorDB().RealizarBackup();
+    PriceTable.lastUpdate = DateTime.Now;
+    BaseUtil.LogText(string.Format("Backup semanal realizado: {0}", archivo), true);
+  }
+}
+
+public sealed partial class PriceRow
+{
+  public void bn(RowKind kind)
+  {
+    this.kind = kind;
+  }
+
+  public void bn(int quantity)
+  {
+    this.quantity = quantity;
+  }
+
+  public void bn(string code)
+  {
+    this.code = code;
+  }
+
+  public void bo(string description)
+  {
+    this.description = description;
+  }
+}
+
+public enum RowKind
+{
+  BOTON,
+  ELASTICO,
+  APLIQUE,
+  ENTRETELA,
+  HILO,
+  SOPORTE,
+  PEGOTINA
+}
