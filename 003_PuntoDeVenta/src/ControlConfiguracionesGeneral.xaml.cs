@@ -6,7 +6,6 @@ using ElleVex.Entities;
 using ElleVex.Modelo;
 using System.IO;
 using Wpf.Library;
-using Xceed.Wpf.Toolkit;
 using System.Reflection;
 using BaseLibrary;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using System.Linq.Dynamic;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Windows;
@@ -10,8 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Windows.Controls;
-using System.Windows.Controls.DataVisualization;
-using System.Windows.Controls.DataVisualization.Charting;
 using Wpf.Library;
 using ElleVex.Modelo;
 using ElleVex.Entities;

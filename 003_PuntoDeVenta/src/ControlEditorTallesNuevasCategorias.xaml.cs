@@ -17,7 +17,6 @@ namespace PuntoDeVenta
     using ElleVex.Entities.ValueObjects;
     using ElleVex.Modelo;
     using BaseLibrary;
-    using Xceed.Wpf.Toolkit;
     using Wpf.Library;
 
     /// <summary>

@@ -9,7 +9,6 @@ using ElleVex.Modelo;
 using ElleVex.Entities;
 using System.Windows.Input;
 using Microsoft.Windows.Controls;
-using Xceed.Wpf.Toolkit;
 
 namespace PuntoDeVenta
 {

@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using System.Windows;
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
-using Xceed.Wpf.Toolkit;
 using ComboBox = System.Windows.Controls.ComboBox;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Image = System.Windows.Controls.Image;
