@@ -78,9 +78,9 @@ namespace PuntoDeVenta {
                     if (System.IO.File.Exists(iniEntrenamiento))
                     {
                         ControlInicioEntrenamiento item = new ControlInicioEntrenamiento();
-                        // Forwards the training control's close signal to trainingFinished
+                        // Forwards the training control's mode-applied signal to trainingFinished
                         // subscribers through ControlInicioEntrenamiento_DebeCerrar.
-                        item.cfv(new System.EventHandler<GenericEventArgs<bool>>(ControlInicioEntrenamiento_DebeCerrar));
+                        item.AgregarModoEntrenamientoAplicado(new System.EventHandler<GenericEventArgs<bool>>(ControlInicioEntrenamiento_DebeCerrar));
                         Popup popup = Util.CrearPopup("Entrenamiento", 800, 400, item);
                         popup.ShowDialog();
                     }

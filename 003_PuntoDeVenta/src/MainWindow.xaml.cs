@@ -449,7 +449,7 @@ namespace PuntoDeVenta
             _controlAdministracion.AddSettingsRequestedHandler(close_Click);
             _controlAdministracion.AddDataRefreshedHandler(maximize_Click);
             _controlAdministracion.AddCashCloseRequestedHandler(Minimize_click);
-            _controlAdministracion.enu(new EventHandler<EventArgs>(_controlAdministracion_Actualizado));
+            _controlAdministracion.AddUsuarioSeCambioHandler(new EventHandler<EventArgs>(_controlAdministracion_Actualizado));
 			mainDock.Children.Clear();
 			mainDock.Children.Add(_controlAdministracion);
             var version = ActualizacionesHelper.GetVersionActual();
