@@ -226,8 +226,9 @@ namespace BaseLibrary
         /// <summary>
         /// The outer exception is written before recursing into inner ones, so each level gets its
         /// own entry. If both sinks fail, the throw happens before any inner exception is logged.
+        /// An exception is always logged: force only matters to LogText.
         /// </summary>
-        public static void LogException(Exception ex)
+        public static void LogException(this Exception ex, bool force = false)
         {
             bool foundEventLog = false;
             try

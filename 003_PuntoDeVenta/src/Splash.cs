@@ -205,11 +205,12 @@ namespace PuntoDeVenta
         private string ControlarConexion(bool err)
         {
             // Every refusal path sets the error flag, closes the window and returns the sentinel.
-            // Any other status, including ones no case handles, reaches the final return just like
-            // an accepted licence.
+            // A missing licence, or one that could not be checked, is refused like an invalid one.
             global::LicenseStatus estadoLicencia = global::LicenseManager.ValidateLicense();
             switch (estadoLicencia)
             {
+                case global::LicenseStatus.NotInstalled:
+                case global::LicenseStatus.Error:
                 case global::LicenseStatus.Invalid:
                     Util.ShowWarningTopMost(global::StringTable.Lookup(-210847404), global::StringTable.Lookup(-210847393));
                     SetError(true);

@@ -1,0 +1,90 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Net.Configuration;
+using System.Net.Mail;
+
+namespace BaseLibrary
+{
+    /// <summary>
+    /// A message to send: AddressesTo holds one or more addresses separated by ';' or ','.
+    /// </summary>
+    public class Email
+    {
+        public string FriendlyFrom { get; set; }
+        public string AddressesTo { get; set; }
+        public string Subject { get; set; }
+        public string PlainMessage { get; set; }
+        public string HtmlMessage { get; set; }
+        public bool isHTML { get; set; }
+        public Attachment Attachment { get; set; }
+    }
+
+    /// <summary>
+    /// Sends e-mail through the SMTP server of the program's configuration
+    /// (system.net/mailSettings), from its address under the message's friendly name.
+    /// </summary>
+    public static class EmailHelper
+    {
+        public static bool IsValidEmail(string email)
+        {
+            try
+            {
+                return new MailAddress(email).Address == email;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+        }
+
+        public static string Subject(string texto) => texto;
+
+        public static void SendEmail(Email email)
+        {
+            email.isHTML = true;
+            DoSend(email);
+        }
+
+        public static void SendEmailPlain(Email email)
+        {
+            email.isHTML = false;
+            DoSend(email);
+        }
+
+        public static void DoSend(Email email)
+        {
+            var smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+            using (var message = new MailMessage())
+            {
+                message.From = new MailAddress(smtp.From, email.FriendlyFrom);
+                foreach (string address in email.AddressesTo.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(a => a.Trim()))
+                    message.To.Add(address);
+                message.Subject = email.Subject;
+                message.IsBodyHtml = email.isHTML;
+                message.Body = email.isHTML ? email.HtmlMessage : email.PlainMessage;
+                if (email.Attachment != null)
+                    message.Attachments.Add(email.Attachment);
+                using (var client = new SmtpClient())
+                    client.Send(message);
+            }
+        }
+
+        /// <summary>
+        /// The body of the e-mail that carries a receipt: a greeting to the customer, the shop's
+        /// own text, and the shop's seven lines of details.
+        /// </summary>
+        public static string ObtenerTextoFacturaEmail(string numero, string cliente, string comercio1, string comercio2, string comercio3,
+            string comercio4, string comercio5, string comercio6, string comercio7, string texto, string tipoComprobante)
+        {
+            string comprobante = string.IsNullOrEmpty(tipoComprobante) ? "comprobante" : tipoComprobante;
+            return string.Join(Environment.NewLine, new[]
+            {
+                $"Estimado/a {cliente}:",
+                $"Le enviamos adjunto su {comprobante} Nro. {numero}.",
+                texto,
+                comercio1, comercio2, comercio3, comercio4, comercio5, comercio6, comercio7
+            }.Where(l => !string.IsNullOrEmpty(l)));
+        }
+    }
+}
