@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using ElleVex.Entities;
-using ElleVex.RepositorioBase;
 
 namespace ElleVex.Entities
 {

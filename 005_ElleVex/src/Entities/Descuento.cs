@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data.Objects.DataClasses;
 using System.Runtime.Serialization;
-using ElleVex.Controller.Utiles;
 using System.Xml.Serialization;
 
 namespace ElleVex.Entities

@@ -63,6 +63,14 @@ namespace ElleVex.Entities {
         public int idProducto { get; set; }
 
         public string ProductoDescripcion { get; set; }
+
+        /// <summary>
+        /// The day the line was sold: its own date, else the invoice's.
+        /// </summary>
+        public global::System.DateTime fechaAlta
+        {
+            get { return this.fecha ?? (this.Factura != null ? this.Factura.fecha : default(global::System.DateTime)); }
+        }
         
         /// <summary>
         /// Create a new FacturaDetalle object.

@@ -7,6 +7,9 @@ namespace ElleVex.Entities
     {
         IVACompleto,
         IVAMitad,
-        IVACero
+        IVACero,
+        Todo = IVACompleto,
+        Medio = IVAMitad,
+        NoTomarIVA = IVACero
     }
 }

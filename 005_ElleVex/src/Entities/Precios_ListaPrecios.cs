@@ -26,6 +26,21 @@ namespace ElleVex.Entities {
         public string codigo { get; set; }
         public string descripcion { get; set; }
         public string sucursalOrigen { get; set; }
+        public bool activo { get; set; }
+        public decimal? stock { get; set; }
+
+        /// <summary>
+        /// The columns of the price grid, named as its properties.
+        /// </summary>
+        public enum Descripcion_Conceptos
+        {
+            margen
+        }
+
+        public void DeshacerCambios()
+        {
+            GlobalEntities.DeshacerCambios(this);
+        }
         #region Factory Method
         /// <summary>
         /// Create a new Precios_ListaPrecios object.

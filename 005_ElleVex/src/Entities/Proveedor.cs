@@ -13,7 +13,7 @@ namespace ElleVex.Entities
     [Serializable]
     [EdmEntityType(NamespaceName = "PuntoDeVentaModel", Name = "Proveedor")]
     [DataContract(IsReference = true)]
-    public class Proveedor : EntityObject, ICtaCte
+    public partial class Proveedor : EntityObject, ICtaCte
     {
         #region Primitive Properties
         private int _id;

@@ -1,7 +1,7 @@
 namespace ElleVex.Entities
 {
     /// <summary>
-    /// Numbered one to five in ascending order of rank.
+    /// Numbered in ascending order of rank.
     /// </summary>
     public enum RolesEnum
     {
@@ -9,6 +9,13 @@ namespace ElleVex.Entities
         Cajero = 2,
         Supervisor = 3,
         GerenteSucursal = 4,
-        Duenio = 5
+        Duenio = 5,
+        Desarrollador = 6,
+        Vendedor = Empleado,
+        JefeDePiso = Supervisor,
+        Encargado = Supervisor,
+        Gerente = GerenteSucursal,
+        Administrador = Duenio,
+        Admin = Duenio
     }
 }

@@ -12,6 +12,20 @@ namespace ElleVex.Entities
         DiferenciaAFavor = 5,
         DiferenciaEnContra = 6,
         CierreEmpleado = 7,
-        Diferencia = 8
+        Diferencia = 8,
+        CajaGrande = 9,
+        CierreStatico = 10,
+        IngresoReapertura = 11,
+        DisminucionAnulacionCierre = 12,
+        IngresoEgresoCaja = Ingreso,
+        IngresoCajaGrande = Ingreso,
+        CobranzaCtaCte = Ingreso,
+        EgresoPagoPalabra = Egreso,
+        Extracción = Egreso,
+        PagoCtaCte = Egreso,
+        CierreCaja = Cierre,
+        IngresoApertura = Apertura,
+        Sobrante = DiferenciaAFavor,
+        Faltante = DiferenciaEnContra
     }
 }

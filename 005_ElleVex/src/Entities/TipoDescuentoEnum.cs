@@ -7,5 +7,7 @@ namespace ElleVex.Entities
     {
         Porcentaje = 1,
         Monto = 2,
+        Efectivo = 3,
+        Importe = Monto,
     }
 }

@@ -9,6 +9,11 @@ namespace ElleVex.Entities
         Debito = 2,
         Credito = 3,
         Cheque = 4,
-        CtaCte = 5
+        CtaCte = 5,
+        Senia = 6,
+        TarjetaCredito = Credito,
+        cheque = Cheque,
+        CuentaCorriente = CtaCte,
+        ctacte = CtaCte
     }
 }

@@ -40,6 +40,9 @@ namespace ElleVex.Entities
         public string Codigo { get; set; }
         public int IdFactura { get; set; }
         public int IdSucursal { get; set; }
+        public int SucursalId { get { return IdSucursal; } set { IdSucursal = value; } }
+        public int Id { get; set; }
+        public decimal Subtotal { get; set; }
         public string Sucursal { get; set; }
         public string Producto { get; set; }
         public string Descripcion { get; set; }

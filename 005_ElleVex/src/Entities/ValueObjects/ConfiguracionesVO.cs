@@ -425,6 +425,8 @@ namespace ElleVex.Entities.ValueObjects
         /// </summary>
         public Dictionary<string, DateTime?> fechasCache { get; set; }
 
+        public ConfiguracionEmailVO emails { get; set; }
+
         public string utilizarStockMinimo  {get;set;}
         public string sucursales  {get;set;}
         public string dropbox  {get;set;}

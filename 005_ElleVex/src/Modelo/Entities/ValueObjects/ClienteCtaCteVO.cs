@@ -7,6 +7,10 @@ namespace ElleVex.Modelo.Entities.ValueObjects
     {
         public int IdCliente { get; set; }
 
+        public int Id { get { return IdCliente; } }
+
+        public int ClienteID { get { return IdCliente; } }
+
         public string Nombre { get; set; }
 
         public decimal LimiteCtaCte { get; set; }

@@ -1,0 +1,37 @@
+namespace ElleVex.Entities
+{
+    /// <summary>
+    /// Columns for listing the big cash box: the amount shows as income or as expense after the
+    /// movement type, as in CajaVO.
+    /// </summary>
+    public partial class Caja
+    {
+        public string ingreso
+        {
+            get
+            {
+                if (idTipoCaja == 1 || idTipoCaja == 5 || idTipoCaja == 7 || idTipoCaja == 3)
+                    return monto.ToString("C2");
+                return string.Empty;
+            }
+        }
+
+        public string egreso
+        {
+            get
+            {
+                if (idTipoCaja == 2 || idTipoCaja == 6 || idTipoCaja == 8)
+                    return monto.ToString("C2");
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Cash plus cheque, credit and debit card amounts.
+        /// </summary>
+        public decimal ingresoTotal
+        {
+            get { return monto + (montoCheque ?? 0) + (montoCredito ?? 0) + (montoDebito ?? 0); }
+        }
+    }
+}
