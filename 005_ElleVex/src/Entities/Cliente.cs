@@ -17,5 +17,11 @@ namespace ElleVex.Entities
         {
             get { return this.id; }
         }
+
+        public string cp
+        {
+            get { return this.codigoPostal; }
+            set { this.codigoPostal = value; }
+        }
     }
 }

@@ -41,6 +41,11 @@ namespace ElleVex.Entities
 
         public List<TagRFID> TagsRFID { get; set; }
 
+        /// <summary>
+        /// Ticked in the product search grid.
+        /// </summary>
+        public bool Seleccionado { get; set; }
+
         public string catSucId { get; set; }
         public string colSucId { get; set; }
         public string matSucId { get; set; }

@@ -12,6 +12,8 @@ using System.Data.EntityClient;
 using System.Data.Objects;
 using System.Data.Objects.DataClasses;
 
+[assembly: EdmSchemaAttribute()]
+
 #region EDM Relationship Metadata
 
 [assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_Remito_Cliente", "Cliente", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.Cliente), "Remito", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.Remito))]
@@ -77,6 +79,9 @@ using System.Data.Objects.DataClasses;
 [assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_PresupuestoDetalle_Producto", "Producto", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.Producto), "PresupuestoDetalle", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.PresupuestoDetalle))]
 [assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_PresupuestoDescuento_PresupuestoDetalle", "PresupuestoDescuento", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.PresupuestoDescuento), "PresupuestoDetalle", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.PresupuestoDetalle))]
 [assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_PresupuestoDescuento_TipoDescuento", "TipoDescuento", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.TipoDescuento), "PresupuestoDescuento", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.PresupuestoDescuento))]
+[assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_Stock_Producto", "Producto", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.Producto), "StockProducto", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.StockProducto))]
+[assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_Stock_Factura", "Factura", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.Factura), "StockProducto", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.StockProducto))]
+[assembly: EdmRelationshipAttribute("PuntoDeVentaModel", "FK_Stock_TipoStock", "TipoStock", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(ElleVex.Entities.TipoStock), "StockProducto", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(ElleVex.Entities.StockProducto))]
 
 #endregion
 
@@ -483,6 +488,54 @@ namespace ElleVex.Entities
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
+        public ObjectSet<Campania> Campania
+        {
+            get
+            {
+                if ((_Campania == null))
+                {
+                    _Campania = base.CreateObjectSet<Campania>("Campania");
+                }
+                return _Campania;
+            }
+        }
+        private ObjectSet<Campania> _Campania;
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        public ObjectSet<EmailCampania> EmailCampania
+        {
+            get
+            {
+                if ((_EmailCampania == null))
+                {
+                    _EmailCampania = base.CreateObjectSet<EmailCampania>("EmailCampania");
+                }
+                return _EmailCampania;
+            }
+        }
+        private ObjectSet<EmailCampania> _EmailCampania;
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        public ObjectSet<StockProducto> StockProducto
+        {
+            get
+            {
+                if ((_StockProducto == null))
+                {
+                    _StockProducto = base.CreateObjectSet<StockProducto>("StockProducto");
+                }
+                return _StockProducto;
+            }
+        }
+        private ObjectSet<StockProducto> _StockProducto;
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
         public ObjectSet<Factura> Factura
         {
             get
@@ -865,6 +918,30 @@ namespace ElleVex.Entities
         public void AddToParametro(Parametro parametro)
         {
             base.AddObject("Parametro", parametro);
+        }
+    
+        /// <summary>
+        /// Deprecated Method for adding a new object to the Campania EntitySet. Consider using the .Add method of the associated ObjectSet&lt;T&gt; property instead.
+        /// </summary>
+        public void AddToCampania(Campania campania)
+        {
+            base.AddObject("Campania", campania);
+        }
+    
+        /// <summary>
+        /// Deprecated Method for adding a new object to the EmailCampania EntitySet. Consider using the .Add method of the associated ObjectSet&lt;T&gt; property instead.
+        /// </summary>
+        public void AddToEmailCampania(EmailCampania emailCampania)
+        {
+            base.AddObject("EmailCampania", emailCampania);
+        }
+    
+        /// <summary>
+        /// Deprecated Method for adding a new object to the StockProducto EntitySet. Consider using the .Add method of the associated ObjectSet&lt;T&gt; property instead.
+        /// </summary>
+        public void AddToStockProducto(StockProducto stockProducto)
+        {
+            base.AddObject("StockProducto", stockProducto);
         }
     
         /// <summary>

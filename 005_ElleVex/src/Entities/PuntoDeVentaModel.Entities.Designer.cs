@@ -1231,6 +1231,54 @@ namespace ElleVex.Entities
         /// </summary>
         [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
         [DataMemberAttribute()]
+        public global::System.String observacion
+        {
+            get
+            {
+                return _observacion;
+            }
+            set
+            {
+                OnobservacionChanging(value);
+                ReportPropertyChanging("observacion");
+                _observacion = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("observacion");
+                OnobservacionChanged();
+            }
+        }
+        private global::System.String _observacion;
+        partial void OnobservacionChanging(global::System.String value);
+        partial void OnobservacionChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String nroFacturador
+        {
+            get
+            {
+                return _nroFacturador;
+            }
+            set
+            {
+                OnnroFacturadorChanging(value);
+                ReportPropertyChanging("nroFacturador");
+                _nroFacturador = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("nroFacturador");
+                OnnroFacturadorChanged();
+            }
+        }
+        private global::System.String _nroFacturador;
+        partial void OnnroFacturadorChanging(global::System.String value);
+        partial void OnnroFacturadorChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
         public Nullable<global::System.Int32> nroCliente
         {
             get
@@ -5623,6 +5671,769 @@ namespace ElleVex.Entities
     /// <summary>
     /// No Metadata Documentation available.
     /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="PuntoDeVentaModel", Name="Campania")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public partial class Campania : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 id
+        {
+            get
+            {
+                return _id;
+            }
+            set
+            {
+                if (_id != value)
+                {
+                    OnidChanging(value);
+                    ReportPropertyChanging("id");
+                    _id = StructuralObject.SetValidValue(value);
+                    ReportPropertyChanged("id");
+                    OnidChanged();
+                }
+            }
+        }
+        private global::System.Int32 _id;
+        partial void OnidChanging(global::System.Int32 value);
+        partial void OnidChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String Descripcion
+        {
+            get
+            {
+                return _Descripcion;
+            }
+            set
+            {
+                OnDescripcionChanging(value);
+                ReportPropertyChanging("Descripcion");
+                _Descripcion = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("Descripcion");
+                OnDescripcionChanged();
+            }
+        }
+        private global::System.String _Descripcion;
+        partial void OnDescripcionChanging(global::System.String value);
+        partial void OnDescripcionChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String Asunto
+        {
+            get
+            {
+                return _Asunto;
+            }
+            set
+            {
+                OnAsuntoChanging(value);
+                ReportPropertyChanging("Asunto");
+                _Asunto = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("Asunto");
+                OnAsuntoChanged();
+            }
+        }
+        private global::System.String _Asunto;
+        partial void OnAsuntoChanging(global::System.String value);
+        partial void OnAsuntoChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String EmailEnvio
+        {
+            get
+            {
+                return _EmailEnvio;
+            }
+            set
+            {
+                OnEmailEnvioChanging(value);
+                ReportPropertyChanging("EmailEnvio");
+                _EmailEnvio = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("EmailEnvio");
+                OnEmailEnvioChanged();
+            }
+        }
+        private global::System.String _EmailEnvio;
+        partial void OnEmailEnvioChanging(global::System.String value);
+        partial void OnEmailEnvioChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String PathLogo
+        {
+            get
+            {
+                return _PathLogo;
+            }
+            set
+            {
+                OnPathLogoChanging(value);
+                ReportPropertyChanging("PathLogo");
+                _PathLogo = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("PathLogo");
+                OnPathLogoChanged();
+            }
+        }
+        private global::System.String _PathLogo;
+        partial void OnPathLogoChanging(global::System.String value);
+        partial void OnPathLogoChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String PathImage
+        {
+            get
+            {
+                return _PathImage;
+            }
+            set
+            {
+                OnPathImageChanging(value);
+                ReportPropertyChanging("PathImage");
+                _PathImage = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("PathImage");
+                OnPathImageChanged();
+            }
+        }
+        private global::System.String _PathImage;
+        partial void OnPathImageChanging(global::System.String value);
+        partial void OnPathImageChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String PathEmailClientes
+        {
+            get
+            {
+                return _PathEmailClientes;
+            }
+            set
+            {
+                OnPathEmailClientesChanging(value);
+                ReportPropertyChanging("PathEmailClientes");
+                _PathEmailClientes = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("PathEmailClientes");
+                OnPathEmailClientesChanged();
+            }
+        }
+        private global::System.String _PathEmailClientes;
+        partial void OnPathEmailClientesChanging(global::System.String value);
+        partial void OnPathEmailClientesChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String PathEmailHTML
+        {
+            get
+            {
+                return _PathEmailHTML;
+            }
+            set
+            {
+                OnPathEmailHTMLChanging(value);
+                ReportPropertyChanging("PathEmailHTML");
+                _PathEmailHTML = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("PathEmailHTML");
+                OnPathEmailHTMLChanged();
+            }
+        }
+        private global::System.String _PathEmailHTML;
+        partial void OnPathEmailHTMLChanging(global::System.String value);
+        partial void OnPathEmailHTMLChanged();
+
+        #endregion
+
+    }
+
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="PuntoDeVentaModel", Name="EmailCampania")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public partial class EmailCampania : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 id
+        {
+            get
+            {
+                return _id;
+            }
+            set
+            {
+                if (_id != value)
+                {
+                    OnidChanging(value);
+                    ReportPropertyChanging("id");
+                    _id = StructuralObject.SetValidValue(value);
+                    ReportPropertyChanged("id");
+                    OnidChanged();
+                }
+            }
+        }
+        private global::System.Int32 _id;
+        partial void OnidChanging(global::System.Int32 value);
+        partial void OnidChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String Email
+        {
+            get
+            {
+                return _Email;
+            }
+            set
+            {
+                OnEmailChanging(value);
+                ReportPropertyChanging("Email");
+                _Email = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("Email");
+                OnEmailChanged();
+            }
+        }
+        private global::System.String _Email;
+        partial void OnEmailChanging(global::System.String value);
+        partial void OnEmailChanged();
+
+        #endregion
+
+    }
+
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="PuntoDeVentaModel", Name="StockProducto")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public partial class StockProducto : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 id
+        {
+            get
+            {
+                return _id;
+            }
+            set
+            {
+                if (_id != value)
+                {
+                    OnidChanging(value);
+                    ReportPropertyChanging("id");
+                    _id = StructuralObject.SetValidValue(value);
+                    ReportPropertyChanged("id");
+                    OnidChanged();
+                }
+            }
+        }
+        private global::System.Int32 _id;
+        partial void OnidChanging(global::System.Int32 value);
+        partial void OnidChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.DateTime fecha
+        {
+            get
+            {
+                return _fecha;
+            }
+            set
+            {
+                OnfechaChanging(value);
+                ReportPropertyChanging("fecha");
+                _fecha = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("fecha");
+                OnfechaChanged();
+            }
+        }
+        private global::System.DateTime _fecha;
+        partial void OnfechaChanging(global::System.DateTime value);
+        partial void OnfechaChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Decimal cantidad
+        {
+            get
+            {
+                return _cantidad;
+            }
+            set
+            {
+                OncantidadChanging(value);
+                ReportPropertyChanging("cantidad");
+                _cantidad = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("cantidad");
+                OncantidadChanged();
+            }
+        }
+        private global::System.Decimal _cantidad;
+        partial void OncantidadChanging(global::System.Decimal value);
+        partial void OncantidadChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public Nullable<global::System.Decimal> cantidadAnterior
+        {
+            get
+            {
+                return _cantidadAnterior;
+            }
+            set
+            {
+                OncantidadAnteriorChanging(value);
+                ReportPropertyChanging("cantidadAnterior");
+                _cantidadAnterior = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("cantidadAnterior");
+                OncantidadAnteriorChanged();
+            }
+        }
+        private Nullable<global::System.Decimal> _cantidadAnterior;
+        partial void OncantidadAnteriorChanging(Nullable<global::System.Decimal> value);
+        partial void OncantidadAnteriorChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Decimal stockActual
+        {
+            get
+            {
+                return _stockActual;
+            }
+            set
+            {
+                OnstockActualChanging(value);
+                ReportPropertyChanging("stockActual");
+                _stockActual = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("stockActual");
+                OnstockActualChanged();
+            }
+        }
+        private global::System.Decimal _stockActual;
+        partial void OnstockActualChanging(global::System.Decimal value);
+        partial void OnstockActualChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 idTipoStock
+        {
+            get
+            {
+                return _idTipoStock;
+            }
+            set
+            {
+                OnidTipoStockChanging(value);
+                ReportPropertyChanging("idTipoStock");
+                _idTipoStock = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("idTipoStock");
+                OnidTipoStockChanged();
+            }
+        }
+        private global::System.Int32 _idTipoStock;
+        partial void OnidTipoStockChanging(global::System.Int32 value);
+        partial void OnidTipoStockChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 idUsuario
+        {
+            get
+            {
+                return _idUsuario;
+            }
+            set
+            {
+                OnidUsuarioChanging(value);
+                ReportPropertyChanging("idUsuario");
+                _idUsuario = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("idUsuario");
+                OnidUsuarioChanged();
+            }
+        }
+        private global::System.Int32 _idUsuario;
+        partial void OnidUsuarioChanging(global::System.Int32 value);
+        partial void OnidUsuarioChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String nombreUsuario
+        {
+            get
+            {
+                return _nombreUsuario;
+            }
+            set
+            {
+                OnnombreUsuarioChanging(value);
+                ReportPropertyChanging("nombreUsuario");
+                _nombreUsuario = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("nombreUsuario");
+                OnnombreUsuarioChanged();
+            }
+        }
+        private global::System.String _nombreUsuario;
+        partial void OnnombreUsuarioChanging(global::System.String value);
+        partial void OnnombreUsuarioChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String origen
+        {
+            get
+            {
+                return _origen;
+            }
+            set
+            {
+                OnorigenChanging(value);
+                ReportPropertyChanging("origen");
+                _origen = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("origen");
+                OnorigenChanged();
+            }
+        }
+        private global::System.String _origen;
+        partial void OnorigenChanging(global::System.String value);
+        partial void OnorigenChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Boolean anulado
+        {
+            get
+            {
+                return _anulado;
+            }
+            set
+            {
+                OnanuladoChanging(value);
+                ReportPropertyChanging("anulado");
+                _anulado = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("anulado");
+                OnanuladoChanged();
+            }
+        }
+        private global::System.Boolean _anulado;
+        partial void OnanuladoChanging(global::System.Boolean value);
+        partial void OnanuladoChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public Nullable<global::System.Decimal> costo
+        {
+            get
+            {
+                return _costo;
+            }
+            set
+            {
+                OncostoChanging(value);
+                ReportPropertyChanging("costo");
+                _costo = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("costo");
+                OncostoChanged();
+            }
+        }
+        private Nullable<global::System.Decimal> _costo;
+        partial void OncostoChanging(Nullable<global::System.Decimal> value);
+        partial void OncostoChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 orden
+        {
+            get
+            {
+                return _orden;
+            }
+            set
+            {
+                OnordenChanging(value);
+                ReportPropertyChanging("orden");
+                _orden = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("orden");
+                OnordenChanged();
+            }
+        }
+        private global::System.Int32 _orden;
+        partial void OnordenChanging(global::System.Int32 value);
+        partial void OnordenChanged();
+
+        #endregion
+
+    
+        #region Navigation Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [XmlIgnoreAttribute()]
+        [SoapIgnoreAttribute()]
+        [DataMemberAttribute()]
+        [EdmRelationshipNavigationPropertyAttribute("PuntoDeVentaModel", "FK_Stock_Producto", "Producto")]
+        public Producto Producto
+        {
+            get
+            {
+                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto").Value;
+            }
+            set
+            {
+                ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto").Value = value;
+            }
+        }
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [BrowsableAttribute(false)]
+        [DataMemberAttribute()]
+        public EntityReference<Producto> ProductoReference
+        {
+            get
+            {
+                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto");
+            }
+            set
+            {
+                if ((value != null))
+                {
+                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto", value);
+                }
+            }
+        }
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [XmlIgnoreAttribute()]
+        [SoapIgnoreAttribute()]
+        [DataMemberAttribute()]
+        [EdmRelationshipNavigationPropertyAttribute("PuntoDeVentaModel", "FK_Stock_Factura", "Factura")]
+        public Factura Factura
+        {
+            get
+            {
+                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura").Value;
+            }
+            set
+            {
+                ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura").Value = value;
+            }
+        }
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [BrowsableAttribute(false)]
+        [DataMemberAttribute()]
+        public EntityReference<Factura> FacturaReference
+        {
+            get
+            {
+                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura");
+            }
+            set
+            {
+                if ((value != null))
+                {
+                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura", value);
+                }
+            }
+        }
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [XmlIgnoreAttribute()]
+        [SoapIgnoreAttribute()]
+        [DataMemberAttribute()]
+        [EdmRelationshipNavigationPropertyAttribute("PuntoDeVentaModel", "FK_Stock_TipoStock", "TipoStock")]
+        public TipoStock TipoStock
+        {
+            get
+            {
+                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock").Value;
+            }
+            set
+            {
+                ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock").Value = value;
+            }
+        }
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [BrowsableAttribute(false)]
+        [DataMemberAttribute()]
+        public EntityReference<TipoStock> TipoStockReference
+        {
+            get
+            {
+                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock");
+            }
+            set
+            {
+                if ((value != null))
+                {
+                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock", value);
+                }
+            }
+        }
+
+        #endregion
+
+    }
+
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="PuntoDeVentaModel", Name="TipoStock")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public partial class TipoStock : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Int32 id
+        {
+            get
+            {
+                return _id;
+            }
+            set
+            {
+                if (_id != value)
+                {
+                    OnidChanging(value);
+                    ReportPropertyChanging("id");
+                    _id = StructuralObject.SetValidValue(value);
+                    ReportPropertyChanged("id");
+                    OnidChanged();
+                }
+            }
+        }
+        private global::System.Int32 _id;
+        partial void OnidChanging(global::System.Int32 value);
+        partial void OnidChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String descripcion
+        {
+            get
+            {
+                return _descripcion;
+            }
+            set
+            {
+                OndescripcionChanging(value);
+                ReportPropertyChanging("descripcion");
+                _descripcion = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("descripcion");
+                OndescripcionChanged();
+            }
+        }
+        private global::System.String _descripcion;
+        partial void OndescripcionChanging(global::System.String value);
+        partial void OndescripcionChanged();
+
+        #endregion
+
+    }
+
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
     [EdmEntityTypeAttribute(NamespaceName="PuntoDeVentaModel", Name="ProductoProveedor")]
     [Serializable()]
     [DataContractAttribute(IsReference=true)]
@@ -5691,6 +6502,54 @@ namespace ElleVex.Entities
         private global::System.String _codigo;
         partial void OncodigoChanging(global::System.String value);
         partial void OncodigoChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String datosEnvio
+        {
+            get
+            {
+                return _datosEnvio;
+            }
+            set
+            {
+                OndatosEnvioChanging(value);
+                ReportPropertyChanging("datosEnvio");
+                _datosEnvio = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("datosEnvio");
+                OndatosEnvioChanged();
+            }
+        }
+        private global::System.String _datosEnvio;
+        partial void OndatosEnvioChanging(global::System.String value);
+        partial void OndatosEnvioChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String observaciones
+        {
+            get
+            {
+                return _observaciones;
+            }
+            set
+            {
+                OnobservacionesChanging(value);
+                ReportPropertyChanging("observaciones");
+                _observaciones = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("observaciones");
+                OnobservacionesChanged();
+            }
+        }
+        private global::System.String _observaciones;
+        partial void OnobservacionesChanging(global::System.String value);
+        partial void OnobservacionesChanged();
 
         #endregion
 
