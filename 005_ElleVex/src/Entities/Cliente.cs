@@ -5,7 +5,7 @@ namespace ElleVex.Entities
     /// the salesperson kept in CLIENTES_VENDEDORES and the current account limit kept in the
     /// encrypted file, each filled by whoever loads it.
     /// </summary>
-    public partial class Cliente
+    public partial class Cliente : ICtaCte
     {
         public int IdIIBB { get; set; }
         public int ConvenioMultilateral { get; set; }

@@ -3407,9 +3407,9 @@ namespace ElleVex.Entities
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [DataMemberAttribute()]
-        public Nullable<global::System.Int32> idTarjeta
+        public global::System.Int32 idTarjeta
         {
             get
             {
@@ -3424,8 +3424,8 @@ namespace ElleVex.Entities
                 OnidTarjetaChanged();
             }
         }
-        private Nullable<global::System.Int32> _idTarjeta;
-        partial void OnidTarjetaChanging(Nullable<global::System.Int32> value);
+        private global::System.Int32 _idTarjeta;
+        partial void OnidTarjetaChanging(global::System.Int32 value);
         partial void OnidTarjetaChanged();
 
         #endregion

@@ -21,7 +21,7 @@ namespace ElleVex.Entities.ValueObjects
         public bool esVigenteFecha { get; set; }
         public string vigente { get; set; }
         public int? idFactura { get; set; }
-        public List<SeniaProductoVO> productos { get; set; }
+        public IList<SeniaProductoVO> productos { get; set; }
         public int[] idsSenias { get; set; }
         public DateTime? fechaDesde { get; set; }
         public DateTime? fechaHasta { get; set; }
