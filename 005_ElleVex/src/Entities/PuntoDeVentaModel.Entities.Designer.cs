@@ -4006,6 +4006,102 @@ namespace ElleVex.Entities
         private Nullable<global::System.Int32> _idSenia;
         partial void OnidSeniaChanging(Nullable<global::System.Int32> value);
         partial void OnidSeniaChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public Nullable<global::System.Int32> idCliente
+        {
+            get
+            {
+                return _idCliente;
+            }
+            set
+            {
+                OnidClienteChanging(value);
+                ReportPropertyChanging("idCliente");
+                _idCliente = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("idCliente");
+                OnidClienteChanged();
+            }
+        }
+        private Nullable<global::System.Int32> _idCliente;
+        partial void OnidClienteChanging(Nullable<global::System.Int32> value);
+        partial void OnidClienteChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public Nullable<global::System.Int32> idProveedor
+        {
+            get
+            {
+                return _idProveedor;
+            }
+            set
+            {
+                OnidProveedorChanging(value);
+                ReportPropertyChanging("idProveedor");
+                _idProveedor = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("idProveedor");
+                OnidProveedorChanged();
+            }
+        }
+        private Nullable<global::System.Int32> _idProveedor;
+        partial void OnidProveedorChanging(Nullable<global::System.Int32> value);
+        partial void OnidProveedorChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public Nullable<global::System.Int32> idCuenta
+        {
+            get
+            {
+                return _idCuenta;
+            }
+            set
+            {
+                OnidCuentaChanging(value);
+                ReportPropertyChanging("idCuenta");
+                _idCuenta = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("idCuenta");
+                OnidCuentaChanged();
+            }
+        }
+        private Nullable<global::System.Int32> _idCuenta;
+        partial void OnidCuentaChanging(Nullable<global::System.Int32> value);
+        partial void OnidCuentaChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
+        [DataMemberAttribute()]
+        public global::System.Boolean anulado
+        {
+            get
+            {
+                return _anulado;
+            }
+            set
+            {
+                OnanuladoChanging(value);
+                ReportPropertyChanging("anulado");
+                _anulado = StructuralObject.SetValidValue(value);
+                ReportPropertyChanged("anulado");
+                OnanuladoChanged();
+            }
+        }
+        private global::System.Boolean _anulado;
+        partial void OnanuladoChanging(global::System.Boolean value);
+        partial void OnanuladoChanged();
 
         #endregion
 
@@ -4090,6 +4186,30 @@ namespace ElleVex.Entities
         private global::System.Int32 _id;
         partial void OnidChanging(global::System.Int32 value);
         partial void OnidChanged();
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [DataMemberAttribute()]
+        public global::System.String descripcion
+        {
+            get
+            {
+                return _descripcion;
+            }
+            set
+            {
+                OndescripcionChanging(value);
+                ReportPropertyChanging("descripcion");
+                _descripcion = StructuralObject.SetValidValue(value, true);
+                ReportPropertyChanged("descripcion");
+                OndescripcionChanged();
+            }
+        }
+        private global::System.String _descripcion;
+        partial void OndescripcionChanging(global::System.String value);
+        partial void OndescripcionChanged();
 
         #endregion
 

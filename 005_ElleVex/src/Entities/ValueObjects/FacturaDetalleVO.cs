@@ -12,6 +12,7 @@ namespace ElleVex.Entities.ValueObjects
         private decimal _precio;
         private decimal _subTotal;
         private decimal _total;
+        public int id { get; set; }
         public double precioSinIva { get; set; }
         public decimal cantidad { get; set; }
         public Producto Producto { get; set; }
