@@ -136,7 +136,7 @@ namespace BaseLibrary
         /// <summary>
         /// Sets the time to 23:59:59 on the same day, for use as the end of a day range.
         /// </summary>
-        public static DateTime DiaCompleto(DateTime dia)
+        public static DateTime DiaCompleto(this DateTime dia)
         {
             return dia.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
         }
@@ -227,7 +227,7 @@ namespace BaseLibrary
         /// The outer exception is written before recursing into inner ones, so each level gets its
         /// own entry. If both sinks fail, the throw happens before any inner exception is logged.
         /// </summary>
-        public static void LogException(Exception ex)
+        public static void LogException(this Exception ex)
         {
             bool foundEventLog = false;
             try

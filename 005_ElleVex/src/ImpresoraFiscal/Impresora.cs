@@ -7,8 +7,7 @@ using System.Text;
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
-using ElleVex.Modelo.Entities.Enums;
+using PuntoDeVenta.Hasar;
 using FiscalNET;
 using PuntoDeVenta.ImpresoraFiscal;
 using ElleVex.Modelo.Entities.ValueObjects;
@@ -1093,7 +1092,7 @@ namespace ElleVex.ImpresoraFiscal
                         // Which status field holds the receipt number depends on document type and
                         // letter. It is field 12 or 5, or 11 or 7 when there is no letter.
                         int retornar = ticket.TipoDocFiscal == TipoDocFiscalEpson.M ? 12 : 5;
-                        if (ticket.LetraDocFiscal == TipoLetraDocFiscalEpson.Ninguna)
+                        if (ticket.LetraDocFiscal == TipoLetraDocFiscalEpson.X)
                         {
                             retornar = ticket.TipoDocFiscal == TipoDocFiscalEpson.M ? 11 : 7;
                         }
@@ -1150,7 +1149,7 @@ namespace ElleVex.ImpresoraFiscal
                 // The buyer's document type code sent to the printer: 0 when the buyer is a final
                 // consumer with document number 20000000001, 3 for a CUIT, and 1 for anything
                 // else.
-                int cuit = tipoIvaComprador == TipoIVAEpson2G.ConsumidorFinal && ticket.NumDocComprador == "20000000001" ? 0 : ticket.TipoDocComprador == TipoDocCompradorEpson.CUIT ? 3 : 1;
+                int cuit = tipoIvaComprador == TipoIVAEpson2G.ConsumidorFinal && ticket.NumDocComprador == "20000000001" ? 0 : ticket.TipoDocComprador == TipoDocumentoEpson.CUIT ? 3 : 1;
                 retorno = CargarDatosCliente(
                     string.IsNullOrEmpty(ticket.NombreCompradorL1) ? "Consumidor Final" : ticket.NombreCompradorL1, "",
                     string.IsNullOrEmpty(ticket.DomicilioCompradorL1) ? "Consumidor Final" : ticket.DomicilioCompradorL1,

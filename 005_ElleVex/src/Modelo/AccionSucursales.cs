@@ -9,6 +9,7 @@ namespace ElleVex.Modelo
         Modificar,
         Eliminar,
         AgregarSiNoExiste,
-        Desasociar
+        Desasociar,
+        Guardar
     }
 }

@@ -1,15 +1,11 @@
-using ElleVex.Controller;
 using ElleVex.Entities;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Newtonsoft.Json;
-using ElleVex.Modelo.Entities.Enums;
 using System.Linq.Expressions;
-using System.Data.SqlServerCe;
 using System.Data.SqlClient;
-using ElleVex.Modelo.Helpers;
 using Dapper;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo.Entities.ValueObjects;

@@ -7,6 +7,7 @@ namespace ElleVex.Modelo
     using System.Linq;
     using System.Text;
     using System.Data;
+    using Dapper;
 
     /// <summary>
     /// Coordinates category persistence, branch sync XML and bulk product repairs. Reads go through

@@ -6,6 +6,7 @@ using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo.Entities;
 using System.Data.Common;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

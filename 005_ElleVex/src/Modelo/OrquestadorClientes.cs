@@ -8,6 +8,7 @@ using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo.Entities.ValueObjects;
 using RestSharp;
+using Dapper;
 
 namespace ElleVex.Modelo
 {
@@ -522,8 +523,8 @@ namespace ElleVex.Modelo
                 var client = new RestClient("https://dfe.arba.gov.ar");
                 var rqPadrones = new RestRequest("/DomicilioElectronico/SeguridadCliente/dfeServicioConsulta.do", Method.POST);
                 rqPadrones.AddHeader("Content-Type", "multipart/form-data");
-                rqPadrones.AddParameter(new Parameter { Name = "user", Type = ParameterType.GetOrPost, Value = Cache.Configuraciones.ARBAUser });
-                rqPadrones.AddParameter(new Parameter { Name = "password", Type = ParameterType.GetOrPost, Value = Cache.Configuraciones.ARBAPassword });
+                rqPadrones.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) { Name = "user", Type = ParameterType.GetOrPost, Value = Cache.Configuraciones.ARBAUser });
+                rqPadrones.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) { Name = "password", Type = ParameterType.GetOrPost, Value = Cache.Configuraciones.ARBAPassword });
 
                 var fechaDesde = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
                 const string tmplt = @"<CONSULTA-ALICUOTA><fechaDesde>{0}</fechaDesde><fechaHasta>{1}</fechaHasta><cantidadContribuyentes>1</cantidadContribuyentes><contribuyentes class=""list""><contribuyente><cuitContribuyente>{2}</cuitContribuyente></contribuyente></contribuyentes></CONSULTA-ALICUOTA>";

@@ -8,6 +8,7 @@ using System.Data.Entity;
 using System.Xml.Serialization;
 using System.IO;
 using ElleVex.Entities.ValueObjects;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

@@ -6,6 +6,7 @@ using System.Data;
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Entities;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

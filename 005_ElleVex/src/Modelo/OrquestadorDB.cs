@@ -1,5 +1,6 @@
 using BaseLibrary;
 using ElleVex.Entities;
+using Dapper;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Data.Objects;
 using System.Data;
 using System.Data.SqlClient;
 using ElleVex.Entities;
-using System.Data.SqlServerCe;
 using BaseLibrary;
 using FiscalNET;
 using System.Data.Objects.SqlClient;
@@ -16,6 +15,7 @@ using System.Data.Common;
 using System.Net.Mail;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BaseLibrary;
 using ElleVex.Entities;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

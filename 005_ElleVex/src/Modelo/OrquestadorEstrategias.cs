@@ -4,24 +4,13 @@ using System.Linq;
 using ElleVex.Entities.ValueObjects;
 using BaseLibrary;
 using ElleVex.Entities;
+using Dapper;
 
 namespace ElleVex.Modelo
 {
     public partial class OrquestadorEstrategias : OrquestadorBase
     {
         #region Atributos
-
-        /// <summary>
-        /// This is rebuilt from the model on every access. It holds the ids of invoice types whose
-        /// electronica flag is 0 or 2.
-        /// </summary>
-        private List<int> FacturasYNCs
-        {
-            get
-            {
-                return GlobalEntities.Modelo.TipoFactura.Where(tf => tf.electronica == 2 || tf.electronica == 0).Select(tf => tf.id).ToList();
-            }
-        }
 
         private string[] _facturasFicticias = new string[] { "CONSUMICION", "CONSUMICION COCINA", "DESCARTE", "DEGUSTACION", "DEVOLUCION" };
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using BaseLibrary;
 using ElleVex.Entities;
-using ElleVex.Entities.RecordModels;
+using Dapper;
 
 namespace ElleVex.Modelo
 {

@@ -13,6 +13,7 @@ using System.Dynamic;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Net;
+using BaseLibrary;
 
 namespace ElleVex.Modelo
 {

@@ -8,7 +8,6 @@ using System.Data.Common;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using BaseLibrary;
-using ElleVex.Entities.Enumerados;
 
 namespace ElleVex.Modelo
 {

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElleVex.Entities;
-using ElleVex.Entities.LinqExtension;
 using System.Data;
 using ElleVex.Entities.ValueObjects;
 using System.Data.SqlClient;
 using System.Data.Entity;
 using BaseLibrary;
+using Dapper;
 namespace ElleVex.Modelo
 {
     /// <summary>
@@ -131,7 +131,7 @@ namespace ElleVex.Modelo
                     }
                     catch (Exception ex)
                     {
-                        BaseUtil.LogText("ERROR DESCUENTO STOCK => " + ex.Message, debugMessage: false);
+                        BaseUtil.LogText("ERROR DESCUENTO STOCK => " + ex.Message, force: true);
                         BaseUtil.LogException(ex);
                     }
                 }

@@ -1,4 +1,3 @@
-using ElleVex.Modelo.Entities.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +5,6 @@ using ElleVex.Entities;
 using ElleVex.Modelo.Entities.ValueObjects;
 using Dapper;
 using System.Data.SqlClient;
-using System.Data.SqlServerCe;
 
 namespace ElleVex.Modelo
 {

@@ -58,7 +58,7 @@ namespace ElleVex.Modelo
                 if (Sucursales.Habilitado)
                 {
                     // The action sent to branches depends on whether this call inserted the row.
-                    sbXMLSucursal.AppendLine(Sucursales.GenerarXML(p, esAlta ? AccionSucursales.Alta : AccionSucursales.Modificacion, true));
+                    sbXMLSucursal.AppendLine(Sucursales.GenerarXML(p, esAlta ? AccionSucursales.Agregar : AccionSucursales.Modificar, true));
                 }
 
                 return new ResultadoOperacion("El proveedor ha sido guardado correctamente.", p.id) { XmlSucursales = sbXMLSucursal.ToString() };

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ElleVex.Entities;
 using BaseLibrary;
-using ElleVex.Entities.Constantes;
-using ElleVex.Entities.Utiles;
 using ElleVex.Entities.ValueObjects;
-using ElleVex.Entities.Exceptions;
 using System.Data.Objects;
 
 namespace ElleVex.Modelo

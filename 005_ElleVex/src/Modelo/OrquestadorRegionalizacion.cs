@@ -1,7 +1,6 @@
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Entities.ObjectTypeConverter;
 using ElleVex.Entities.ValueObjects;
 using System;
 using System.Data;
@@ -107,7 +106,7 @@ namespace ElleVex.Modelo
                 var _return = new List<TipoFactura>();
                 // Ordering by codigo puts "A" before "R"; the placeholder added next stays last
                 // because it is appended after sorting.
-                var lista = Entities.GlobalEntities.Modelo.TipoFactura.Where(f => f.codigo == "A" || f.codigo == "R").OrderBy(f => f.codigo).ToList();
+                var lista = GlobalEntities.Modelo.TipoFactura.Where(f => f.codigo == "A" || f.codigo == "R").OrderBy(f => f.codigo).ToList();
                 // id -1 marks the "No Especificado" choice; it is never saved to the database, so
                 // callers must treat -1 as "no type chosen".
                 lista.Add(new TipoFactura { codigo = "No Especificado", descripcion = "No Especificado", id = -1 });
@@ -137,7 +136,7 @@ namespace ElleVex.Modelo
             try
             {
                 // Sorted list is A, B, C, R with the id -1 placeholder appended at the end.
-                var _return = Entities.GlobalEntities.Modelo.TipoFactura.Where(f => f.codigo == "A" || f.codigo == "B" || f.codigo == "C" || f.codigo == "R").OrderBy(f=>f.codigo).ToList();
+                var _return = GlobalEntities.Modelo.TipoFactura.Where(f => f.codigo == "A" || f.codigo == "B" || f.codigo == "C" || f.codigo == "R").OrderBy(f=>f.codigo).ToList();
                 _return.Add(new TipoFactura{ codigo = "No Especificado", descripcion = "No Especificado", id = -1 });
                 return new ResultadoOperacionGenerica<List<TipoFactura>>("Los tipos de factura se han obtenido correctamente", _return);
             }
@@ -376,11 +375,11 @@ namespace ElleVex.Modelo
                 // comparison is case-sensitive or not depending on the database collation.
                 if (Cache.Configuraciones.pais != "ARG")
                 {
-                    tarjetas = Entities.GlobalEntities.Modelo.Tarjeta.Where(f => f.Habilitada && f.nombre != "Tarjeta Shopping" && f.nombre != "Tarjeta Naranja" && f.nombre != "cabal" && f.nombre != "Link").OrderBy(f => f.id).ToList();
+                    tarjetas = GlobalEntities.Modelo.Tarjeta.Where(f => f.Habilitada && f.nombre != "Tarjeta Shopping" && f.nombre != "Tarjeta Naranja" && f.nombre != "cabal" && f.nombre != "Link").OrderBy(f => f.id).ToList();
                 }
                 else
                 {
-                    tarjetas = Entities.GlobalEntities.Modelo.Tarjeta.Where(f => f.Habilitada).OrderBy(f => f.id).ToList();
+                    tarjetas = GlobalEntities.Modelo.Tarjeta.Where(f => f.Habilitada).OrderBy(f => f.id).ToList();
                 }
 
                 return new ResultadoOperacionGenerica<List<Tarjeta>>("Las tarjetas se han obtenido correctamente", tarjetas);
@@ -398,11 +397,11 @@ namespace ElleVex.Modelo
 
                 if (Cache.Configuraciones.pais != "ARG")
                 {
-                    tarjetas = Entities.GlobalEntities.Modelo.Tarjeta.Where(f => f.esCredito && f.Habilitada && f.nombre != "Tarjeta Shopping" && f.nombre != "Tarjeta Naranja" && f.nombre != "cabal" && f.nombre != "Link").OrderBy(f => f.id).ToList();
+                    tarjetas = GlobalEntities.Modelo.Tarjeta.Where(f => f.esCredito && f.Habilitada && f.nombre != "Tarjeta Shopping" && f.nombre != "Tarjeta Naranja" && f.nombre != "cabal" && f.nombre != "Link").OrderBy(f => f.id).ToList();
                 }
                 else
                 {
-                    tarjetas = Entities.GlobalEntities.Modelo.Tarjeta.Where(f=> f.esCredito && f.Habilitada).OrderBy(f=>f.id).ToList();
+                    tarjetas = GlobalEntities.Modelo.Tarjeta.Where(f=> f.esCredito && f.Habilitada).OrderBy(f=>f.id).ToList();
                 }
 
                 return new ResultadoOperacionGenerica<List<Tarjeta>>("Las tarjetas de crédito se han obtenido correctamente", tarjetas);
@@ -424,10 +423,10 @@ namespace ElleVex.Modelo
                 // so the sequence is sorted by esCredito (credit cards first), and the name order
                 // within each group relies on the sort being stable, which LINQ to Objects
                 // guarantees. Disabled cards are included here, unlike the other card queries.
-                _tarjetas = Entities.GlobalEntities.Modelo.Tarjeta.Include("CuotaTarjeta").Where(t => t.nombre != "Tarjeta Shopping" && t.nombre != "Tarjeta Naranja" && t.nombre != "cabal" && t.nombre != "Link").ToList().OrderBy(o => o.nombre).OrderByDescending(o => o.esCredito).ToList();
+                _tarjetas = GlobalEntities.Modelo.Tarjeta.Include("CuotaTarjeta").Where(t => t.nombre != "Tarjeta Shopping" && t.nombre != "Tarjeta Naranja" && t.nombre != "cabal" && t.nombre != "Link").ToList().OrderBy(o => o.nombre).OrderByDescending(o => o.esCredito).ToList();
             }
             else {
-                _tarjetas = Entities.GlobalEntities.Modelo.Tarjeta.Include("CuotaTarjeta").ToList().OrderBy(o => o.nombre).OrderByDescending(o => o.esCredito).ToList();
+                _tarjetas = GlobalEntities.Modelo.Tarjeta.Include("CuotaTarjeta").ToList().OrderBy(o => o.nombre).OrderByDescending(o => o.esCredito).ToList();
             }
             
 

@@ -32,7 +32,7 @@ namespace ElleVex.Modelo
                 }
 
                 GlobalEntities.SaveChanges();
-                return new ResultadoOperacionGenerica<Entities.Senia>("La seña ha sido ingresada correctamente.", senia);
+                return new ResultadoOperacionGenerica<ElleVex.Entities.Senia>("La seña ha sido ingresada correctamente.", senia);
             }
             catch (Exception ex)
             {

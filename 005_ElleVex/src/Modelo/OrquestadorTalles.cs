@@ -2,7 +2,6 @@ namespace ElleVex.Modelo
 {
     using BaseLibrary;
     using ElleVex.Entities;
-    using ElleVex.Entities.Enums;
     using ElleVex.Entities.ValueObjects;
     using System;
     using System.Collections.Generic;
@@ -50,7 +49,7 @@ namespace ElleVex.Modelo
                 GlobalEntities.SaveChanges();
 
                 if (Sucursales.Habilitado)
-                    xmlSucursales.AppendLine(Sucursales.GenerarXML(Talle, nuevo ? AccionSucursales.Alta : AccionSucursales.Modificar, true));
+                    xmlSucursales.AppendLine(Sucursales.GenerarXML(Talle, nuevo ? AccionSucursales.Agregar : AccionSucursales.Modificar, true));
 
                 return new ResultadoOperacion(this.GetTalleNombre() + " se ha ingresado correctamente.", Talle.id)
                 {
@@ -207,7 +206,7 @@ namespace ElleVex.Modelo
                 var talles = Cache.GetTalles().OrderBy(p => p.descripcion).ToList();
                 // The first entry is an unsaved placeholder with id 0 standing for "all sizes";
                 // code reading the combo must treat id 0 as no filter.
-                talles.Insert(0, new Entities.Talle() { descripcion = "(Todos los " + GetNombreTalle() + ")" });
+                talles.Insert(0, new ElleVex.Entities.Talle() { descripcion = "(Todos los " + GetNombreTalle() + ")" });
 
                 return new ResultadoOperacionGenerica<List<Talle>>("Los " + GetNombreTalle() + " se han obtenido correctamente", talles);
             }

@@ -9,6 +9,7 @@ namespace ElleVex.Modelo {
     using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection.Emit;
+    using Dapper;
 
     /// <summary>
     /// Card operations over the shared EF context in GlobalEntities; the seeding and backfill

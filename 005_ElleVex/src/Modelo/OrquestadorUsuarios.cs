@@ -5,6 +5,7 @@ using System.Linq;
 using System.Data.Objects.DataClasses;
 using System.Linq.Expressions;
 using BaseLibrary;
+using Dapper;
 
 
 

@@ -66,19 +66,19 @@ namespace ElleVex.Modelo {
                 var request = new RestRequest(endpoint, Method.POST);
 
                 request.AddHeader("Content-Type", "multipart/form-data");
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "token",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = _token
                 });
 
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "nombrePc",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = Sucursales.ObtenerSucursalEnUsoNombre()
                 });
 
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "fechaPc",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = DateTime.Now
@@ -95,13 +95,13 @@ namespace ElleVex.Modelo {
                 request = new RestRequest(endpoint2, Method.POST);
 
                 request.AddHeader("Content-Type", "multipart/form-data");
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "token",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = _token
                 });
 
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "idSincronizacion",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = rs.id
@@ -131,7 +131,7 @@ namespace ElleVex.Modelo {
                 RestClient client = new RestClient(_api);
                 var request = new RestRequest(endpoint, Method.POST);
 
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "token",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = _token
@@ -169,19 +169,19 @@ namespace ElleVex.Modelo {
                 var request = new RestRequest(endpoint, Method.POST);
 
                 request.AddHeader("Content-Type", "multipart/form-data");
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "token",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = _token
                 });
 
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "codigo",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = svo.codigo
                 });
 
-                request.AddParameter(new Parameter {
+                request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                     Name = "stock",
                     Type = ParameterType.QueryStringWithoutEncode,
                     Value = svo.stock
@@ -273,13 +273,13 @@ namespace ElleVex.Modelo {
             var request = new RestRequest(endpoint, Method.POST);
 
             request.AddHeader("Content-Type", "multipart/form-data");
-            request.AddParameter(new Parameter {
+            request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                 Name = "usuario",
                 Type = ParameterType.QueryStringWithoutEncode,
                 Value = usuario
             });
 
-            request.AddParameter(new Parameter {
+            request.AddParameter(new Parameter(null, null, ParameterType.GetOrPost) {
                 Name = "password",
                 Type = ParameterType.QueryStringWithoutEncode,
                 Value = GetMD5String(password)

@@ -43,6 +43,11 @@ namespace ElleVex.Modelo
         }
 
         public bool Habilitada { get; set; }
+
+        public string nroSucursal
+        {
+            get { return Id.ToString(); }
+        }
     }
 
     public class TranSuc

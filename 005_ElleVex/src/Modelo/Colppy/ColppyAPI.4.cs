@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Control.Comun;
 using ElleVex.Entities.ValueObjects;
 using RestSharp;
 using System.Dynamic;

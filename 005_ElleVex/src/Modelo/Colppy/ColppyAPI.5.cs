@@ -1,13 +1,8 @@
 using System;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Entities;
-using ElleVex.Controller;
-using ElleVex.Controller.Impuestos;
 using System.Dynamic;
 using System.Security.Cryptography;
-using ElleVex.Controller.Tasks;
-using ElleVex.Controller.CRM.Sync;
-using ElleVex.Controller.ControladoresDeError;
 
 namespace ElleVex.Modelo.Colppy
 {
@@ -81,7 +76,7 @@ namespace ElleVex.Modelo.Colppy
         /// <param name="idEmpresa">empresa cliente a la que pertenece el usuario</param>
         /// <param name="cliente">datos del cliente</param>
         /// <returns>Id del cliente en colppy</returns>
-        private static string ObtenerIdCliente(string usuario, string sesion, string idEmpresa, Entities.Cliente cliente)
+        private static string ObtenerIdCliente(string usuario, string sesion, string idEmpresa, ElleVex.Entities.Cliente cliente)
         {
             // A null cliente means a walk-in sale, served by the shared "Consumidor Final"
             // customer.
@@ -101,7 +96,7 @@ namespace ElleVex.Modelo.Colppy
             else
             {
                 //Usar el id de consumidor final
-                if (String.IsNullOrEmpty(Entities.Cache.Configuraciones.idClienteColppy))
+                if (String.IsNullOrEmpty(Cache.Configuraciones.idClienteColppy))
                 {
                     //Determinar el id del cliente generico ("Consumidor Final", "Consumidor Final" )
                     string idCliente = BuscarCliente(usuario, sesion, idEmpresa, "RazonSocial", "Consumidor Final");
@@ -110,7 +105,7 @@ namespace ElleVex.Modelo.Colppy
                     if (string.IsNullOrEmpty(idCliente))
                     {
                         //Crear el cliente "consumidor final"
-                        idCliente = AltaCliente(usuario, sesion, idEmpresa, new Entities.Cliente() { nombre = "Consumidor Final", razonSocial = "Consumidor Final", cuit = ""});
+                        idCliente = AltaCliente(usuario, sesion, idEmpresa, new ElleVex.Entities.Cliente() { nombre = "Consumidor Final", razonSocial = "Consumidor Final", cuit = ""});
                         // Only null is rejected here; an empty id would still be saved and cached
                         // below.
                         if (idCliente == null)
@@ -120,11 +115,11 @@ namespace ElleVex.Modelo.Colppy
                     // Persisted first and then cached, so later calls, including those after a
                     // restart, skip the search.
                     OrquestadorParametros.GuardarConfiguracion("idClienteColppy", idCliente);
-                    Entities.Cache.Configuraciones.idClienteColppy = idCliente;
+                    Cache.Configuraciones.idClienteColppy = idCliente;
                 }
 
                 // When the cache already holds an id, no call is made to the service.
-                return Entities.Cache.Configuraciones.idClienteColppy;
+                return Cache.Configuraciones.idClienteColppy;
             }
         }
     }

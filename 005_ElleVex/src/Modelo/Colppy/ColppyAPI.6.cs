@@ -2,7 +2,6 @@ using RestSharp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
-using System.Data.Entity.Infrastructure;
 
 namespace ElleVex.Modelo.Colppy
 {

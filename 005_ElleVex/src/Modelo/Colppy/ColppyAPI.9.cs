@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
-using ElleVex.Model;
 using ElleVex.Entities;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
@@ -11,6 +10,7 @@ using BaseLibrary;
 using System.Net;
 using System.Runtime.Serialization.Json;
 using System.IO;
+using Dapper;
 
 namespace ElleVex.Modelo.Colppy
 {

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using System.Data;
 using ElleVex.Entities;
 using System.Dynamic;
+using Dapper;
 
 namespace ElleVex.Modelo.Colppy
 {

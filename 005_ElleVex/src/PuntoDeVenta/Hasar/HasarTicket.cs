@@ -7,6 +7,10 @@ namespace PuntoDeVenta.Hasar
 {
     public class HasarTicket : DriverFiscal
     {
+        public HasarTicket() : base()
+        {
+        }
+
         public HasarTicket(ConexionImpresora conexion) : base()
         {
             this.Printer = conexion.Modelo;

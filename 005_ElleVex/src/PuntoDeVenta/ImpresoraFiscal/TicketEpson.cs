@@ -371,10 +371,10 @@ namespace PuntoDeVenta.ImpresoraFiscal
                 ticket.Cola = ObtenerTicketCola();
 
                 ticket.CantidadCopias = ElleVex.Modelo.Cache.Configuraciones.FacturasCantidadCopias;
-                ticket.TipoDocFiscal = fvo.esNotaDeCredito ? TipoDocFiscalEpson.ND : TipoDocFiscalEpson.NC;
-                // The length decides the buyer document type: 11 digits selects C, anything else,
-                // which can only be 8 digits, selects D.
-                ticket.TipoDocComprador = nroDoc.Length == 11 ? TipoDocumentoEpson.C : TipoDocumentoEpson.D;
+                ticket.TipoDocFiscal = fvo.esNotaDeCredito ? TipoDocFiscalEpson.M : TipoDocFiscalEpson.T;
+                // The length decides the buyer document type: 11 digits selects CUIT, anything else,
+                // which can only be 8 digits, selects DNI.
+                ticket.TipoDocComprador = nroDoc.Length == 11 ? TipoDocumentoEpson.CUIT : TipoDocumentoEpson.DNI;
                 ticket.TipoFormulario = TipoFormularioEpson.P;
                 // "17" is the description width sent to the printer, below the 20-character
                 // maximum stated on TamañoCaracteres.
