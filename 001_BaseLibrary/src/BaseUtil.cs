@@ -136,7 +136,7 @@ namespace BaseLibrary
         /// <summary>
         /// Sets the time to 23:59:59 on the same day, for use as the end of a day range.
         /// </summary>
-        public static DateTime DiaCompleto(DateTime dia)
+        public static DateTime DiaCompleto(this DateTime dia)
         {
             return dia.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
         }

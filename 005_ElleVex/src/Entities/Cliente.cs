@@ -5,7 +5,7 @@ namespace ElleVex.Entities
     /// the salesperson kept in CLIENTES_VENDEDORES and the current account limit kept in the
     /// encrypted file, each filled by whoever loads it.
     /// </summary>
-    public partial class Cliente
+    public partial class Cliente : ICtaCte
     {
         public int IdIIBB { get; set; }
         public int ConvenioMultilateral { get; set; }
@@ -16,6 +16,12 @@ namespace ElleVex.Entities
         public int clienteID
         {
             get { return this.id; }
+        }
+
+        public string cp
+        {
+            get { return this.codigoPostal; }
+            set { this.codigoPostal = value; }
         }
     }
 }
