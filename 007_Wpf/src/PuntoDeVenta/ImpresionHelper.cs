@@ -21,6 +21,7 @@ using ReportProcessor = Telerik.Reporting.Processing.ReportProcessor;
 using TextBox = Telerik.Reporting.TextBox;
 using PictureBox = Telerik.Reporting.PictureBox;
 using PageSettings = Telerik.Reporting.Drawing.PageSettings;
+using Report = Telerik.Reporting.Report;
 namespace PuntoDeVenta
 {
 	public class ImpresionHelper
@@ -1822,7 +1823,7 @@ namespace PuntoDeVenta
                 var d = new DirectoryInfo(dir);
                 string archivoEtiquetaPrn = Path.Combine(d.Parent.FullName, "Etiquetas", "etiqueta.prn");
                 
-                Print sato = (Print)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B43C6AD4-DE22-4A25-A4B7-9955378966E2")));
+                Print sato = new Print();
 
                 string printer = Configuraciones.impresoraSATO;
                 int retValor = sato.Iniciar(archivoEtiquetaPrn, printer);
@@ -1890,7 +1891,7 @@ namespace PuntoDeVenta
 				string dir = Path.GetDirectoryName(assemblyPath);
 				var d = new DirectoryInfo(dir);
                 string archivoEtiquetaPrn = Path.Combine(d.Parent.FullName, "Etiquetas", "etiqueta.prn");
-				Print sato = (Print)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B43C6AD4-DE22-4A25-A4B7-9955378966E2")));
+				Print sato = new Print();
 				
 				string printer = Configuraciones.impresoraSATO;
 				int retValor = sato.Iniciar(archivoEtiquetaPrn, printer);
@@ -1963,7 +1964,7 @@ namespace PuntoDeVenta
 				if (!File.Exists(docPath))
 					throw new ApplicationException($"No se encuentra la etiqueta '{nombreArchivoEtiqueta}'");
 
-				bpac.IDocument doc = (bpac.Document)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B940C105-7F01-46FE-BF41-E040B9BDA83D")));
+				bpac.IDocument doc = new bpac.DocumentClass();
 				if (!doc.Open(docPath))
 					throw new ApplicationException($"No se puede abrir la etiqueta {docPath}");
 
