@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 
@@ -93,7 +94,7 @@ namespace Telerik.Reporting.Processing
         {
             List<string> lines = new List<string>();
             object data = Unwrap(report.DataSource);
-            foreach (ReportItemBase item in report.Items)
+            foreach (ReportItemBase item in report.Items.OrderBy(Position))
             {
                 if (item is DetailSection && data is IEnumerable && !(data is string))
                 {
@@ -106,6 +107,16 @@ namespace Telerik.Reporting.Processing
                 }
             }
             return lines;
+        }
+
+        /// <summary>Headers print first, then the detail, then the footers.</summary>
+        private static int Position(ReportItemBase section)
+        {
+            if (section is PageHeaderSection || section is ReportHeaderSection)
+                return 0;
+            if (section is ReportFooterSection || section is PageFooterSection)
+                return 2;
+            return 1;
         }
 
         private static void RenderItem(ReportItemBase item, object data, Report report, List<string> lines)
