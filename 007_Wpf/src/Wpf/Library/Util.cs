@@ -17,7 +17,8 @@ namespace Wpf.Library
     /// </summary>
     public static class Util
     {
-        private static Window _wait;
+        // Held as object so that the helpers without windows also load where WPF is missing.
+        private static object _wait;
 
         #region Mensajes
 
@@ -269,15 +270,16 @@ namespace Wpf.Library
         {
             if (_wait != null)
                 return;
-            _wait = new Wait { Topmost = true, WindowStartupLocation = WindowStartupLocation.CenterScreen, ShowInTaskbar = false };
-            _wait.Show();
+            Wait espera = new Wait { Topmost = true, WindowStartupLocation = WindowStartupLocation.CenterScreen, ShowInTaskbar = false };
+            espera.Show();
+            _wait = espera;
         }
 
         public static void StopWait()
         {
             if (_wait == null)
                 return;
-            _wait.Close();
+            ((Window)_wait).Close();
             _wait = null;
         }
 
