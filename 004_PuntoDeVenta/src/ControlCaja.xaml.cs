@@ -522,8 +522,8 @@ namespace PuntoDeVenta
 		{
 			try
 			{
-				ControlCierreCaja aContent = new ControlCierreCaja(mostrarParcial: false);
-				aContent.AgregarCierreCajaClickedEvent(ControlCierreCaja_CierreCajaClickedEvent);
+				ControlCierreCaja aContent = new ControlCierreCaja(IsFinCaja: false);
+				aContent.AgregarMovimiento(ControlCierreCaja_CierreCajaClickedEvent);
 				Util.CrearPopup("Cierre de Caja", 850.0, 450.0, aContent).ShowDialog();
 			}
 			catch (Exception e)
@@ -532,7 +532,7 @@ namespace PuntoDeVenta
 			}
 		}
 
-		private void ControlCierreCaja_CierreCajaClickedEvent(object sender, CierreDeCajaEventArgs e)
+		private void ControlCierreCaja_CierreCajaClickedEvent(object sender, MovimientoCajaEventArgs e)
 		{
 			try
 			{
@@ -903,8 +903,8 @@ namespace PuntoDeVenta
 		{
 			try
 			{
-				ControlCierreCaja aContent = new ControlCierreCaja(mostrarParcial: true);
-				aContent.AgregarCierreCajaClickedEvent(ControlCierreCaja_CierreCajaClickedEvent);
+				ControlCierreCaja aContent = new ControlCierreCaja(IsFinCaja: true);
+				aContent.AgregarMovimiento(ControlCierreCaja_CierreCajaClickedEvent);
 				Util.CrearPopup("Cierre de Caja", 850.0, 450.0, aContent).ShowDialog();
 			}
 			catch (Exception e)

@@ -4,7 +4,7 @@ namespace PuntoDeVenta
     using ElleVex.Entities;
     using ElleVex.Entities.ValueObjects;
     using ElleVex.Modelo;
-    using ElleVex.Modelo.Cache;
+    using static ElleVex.Modelo.Cache;
     using ElleVex.Modelo.Fiscal;
     using PuntoDeVenta;
     using System;

@@ -1,7 +1,7 @@
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

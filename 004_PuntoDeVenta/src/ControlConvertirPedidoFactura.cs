@@ -12,6 +12,7 @@ namespace PuntoDeVenta
     using ElleVex.Entities.ValueObjects;
     using ElleVex.Modelo;
     using ElleVex.Modelo.Entities.ValueObjects;
+    using PuntoDeVenta.Properties;
 
     /// <summary>
     /// UserControl de conversión de Pedido a Factura

@@ -11,7 +11,7 @@ namespace PuntoDeVenta
     using ElleVex.Entities;
     using ElleVex.Entities.ValueObjects;
     using ElleVex.Modelo;
-    using ElleVex.Modelo.Global;
+    using PuntoDeVenta.Properties;
 
     /// <summary>
     /// Interaction logic for ControlDescuentos.xaml
@@ -92,11 +92,11 @@ namespace PuntoDeVenta
                 {
                     if (_esFactura)
                     {
-                        _facturaVo.CrearDescuento(_facturaVo, tipoDescuento, importe, _facturaDetalleVo, Usuario.id);
+                        _facturaVo.CrearDescuento(_facturaVo, tipoDescuento, importe, _facturaDetalleVo, Global.Usuario.id);
                     }
                     else
                     {
-                        _presupuestoVo.CrearDescuento(_presupuestoVo, tipoDescuento, importe, _presupuestoDetalleVo, Usuario.id);
+                        _presupuestoVo.CrearDescuento(_presupuestoVo, tipoDescuento, importe, _presupuestoDetalleVo, Global.Usuario.id);
                     }
                 }
                 else if (importe < 0)

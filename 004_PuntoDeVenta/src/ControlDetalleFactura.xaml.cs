@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using Wpf.Library;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities.ValueObjects;
 using BaseLibrary;
 using System.Diagnostics;

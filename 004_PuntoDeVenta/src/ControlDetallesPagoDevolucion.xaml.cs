@@ -11,7 +11,7 @@ using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
 using Wpf.Library;
 using BaseLibrary;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities.ValueObjects;
 
 namespace PuntoDeVenta

@@ -10,7 +10,7 @@ using ElleVex.Modelo;
 using BaseLibrary;
 using Wpf.Library;
 using System.Linq;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using PuntoDeVenta.AFIP.wsfe1;
 
 namespace PuntoDeVenta

@@ -3,7 +3,7 @@ namespace PuntoDeVenta
     using BaseLibrary;
     using ElleVex.Entities;
     using ElleVex.Modelo;
-    using ElleVex.Modelo.Cache;
+    using static ElleVex.Modelo.Cache;
     using System;
     using System.Collections.Generic;
     using System.Windows;

@@ -7,7 +7,7 @@ using BaseLibrary;
 using ElleVex;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.ImpresoraFiscal;
 using System.Text.RegularExpressions;
 using Wpf.Library;
@@ -226,8 +226,8 @@ namespace PuntoDeVenta
             try
             {
                 var facturacion = new ControlFacturacion(TipoFacturaEnum.NotaCredito);
-                facturacion.SubirFacturaCreadaEvento(this.FacturaCreada);
-                facturacion.SubirTipoComprobanteElegidoEvento(this.TipoComprobanteElegidoEvento);
+                facturacion.Desde(this.FacturaCreada);
+                facturacion.ContarFacturas(this.TipoComprobanteElegidoEvento);
                 var popUp = Wpf.Library.Util.CrearPopup("Notas de crédito", Wpf.Library.Util.PopupMaxWidth, Wpf.Library.Util.PopupMaxHeight, facturacion, false, false);
                 popUp.ShowDialog();
             }
@@ -305,7 +305,7 @@ namespace PuntoDeVenta
             try
             {
                 var control = new ControlListaSenia();
-                control.ReciboChangedEvento(this.ControlIngresarSeniaChangedHandler);
+                control.AgregarFocusPestania(this.ControlIngresarSeniaChangedHandler);
                 var popUp = Wpf.Library.Util.CrearPopup("Señas", Wpf.Library.Util.PopupMaxWidth, Wpf.Library.Util.PopupMaxHeight, control, false, false);
                 popUp.ShowDialog();
             }

@@ -7,7 +7,7 @@ using BaseLibrary;
 using ElleVex;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.ImpresoraFiscal;
 using System.Collections.Generic;
 using System.Windows.Media.Animation;

@@ -12,7 +12,7 @@ using ElleVex.Entities;
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
 using System.IO;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 
 namespace PuntoDeVenta
 {

@@ -40,7 +40,7 @@ namespace PuntoDeVenta
                 InitializeComponent();
                 var splash = new Splash();
                 splash.ShowDialog();
-                if (!splash.InicioCorrecto())
+                if (splash.HasError())
                 {
                     Application.Current.Shutdown();
                     return;

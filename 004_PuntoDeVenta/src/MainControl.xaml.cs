@@ -27,6 +27,7 @@ namespace PuntoDeVenta
         public event EventHandler LogOffAdmin;
         public event EventHandler LogOff;
         public event EventHandler Cerrar;
+        public event EventHandler Maximizar;
 
         #endregion
 
@@ -57,15 +58,15 @@ namespace PuntoDeVenta
                 ci.NumberFormat.NumberDecimalSeparator = ".";
                 Thread.CurrentThread.CurrentCulture = ci;
                 Thread.CurrentThread.CurrentUICulture = ci;
-                tcPrincipal.userControlFacturacion.DobleClickCobrado += UserControlFacturacion_DobleClickCobrado;
-                tcPrincipal.userControlFacturacion.ListarCajaAnterior += UserControlCaja_ListarCajasAnterior;
-                tcPrincipal.userControlFacturacion.LogOff += UserControlCaja_LogOff;
-                tcPrincipal.userControlFacturacion.Salir += UserControlFacturacion_Salir;
-                tcPrincipal.userControlFacturacion.Cobrar += UserControlFacturacion_Cobrar;
-                tcPrincipal.userControlCaja.CambioCajaEstado += UserControlCaja_CambioCajaEstado;
-                tcPrincipal.userControlOtrosComprobantes.ListarCajaAnterior += UserControlCaja_ListarCajasAnterior;
-                tcPrincipal.userControlOtrosComprobantes.Reporte += UserControlFacturacion_DobleClickReporte;
-                tcPrincipal.userControlOtrosComprobantes.VentaRealizada += MainControl_DoLogin;
+                tcPrincipal.userControlFacturacion.Desde(UserControlFacturacion_DobleClickCobrado);
+                tcPrincipal.userControlFacturacion.ContarFacturas(UserControlCaja_ListarCajasAnterior);
+                tcPrincipal.userControlFacturacion.AbrirCaja(UserControlCaja_LogOff);
+                tcPrincipal.userControlFacturacion.FormasPago(UserControlFacturacion_Salir);
+                tcPrincipal.userControlFacturacion.TarjetasPago(UserControlFacturacion_Cobrar);
+                tcPrincipal.userControlCaja.AgregarCajaCerradaEvent(UserControlCaja_CambioCajaEstado);
+                tcPrincipal.userControlOtrosComprobantes.SubirTipoComprobanteElegidoEvento(UserControlCaja_ListarCajasAnterior);
+                tcPrincipal.userControlOtrosComprobantes.SubirFacturaCreadaEvento(UserControlFacturacion_DobleClickReporte);
+                tcPrincipal.userControlOtrosComprobantes.SubirReciboCreadoEvento(MainControl_DoLogin);
                 string titulo= Cache.Titulo;
                 string texto = string.Format(Mensajes.FormatoBienvenida(), titulo);
                 taskBar.ToolTipText = Cache.Titulo; 
@@ -84,6 +85,34 @@ namespace PuntoDeVenta
         #endregion
 
         #region Methods
+        public void AgregarEventoCerrar(EventHandler handler)
+        {
+            Cerrar += handler;
+        }
+
+        public void AgregarEventoMinimizar(EventHandler handler)
+        {
+            LogOffAdmin += handler;
+        }
+
+        public void AgregarEventoMaximizar(EventHandler handler)
+        {
+            Maximizar += handler;
+        }
+
+        public void AgregarEventoTest(EventHandler handler)
+        {
+            LogOffVendedor += handler;
+        }
+
+        /// <summary>
+        /// Drops the tray icon registered with Notify when the control was built.
+        /// </summary>
+        public void Desconectar()
+        {
+            Wpf.Library.Notify.RemoveIcon();
+        }
+
         /// <summary>
         /// This reads the allowed controls but applies nothing yet.
         /// </summary>
@@ -120,8 +149,8 @@ namespace PuntoDeVenta
         {
             try
             {
-                tcPrincipal.userControlCaja.SetListarCaja();
-                tcPrincipal.userControlCaja.VerificarEstado();
+                tcPrincipal.userControlCaja.CargarListaMovimientos();
+                tcPrincipal.userControlCaja.InicializarComponentes();
             }
             catch (Exception ex)
             {
@@ -133,8 +162,8 @@ namespace PuntoDeVenta
         {
             try
             {
-                tcPrincipal.userControlCaja.SetListarCaja();
-                tcPrincipal.userControlCaja.VerificarEstado();
+                tcPrincipal.userControlCaja.CargarListaMovimientos();
+                tcPrincipal.userControlCaja.InicializarComponentes();
             }
             catch (Exception ex)
             {
@@ -145,8 +174,8 @@ namespace PuntoDeVenta
         {
             try
             {
-                tcPrincipal.userControlCaja.SetListarCaja();
-                tcPrincipal.userControlCaja.VerificarEstado();
+                tcPrincipal.userControlCaja.CargarListaMovimientos();
+                tcPrincipal.userControlCaja.InicializarComponentes();
             
             }
             catch (Exception ex)
@@ -167,7 +196,7 @@ namespace PuntoDeVenta
                 VerificarCaja();
                 tcPrincipal.tabPrincipal.SelectedItem = tcPrincipal.tiFacturacion;
                 UpdateLayout();
-                tcPrincipal.userControlFacturacion.txtCodigo.Focus();
+                tcPrincipal.userControlFacturacion.txtCodigoProducto.Focus();
             }
             catch (Exception ex)
             {
@@ -177,15 +206,15 @@ namespace PuntoDeVenta
         
         private void UserControlFacturacion_Cobrar(object sender, EventArgs e)
         {
-            tcPrincipal.userControlCaja.SetListarCaja();
+            tcPrincipal.userControlCaja.CargarListaMovimientos();
         }
 
         private void UserControlFacturacion_DobleClickCobrado(object sender, GenericEventArgs<int> e)
         {
             try
             {
-                tcPrincipal.userControlCaja.SetListarCaja();
-                tcPrincipal.userControlCaja.VerificarEstado();
+                tcPrincipal.userControlCaja.CargarListaMovimientos();
+                tcPrincipal.userControlCaja.InicializarComponentes();
             }
             catch (Exception ex)
             {
@@ -199,20 +228,20 @@ namespace PuntoDeVenta
         
         void MainControl_DoLogin(object sender, EventArgs e)
         {
-            tcPrincipal.userControlCaja.SetListarCaja();
+            tcPrincipal.userControlCaja.CargarListaMovimientos();
         }
 
         private void UserControlCaja_ListarCajasAnterior(object sender, EventArgs e)
         {
-            tcPrincipal.userControlCaja.listarCajaAnterior(true);
+            tcPrincipal.userControlCaja.CargarListaMovimientos();
         }
         private void TcPrincipal_DobleClickLogOff(object sender, EventArgs e)
         {
-            tcPrincipal.userControlCaja.SetListarCaja();
+            tcPrincipal.userControlCaja.CargarListaMovimientos();
         }
 
         /// <summary>
-        /// Keeps exactly one of the open and close buttons enabled, matching the register state
+        /// Keeps exactly one of the open-register and payment buttons enabled, matching the register state
         /// reported by OrquestadorCaja.
         /// </summary>
         private void SetCajaAbierta()
@@ -220,12 +249,12 @@ namespace PuntoDeVenta
             if (new OrquestadorCaja().EstaCajaAbierta())
             {
                 tcPrincipal.userControlFacturacion.btnAbrirCaja.IsEnabled = false;
-                tcPrincipal.userControlFacturacion.btnCerrarCaja.IsEnabled = true;
+                tcPrincipal.userControlFacturacion.btnFormasPago.IsEnabled = true;
             }
             else
             { 
                 tcPrincipal.userControlFacturacion.btnAbrirCaja.IsEnabled = true;
-                tcPrincipal.userControlFacturacion.btnCerrarCaja.IsEnabled = false;
+                tcPrincipal.userControlFacturacion.btnFormasPago.IsEnabled = false;
             }
         }
 
@@ -244,13 +273,13 @@ namespace PuntoDeVenta
                 else
                 {
                     tcPrincipal.userControlFacturacion.btnAbrirCaja.IsEnabled = false;
-                    tcPrincipal.userControlFacturacion.btnCerrarCaja.IsEnabled = true;
+                    tcPrincipal.userControlFacturacion.btnFormasPago.IsEnabled = true;
                 }
             }
             else
             {
                 tcPrincipal.userControlFacturacion.btnAbrirCaja.IsEnabled = true;
-                tcPrincipal.userControlFacturacion.btnCerrarCaja.IsEnabled = false;
+                tcPrincipal.userControlFacturacion.btnFormasPago.IsEnabled = false;
             }
         }
         /// <summary>
@@ -260,8 +289,8 @@ namespace PuntoDeVenta
         /// </summary>
         void UserControlCaja_LogOff(object sender, EventArgs e)
         {
-            tcPrincipal.userControlCaja.AbrirCaja();
-            if (tcPrincipal.userControlCaja.AbrioCaja)
+            tcPrincipal.userControlCaja.CierreCajaParcial(true);
+            if (new OrquestadorCaja().EstaCajaAbierta())
             {
                 if (new OrquestadorUsuarios().ObtenerCantidadDeUsuarios() > 1)
                     if (Util.ShowQuestion("Cerrar sesión", "Desea Cerrar sesión?", null))
@@ -276,7 +305,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                tcPrincipal.userControlCaja.SetListarCaja();
+                tcPrincipal.userControlCaja.CargarListaMovimientos();
             }
             catch (Exception ex)
             {
@@ -292,6 +321,12 @@ namespace PuntoDeVenta
         private void btnLogOff_Click(object sender, RoutedEventArgs e)
         {
             this.LogOff(this,null);
+        }
+
+        private void btnMaximizar_Click(object sender, RoutedEventArgs e)
+        {
+            if (Maximizar != null)
+                Maximizar(this, null);
         }
 
         private void btnCerrar_Click(object sender, RoutedEventArgs e)

@@ -616,7 +616,7 @@ namespace PuntoDeVenta
 
         private void ActualizacionesHelper_Notificacion(object sender, GenericEventArgs<string> e)
         {
-            _ventanaActualizacion.SetNota(e.Valor);
+            _ventanaActualizacion.UpdateStatus(e.Valor);
         }
 
         private void ActualizarND()
@@ -660,7 +660,7 @@ namespace PuntoDeVenta
             if (File.Exists(BaseUtil.GetIniEntrenamiento(Global.Usuario.nombreUsuario)))
             {
                 ControlInicioEntrenamiento c = new ControlInicioEntrenamiento();
-                c.AgregarEventoTerminar(EntrenamientoTerminado);
+                c.AgregarModoEntrenamientoAplicado(EntrenamientoTerminado);
 
                 Popup p = Util.CrearPopup("Entrenamiento", 800, 400, c, showButtonsBar: false);
                 p.ShowDialog();
@@ -718,7 +718,7 @@ namespace PuntoDeVenta
             if (bool.Parse(Cache.Configuraciones.esPrimeraEjecucionAdministracion) && bool.Parse(Cache.Configuraciones.esPrimeraEjecucionFacturacion))
             {
                 controlConfiguracion = new ControlConfiguracionesGeneral();
-                controlConfiguracion.AgregarEventoCerrar(ControlConfiguracionesGeneral_EventoCerrar);
+                controlConfiguracion.ObtenerModificadoEvent += ControlConfiguracionesGeneral_EventoCerrar;
                 ventanaConfiguracion = Util.CrearPopup("Configuraciones", 820, 540, controlConfiguracion, showButtonsBar: false);
                 ventanaConfiguracion.ShowDialog();
                 ventanaConfiguracion.Close();
