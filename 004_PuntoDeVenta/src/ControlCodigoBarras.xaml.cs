@@ -285,11 +285,11 @@ namespace PuntoDeVenta
         private void SeleccionarProducto(ControlBuscadorProductos ctrlDest)
         {
             Popup p = Util.CrearPopup("Buscador de productos", Util.PopupMaxWidth, Util.PopupMaxHeight, ctrlDest);
-            ctrlDest.ProductoSelected += new EventHandler<GenericEventArgs<Producto>>(ctrlBPD_ProductoSelected);
+            ctrlDest.AddProductoChosen(new EventHandler<GenericEventArgs<Producto>>(ctrlBPD_ProductoSelected));
 
             UpdateLayout();
-            ctrlDest.txtBuscarProducto.Focus();
-            ctrlDest.CheckComportamientos(true, false);
+            ctrlDest.BuscarTextBox.Focus();
+            ctrlDest.RecargarBusqueda(true, false);
             p.ShowDialog();
         }
 

@@ -210,7 +210,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void MostrarControlBuscadorDeProductos()
         {
-            var ControlBuscadorProductos = new ControlBuscadorProductos(true, false);
+            var ControlBuscadorProductos = new ControlBuscadorProductos(true);
 
             MostrarControlBuscadorDeProductos(ControlBuscadorProductos);
         }
@@ -221,11 +221,11 @@ namespace PuntoDeVenta
 
             // The handler is attached before ShowDialog because ShowDialog blocks until the popup
             // closes, and the selection is raised while it is open.
-            ControlBuscadorProductos.ProductoSeleccionado += SeleccionProducto;
+            ControlBuscadorProductos.AddProductoChosen(SeleccionProducto);
 
             // Forces layout so the search filter box can take focus before the dialog is shown.
             this.UpdateLayout();
-            ControlBuscadorProductos.Filtro.Focus();
+            ControlBuscadorProductos.BuscarTextBox.Focus();
             unPopup.ShowDialog();
         }
 

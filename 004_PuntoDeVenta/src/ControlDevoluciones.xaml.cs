@@ -326,9 +326,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void TraerProductoPorNombreCambio(string patron)
         {
-            // The last constructor argument is false for exchange searches and true for return
-            // searches.
-            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron, false);
+            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron);
             this.TraerProductoPorNombreCambio(buscadorProductos);
         }
 
@@ -338,9 +336,9 @@ namespace PuntoDeVenta
         private void TraerProductoPorNombreCambio(ControlBuscadorProductos buscadorProductos)
         {
             Popup popup = Util.CrearPopup("Seleccione un producto", Util.PopupMaxWidth, Util.PopupMaxHeight, buscadorProductos, false);
-            buscadorProductos.AgregarManejador(TraerProductoPorNombreCambio_Aceptar);
+            buscadorProductos.AddProductoChosen(TraerProductoPorNombreCambio_Aceptar);
             this.UpdateLayout();
-            buscadorProductos.tbxPatron.Focus();
+            buscadorProductos.BuscarTextBox.Focus();
             popup.ShowDialog();
         }
 
@@ -396,7 +394,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void TraerProductoPorNombreDevolucion(string patron)
         {
-            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron, true);
+            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron);
             this.TraerProductoPorNombreDevolucion(buscadorProductos);
         }
 
@@ -406,9 +404,9 @@ namespace PuntoDeVenta
         private void TraerProductoPorNombreDevolucion(ControlBuscadorProductos buscadorProductos)
         {
             Popup popup = Util.CrearPopup("Seleccione un producto", Util.PopupMaxWidth, Util.PopupMaxHeight, buscadorProductos, false);
-            buscadorProductos.AgregarManejador(TraerProductoPorNombreDevolucion_Aceptar);
+            buscadorProductos.AddProductoChosen(TraerProductoPorNombreDevolucion_Aceptar);
             this.UpdateLayout();
-            buscadorProductos.tbxPatron.Focus();
+            buscadorProductos.BuscarTextBox.Focus();
             popup.ShowDialog();
         }
 

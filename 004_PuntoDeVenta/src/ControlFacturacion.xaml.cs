@@ -841,9 +841,9 @@ namespace PuntoDeVenta {
 
         private void AbrirControlBuscador(ControlBuscadorProductos controlBuscador) {
             Popup popup = Util.CrearPopup("Buscar Producto", Util.PopupMaxWidth, Util.PopupMaxHeight, controlBuscador, false, false);
-            controlBuscador.Desde(new EventHandler<GenericEventArgs<Producto>>(buscador_BarcodeIntroducido));
+            controlBuscador.AddProductoChosen(new EventHandler<GenericEventArgs<Producto>>(buscador_BarcodeIntroducido));
             this.UpdateLayout();
-            controlBuscador.txtBuscar.Focus();
+            controlBuscador.BuscarTextBox.Focus();
             ((Window)popup).ShowDialog();
         }
 
@@ -852,7 +852,7 @@ namespace PuntoDeVenta {
                 Util.ShowWarning("Factura A", "No se puede agregar un producto porque no hay ningun cliente con responsabilidad Inscripto.");
                 return;
             }
-            ControlBuscadorProductos c = new ControlBuscadorProductos(true, _barCode, EsNotaCredito(), comboListaPrecios.SelectedItem as ListaPrecios);
+            ControlBuscadorProductos c = new ControlBuscadorProductos(true, _barCode);
             AbrirControlBuscador(c);
         }
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using BaseLibrary;
 using ElleVex.Entities;
-using ElleVex.Entities.Exceptions;
 using Wpf.Library;
 
 namespace PuntoDeVenta

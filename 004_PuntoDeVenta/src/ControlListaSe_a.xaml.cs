@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using BaseLibrary;
 using ElleVex.Entities;
-using ElleVex.Entities.Exceptions;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
 using Wpf.Library;

@@ -362,16 +362,15 @@ namespace PuntoDeVenta
         {
             try
             {
-                // The search popup opens with the typed code and the current price list, so its
-                // results are priced the same way as the grid.
-                var ctrlFiltroProductos = new ControlBuscadorProductos(true, txtProducto.Text.Trim(), false, cmbListaPrecios.SelectedItem as ElleVex.Entities.ListaPrecios);
+                // The search popup opens with the typed code.
+                var ctrlFiltroProductos = new ControlBuscadorProductos(true, txtProducto.Text.Trim());
                 var popup = Util.CrearPopup(p.hu(1172082455), Util.PopupMaxWidth, Util.PopupMaxHeight, ctrlFiltroProductos, false, false);
                 // The subscription is made before ShowDialog because the dialog blocks until it
                 // closes. Selection events arrive while it is open.
-                ctrlFiltroProductos.ProductoSeleccionado += BuscadorProductos_ProductoSeleccionado;
+                ctrlFiltroProductos.AddProductoChosen(BuscadorProductos_ProductoSeleccionado);
 
                 this.UpdateLayout();
-                ctrlFiltroProductos.txtProducto.Focus();
+                ctrlFiltroProductos.BuscarTextBox.Focus();
 
                 popup.ShowDialog();
             }

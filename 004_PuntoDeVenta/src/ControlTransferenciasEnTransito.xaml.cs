@@ -431,9 +431,9 @@ namespace PuntoDeVenta
             var popup = Util.CrearPopup(p.hu(1172082455), Util.PopupMaxWidth, Util.PopupMaxHeight, controlBP);
             // The handler is attached to a new search control each time, so each popup adds
             // through its own control only.
-            controlBP.ObtenerProductoSeleccionado += AgregarAListadoTransferenciasHandler;
+            controlBP.AddProductoChosen(AgregarAListadoTransferenciasHandler);
             this.UpdateLayout();
-            controlBP.txtBuscar.Focus();
+            controlBP.BuscarTextBox.Focus();
             popup.ShowDialog();
         }
 
