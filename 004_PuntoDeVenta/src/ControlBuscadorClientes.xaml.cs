@@ -507,7 +507,7 @@ namespace PuntoDeVenta
             try
             {
                 var controlClientes = new ControlClientes();
-                controlClientes.cerrarVentana += new EventHandler<GenericEventArgs<Cliente>>(ControlEmpresas_cerrarVentana);
+                controlClientes.agregarAlEventoClienteSeleccionado(new EventHandler<GenericEventArgs<Cliente>>(ControlEmpresas_cerrarVentana));
 
                 var ventanaPopup = Util.CrearPopup(Wpf.Library.RS.Sistema_debeSeleccionarClienteValido, 1000d, 650d, controlClientes, false, false);
                 // ShowDialog blocks until the popup closes. The list is then reloaded, so a client

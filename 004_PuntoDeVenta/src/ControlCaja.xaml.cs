@@ -1362,10 +1362,10 @@ namespace PuntoDeVenta
 		{
 			ControlBuscadorClientes aContent = new ControlBuscadorClientes(txtRazonSocialCliente.Text);
 			Popup popup = Util.CrearPopup("Buscador de Clientes", 800.0, 450.0, aContent);
-			aContent.AgregarClienteElegidoEvent(ControlClienteRapido_ClienteElegido);
+			aContent.clienteHallado += ControlClienteRapido_ClienteElegido;
 			UpdateLayout();
-			aContent.txtNombreCliente.Focus();
-			aContent.MostrarAvanzados(mostrar: true);
+			aContent.textoBuscar.Focus();
+			aContent.Buscar(forzarCarga: true);
 			popup.ShowDialog();
 		}
 
@@ -1415,10 +1415,10 @@ namespace PuntoDeVenta
 		{
 			ControlBuscadorProveedores aContent = new ControlBuscadorProveedores(txtNameProveedor.Text);
 			Popup popup = Util.CrearPopup("Buscador de Proveedores", 800.0, 450.0, aContent);
-			aContent.AgregarProveedorElegidoEvent(ControlProveedorRapido_ProveedorElegido);
+			aContent.AgregarEventoProveedorSeleccionado(ControlProveedorRapido_ProveedorElegido);
 			UpdateLayout();
-			aContent.txtNomProveedor.Focus();
-			aContent.MostrarAvanzados(mostrar: true);
+			aContent.txtBusqueda.Focus();
+			aContent.LimpiarYBuscar(cambiarFocoTxt: true);
 			popup.ShowDialog();
 		}
 
@@ -1462,7 +1462,7 @@ namespace PuntoDeVenta
 					Util.ShowWarning("Seleccione un proveedor", "Se requiere un Proveedor para poder realizar el pago");
 					return;
 				}
-				ControlIngresoPagoCtaCte content = new ControlIngresoPagoCtaCte(proveedorSeleccionado, mostrarCajaChica: true);
+				ControlIngresoPagoCtaCte content = new ControlIngresoPagoCtaCte(proveedorSeleccionado, esPago: true);
 				Util.CrearPopup("Cuentas Corrientes", 900.0, 550.0, content).ShowDialog();
 			}
 			catch (Exception e2)

@@ -1922,10 +1922,10 @@ namespace PuntoDeVenta
         {
             ControlBuscadorClientes cbc = new ControlBuscadorClientes(txtCuit.Text);
             Popup popup = Util.CrearPopup("Buscador de clientes", 730, 450, cbc);
-            cbc.ManejadorAceptar(CargarCliente_Aceptar);
+            cbc.clienteHallado += CargarCliente_Aceptar;
             this.UpdateLayout();
-            cbc.txPatron.Focus();
-            cbc.ManejadorPeticionExpandir(true);
+            cbc.textoBuscar.Focus();
+            cbc.Buscar(true);
             popup.ShowDialog();
         }
 

@@ -871,10 +871,10 @@ namespace PuntoDeVenta {
                 if (resultado.Valores != null && resultado.Valores.Count == 0) {
                     if (Util.ShowQuestion("Crear Cliente", "No se encontró el cliente. ¿Desea crearlo?", null)) {
                         ControlClientes controlClientes = new ControlClientes();
-                        controlClientes.Desde(new EventHandler<GenericEventArgs<Cliente>>(controlClientes_ClienteCreado));
+                        controlClientes.agregarAlEventoClienteSeleccionado(new EventHandler<GenericEventArgs<Cliente>>(controlClientes_ClienteCreado));
                         Popup c = Util.CrearPopup("Crear Cliente", Util.PopupMaxWidth, Util.PopupMaxHeight, controlClientes, false, false);
                         c.PopupCerrado += controlBuscador_Close;
-                        controlClientes.Buscar(tbxCliente.Text.Trim());
+                        controlClientes.mostrarPopupAgregarCliente(tbxCliente.Text.Trim());
                         ((Window)c).ShowDialog();
                         return;
                     }
@@ -893,11 +893,11 @@ namespace PuntoDeVenta {
 
             ControlBuscadorClientes buscadorClientes = new ControlBuscadorClientes(tbxCliente.Text);
             Popup popup = Util.CrearPopup("Buscar Cliente", Util.PopupMaxWidth * 0.8, Util.PopupMaxHeight * 0.8, buscadorClientes, false, false);
-            buscadorClientes.DesdeNuevoCliente(new EventHandler<GenericEventArgs<Cliente>>(controlClientesRegistrados_ItemSelected));
-            buscadorClientes.Desde(new EventHandler<GenericEventArgs<Cliente>>(touchListClientes_ItemSelected));
+            buscadorClientes.ObjetoSeleccionado += new EventHandler<GenericEventArgs<Cliente>>(controlClientesRegistrados_ItemSelected);
+            buscadorClientes.clienteHallado += new EventHandler<GenericEventArgs<Cliente>>(touchListClientes_ItemSelected);
             this.UpdateLayout();
-            buscadorClientes.txtBuscar.Focus();
-            buscadorClientes.SetModoSeleccion(true);
+            buscadorClientes.textoBuscar.Focus();
+            buscadorClientes.Buscar(true);
             ((Window)popup).ShowDialog();
         }
 
@@ -2586,8 +2586,8 @@ namespace PuntoDeVenta {
                 // Closing handler and callbacks are attached before the modal shows.
                 Window popup = (Window)Util.CrearPopup("Señas", Util.PopupMaxWidth, Util.PopupMaxHeight, controlSenia, false, false);
                 popup.Closing += new CancelEventHandler(controlSenia_Closing);
-                controlSenia.Desde(new EventHandler<GenericEventArgs<bool>>(controlSenia_OkSearch));
-                controlSenia.Desde(new EventHandler<GenericEventArgs<List<SeniaVO>>>(BuscarSenia));
+                controlSenia.MontoIngresado += new EventHandler<GenericEventArgs<bool>>(controlSenia_OkSearch);
+                controlSenia.NuevaSenia += new EventHandler<GenericEventArgs<List<SeniaVO>>>(BuscarSenia);
                 this.UpdateLayout();
                 popup.ShowDialog();
 
@@ -2598,7 +2598,7 @@ namespace PuntoDeVenta {
 
         void controlSenia_Closing(object sender, CancelEventArgs e) {
             contadorClosingControlSenia++;
-            if (controlSenia.activatedControlSearch) {
+            if (controlSenia.HayCambios) {
                 // Closing fires twice per close cycle, so the question is asked only on odd
                 // counts. The earlier answer is reused on even ones.
                 if (contadorClosingControlSenia % 2 != 0) {

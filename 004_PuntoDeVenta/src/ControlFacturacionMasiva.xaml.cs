@@ -21,6 +21,7 @@ using ElleVex.WPF.Viewer;
 
 using BaseLibrary;
 using PuntoDeVenta.AFIP.wsfe1;
+using ElleVex.Facturacion;
 using SpreadsheetLight;
 using System.Windows.Forms;
 using System.Net;
@@ -433,7 +434,7 @@ namespace PuntoDeVenta
                     return;
                 }
 
-                if (!Start.Internet())
+                if (!NetworkInterface.GetIsNetworkAvailable())
                 {
                     Wpf.Library.Util.ShowWarning(Cadenas.Obtener(-458484395), Cadenas.Obtener(-458460014));
                     return;
@@ -474,7 +475,7 @@ namespace PuntoDeVenta
 
                 // Asks for the last voucher number issued for this CUIT and point of sale.
                 // Numbering continues from that value.
-                int numeroAfip = afip.ObtenerUltimoComprobante(Start.ObtenerCertificado(), Start.ObtenerFirma(), long.Parse(this.ObtenerCuit().Replace(Cadenas.Obtener(-458473230), string.Empty)), int.Parse(this.ObtenerPuntoVenta()), 11);
+                int numeroAfip = afip.AFIP_Solicitar_CAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(this.ObtenerCuit().Replace(Cadenas.Obtener(-458473230), string.Empty)), int.Parse(this.ObtenerPuntoVenta()), 11);
                 // The number is the point of sale padded to 4 digits, a separator, then the
                 // counter padded to 8 digits. For point of sale 3 and counter 57 this gives
                 // "0003", the separator, then "00000057".
@@ -660,7 +661,7 @@ namespace PuntoDeVenta
         /// </summary>
         private ResultadoOperacion SolicitarCae(FacturaVO factura)
         {
-            if (!Start.Internet())
+            if (!NetworkInterface.GetIsNetworkAvailable())
             {
                 BaseUtil.LogText(Cadenas.Obtener(-458460014), true);
             }
@@ -676,7 +677,7 @@ namespace PuntoDeVenta
             try
             {
                 AFIPFE afip = new AFIPFE();
-                FECAEDetResponse response = afip.CAESolicitar(Start.ObtenerCertificado(), Start.ObtenerFirma(), long.Parse(this.ObtenerCuit().Replace(Cadenas.Obtener(-458473230), string.Empty)), int.Parse(this.ObtenerPuntoVenta()), factura, 2, this.ObtenerFechaDesde(), this.ObtenerFechaHasta(), this.ObtenerFechaVencimiento());
+                FECAEDetResponse response = afip.AFIP_Solicitar_CAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(this.ObtenerCuit().Replace(Cadenas.Obtener(-458473230), string.Empty)), int.Parse(this.ObtenerPuntoVenta()), factura, 2, this.ObtenerFechaDesde(), this.ObtenerFechaHasta(), this.ObtenerFechaVencimiento());
  
                 // A null response leaves the CAE unset. The caller then neither prints the invoice
                 // nor records an error.

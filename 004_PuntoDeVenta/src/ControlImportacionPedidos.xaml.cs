@@ -279,12 +279,12 @@ namespace PuntoDeVenta
             {
                 ControlBuscadorClientes modulo = new ControlBuscadorClientes(this.txtCliente.Text);
                 Popup popup = Util.CrearPopup("Búsqueda y Selección de Cliente", 680.0, 480.0, modulo, false, false);
-                modulo.jx(new EventHandler<GenericEventArgs<Cliente>>(this.buscador_ClienteSeleccionado));
+                modulo.clienteHallado += new EventHandler<GenericEventArgs<Cliente>>(this.buscador_ClienteSeleccionado);
                 this.UpdateLayout();
                 // UpdateLayout runs first so that the popup content is laid out before focus is
                 // set.
-                modulo.jr.Focus();
-                modulo.jv(true);
+                modulo.textoBuscar.Focus();
+                modulo.Buscar(true);
                 popup.ShowDialog();
             }
             catch (Exception exception)

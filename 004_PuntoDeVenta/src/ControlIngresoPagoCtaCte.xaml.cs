@@ -106,20 +106,20 @@ namespace PuntoDeVenta
         private void InitializeComponent(ControlBuscadorClientes control)
         {
             Popup window = Util.CrearPopup(CommonStrings.BuscadorCliente, 730d, 410d, control, false, false);
-            control.SeleccionarCliente += new EventHandler<BaseLibrary.GenericEventArgs<Cliente>>(InitializeComponent);
+            control.clienteHallado += new EventHandler<BaseLibrary.GenericEventArgs<Cliente>>(InitializeComponent);
             UpdateLayout();
-            control.txtRazonSocial.Focus();
-            control.EnfocarBusqueda(true);
+            control.textoBuscar.Focus();
+            control.Buscar(true);
             window.ShowDialog();
         }
 
         private void InitializeComponent(ControlBuscadorProveedores control)
         {
             Popup window = Util.CrearPopup(OperacionesSM.CtaCteComprador.BuscarProveedor, 730d, 410d, control, false, false);
-            control.SeleccionarProveedor += new EventHandler<BaseLibrary.GenericEventArgs<Proveedor>>(InitializeComponent);
+            control.AgregarEventoProveedorSeleccionado(new EventHandler<BaseLibrary.GenericEventArgs<Proveedor>>(InitializeComponent));
             UpdateLayout();
-            control.txtRazonSocial.Focus();
-            control.EnfocarBusqueda(true);
+            control.txtBusqueda.Focus();
+            control.LimpiarYBuscar(true);
             window.ShowDialog();
         }
 
@@ -226,8 +226,8 @@ namespace PuntoDeVenta
 			if (!new OrquestadorCaja().EstaCajaAbierta())
 			{
 				if (Util.ShowQuestion(Properties.Resources.NoSeEncuentraAbierta, Properties.Resources.DesearAbrirUnaCajaXPagoCtaCte)){
-					new ControlCaja().AbrirCaja(true);
-					// The caja state is checked again after AbrirCaja because the user can close
+					new ControlCaja().CierreCajaParcial(true);
+					// The caja state is checked again after CierreCajaParcial because the user can close
 					// that dialog without opening one. In that case nothing is recorded.
 					if(!new OrquestadorCaja().EstaCajaAbierta()){
 						return;

@@ -78,10 +78,10 @@ namespace PuntoDeVenta
         private void MostrarBuscadorClientes(ControlBuscadorClientes buscador)
         {
             Popup popup = Util.CrearPopup("Seleccionar Cliente", 730, 450, buscador, false);
-            buscador.AcceptItem(new EventHandler<GenericEventArgs<Cliente>>(OnClientItemChosen));
+            buscador.clienteHallado += new EventHandler<GenericEventArgs<Cliente>>(OnClientItemChosen);
             this.UpdateLayout();
-            buscador.textBoxBuscar.Focus();
-            buscador.HabilitarBusqueda(true);
+            buscador.textoBuscar.Focus();
+            buscador.Buscar(true);
             popup.ShowDialog();
         }
 
@@ -117,7 +117,7 @@ namespace PuntoDeVenta
                     return;
                 }
                 ControlSenia control = new ControlSenia();
-                control.setearEvento(ControlSenia_onSeniaGuardada);
+                control.SeniaConFacturaEmitida += ControlSenia_onSeniaGuardada;
                 Popup popup = Util.CrearPopup("Señas", 940, 608, control, false);
                 popup.ShowDialog();
                 // After adding, the list is reloaded from today onward, whatever start date was

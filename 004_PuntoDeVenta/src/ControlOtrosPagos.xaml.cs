@@ -137,8 +137,8 @@ namespace PuntoDeVenta
             try
             {
                 var control = new ControlIngresoPagoCtaCte(false);
-                control.SubirSegunModoVendedorEvento(this.ControlSalidaSegunModoVendedorEvento);
-                control.SubirIngresoPagoCtaCteEvento(this.ControlEntrada_IgresoPagoCtaCte);
+                control.LimpiarCamposCliente += this.ControlSalidaSegunModoVendedorEvento;
+                control.LimpiarCampos += this.ControlEntrada_IgresoPagoCtaCte;
                 var popUp = Wpf.Library.Util.CrearPopup("Salidas de dinero de caja", 630, 540, control, false, false);
                 popUp.ShowDialog();
             }
@@ -179,8 +179,8 @@ namespace PuntoDeVenta
                 // The true argument opens the same screen in entry mode, with the same two relays
                 // wired as for withdrawals.
                 var control = new ControlIngresoPagoCtaCte(true);
-                control.SubirSegunModoVendedorEvento(this.ControlSalidaSegunModoVendedorEvento);
-                control.SubirIngresoPagoCtaCteEvento(this.ControlEntrada_IgresoPagoCtaCte);
+                control.LimpiarCamposCliente += this.ControlSalidaSegunModoVendedorEvento;
+                control.LimpiarCampos += this.ControlEntrada_IgresoPagoCtaCte;
                 var popUp = Wpf.Library.Util.CrearPopup("Entradas de dinero de caja", 630, 540, control, false, false);
                 popUp.ShowDialog();
             }

@@ -260,10 +260,10 @@ namespace PuntoDeVenta
         private void CrearPopup(ControlBuscadorClientes controlBuscadorClientes)
         {
             var popup = Util.CrearPopup("Buscador Clientes", 580, 410, controlBuscadorClientes, false, false);
-            controlBuscadorClientes.DebeCerrar += ControlBuscadorClientes_DebeCerrar;
+            controlBuscadorClientes.clienteHallado += ControlBuscadorClientes_DebeCerrar;
             UpdateLayout();
-            controlBuscadorClientes.txtRazonSocial.Focus();
-            controlBuscadorClientes.SetearFocusRazonSocial(true);
+            controlBuscadorClientes.textoBuscar.Focus();
+            controlBuscadorClientes.Buscar(true);
             popup.ShowDialog();
         }
 

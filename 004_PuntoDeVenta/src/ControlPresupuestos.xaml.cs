@@ -303,19 +303,19 @@ namespace PuntoDeVenta
         }
         /// <summary>
         /// Handlers are attached and the buttons set by the register state before the popup opens.
-        /// The full quote is loaded just before SetPresupuesto so the form receives every line and
+        /// The full quote is loaded just before CargarPresupuesto so the form receives every line and
         /// not only the summary row.
         /// </summary>
         private void FacturarPresupuesto()
         {
             var control = new ControlFacturacion();
-            control.CajaNoControladaEvent += FacturarPresupuestoCajaNoAbierta;
-            control.CajaControladaEvent += FacturarPresupuestoConCajaAbierta;
+            control.AbrirCaja(FacturarPresupuestoCajaNoAbierta);
+            control.FormasPago(FacturarPresupuestoConCajaAbierta);
             FacturarPresupuestoVerifyCaja(control);
             var popup = Util.CrearPopup("Facturación", Util.PopupMaxWidth, Util.PopupMaxHeight, control, false, false);
-            control.NotasDeCreditoCreadasEvent += FacturarPresupuestoEventoNotasDeCreditoCreadas;
+            control.Desde(FacturarPresupuestoEventoNotasDeCreditoCreadas);
             PresupuestoSeleccionado = Orquestador.ObtenerPresupuestoCompleto(PresupuestoSeleccionado.Id);
-            control.SetPresupuesto(PresupuestoSeleccionado);
+            control.CargarPresupuesto(PresupuestoSeleccionado);
             popup.ShowDialog();
         }
         #region "+ Eventos Facturar Presupuesto +"
@@ -331,13 +331,13 @@ namespace PuntoDeVenta
             var cajaAbierta = new OrquestadorCaja().EstaCajaAbierta();
             if (cajaAbierta)
             {
-                control._ButtonFacturar.IsEnabled = false;
-                control._ButtonFacturarCajaAbierta.IsEnabled = true;
+                control.btnAbrirCaja.IsEnabled = false;
+                control.btnFormasPago.IsEnabled = true;
             }
             else
             {
-                control._ButtonFacturar.IsEnabled = true;
-                control._ButtonFacturarCajaAbierta.IsEnabled = false;
+                control.btnAbrirCaja.IsEnabled = true;
+                control.btnFormasPago.IsEnabled = false;
             }
         }
         /// <summary>
@@ -345,14 +345,14 @@ namespace PuntoDeVenta
         /// </summary>
         private void FacturarPresupuestoCajaNoAbierta(object sender, EventArgs e)
         {
-            new ControlCaja().Apertura();
+            new ControlCaja().CierreCajaParcial(true);
         }
         /// <summary>
         /// Este evento se lanza si la caja es controlada y está abierta
         /// </summary>
         private void FacturarPresupuestoConCajaAbierta(object sender, EventArgs e)
         {
-            new ControlCaja().Operar(true);
+            new ControlCaja().InicializarComponentes();
         }
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -846,12 +846,12 @@ namespace PuntoDeVenta
             }
 
             var popRazonSocialCliente = Util.CrearPopup(p.hu(1172089125), 730, 450, controlFiltroBusqCliente, false, false);
-            controlFiltroBusqCliente.ClienteSeleccionado += BuscadorClientes_ClienteSeleccionado;
-            controlFiltroBusqCliente.ClienteSeleccionadoClickeado += BuscadorClientes_ClienteSeleccionadoClickeado;
+            controlFiltroBusqCliente.ObjetoSeleccionado += BuscadorClientes_ClienteSeleccionado;
+            controlFiltroBusqCliente.clienteHallado += BuscadorClientes_ClienteSeleccionadoClickeado;
 
             this.UpdateLayout();
-            controlFiltroBusqCliente.txtRazonSocial.Focus();
-            controlFiltroBusqCliente.MostrarListado(true);
+            controlFiltroBusqCliente.textoBuscar.Focus();
+            controlFiltroBusqCliente.Buscar(true);
             popRazonSocialCliente.ShowDialog();
         }
 
