@@ -13,8 +13,10 @@ namespace PuntoDeVenta
 
         public static class CommonStrings
         {
+            public const string BuscadorCliente = "Buscar cliente";
             public const string Cobranza = "Cobranza";
             public const string Pago = "Pago";
+            public const string PorcentajeRecargoCtaCteInvalido = "El porcentaje de recargo no es válido. ¿Desea continuar sin recargo?";
 
             public static class VentasPuntoDeVenta
             {

@@ -105,7 +105,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void InitializeComponent(ControlBuscadorClientes control)
         {
-            Popup window = Util.CrearPopup(CommonStrings.BuscadorCliente, 730d, 410d, control, false, false);
+            Popup window = Util.CrearPopup(App.CommonStrings.BuscadorCliente, 730d, 410d, control, false, false);
             control.clienteHallado += new EventHandler<BaseLibrary.GenericEventArgs<Cliente>>(InitializeComponent);
             UpdateLayout();
             control.textoBuscar.Focus();
@@ -252,7 +252,7 @@ namespace PuntoDeVenta
             }
             // Fields are cleared and the grid reloaded only after both the cta cte and the caja
             // movements succeed.
-            Util.ShowInfo(CommonStrings.Cobranza ,Properties.Resources.Cobranza_Registrada);
+            Util.ShowInfo(App.CommonStrings.Cobranza ,Properties.Resources.Cobranza_Registrada);
             txtMotivo.Clear();
             txtMonto.Clear();
             CargarGrillaInicial();
@@ -287,7 +287,7 @@ namespace PuntoDeVenta
                     // is.
                     if (!decimal.TryParse(porcentaje, out aux) || aux < 0)
                     {
-                        if (!Util.ShowQuestion(Properties.Resources.ElValorIngresadoNoEsValidoDesearContinuar, CommonStrings.PorcentajeRecargoCtaCteInvalido))
+                        if (!Util.ShowQuestion(Properties.Resources.ElValorIngresadoNoEsValidoDesearContinuar, App.CommonStrings.PorcentajeRecargoCtaCteInvalido))
                             return false;
                     }
                     // If the input dialog is cancelled, montoRecargo stays zero.
