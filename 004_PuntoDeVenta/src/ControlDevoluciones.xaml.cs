@@ -1631,7 +1631,7 @@ namespace PuntoDeVenta
             // The exchange ticket is offered only when ticket handling is enabled, a delivery note
             // was produced, and either F4 was used or f5TicketCambio allows it on F5. The delivery
             // note is generated whether or not the ticket is printed.
-            if (Boolean.Parse(Configuraciones.manejarTicketCambio) && (imprimirDevolucion || ticketDeDevolucion) && resultadoRemito.Valores != null && Util.ShowQuestion("Imprimir ticket de cambio", "¿Desea imprimir el ticket de cambio? Si ya hay uno creado se imprimirá el mismo.", new CuartaOpcion(resultadoRemito.Valores, "Archivo:InformeTicketingCambio.trdx")))
+            if (Boolean.Parse(Configuraciones.manejarTicketCambio) && (imprimirDevolucion || ticketDeDevolucion) && resultadoRemito.Valores != null && Util.ShowQuestion("Imprimir ticket de cambio", "¿Desea imprimir el ticket de cambio? Si ya hay uno creado se imprimirá el mismo.", new BotonTicketCambio(resultadoRemito.Valores, "Reimprimir")))
             {
                 EjecutarImpresionTicketCambio(resultadoRemito);
             }

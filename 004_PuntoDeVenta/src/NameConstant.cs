@@ -1,0 +1,10 @@
+namespace PuntoDeVenta
+{
+    public static class NameConstant
+    {
+        /// <summary>
+        /// Property the customer list is sorted by.
+        /// </summary>
+        public const string USUARIOTERMINAL = "razonSocial";
+    }
+}
