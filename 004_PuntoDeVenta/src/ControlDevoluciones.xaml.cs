@@ -12,6 +12,7 @@ using Wpf.Library;
 using System.Linq;
 using static ElleVex.Modelo.Cache;
 using PuntoDeVenta.AFIP.wsfe1;
+using ElleVex.Facturacion;
 
 namespace PuntoDeVenta
 {
@@ -612,11 +613,11 @@ namespace PuntoDeVenta
             _facturaDevolucion.TextoAdicional = "No Válido como factura";
             resultado = _orquestadorFacturacion.AgregarFactura(_facturaDevolucion, _facturaDevolucion.TipoFactura, _nroSucursal);
 
-            // The QR is built only after the save, and only when a CAE was actually received. When
-            // GetCae skips the request, CAE stays empty and no QR is made.
+            // The electronic record is stored only after the save, and only when a CAE was actually
+            // received. When GetCae skips the request, CAE stays empty and nothing is stored.
             if (imprimir && !string.IsNullOrEmpty(Configuraciones.FacturaElectronica) && Configuraciones.FacturaElectronica.ToLower() == "true" && !string.IsNullOrEmpty(_facturaDevolucion.CAE))
             {
-                AFIPConnector.CrearQRAFIP(_facturaDevolucion);
+                AltaFacturaElectronica.GuardarCAE(_facturaDevolucion);
             }
             // Printing follows the save, so a printed credit note always has its number and CAE
             // assigned first.
@@ -667,7 +668,7 @@ namespace PuntoDeVenta
 
             if (imprimir && !string.IsNullOrEmpty(Configuraciones.FacturaElectronica) && Configuraciones.FacturaElectronica.ToLower() == "true" && !string.IsNullOrEmpty(_facturaCambio.CAE))
             {
-                AFIPConnector.CrearQRAFIP(_facturaCambio);
+                AltaFacturaElectronica.GuardarCAE(_facturaCambio);
             }
 
             // The receipt and payment registration need the saved invoice id from resultado.Id, so
@@ -690,7 +691,7 @@ namespace PuntoDeVenta
             FacturaVO targetFactura = _caeParaDevolucion ? _facturaDevolucion : _facturaCambio;
             if (OrquestadorRegionalizacion.FacturaElectronica())
             {
-                if (!WSHelper.ConexionAFIP())
+                if (!PedidoToken.ValidarToken())
                 {
                     BaseUtil.LogText("No hay conexión con AFIP. Se omitirán algunas funcionalidades de la factura electrónica.", true);
                 }
@@ -703,12 +704,12 @@ namespace PuntoDeVenta
 
                 try
                 {
-                    AFIPConnector connector = new AFIPConnector();
+                    AltaFacturaElectronica connector = new AltaFacturaElectronica();
                     string codigoQR, codigoQRBase64;
                     // The CUIT is parsed with its hyphens stripped. A non-numeric CUIT or point of
                     // sale throws, and the catch below turns that into an error result.
-                    FECAEDetResponse resultado = connector.GenerarFacturaCae(WSHelper.GetAuth(), WSHelper.GetAfip(), long.Parse(Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Configuraciones.PuntoDeVenta),
-                                                                      targetFactura, out codigoQR, out codigoQRBase64);
+                    FECAEDetResponse resultado = connector.SolicitarCAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Configuraciones.PuntoDeVenta),
+                                                                      targetFactura, out codigoQR, out codigoQRBase64, 1, null, null, null);
                     // A null response leaves CAE empty but still reports success, so callers then
                     // skip the QR step.
                     if (resultado != null)

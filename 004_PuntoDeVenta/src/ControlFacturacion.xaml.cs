@@ -11,6 +11,7 @@ using System.Windows.Input;
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
+using ElleVex.Facturacion;
 using ElleVex.Modelo;
 using ElleVex.Modelo.Entities.ValueObjects;
 using Wpf.Library;
@@ -1391,7 +1392,7 @@ namespace PuntoDeVenta {
                 // The electronic record is stored only after a successful save, only when
                 // printing, and only when a CAE was actually obtained.
                 if (imprimir && !String.IsNullOrEmpty(Cache.Configuraciones.FacturaElectronica) && Cache.Configuraciones.FacturaElectronica.ToLower() == "true" && !String.IsNullOrEmpty(factura.CAE)) {
-                    FacturaElectronicaAFIP.GuardarComprobanteElectronico(factura);
+                    AltaFacturaElectronica.GuardarCAE(factura);
                 }
 
                 // The receipt is generated before payments are registered, because RegistrarPagos
@@ -1450,7 +1451,7 @@ namespace PuntoDeVenta {
                 }
 
                 if (imprimir && !String.IsNullOrEmpty(Cache.Configuraciones.FacturaElectronica) && Cache.Configuraciones.FacturaElectronica.ToLower() == "true" && !String.IsNullOrEmpty(factura.CAE)) {
-                    FacturaElectronicaAFIP.GuardarComprobanteElectronico(factura);
+                    AltaFacturaElectronica.GuardarCAE(factura);
                 }
 
                 Imprimir(imprimir);
@@ -1521,7 +1522,7 @@ namespace PuntoDeVenta {
         private ResultadoOperacion SolicitarCAE() {
             if (OrquestadorRegionalizacion.FacturaElectronica()) {
                 // A failed access-ticket check is only logged. The CAE request is still attempted.
-                if (!AutenticacionAFIP.VerificarTicketAcceso()) {
+                if (!PedidoToken.ValidarToken()) {
                     BaseUtil.LogText("No se pudo obtener el ticket de acceso de AFIP.", true);
                 }
 
@@ -1531,12 +1532,12 @@ namespace PuntoDeVenta {
                 }
 
                 try {
-                    FacturaElectronicaAFIP facturaElectronica = new FacturaElectronicaAFIP();
+                    AltaFacturaElectronica facturaElectronica = new AltaFacturaElectronica();
                     solicitandoCAE = true;
                     string qr, qrBase64SVG;
                     // The CUIT has its dashes removed before parsing as long. A non-numeric value
                     // or point of sale throws here and is reported as a CAE error.
-                    AFIP.wsfe1.FECAEDetResponse respuesta = facturaElectronica.SolicitarCAE(AutenticacionAFIP.ObtenerToken(), AutenticacionAFIP.ObtenerSign(), long.Parse(Cache.Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Cache.Configuraciones.PuntoDeVenta), factura, out qr, out qrBase64SVG, 1, null, null, null);
+                    AFIP.wsfe1.FECAEDetResponse respuesta = facturaElectronica.SolicitarCAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(Cache.Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Cache.Configuraciones.PuntoDeVenta), factura, out qr, out qrBase64SVG, 1, null, null, null);
                     solicitandoCAE = false;
                     // A null response leaves CAE empty while still returning OK. Callers check
                     // factura.CAE before storing the electronic record.

@@ -9,6 +9,7 @@ using ElleVex.Entities;
 using ElleVex.Modelo;
 using static ElleVex.Modelo.Cache;
 using ElleVex.ImpresoraFiscal;
+using ElleVex.Facturacion;
 using System.Text.RegularExpressions;
 using Wpf.Library;
 
@@ -561,9 +562,9 @@ namespace PuntoDeVenta
 
                 // The taxpayer id is sent as a number with its dashes removed, e.g.
                 // "20-12345678-9" becomes 20123456789. Int64.Parse throws on any other non-digit.
-                var resultado = new AfipUtil().obtenerFacturaWS(
-                  Program.obtenerFechaHoraActual(),
-                  Program.obtenerFechaServidor(),
+                var resultado = new AltaFacturaElectronica().ConsultarComprobante(
+                  PedidoToken.FEToken(),
+                  PedidoToken.FESign(),
                   Int64.Parse(Configuraciones.cuit.Replace("-", String.Empty)),
                   prefijoPuntoDeVentaActual,
                   metodoPago,
@@ -590,9 +591,9 @@ namespace PuntoDeVenta
                 metodoPago = (esAbastos) ? (esNotaDeCredito) ? TipoFacturaEnum.NotaCreditoAElectronica.GetHashCode()
                   : TipoFacturaEnum.FacturaAElectronica.GetHashCode() : TipoFacturaEnum.FacturaBElectronica.GetHashCode();
 
-                resultado = new AfipUtil().obtenerFacturaWS(
-                  Program.obtenerFechaHoraActual(),
-                  Program.obtenerFechaServidor(),
+                resultado = new AltaFacturaElectronica().ConsultarComprobante(
+                  PedidoToken.FEToken(),
+                  PedidoToken.FESign(),
                   Int64.Parse(Configuraciones.cuit.Replace("-", String.Empty)),
                   prefijoPuntoDeVentaActual,
                   metodoPago,
