@@ -5,9 +5,7 @@ using System.Windows.Controls;
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.OrquestadoresAuxiliares;
 using Wpf.Library;
-using Wpf.Library.ODataGridHelpers;
 
 namespace PuntoDeVenta
 {
