@@ -522,8 +522,8 @@ namespace PuntoDeVenta
 		{
 			try
 			{
-				ControlCierreCaja aContent = new ControlCierreCaja(mostrarParcial: false);
-				aContent.AgregarCierreCajaClickedEvent(ControlCierreCaja_CierreCajaClickedEvent);
+				ControlCierreCaja aContent = new ControlCierreCaja(IsFinCaja: false);
+				aContent.AgregarMovimiento(ControlCierreCaja_CierreCajaClickedEvent);
 				Util.CrearPopup("Cierre de Caja", 850.0, 450.0, aContent).ShowDialog();
 			}
 			catch (Exception e)
@@ -532,7 +532,7 @@ namespace PuntoDeVenta
 			}
 		}
 
-		private void ControlCierreCaja_CierreCajaClickedEvent(object sender, CierreDeCajaEventArgs e)
+		private void ControlCierreCaja_CierreCajaClickedEvent(object sender, MovimientoCajaEventArgs e)
 		{
 			try
 			{
@@ -903,8 +903,8 @@ namespace PuntoDeVenta
 		{
 			try
 			{
-				ControlCierreCaja aContent = new ControlCierreCaja(mostrarParcial: true);
-				aContent.AgregarCierreCajaClickedEvent(ControlCierreCaja_CierreCajaClickedEvent);
+				ControlCierreCaja aContent = new ControlCierreCaja(IsFinCaja: true);
+				aContent.AgregarMovimiento(ControlCierreCaja_CierreCajaClickedEvent);
 				Util.CrearPopup("Cierre de Caja", 850.0, 450.0, aContent).ShowDialog();
 			}
 			catch (Exception e)
@@ -1362,10 +1362,10 @@ namespace PuntoDeVenta
 		{
 			ControlBuscadorClientes aContent = new ControlBuscadorClientes(txtRazonSocialCliente.Text);
 			Popup popup = Util.CrearPopup("Buscador de Clientes", 800.0, 450.0, aContent);
-			aContent.AgregarClienteElegidoEvent(ControlClienteRapido_ClienteElegido);
+			aContent.clienteHallado += ControlClienteRapido_ClienteElegido;
 			UpdateLayout();
-			aContent.txtNombreCliente.Focus();
-			aContent.MostrarAvanzados(mostrar: true);
+			aContent.textoBuscar.Focus();
+			aContent.Buscar(forzarCarga: true);
 			popup.ShowDialog();
 		}
 
@@ -1415,10 +1415,10 @@ namespace PuntoDeVenta
 		{
 			ControlBuscadorProveedores aContent = new ControlBuscadorProveedores(txtNameProveedor.Text);
 			Popup popup = Util.CrearPopup("Buscador de Proveedores", 800.0, 450.0, aContent);
-			aContent.AgregarProveedorElegidoEvent(ControlProveedorRapido_ProveedorElegido);
+			aContent.AgregarEventoProveedorSeleccionado(ControlProveedorRapido_ProveedorElegido);
 			UpdateLayout();
-			aContent.txtNomProveedor.Focus();
-			aContent.MostrarAvanzados(mostrar: true);
+			aContent.txtBusqueda.Focus();
+			aContent.LimpiarYBuscar(cambiarFocoTxt: true);
 			popup.ShowDialog();
 		}
 
@@ -1462,7 +1462,7 @@ namespace PuntoDeVenta
 					Util.ShowWarning("Seleccione un proveedor", "Se requiere un Proveedor para poder realizar el pago");
 					return;
 				}
-				ControlIngresoPagoCtaCte content = new ControlIngresoPagoCtaCte(proveedorSeleccionado, mostrarCajaChica: true);
+				ControlIngresoPagoCtaCte content = new ControlIngresoPagoCtaCte(proveedorSeleccionado, esPago: true);
 				Util.CrearPopup("Cuentas Corrientes", 900.0, 550.0, content).ShowDialog();
 			}
 			catch (Exception e2)

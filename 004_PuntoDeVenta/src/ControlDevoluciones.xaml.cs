@@ -10,8 +10,9 @@ using ElleVex.Modelo;
 using BaseLibrary;
 using Wpf.Library;
 using System.Linq;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using PuntoDeVenta.AFIP.wsfe1;
+using ElleVex.Facturacion;
 
 namespace PuntoDeVenta
 {
@@ -326,9 +327,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void TraerProductoPorNombreCambio(string patron)
         {
-            // The last constructor argument is false for exchange searches and true for return
-            // searches.
-            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron, false);
+            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron);
             this.TraerProductoPorNombreCambio(buscadorProductos);
         }
 
@@ -338,9 +337,9 @@ namespace PuntoDeVenta
         private void TraerProductoPorNombreCambio(ControlBuscadorProductos buscadorProductos)
         {
             Popup popup = Util.CrearPopup("Seleccione un producto", Util.PopupMaxWidth, Util.PopupMaxHeight, buscadorProductos, false);
-            buscadorProductos.AgregarManejador(TraerProductoPorNombreCambio_Aceptar);
+            buscadorProductos.AddProductoChosen(TraerProductoPorNombreCambio_Aceptar);
             this.UpdateLayout();
-            buscadorProductos.tbxPatron.Focus();
+            buscadorProductos.BuscarTextBox.Focus();
             popup.ShowDialog();
         }
 
@@ -396,7 +395,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void TraerProductoPorNombreDevolucion(string patron)
         {
-            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron, true);
+            ControlBuscadorProductos buscadorProductos = new ControlBuscadorProductos(true, patron);
             this.TraerProductoPorNombreDevolucion(buscadorProductos);
         }
 
@@ -406,9 +405,9 @@ namespace PuntoDeVenta
         private void TraerProductoPorNombreDevolucion(ControlBuscadorProductos buscadorProductos)
         {
             Popup popup = Util.CrearPopup("Seleccione un producto", Util.PopupMaxWidth, Util.PopupMaxHeight, buscadorProductos, false);
-            buscadorProductos.AgregarManejador(TraerProductoPorNombreDevolucion_Aceptar);
+            buscadorProductos.AddProductoChosen(TraerProductoPorNombreDevolucion_Aceptar);
             this.UpdateLayout();
-            buscadorProductos.tbxPatron.Focus();
+            buscadorProductos.BuscarTextBox.Focus();
             popup.ShowDialog();
         }
 
@@ -614,11 +613,11 @@ namespace PuntoDeVenta
             _facturaDevolucion.TextoAdicional = "No Válido como factura";
             resultado = _orquestadorFacturacion.AgregarFactura(_facturaDevolucion, _facturaDevolucion.TipoFactura, _nroSucursal);
 
-            // The QR is built only after the save, and only when a CAE was actually received. When
-            // GetCae skips the request, CAE stays empty and no QR is made.
+            // The electronic record is stored only after the save, and only when a CAE was actually
+            // received. When GetCae skips the request, CAE stays empty and nothing is stored.
             if (imprimir && !string.IsNullOrEmpty(Configuraciones.FacturaElectronica) && Configuraciones.FacturaElectronica.ToLower() == "true" && !string.IsNullOrEmpty(_facturaDevolucion.CAE))
             {
-                AFIPConnector.CrearQRAFIP(_facturaDevolucion);
+                AltaFacturaElectronica.GuardarCAE(_facturaDevolucion);
             }
             // Printing follows the save, so a printed credit note always has its number and CAE
             // assigned first.
@@ -669,7 +668,7 @@ namespace PuntoDeVenta
 
             if (imprimir && !string.IsNullOrEmpty(Configuraciones.FacturaElectronica) && Configuraciones.FacturaElectronica.ToLower() == "true" && !string.IsNullOrEmpty(_facturaCambio.CAE))
             {
-                AFIPConnector.CrearQRAFIP(_facturaCambio);
+                AltaFacturaElectronica.GuardarCAE(_facturaCambio);
             }
 
             // The receipt and payment registration need the saved invoice id from resultado.Id, so
@@ -692,7 +691,7 @@ namespace PuntoDeVenta
             FacturaVO targetFactura = _caeParaDevolucion ? _facturaDevolucion : _facturaCambio;
             if (OrquestadorRegionalizacion.FacturaElectronica())
             {
-                if (!WSHelper.ConexionAFIP())
+                if (!PedidoToken.ValidarToken())
                 {
                     BaseUtil.LogText("No hay conexión con AFIP. Se omitirán algunas funcionalidades de la factura electrónica.", true);
                 }
@@ -705,12 +704,12 @@ namespace PuntoDeVenta
 
                 try
                 {
-                    AFIPConnector connector = new AFIPConnector();
+                    AltaFacturaElectronica connector = new AltaFacturaElectronica();
                     string codigoQR, codigoQRBase64;
                     // The CUIT is parsed with its hyphens stripped. A non-numeric CUIT or point of
                     // sale throws, and the catch below turns that into an error result.
-                    FECAEDetResponse resultado = connector.GenerarFacturaCae(WSHelper.GetAuth(), WSHelper.GetAfip(), long.Parse(Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Configuraciones.PuntoDeVenta),
-                                                                      targetFactura, out codigoQR, out codigoQRBase64);
+                    FECAEDetResponse resultado = connector.SolicitarCAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Configuraciones.PuntoDeVenta),
+                                                                      targetFactura, out codigoQR, out codigoQRBase64, 1, null, null, null);
                     // A null response leaves CAE empty but still reports success, so callers then
                     // skip the QR step.
                     if (resultado != null)
@@ -1633,7 +1632,7 @@ namespace PuntoDeVenta
             // The exchange ticket is offered only when ticket handling is enabled, a delivery note
             // was produced, and either F4 was used or f5TicketCambio allows it on F5. The delivery
             // note is generated whether or not the ticket is printed.
-            if (Boolean.Parse(Configuraciones.manejarTicketCambio) && (imprimirDevolucion || ticketDeDevolucion) && resultadoRemito.Valores != null && Util.ShowQuestion("Imprimir ticket de cambio", "¿Desea imprimir el ticket de cambio? Si ya hay uno creado se imprimirá el mismo.", new CuartaOpcion(resultadoRemito.Valores, "Archivo:InformeTicketingCambio.trdx")))
+            if (Boolean.Parse(Configuraciones.manejarTicketCambio) && (imprimirDevolucion || ticketDeDevolucion) && resultadoRemito.Valores != null && Util.ShowQuestion("Imprimir ticket de cambio", "¿Desea imprimir el ticket de cambio? Si ya hay uno creado se imprimirá el mismo.", new BotonTicketCambio(resultadoRemito.Valores, "Reimprimir")))
             {
                 EjecutarImpresionTicketCambio(resultadoRemito);
             }
@@ -1924,10 +1923,10 @@ namespace PuntoDeVenta
         {
             ControlBuscadorClientes cbc = new ControlBuscadorClientes(txtCuit.Text);
             Popup popup = Util.CrearPopup("Buscador de clientes", 730, 450, cbc);
-            cbc.ManejadorAceptar(CargarCliente_Aceptar);
+            cbc.clienteHallado += CargarCliente_Aceptar;
             this.UpdateLayout();
-            cbc.txPatron.Focus();
-            cbc.ManejadorPeticionExpandir(true);
+            cbc.textoBuscar.Focus();
+            cbc.Buscar(true);
             popup.ShowDialog();
         }
 

@@ -11,6 +11,7 @@ using System.Windows.Input;
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
+using ElleVex.Facturacion;
 using ElleVex.Modelo;
 using ElleVex.Modelo.Entities.ValueObjects;
 using Wpf.Library;
@@ -841,9 +842,9 @@ namespace PuntoDeVenta {
 
         private void AbrirControlBuscador(ControlBuscadorProductos controlBuscador) {
             Popup popup = Util.CrearPopup("Buscar Producto", Util.PopupMaxWidth, Util.PopupMaxHeight, controlBuscador, false, false);
-            controlBuscador.Desde(new EventHandler<GenericEventArgs<Producto>>(buscador_BarcodeIntroducido));
+            controlBuscador.AddProductoChosen(new EventHandler<GenericEventArgs<Producto>>(buscador_BarcodeIntroducido));
             this.UpdateLayout();
-            controlBuscador.txtBuscar.Focus();
+            controlBuscador.BuscarTextBox.Focus();
             ((Window)popup).ShowDialog();
         }
 
@@ -852,7 +853,7 @@ namespace PuntoDeVenta {
                 Util.ShowWarning("Factura A", "No se puede agregar un producto porque no hay ningun cliente con responsabilidad Inscripto.");
                 return;
             }
-            ControlBuscadorProductos c = new ControlBuscadorProductos(true, _barCode, EsNotaCredito(), comboListaPrecios.SelectedItem as ListaPrecios);
+            ControlBuscadorProductos c = new ControlBuscadorProductos(true, _barCode);
             AbrirControlBuscador(c);
         }
 
@@ -871,10 +872,10 @@ namespace PuntoDeVenta {
                 if (resultado.Valores != null && resultado.Valores.Count == 0) {
                     if (Util.ShowQuestion("Crear Cliente", "No se encontró el cliente. ¿Desea crearlo?", null)) {
                         ControlClientes controlClientes = new ControlClientes();
-                        controlClientes.Desde(new EventHandler<GenericEventArgs<Cliente>>(controlClientes_ClienteCreado));
+                        controlClientes.agregarAlEventoClienteSeleccionado(new EventHandler<GenericEventArgs<Cliente>>(controlClientes_ClienteCreado));
                         Popup c = Util.CrearPopup("Crear Cliente", Util.PopupMaxWidth, Util.PopupMaxHeight, controlClientes, false, false);
                         c.PopupCerrado += controlBuscador_Close;
-                        controlClientes.Buscar(tbxCliente.Text.Trim());
+                        controlClientes.mostrarPopupAgregarCliente(tbxCliente.Text.Trim());
                         ((Window)c).ShowDialog();
                         return;
                     }
@@ -893,11 +894,11 @@ namespace PuntoDeVenta {
 
             ControlBuscadorClientes buscadorClientes = new ControlBuscadorClientes(tbxCliente.Text);
             Popup popup = Util.CrearPopup("Buscar Cliente", Util.PopupMaxWidth * 0.8, Util.PopupMaxHeight * 0.8, buscadorClientes, false, false);
-            buscadorClientes.DesdeNuevoCliente(new EventHandler<GenericEventArgs<Cliente>>(controlClientesRegistrados_ItemSelected));
-            buscadorClientes.Desde(new EventHandler<GenericEventArgs<Cliente>>(touchListClientes_ItemSelected));
+            buscadorClientes.ObjetoSeleccionado += new EventHandler<GenericEventArgs<Cliente>>(controlClientesRegistrados_ItemSelected);
+            buscadorClientes.clienteHallado += new EventHandler<GenericEventArgs<Cliente>>(touchListClientes_ItemSelected);
             this.UpdateLayout();
-            buscadorClientes.txtBuscar.Focus();
-            buscadorClientes.SetModoSeleccion(true);
+            buscadorClientes.textoBuscar.Focus();
+            buscadorClientes.Buscar(true);
             ((Window)popup).ShowDialog();
         }
 
@@ -1391,7 +1392,7 @@ namespace PuntoDeVenta {
                 // The electronic record is stored only after a successful save, only when
                 // printing, and only when a CAE was actually obtained.
                 if (imprimir && !String.IsNullOrEmpty(Cache.Configuraciones.FacturaElectronica) && Cache.Configuraciones.FacturaElectronica.ToLower() == "true" && !String.IsNullOrEmpty(factura.CAE)) {
-                    FacturaElectronicaAFIP.GuardarComprobanteElectronico(factura);
+                    AltaFacturaElectronica.GuardarCAE(factura);
                 }
 
                 // The receipt is generated before payments are registered, because RegistrarPagos
@@ -1450,7 +1451,7 @@ namespace PuntoDeVenta {
                 }
 
                 if (imprimir && !String.IsNullOrEmpty(Cache.Configuraciones.FacturaElectronica) && Cache.Configuraciones.FacturaElectronica.ToLower() == "true" && !String.IsNullOrEmpty(factura.CAE)) {
-                    FacturaElectronicaAFIP.GuardarComprobanteElectronico(factura);
+                    AltaFacturaElectronica.GuardarCAE(factura);
                 }
 
                 Imprimir(imprimir);
@@ -1521,7 +1522,7 @@ namespace PuntoDeVenta {
         private ResultadoOperacion SolicitarCAE() {
             if (OrquestadorRegionalizacion.FacturaElectronica()) {
                 // A failed access-ticket check is only logged. The CAE request is still attempted.
-                if (!AutenticacionAFIP.VerificarTicketAcceso()) {
+                if (!PedidoToken.ValidarToken()) {
                     BaseUtil.LogText("No se pudo obtener el ticket de acceso de AFIP.", true);
                 }
 
@@ -1531,12 +1532,12 @@ namespace PuntoDeVenta {
                 }
 
                 try {
-                    FacturaElectronicaAFIP facturaElectronica = new FacturaElectronicaAFIP();
+                    AltaFacturaElectronica facturaElectronica = new AltaFacturaElectronica();
                     solicitandoCAE = true;
                     string qr, qrBase64SVG;
                     // The CUIT has its dashes removed before parsing as long. A non-numeric value
                     // or point of sale throws here and is reported as a CAE error.
-                    AFIP.wsfe1.FECAEDetResponse respuesta = facturaElectronica.SolicitarCAE(AutenticacionAFIP.ObtenerToken(), AutenticacionAFIP.ObtenerSign(), long.Parse(Cache.Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Cache.Configuraciones.PuntoDeVenta), factura, out qr, out qrBase64SVG, 1, null, null, null);
+                    AFIP.wsfe1.FECAEDetResponse respuesta = facturaElectronica.SolicitarCAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(Cache.Configuraciones.cuit.Replace("-", string.Empty)), int.Parse(Cache.Configuraciones.PuntoDeVenta), factura, out qr, out qrBase64SVG, 1, null, null, null);
                     solicitandoCAE = false;
                     // A null response leaves CAE empty while still returning OK. Callers check
                     // factura.CAE before storing the electronic record.
@@ -2586,8 +2587,8 @@ namespace PuntoDeVenta {
                 // Closing handler and callbacks are attached before the modal shows.
                 Window popup = (Window)Util.CrearPopup("Señas", Util.PopupMaxWidth, Util.PopupMaxHeight, controlSenia, false, false);
                 popup.Closing += new CancelEventHandler(controlSenia_Closing);
-                controlSenia.Desde(new EventHandler<GenericEventArgs<bool>>(controlSenia_OkSearch));
-                controlSenia.Desde(new EventHandler<GenericEventArgs<List<SeniaVO>>>(BuscarSenia));
+                controlSenia.MontoIngresado += new EventHandler<GenericEventArgs<bool>>(controlSenia_OkSearch);
+                controlSenia.NuevaSenia += new EventHandler<GenericEventArgs<List<SeniaVO>>>(BuscarSenia);
                 this.UpdateLayout();
                 popup.ShowDialog();
 
@@ -2598,7 +2599,7 @@ namespace PuntoDeVenta {
 
         void controlSenia_Closing(object sender, CancelEventArgs e) {
             contadorClosingControlSenia++;
-            if (controlSenia.activatedControlSearch) {
+            if (controlSenia.HayCambios) {
                 // Closing fires twice per close cycle, so the question is asked only on odd
                 // counts. The earlier answer is reused on even ones.
                 if (contadorClosingControlSenia % 2 != 0) {

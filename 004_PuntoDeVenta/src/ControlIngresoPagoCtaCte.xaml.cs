@@ -105,21 +105,21 @@ namespace PuntoDeVenta
         /// </summary>
         private void InitializeComponent(ControlBuscadorClientes control)
         {
-            Popup window = Util.CrearPopup(CommonStrings.BuscadorCliente, 730d, 410d, control, false, false);
-            control.SeleccionarCliente += new EventHandler<BaseLibrary.GenericEventArgs<Cliente>>(InitializeComponent);
+            Popup window = Util.CrearPopup(App.CommonStrings.BuscadorCliente, 730d, 410d, control, false, false);
+            control.clienteHallado += new EventHandler<BaseLibrary.GenericEventArgs<Cliente>>(InitializeComponent);
             UpdateLayout();
-            control.txtRazonSocial.Focus();
-            control.EnfocarBusqueda(true);
+            control.textoBuscar.Focus();
+            control.Buscar(true);
             window.ShowDialog();
         }
 
         private void InitializeComponent(ControlBuscadorProveedores control)
         {
             Popup window = Util.CrearPopup(OperacionesSM.CtaCteComprador.BuscarProveedor, 730d, 410d, control, false, false);
-            control.SeleccionarProveedor += new EventHandler<BaseLibrary.GenericEventArgs<Proveedor>>(InitializeComponent);
+            control.AgregarEventoProveedorSeleccionado(new EventHandler<BaseLibrary.GenericEventArgs<Proveedor>>(InitializeComponent));
             UpdateLayout();
-            control.txtRazonSocial.Focus();
-            control.EnfocarBusqueda(true);
+            control.txtBusqueda.Focus();
+            control.LimpiarYBuscar(true);
             window.ShowDialog();
         }
 
@@ -226,8 +226,8 @@ namespace PuntoDeVenta
 			if (!new OrquestadorCaja().EstaCajaAbierta())
 			{
 				if (Util.ShowQuestion(Properties.Resources.NoSeEncuentraAbierta, Properties.Resources.DesearAbrirUnaCajaXPagoCtaCte)){
-					new ControlCaja().AbrirCaja(true);
-					// The caja state is checked again after AbrirCaja because the user can close
+					new ControlCaja().CierreCajaParcial(true);
+					// The caja state is checked again after CierreCajaParcial because the user can close
 					// that dialog without opening one. In that case nothing is recorded.
 					if(!new OrquestadorCaja().EstaCajaAbierta()){
 						return;
@@ -252,7 +252,7 @@ namespace PuntoDeVenta
             }
             // Fields are cleared and the grid reloaded only after both the cta cte and the caja
             // movements succeed.
-            Util.ShowInfo(CommonStrings.Cobranza ,Properties.Resources.Cobranza_Registrada);
+            Util.ShowInfo(App.CommonStrings.Cobranza ,Properties.Resources.Cobranza_Registrada);
             txtMotivo.Clear();
             txtMonto.Clear();
             CargarGrillaInicial();
@@ -287,7 +287,7 @@ namespace PuntoDeVenta
                     // is.
                     if (!decimal.TryParse(porcentaje, out aux) || aux < 0)
                     {
-                        if (!Util.ShowQuestion(Properties.Resources.ElValorIngresadoNoEsValidoDesearContinuar, CommonStrings.PorcentajeRecargoCtaCteInvalido))
+                        if (!Util.ShowQuestion(Properties.Resources.ElValorIngresadoNoEsValidoDesearContinuar, App.CommonStrings.PorcentajeRecargoCtaCteInvalido))
                             return false;
                     }
                     // If the input dialog is cancelled, montoRecargo stays zero.

@@ -7,8 +7,9 @@ using BaseLibrary;
 using ElleVex;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.ImpresoraFiscal;
+using ElleVex.Facturacion;
 using System.Text.RegularExpressions;
 using Wpf.Library;
 
@@ -226,8 +227,8 @@ namespace PuntoDeVenta
             try
             {
                 var facturacion = new ControlFacturacion(TipoFacturaEnum.NotaCredito);
-                facturacion.SubirFacturaCreadaEvento(this.FacturaCreada);
-                facturacion.SubirTipoComprobanteElegidoEvento(this.TipoComprobanteElegidoEvento);
+                facturacion.Desde(this.FacturaCreada);
+                facturacion.ContarFacturas(this.TipoComprobanteElegidoEvento);
                 var popUp = Wpf.Library.Util.CrearPopup("Notas de crédito", Wpf.Library.Util.PopupMaxWidth, Wpf.Library.Util.PopupMaxHeight, facturacion, false, false);
                 popUp.ShowDialog();
             }
@@ -305,7 +306,7 @@ namespace PuntoDeVenta
             try
             {
                 var control = new ControlListaSenia();
-                control.ReciboChangedEvento(this.ControlIngresarSeniaChangedHandler);
+                control.AgregarFocusPestania(this.ControlIngresarSeniaChangedHandler);
                 var popUp = Wpf.Library.Util.CrearPopup("Señas", Wpf.Library.Util.PopupMaxWidth, Wpf.Library.Util.PopupMaxHeight, control, false, false);
                 popUp.ShowDialog();
             }
@@ -561,9 +562,9 @@ namespace PuntoDeVenta
 
                 // The taxpayer id is sent as a number with its dashes removed, e.g.
                 // "20-12345678-9" becomes 20123456789. Int64.Parse throws on any other non-digit.
-                var resultado = new AfipUtil().obtenerFacturaWS(
-                  Program.obtenerFechaHoraActual(),
-                  Program.obtenerFechaServidor(),
+                var resultado = new AltaFacturaElectronica().ConsultarComprobante(
+                  PedidoToken.FEToken(),
+                  PedidoToken.FESign(),
                   Int64.Parse(Configuraciones.cuit.Replace("-", String.Empty)),
                   prefijoPuntoDeVentaActual,
                   metodoPago,
@@ -590,9 +591,9 @@ namespace PuntoDeVenta
                 metodoPago = (esAbastos) ? (esNotaDeCredito) ? TipoFacturaEnum.NotaCreditoAElectronica.GetHashCode()
                   : TipoFacturaEnum.FacturaAElectronica.GetHashCode() : TipoFacturaEnum.FacturaBElectronica.GetHashCode();
 
-                resultado = new AfipUtil().obtenerFacturaWS(
-                  Program.obtenerFechaHoraActual(),
-                  Program.obtenerFechaServidor(),
+                resultado = new AltaFacturaElectronica().ConsultarComprobante(
+                  PedidoToken.FEToken(),
+                  PedidoToken.FESign(),
                   Int64.Parse(Configuraciones.cuit.Replace("-", String.Empty)),
                   prefijoPuntoDeVentaActual,
                   metodoPago,

@@ -362,16 +362,15 @@ namespace PuntoDeVenta
         {
             try
             {
-                // The search popup opens with the typed code and the current price list, so its
-                // results are priced the same way as the grid.
-                var ctrlFiltroProductos = new ControlBuscadorProductos(true, txtProducto.Text.Trim(), false, cmbListaPrecios.SelectedItem as ElleVex.Entities.ListaPrecios);
+                // The search popup opens with the typed code.
+                var ctrlFiltroProductos = new ControlBuscadorProductos(true, txtProducto.Text.Trim());
                 var popup = Util.CrearPopup(p.hu(1172082455), Util.PopupMaxWidth, Util.PopupMaxHeight, ctrlFiltroProductos, false, false);
                 // The subscription is made before ShowDialog because the dialog blocks until it
                 // closes. Selection events arrive while it is open.
-                ctrlFiltroProductos.ProductoSeleccionado += BuscadorProductos_ProductoSeleccionado;
+                ctrlFiltroProductos.AddProductoChosen(BuscadorProductos_ProductoSeleccionado);
 
                 this.UpdateLayout();
-                ctrlFiltroProductos.txtProducto.Focus();
+                ctrlFiltroProductos.BuscarTextBox.Focus();
 
                 popup.ShowDialog();
             }
@@ -847,12 +846,12 @@ namespace PuntoDeVenta
             }
 
             var popRazonSocialCliente = Util.CrearPopup(p.hu(1172089125), 730, 450, controlFiltroBusqCliente, false, false);
-            controlFiltroBusqCliente.ClienteSeleccionado += BuscadorClientes_ClienteSeleccionado;
-            controlFiltroBusqCliente.ClienteSeleccionadoClickeado += BuscadorClientes_ClienteSeleccionadoClickeado;
+            controlFiltroBusqCliente.ObjetoSeleccionado += BuscadorClientes_ClienteSeleccionado;
+            controlFiltroBusqCliente.clienteHallado += BuscadorClientes_ClienteSeleccionadoClickeado;
 
             this.UpdateLayout();
-            controlFiltroBusqCliente.txtRazonSocial.Focus();
-            controlFiltroBusqCliente.MostrarListado(true);
+            controlFiltroBusqCliente.textoBuscar.Focus();
+            controlFiltroBusqCliente.Buscar(true);
             popRazonSocialCliente.ShowDialog();
         }
 

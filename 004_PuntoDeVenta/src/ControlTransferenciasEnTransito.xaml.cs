@@ -12,7 +12,7 @@ using ElleVex.Entities;
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
 using System.IO;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 
 namespace PuntoDeVenta
 {
@@ -431,9 +431,9 @@ namespace PuntoDeVenta
             var popup = Util.CrearPopup(p.hu(1172082455), Util.PopupMaxWidth, Util.PopupMaxHeight, controlBP);
             // The handler is attached to a new search control each time, so each popup adds
             // through its own control only.
-            controlBP.ObtenerProductoSeleccionado += AgregarAListadoTransferenciasHandler;
+            controlBP.AddProductoChosen(AgregarAListadoTransferenciasHandler);
             this.UpdateLayout();
-            controlBP.txtBuscar.Focus();
+            controlBP.BuscarTextBox.Focus();
             popup.ShowDialog();
         }
 
