@@ -22,6 +22,16 @@ namespace ElleVex.Entities
             get { return this.Categoria != null ? this.Categoria.descripcion : string.Empty; }
         }
 
+        public string ProveedorDescripcion
+        {
+            get { return this.Proveedor != null ? this.Proveedor.razonSocial : string.Empty; }
+        }
+
+        public string AnioString
+        {
+            get { return this.anio.HasValue ? this.anio.Value.ToString() : string.Empty; }
+        }
+
         public decimal? Precio
         {
             get { return this.precio; }

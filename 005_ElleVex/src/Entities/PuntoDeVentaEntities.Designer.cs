@@ -945,6 +945,14 @@ namespace ElleVex.Entities
         }
     
         /// <summary>
+        /// Deprecated Method for adding a new object to the Factura EntitySet. Consider using the .Add method of the associated ObjectSet&lt;T&gt; property instead.
+        /// </summary>
+        public void AddToFactura(Factura factura)
+        {
+            base.AddObject("Factura", factura);
+        }
+    
+        /// <summary>
         /// Deprecated Method for adding a new object to the Proveedor EntitySet. Consider using the .Add method of the associated ObjectSet&lt;T&gt; property instead.
         /// </summary>
         public void AddToProveedor(Proveedor proveedor)

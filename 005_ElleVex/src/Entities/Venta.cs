@@ -79,5 +79,6 @@ namespace ElleVex.Entities
         public decimal TicketPromedio { get; set; }
         public string Lista { get; set; }
         public decimal stock { get; set; }
+        public decimal Stock { get { return stock; } set { stock = value; } }
     }
 }

@@ -110,6 +110,7 @@ namespace ElleVex.Entities.ValueObjects
         public string razonSocial { get; set; }
         public string numeroRemito { get; set; }
         public string NombreProveedor { get; set; }
+        public string Vendedor { get; set; }
 
         /// <summary>
         /// Keeps the gross and net price in step; assigning precio directly leaves precioSinIva
