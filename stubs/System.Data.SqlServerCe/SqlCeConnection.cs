@@ -1,0 +1,122 @@
+// Stand-in for System.Data.SqlServerCe.SqlCeConnection (SQL Server Compact 4.0, not served by
+// any registry): a connection to the .sdf file named by "Data Source", opened as an SQLite
+// database. The settings only SQL Server Compact knows (Password, Max Database Size, Encrypt,
+// File Mode, ...) are dropped; |DataDirectory| is resolved as SQL Server Compact does.
+using System.Data.Common;
+using Microsoft.Data.Sqlite;
+
+namespace System.Data.SqlServerCe
+{
+    public sealed class SqlCeConnection : DbConnection
+    {
+        private readonly SqliteConnection inner = new SqliteConnection();
+        private string connectionString = string.Empty;
+
+        public SqlCeConnection()
+        {
+        }
+
+        public SqlCeConnection(string connectionString)
+        {
+            ConnectionString = connectionString;
+        }
+
+        internal SqliteConnection Inner
+        {
+            get { return inner; }
+        }
+
+        public override string ConnectionString
+        {
+            get { return connectionString; }
+            set
+            {
+                connectionString = value ?? string.Empty;
+                inner.ConnectionString = ASqlite(connectionString);
+            }
+        }
+
+        public override string Database
+        {
+            get { return inner.Database; }
+        }
+
+        public override string DataSource
+        {
+            get { return inner.DataSource; }
+        }
+
+        public override string ServerVersion
+        {
+            get { return inner.ServerVersion; }
+        }
+
+        public override ConnectionState State
+        {
+            get { return inner.State; }
+        }
+
+        public override void ChangeDatabase(string databaseName)
+        {
+            inner.ChangeDatabase(databaseName);
+        }
+
+        public override void Open()
+        {
+            inner.Open();
+        }
+
+        public override void Close()
+        {
+            inner.Close();
+        }
+
+        public new SqlCeTransaction BeginTransaction()
+        {
+            return new SqlCeTransaction(this, inner.BeginTransaction());
+        }
+
+        public new SqlCeCommand CreateCommand()
+        {
+            return new SqlCeCommand { Connection = this };
+        }
+
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+        {
+            return new SqlCeTransaction(this, inner.BeginTransaction(isolationLevel));
+        }
+
+        protected override DbCommand CreateDbCommand()
+        {
+            return CreateCommand();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                inner.Dispose();
+            base.Dispose(disposing);
+        }
+
+        /// <summary>The SQLite connection string for a SQL Server Compact one.</summary>
+        private static string ASqlite(string cadenaCE)
+        {
+            var ce = new DbConnectionStringBuilder { ConnectionString = cadenaCE };
+            var sqlite = new SqliteConnectionStringBuilder();
+            object valor;
+            if (ce.TryGetValue("Data Source", out valor) || ce.TryGetValue("DataSource", out valor))
+                sqlite.DataSource = ResolverDataDirectory(Convert.ToString(valor));
+            return sqlite.ConnectionString;
+        }
+
+        private static string ResolverDataDirectory(string archivo)
+        {
+            const string marca = "|DataDirectory|";
+            if (!archivo.StartsWith(marca, StringComparison.OrdinalIgnoreCase))
+                return archivo;
+            string carpeta = AppDomain.CurrentDomain.GetData("DataDirectory") as string
+                ?? AppDomain.CurrentDomain.BaseDirectory;
+            return IO.Path.Combine(carpeta, archivo.Substring(marca.Length).TrimStart('\\', '/'));
+        }
+    }
+}
