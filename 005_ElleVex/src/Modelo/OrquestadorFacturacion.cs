@@ -340,7 +340,7 @@ namespace ElleVex.Modelo
                 detalle.idUsuario = factura.idUsuario;
                 detalle.idUsuarioVenta = factura.idUsuarioVenta;
             }
-            GlobalEntities.Modelo.Factura.AddObject(factura);
+            GlobalEntities.Modelo.AddToFactura(factura);
             GlobalEntities.SaveChanges();
             fvo.id = factura.id;
 
@@ -470,7 +470,7 @@ namespace ElleVex.Modelo
             factura.idUsuario = Usuario != null ? Usuario.id : original.idUsuario;
             factura.sucursal = original.sucursal;
             factura.iva = original.iva;
-            GlobalEntities.Modelo.Factura.AddObject(factura);
+            GlobalEntities.Modelo.AddToFactura(factura);
             GlobalEntities.SaveChanges();
         }
         #endregion
