@@ -10,7 +10,7 @@ using ElleVex.Entities.ValueObjects;
 
 namespace ElleVex.Facturacion
 {
-    using ElleVex.Modelo.Cache;
+    using static ElleVex.Modelo.Cache;
     using ElleVex.Modelo.Entities.ValueObjects;
     using Newtonsoft.Json;
     using RestSharp;
