@@ -9,6 +9,7 @@ using System.Timers;
 using System.Reflection;
 using ElleVex.Modelo;
 using BaseLibrary;
+using Dapper;
 using System.Data;
 using ElleVex.Entities;
 using SpreadsheetLight;
