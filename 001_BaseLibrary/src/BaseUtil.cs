@@ -47,6 +47,7 @@ namespace BaseLibrary
         public static string FormatoFecha = "dd/MM/yyyy HH:mm:ss";
         public static string FormatoFechaSegundos = "ddMMyyyyHHmmss";
         public static string FormatoFechaSinHora = "dd/MM/yyyy";
+        public static string FormatoImporte = "N2";
         /// <summary>
         /// When no server is set and the local server is off, this points to a SQL CE file in
         /// DataDirectory, and a non-empty LocalDataFile selects DatosLV_v2.sdf. Otherwise it
