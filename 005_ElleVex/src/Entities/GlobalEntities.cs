@@ -1,5 +1,7 @@
 using System.Data;
 using System.Data.Common;
+using System.Data.SqlClient;
+using System.Data.SqlServerCe;
 using System.Data.EntityClient;
 using System.Data.Objects;
 using BaseLibrary;
@@ -93,9 +95,9 @@ namespace ElleVex.Entities
         {
             get
             {
-                DbConnection conexion = DbProviderFactories.GetFactory(Proveedor).CreateConnection();
-                conexion.ConnectionString = BaseUtil.ConnectionString;
-                return conexion;
+                if (EsCE)
+                    return new SqlCeConnection(BaseUtil.ConnectionString);
+                return new SqlConnection(BaseUtil.ConnectionString);
             }
         }
 
@@ -155,8 +157,7 @@ namespace ElleVex.Entities
         /// </summary>
         public static void OpenConnectionTransaction(string connectionString)
         {
-            DbConnection conexion = DbProviderFactories.GetFactory(ProveedorCE).CreateConnection();
-            conexion.ConnectionString = connectionString;
+            DbConnection conexion = new SqlCeConnection(connectionString);
             conexion.Open();
             conexionScript = conexion;
             transaccionScript = conexion.BeginTransaction();
