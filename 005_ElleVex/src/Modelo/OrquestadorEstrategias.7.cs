@@ -19,7 +19,7 @@ namespace ElleVex.Modelo
                 fechaHasta = BaseUtil.DiaCompleto(fechaHasta.Value);
             // Rows are grouped by the line's product name and description, so one code sold under
             // two descriptions gives two rows.
-            var qry = GlobalEntities.Modelo.FacturaDetalle.Include("Factura").Include("Factura.Tipofactura").Where(fd => fd.Factura.fechaAnulacion == null &&
+            var qry = GlobalEntities.Modelo.FacturaDetalle.Include("Factura").Include("Factura.TipoFactura").Where(fd => fd.Factura.fechaAnulacion == null &&
                                                         fd.Factura.fecha >= fechaDesde && fd.Factura.fecha <= fechaHasta
                                                        && FacturasYNCs.Contains(fd.Factura.TipoFactura.id) && !fd.descripcion.Contains(" - SEÑA") && fd.Producto != null).Select(fd => new { Detalle = fd, IdTipoFactura = fd.Factura.TipoFactura.id, fd.Factura, fd.Producto }).OrderBy(fd => fd.Factura.fechaSinHora).ThenBy(fd => fd.Producto.descripcion).GroupBy(fd => new { fd.Detalle.nombreProducto, descripcion = fd.Detalle.descripcion }
                                                        ).Select(

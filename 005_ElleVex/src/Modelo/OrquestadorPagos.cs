@@ -275,7 +275,7 @@ namespace ElleVex.Modelo
             // earlier payments already linked to the settlement.
             foreach (int idPago in idsPagos)
             {
-                Pago pago = GlobalEntities.Modelo.Pago.Include("PagoRecaudo").Where(p => p.Id == idPago).FirstOrDefault();
+                Pago pago = GlobalEntities.Modelo.Pago.Include("RecaudoTarjeta").Where(p => p.Id == idPago).FirstOrDefault();
                 pago.IdRecaudoTarjeta = idRecaudoTarjeta;
                 GlobalEntities.SaveChanges();
             }
