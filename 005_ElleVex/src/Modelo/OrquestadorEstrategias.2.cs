@@ -154,6 +154,125 @@ namespace ElleVex.Modelo
                 return new ResultadoOperacionGenerica<List<Venta>>(true, "Las ventas no se han podido calcular.", e);
             }
         }
+
+        /// <summary>
+        /// One row per sold product line of the range with its selling user. Credit notes count
+        /// negative in Importe; Unidades stay as sold and CodFactura tells the document type.
+        /// </summary>
+        public ResultadoOperacionGenerica<List<Venta>> ObtenerVentasCategorizadasEmpleado(DateTime? fechaDesde, DateTime? fechaHasta)
+        {
+            try
+            {
+                if (fechaHasta != null)
+                    fechaHasta = ((DateTime)fechaHasta).DiaCompleto();
+
+                var ncs = this.NCs;
+                List<Venta> ventas = GlobalEntities.Modelo.FacturaDetalle
+                    .Join(GlobalEntities.Modelo.Usuario, fd => fd.Factura.idUsuarioVenta, u => u.id, (fd, u) => new { fd, u })
+                    .Where(x => x.fd.Factura.fechaAnulacion == null
+                        && this.FacturasYNCs.Contains(x.fd.Factura.TipoFactura.id)
+                        && x.fd.Factura.fecha >= fechaDesde && x.fd.Factura.fecha <= fechaHasta
+                        && x.fd.Producto != null)
+                    .Select(x => new
+                    {
+                        x.fd.Factura.fecha,
+                        x.u.nombre,
+                        categoria = x.fd.Producto.Categoria.descripcion,
+                        x.fd.Producto.codigo,
+                        producto = x.fd.Producto.descripcion,
+                        idTipoFactura = x.fd.Factura.TipoFactura.id,
+                        codFactura = x.fd.Factura.TipoFactura.codigo,
+                        x.fd.cantidad,
+                        x.fd.total
+                    })
+                    .OrderBy(x => x.fecha)
+                    .ToList()
+                    .Select(x => new Venta
+                    {
+                        FechaDate = x.fecha,
+                        Fecha = x.fecha.ToString(BaseUtil.FormatoFechaSinHora),
+                        Nombre = x.nombre,
+                        Categoria = x.categoria ?? "(sin categoría)",
+                        Codigo = x.codigo,
+                        Producto = x.producto,
+                        CodFactura = x.codFactura,
+                        Unidades = x.cantidad,
+                        Importe = ncs.Contains(x.idTipoFactura) ? x.total * -1 : x.total
+                    }).ToList();
+
+                return new ResultadoOperacionGenerica<List<Venta>>("Las ventas se han calculado correctamente.", ventas);
+            }
+            catch (Exception e)
+            {
+                return new ResultadoOperacionGenerica<List<Venta>>(true, "Las ventas no se han podido calcular.", e);
+            }
+        }
+
+        /// <summary>
+        /// Net amount per day and selling user (invoices minus credit notes). Without deposits,
+        /// their total goes in as a negative row with no date, as in ObtenerVentas.
+        /// </summary>
+        public ResultadoOperacionGenerica<List<Venta>> ObtenerVentasDiaEmpleado(DateTime? fechaDesde, DateTime? fechaHasta, bool incluirSenias)
+        {
+            try
+            {
+                if (fechaHasta != null)
+                    fechaHasta = ((DateTime)fechaHasta).DiaCompleto();
+
+                var facturas = this.Facturas;
+                var ncs = this.NCs;
+                List<Venta> ventas = GlobalEntities.Modelo.Factura
+                    .Join(GlobalEntities.Modelo.Usuario, f => f.idUsuarioVenta, u => u.id, (f, u) => new { f, u })
+                    .Where(x => x.f.fechaAnulacion == null
+                        && this.FacturasYNCs.Contains(x.f.TipoFactura.id)
+                        && x.f.fecha >= fechaDesde && x.f.fecha <= fechaHasta)
+                    .Select(x => new { x.f.fecha, x.u.nombre, idTipoFactura = x.f.TipoFactura.id, x.f.total })
+                    .ToList()
+                    .GroupBy(x => new { x.fecha.Date, x.nombre })
+                    .OrderBy(g => g.Key.Date).ThenBy(g => g.Key.nombre)
+                    .Select(g => new Venta
+                    {
+                        FechaDate = g.Key.Date,
+                        Anio = g.Key.Date.Year,
+                        Mes = g.Key.Date.Month,
+                        Dia = g.Key.Date.Day,
+                        Nombre = g.Key.nombre,
+                        Importe = Math.Round(g.Where(d => facturas.Contains(d.idTipoFactura)).Sum(d => d.total)
+                            - g.Where(d => ncs.Contains(d.idTipoFactura)).Sum(d => d.total), 2)
+                    }).ToList();
+
+                if (incluirSenias == false)
+                {
+                    var senias = GetSenias(fechaDesde, fechaHasta);
+                    if (senias != null)
+                        ventas.Add(new Venta { Importe = ((decimal)senias) * -1 });
+                }
+
+                return new ResultadoOperacionGenerica<List<Venta>>("Las ventas se han calculado correctamente.", ventas);
+            }
+            catch (Exception e)
+            {
+                return new ResultadoOperacionGenerica<List<Venta>>(true, "Las ventas no se han podido calcular.", e);
+            }
+        }
+
+        /// <summary>
+        /// The current month's documents, from the 1st to today, that carry a discount; descuento
+        /// holds the document's discount.
+        /// </summary>
+        public ResultadoOperacionGenerica<List<FacturaVO>> ObtenerDescuentosRealizados()
+        {
+            try
+            {
+                var facturas = new OrquestadorFacturacion().ObtenerFacturasDto(new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), DateTime.Today);
+                facturas.ForEach(f => f.descuento = f.TotalDto);
+                return new ResultadoOperacionGenerica<List<FacturaVO>>("Los descuentos se han obtenido correctamente.", facturas);
+            }
+            catch (Exception e)
+            {
+                return new ResultadoOperacionGenerica<List<FacturaVO>>(true, "Los descuentos no se han podido obtener.", e);
+            }
+        }
     }
     #endregion
     #endregion
