@@ -1,9 +1,7 @@
 using System;
 using ElleVex.Entities;
-using ElleVex.Entities.Caja;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Data.Transactional;
 using Wpf.Library;
 using System.Windows;
 using System.Windows.Controls;
