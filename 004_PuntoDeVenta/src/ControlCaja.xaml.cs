@@ -157,17 +157,17 @@ namespace PuntoDeVenta
 				// Rows with IdTipoCaja 3 are left out of every total below. Ingreso and egreso are
 				// stored as text, so they are parsed before summing, and empty strings are
 				// skipped.
-				lbTotalIngresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.ingreso)).ToString(BaseUtil.FormatDecimalString);
-				lbTotalEgresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.egreso)).ToString(BaseUtil.FormatDecimalString);
+				lbTotalIngresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.ingreso)).ToString(BaseUtil.FormatoImporte);
+				lbTotalEgresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.egreso)).ToString(BaseUtil.FormatoImporte);
 				IEnumerable<CajaVO> conCredito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCredito.HasValue && c.IdTipoCaja != 3);
 				IEnumerable<CajaVO> conDebito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoDebito.HasValue && c.IdTipoCaja != 3);
 				IEnumerable<CajaVO> conCheque = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCheque.HasValue && c.IdTipoCaja != 3);
 				// Card and cheque totals add types 1 and 4 and subtract type 2. For example,
 				// credit of 500 on a type 1 row, 200 on a type 4 row and 100 on a type 2 row shows
 				// 600.
-				lbVentaCredito.Text = (conCredito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCredito.Value) - conCredito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCredito.Value)).ToString(BaseUtil.FormatDecimalString);
-				lbVentaDebito.Text = (conDebito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoDebito.Value) - conDebito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoDebito.Value)).ToString(BaseUtil.FormatDecimalString);
-				lbVentaCheque.Text = (conCheque.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCheque.Value) - conCheque.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCheque.Value)).ToString(BaseUtil.FormatDecimalString);
+				lbVentaCredito.Text = (conCredito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCredito.Value) - conCredito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCredito.Value)).ToString(BaseUtil.FormatoImporte);
+				lbVentaDebito.Text = (conDebito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoDebito.Value) - conDebito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoDebito.Value)).ToString(BaseUtil.FormatoImporte);
+				lbVentaCheque.Text = (conCheque.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCheque.Value) - conCheque.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCheque.Value)).ToString(BaseUtil.FormatoImporte);
 				// Sales only count rows tied to an invoice. The row value is Monto plus cheque,
 				// credit and debit, with missing amounts taken as 0.
 				decimal val4 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == 1).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
@@ -179,8 +179,8 @@ namespace PuntoDeVenta
 				decimal num2 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == 2 || c.IdTipoCaja == 8).Sum((CajaVO c) => Math.Abs(c.Monto));
 				// Sales are invoiced type 1 minus invoiced type 2. For example, 1500 − 200 gives
 				// 1300.
-				lbTotalVentas.Text = (val4 - num).ToString(BaseUtil.FormatDecimalString);
-				lbTotalCaja.Text = (val5 - num2).ToString(BaseUtil.FormatDecimalString);
+				lbTotalVentas.Text = (val4 - num).ToString(BaseUtil.FormatoImporte);
+				lbTotalCaja.Text = (val5 - num2).ToString(BaseUtil.FormatoImporte);
 			}
 			catch (Exception ex)
 			{
@@ -334,9 +334,9 @@ namespace PuntoDeVenta
 				}
 			}
 			BaseLibrary.ResultadoOperacion resultadoOperacion = null;
-			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimiento(crearDebe: true, monto, txtMonto.Text, clienteSeleccionado.id, null);
+			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimiento(esPago: true, monto, txtMonto.Text, clienteSeleccionado.id, null);
 			(aMovimiento as CtaCte).Cliente = clienteSeleccionado;
-			resultadoOperacion = orquestadorCtaCte.IngresarMovimiento(aMovimiento, puedeCerrarCtaCte: true);
+			resultadoOperacion = orquestadorCtaCte.IngresarMovimiento(aMovimiento, save: true);
 			// Throwing here stops the till movement from being written when the account movement
 			// failed.
 			if (!Util.EvaluarResultadoOperacionSinOk(resultadoOperacion, "Cuentas Corrientes"))
@@ -358,7 +358,7 @@ namespace PuntoDeVenta
 			// invoice.
 			if (facturaEnCaja != null && facturaEnCaja.Pagos != null && facturaEnCaja.Pagos.Count > 0)
 			{
-				new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaEnCaja, 0, null, aplicarBalance: true);
+				new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaEnCaja, 0, null, save: true);
 				OrquestadorCheques orquestadorCheques = new OrquestadorCheques();
 				if (orquestadorCheques.TieneUnPagoConCheque(facturaEnCaja.Pagos))
 				{
@@ -411,7 +411,7 @@ namespace PuntoDeVenta
 		private void IngresarMovimientoPagoAProveedor(TipoCajaEnum tipoCaja, decimal monto)
 		{
 			BaseLibrary.ResultadoOperacion resultadoOperacion = null;
-			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimientoProveedor(crearHaber: true, monto, txtMonto.Text, proveedorSeleccionado.id, null, proveedorSeleccionado);
+			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimientoProveedor(esPago: true, monto, txtMonto.Text, proveedorSeleccionado.id, null, proveedorSeleccionado);
 			resultadoOperacion = orquestadorCtaCte.IngresarMovimiento(aMovimiento, false);
 			if (!Util.EvaluarResultadoOperacionSinOk(resultadoOperacion, "Cuentas Corrientes"))
 			{
@@ -480,7 +480,7 @@ namespace PuntoDeVenta
 		/// </summary>
 		private void IngresarMovimientoAnticipoProveedor(TipoCajaEnum tipoCaja, decimal monto)
 		{
-			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimientoProveedor(crearHaber: false, monto, txtMonto.Text, proveedorSeleccionado.id, null, proveedorSeleccionado);
+			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimientoProveedor(esPago: false, monto, txtMonto.Text, proveedorSeleccionado.id, null, proveedorSeleccionado);
 			if (!Util.EvaluarResultadoOperacionSinOk(orquestadorCtaCte.IngresarMovimiento(aMovimiento, true), "Cuentas Corrientes"))
 			{
 				return;
@@ -493,7 +493,7 @@ namespace PuntoDeVenta
 			}
 			if (facturaEnCaja != null && facturaEnCaja.Pagos != null && facturaEnCaja.Pagos.Count > 0)
 			{
-				new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaEnCaja, 0, null, aplicarBalance: true);
+				new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaEnCaja, 0, null, save: true);
 			}
 		}
 
@@ -502,7 +502,7 @@ namespace PuntoDeVenta
 		/// </summary>
 		private void IngresarMovimientoAnticipoDeCliente(TipoCajaEnum tipoCaja, decimal monto)
 		{
-			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimiento(crearDebe: false, monto, txtMonto.Text, clienteSeleccionado.id, null);
+			IMovimientoCtaCte aMovimiento = orquestadorCtaCte.CrearMovimiento(esPago: false, monto, txtMonto.Text, clienteSeleccionado.id, null);
 			(aMovimiento as CtaCte).Cliente = clienteSeleccionado;
 			if (Util.EvaluarResultadoOperacionSinOk(orquestadorCtaCte.IngresarMovimiento(aMovimiento, true), "Cuentas Corrientes"))
 			{
@@ -540,7 +540,7 @@ namespace PuntoDeVenta
 				// unavailable. Listeners receive null event args.
 				cajaRapidaDisponible = true;
 				InicializarComponentes();
-				BaseUtil.LogText("Cerrar la Caja", forzarLog: true);
+				BaseUtil.LogText("Cerrar la Caja", force: true);
 				if (cajaCerradaEvent != null)
 				{
 					cajaCerradaEvent(this, null);
@@ -572,16 +572,16 @@ namespace PuntoDeVenta
 						{
 							text = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 						}
-						stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} <p>{2}", text, Global.Usuario.nombre, DateTime.Now.ToString(BaseUtil.FormatoFechaHoraPantalla));
-						stringBuilder.AppendFormat("<p><h4>En Efectivo Ventas: {0}</h4>", OrquestadorCaja.ObtenerEfectivoVentasPorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p><h4>En Efectivo Gastos: {0}</h4>", OrquestadorCaja.ObtenerEfectivoEgresosPorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p><h4>Total Efectivo: {0}</h4>", cierre.MontoEfectivo.Value.ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p>Crédito: {0}", cierre.MontoCredito.Value.ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p>Débito: {0}", cierre.MontoDebito.Value.ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p>Cheques: {0}", cierre.MontoCheque.Value.ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p>Notas de Crédito: {0}", OrquestadorCaja.ObtenerNCCtaCtePorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", cierre.GetTotal(incluirDiferencia: false).ToString(BaseUtil.FormatDecimalString));
-						stringBuilder.AppendFormat("<p>Diferencia: {0}", cierre.Diferencia.ToString(BaseUtil.FormatDecimalString));
+						stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} <p>{2}", text, Global.Usuario.nombre, DateTime.Now.ToString(BaseUtil.FormatoFecha));
+						stringBuilder.AppendFormat("<p><h4>En Efectivo Ventas: {0}</h4>", OrquestadorCaja.ObtenerEfectivoVentasPorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p><h4>En Efectivo Gastos: {0}</h4>", OrquestadorCaja.ObtenerEfectivoEgresosPorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p><h4>Total Efectivo: {0}</h4>", cierre.MontoEfectivo.Value.ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p>Crédito: {0}", cierre.MontoCredito.Value.ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p>Débito: {0}", cierre.MontoDebito.Value.ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p>Cheques: {0}", cierre.MontoCheque.Value.ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p>Notas de Crédito: {0}", OrquestadorCaja.ObtenerNCCtaCtePorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", cierre.GetTotal(conSaldoInicial: false).ToString(BaseUtil.FormatoImporte));
+						stringBuilder.AppendFormat("<p>Diferencia: {0}", cierre.Diferencia.ToString(BaseUtil.FormatoImporte));
 						stringBuilder.Append("</ table></b>");
 						string text2 = PathCarpetaHTML("Cierre de Caja" + text);
 						File.WriteAllText(text2, stringBuilder.ToString());
@@ -616,12 +616,12 @@ namespace PuntoDeVenta
 			// log line is written.
 			if (ConfiguracionEmails == null || !ConfiguracionEmails.emailHabilitado)
 			{
-				BaseUtil.LogText("No se completo el proceso de envío de email [Cierre de Caja]. No se configuró por favor utilizar el modulo de Gestión - Emails\n", forzarLog: true);
+				BaseUtil.LogText("No se completo el proceso de envío de email [Cierre de Caja]. No se configuró por favor utilizar el modulo de Gestión - Emails\n", force: true);
 				return;
 			}
 			try
 			{
-				BaseUtil.LogText("Preparando envío de email [Cierre de Caja]\n", forzarLog: false);
+				BaseUtil.LogText("Preparando envío de email [Cierre de Caja]\n", force: false);
 				StringBuilder stringBuilder = new StringBuilder();
 				string text = string.Empty;
 				if (Sucursales.Habilitado)
@@ -629,16 +629,16 @@ namespace PuntoDeVenta
 					text = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 				}
 				stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} ", text, Global.Usuario.nombre);
-				stringBuilder.AppendFormat("<p><h4>Ventas: {0}</h4>", OrquestadorCaja.ObtenerVentasPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p><h4>En Efectivo Ventas: {0}</h4>", OrquestadorCaja.ObtenerEfectivoVentasPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p><h4>En Efectivo Gastos: {0}</h4>", OrquestadorCaja.ObtenerEfectivoEgresosPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p><h4>Total Efectivo: {0}</h4>", e.MontoEfectivo.Value.ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p>Crédito: {0}", e.MontoCredito.Value.ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p>Débito: {0}", e.MontoDebito.Value.ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p>Cheques: {0}", e.MontoCheque.Value.ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p>Notas de Crédito: {0}", OrquestadorCaja.ObtenerNCCtaCtePorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", e.GetTotal(incluirDiferencia: false).ToString(BaseUtil.FormatDecimalString));
-				stringBuilder.AppendFormat("<p>Diferencia: {0}", e.Diferencia.ToString(BaseUtil.FormatDecimalString));
+				stringBuilder.AppendFormat("<p><h4>Ventas: {0}</h4>", OrquestadorCaja.ObtenerVentasPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p><h4>En Efectivo Ventas: {0}</h4>", OrquestadorCaja.ObtenerEfectivoVentasPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p><h4>En Efectivo Gastos: {0}</h4>", OrquestadorCaja.ObtenerEfectivoEgresosPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p><h4>Total Efectivo: {0}</h4>", e.MontoEfectivo.Value.ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p>Crédito: {0}", e.MontoCredito.Value.ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p>Débito: {0}", e.MontoDebito.Value.ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p>Cheques: {0}", e.MontoCheque.Value.ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p>Notas de Crédito: {0}", OrquestadorCaja.ObtenerNCCtaCtePorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", e.GetTotal(conSaldoInicial: false).ToString(BaseUtil.FormatoImporte));
+				stringBuilder.AppendFormat("<p>Diferencia: {0}", e.Diferencia.ToString(BaseUtil.FormatoImporte));
 				stringBuilder.Append("</ table></b>");
 				// An empty identifier sends the plain summary. Otherwise the summary is merged
 				// into the ReporteCierreCaja template, with the paragraph tags and trailing table
@@ -657,7 +657,7 @@ namespace PuntoDeVenta
 				else
 				{
 					using StreamReader streamReader = File.OpenText(ObtenerPathPlantilla("ReporteCierreCaja"));
-					string text2 = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFechaHoraPantalla)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
+					string text2 = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFecha)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
 						.Replace("{{movimientosCaja}}", ObtenerListadoDeMovimientos(e.Identificador))
 						.Replace("{{tituloLineaSucursal}}", "<img src='/images/imagenes/control1/logo.jpg'/>")
 						.Replace("{{tituloLineaDetalle}}", "Movimientos de Caja Realizados")
@@ -697,7 +697,7 @@ namespace PuntoDeVenta
 					});
 					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), report.htmlContent.ToString());
 				}
-				BaseUtil.LogText("[Cierre de Caja] envío cancelado.\n", forzarLog: false);
+				BaseUtil.LogText("[Cierre de Caja] envío cancelado.\n", force: false);
 			}
 			catch (Exception ex)
 			{
@@ -792,12 +792,12 @@ namespace PuntoDeVenta
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "Sub Total"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", num2.ToString(BaseUtil.FormatDecimalString)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", num2.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", num3.ToString(BaseUtil.FormatDecimalString)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", num3.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append("</tr>");
 				}
 				if (r.IdFactura > 0)
@@ -820,7 +820,7 @@ namespace PuntoDeVenta
 						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Codigo : "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 != 0) ? "---" : (r.Codigo.Contains("Factura") ? "Factura" : ((r.montoCredito > decimal.Zero || r.montoDebito > decimal.Zero) ? text2 : "Contado"))));
-						stringBuilder.Append(string.Format("<td>{0}</td>", r2.ObtenerTotal().ToString(BaseUtil.FormatDecimalString)));
+						stringBuilder.Append(string.Format("<td>{0}</td>", r2.ObtenerTotal().ToString(BaseUtil.FormatoImporte)));
 						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Nombre : "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Vendedor : "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", r2.Unidades));
@@ -837,7 +837,7 @@ namespace PuntoDeVenta
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", item.Nombre));
-						stringBuilder.Append(string.Format("<td>{0}</td>", item.ImporteProducto.ToString(BaseUtil.FormatDecimalString)));
+						stringBuilder.Append(string.Format("<td>{0}</td>", item.ImporteProducto.ToString(BaseUtil.FormatoImporte)));
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
@@ -854,12 +854,12 @@ namespace PuntoDeVenta
 					stringBuilder.Append(string.Format("<td>{0} {1}</td>", ObtenerTipoCaja(r.IdTipoCaja), r.Descripcion));
 					// Rows whose description contains "NC N°" show the balance instead of the
 					// amount.
-					stringBuilder.Append(string.Format("<td>{0}</td>", r.Descripcion.Contains("NC N°") ? r.Saldo.ToString(BaseUtil.FormatDecimalString) : r.Importe.ToString(BaseUtil.FormatDecimalString)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", r.Descripcion.Contains("NC N°") ? r.Saldo.ToString(BaseUtil.FormatoImporte) : r.Importe.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append(string.Format("<td>{0}</td>", r.Nombre));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", r.Saldo.ToString(BaseUtil.FormatDecimalString)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", r.Saldo.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append("</tr>");
 				}
 				num = r.IdFactura;
@@ -978,7 +978,7 @@ namespace PuntoDeVenta
 					text = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 				}
 				stringBuilder.AppendFormat("<p><h1><center>Retiro de dinero{0}</center></b><p>Usuario {1} ", text, Global.Usuario.nombre);
-				stringBuilder.AppendFormat("<p><h4>Monto: {0}</ br>", monto.ToString(BaseUtil.FormatDecimalString));
+				stringBuilder.AppendFormat("<p><h4>Monto: {0}</ br>", monto.ToString(BaseUtil.FormatoImporte));
 				stringBuilder.Append("</ table></b>");
 				EmailHelper.SendEmail(new Email
 				{
@@ -1160,7 +1160,7 @@ namespace PuntoDeVenta
 						str = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 					}
 					orquestadorFacturacion.AnularFacturaManual(aFacturaEnAnulacion);
-					string aHtmlDeMensaje = $"Se anuló la Factura 0001-{aFacturaEnAnulacion.numero} por un importe total de {aFacturaEnAnulacion.total.ToString(BaseUtil.FormatDecimalString)} desde {Global.Usuario.nombre} por motivos de pago en efectivo";
+					string aHtmlDeMensaje = $"Se anuló la Factura 0001-{aFacturaEnAnulacion.numero} por un importe total de {aFacturaEnAnulacion.total.ToString(BaseUtil.FormatoImporte)} desde {Global.Usuario.nombre} por motivos de pago en efectivo";
 					EmailHelper.SendEmail(new Email
 					{
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,

@@ -263,7 +263,7 @@ namespace PuntoDeVenta
             }
             else
             {
-                SeleccionarProducto(productoPorCodigo.Valores);
+                FinalizarSeleccion(productoPorCodigo.Valores);
                 txtBuscarProducto.Clear();
             }
         }

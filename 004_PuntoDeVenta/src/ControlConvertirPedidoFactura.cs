@@ -12,7 +12,6 @@ namespace PuntoDeVenta
     using ElleVex.Entities.ValueObjects;
     using ElleVex.Modelo;
     using ElleVex.Modelo.Entities.ValueObjects;
-    using PuntoDeVenta.Properties;
 
     /// <summary>
     /// UserControl de conversión de Pedido a Factura
@@ -73,7 +72,7 @@ namespace PuntoDeVenta
             // With no billable lines, the warning is shown and the grid keeps no ItemsSource.
             if (!_productosPedido.Any())
             {
-                Util.ShowWarning(Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR4, Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR5);
+                Util.ShowWarning(Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR4, Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR5);
                 return;
             }
 
@@ -105,7 +104,7 @@ namespace PuntoDeVenta
                     {
                         if (!Util.EsDecimal(celdaText))
                         {
-                            Util.ShowWarning(Resources.CONTROLCOMPRAS_STR5, Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR6);
+                            Util.ShowWarning(Properties.Resources.CONTROLCOMPRAS_STR5, Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR6);
                             ((TextBox)e.EditingElement).Text = string.Empty;
                             // Clears the text and cancels the edit so the invalid value is not
                             // committed to Cantidad.
@@ -165,7 +164,7 @@ namespace PuntoDeVenta
 
             // The invoicing screen opens as a modal window, so this handler does not return until
             // it is closed.
-            Window ventana = Util.CrearPopup(Resources.CONVERTIRPEDIDOFACTURA_STR1, Util.PopupMaxWidth, Util.WindowMaxHeight, new ControlFacturacion(_pedidoPrefactura), false, false);
+            Window ventana = Util.CrearPopup(Properties.Resources.CONVERTIRPEDIDOFACTURA_STR1, Util.PopupMaxWidth, Util.WindowMaxHeight, new ControlFacturacion(_pedidoPrefactura), false, false);
             ventana.ShowDialog();
         }
 
@@ -190,7 +189,7 @@ namespace PuntoDeVenta
             {
                 if (dgProductosParaFacturar.SelectedItem == null)
                 {
-                    throw new ApplicationException(Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR7);
+                    throw new ApplicationException(Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR7);
                 }
 
                 // Remembers the row being reassigned. SeleccionProducto writes to it when the
@@ -217,7 +216,7 @@ namespace PuntoDeVenta
 
         private void MostrarControlBuscadorDeProductos(ControlBuscadorProductos ControlBuscadorProductos)
         {
-            Popup unPopup = Util.CrearPopup(Resources.CONVERTIRPEDIDOFACTURA_STR2, Util.PopupMaxWidth, Util.PopupMaxHeight, ControlBuscadorProductos, false, false);
+            Popup unPopup = Util.CrearPopup(Properties.Resources.CONVERTIRPEDIDOFACTURA_STR2, Util.PopupMaxWidth, Util.PopupMaxHeight, ControlBuscadorProductos, false, false);
 
             // The handler is attached before ShowDialog because ShowDialog blocks until the popup
             // closes, and the selection is raised while it is open.
@@ -235,7 +234,7 @@ namespace PuntoDeVenta
             // rejected, so each billing product appears on only one line.
             if (_productosPedido.Where(x => x.IdProductoFacturar == e.Valor.id).Any())
             {
-                Util.ShowWarning(Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR4, Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR13);
+                Util.ShowWarning(Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR4, Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR13);
             }
             else
             {
@@ -262,7 +261,7 @@ namespace PuntoDeVenta
                 {
                     productoPedidoFacturaVO.IdProductoFacturar = producto.id;
                     productoPedidoFacturaVO.Checkeado = true;
-                    productoPedidoFacturaVO.Estado = Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR14;
+                    productoPedidoFacturaVO.Estado = Properties.Resources.CONTROLCONVERTIRPEDIDOFACTURA_STR14;
                 }
             }
 

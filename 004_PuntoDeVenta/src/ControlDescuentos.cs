@@ -11,7 +11,6 @@ namespace PuntoDeVenta
     using ElleVex.Entities;
     using ElleVex.Entities.ValueObjects;
     using ElleVex.Modelo;
-    using PuntoDeVenta.Properties;
 
     /// <summary>
     /// Interaction logic for ControlDescuentos.xaml
@@ -77,7 +76,7 @@ namespace PuntoDeVenta
                 string str = Validar();
                 if (!string.IsNullOrEmpty(str))
                 {
-                    Util.ShowWarning(Resources.CONTROLDESCUENTOS_STR1, str);
+                    Util.ShowWarning(Properties.Resources.CONTROLDESCUENTOS_STR1, str);
                     return;
                 }
 
@@ -142,7 +141,7 @@ namespace PuntoDeVenta
             {
                 if (!rbImporte.IsChecked.Value)
                 {
-                    resultado += Util.Item(Resources.CONTROLDESCUENTOS_STR2);
+                    resultado += Util.Item(Properties.Resources.CONTROLDESCUENTOS_STR2);
                 }
             }
 
@@ -150,7 +149,7 @@ namespace PuntoDeVenta
             {
                 if (!Util.EsDecimal(PorcentajeText.Text))
                 {
-                    resultado += Util.Item(Resources.CONTROLDESCUENTOS_STR3);
+                    resultado += Util.Item(Properties.Resources.CONTROLDESCUENTOS_STR3);
                 }
 
                 else
@@ -161,7 +160,7 @@ namespace PuntoDeVenta
                     // surcharges.
                     if ((porcentaje == 0) || (Math.Abs(porcentaje) > 100))
                     {
-                        resultado += Util.Item(Resources.CONTROLDESCUENTOS_STR4);
+                        resultado += Util.Item(Properties.Resources.CONTROLDESCUENTOS_STR4);
                     }
                     else if (_esFactura)
                     {
@@ -175,8 +174,8 @@ namespace PuntoDeVenta
                         if ((_facturaVo.total - importeDelDescuento) <
                             _facturaVo.Pagos.Sum(pago => pago.Importe))
                         {
-                            StringBuilder mensajeError = new StringBuilder(Resources.CONTROLDESCUENTOS_STR5);
-                            mensajeError.Append(Resources.CONTROLDESCUENTOS_STR6);
+                            StringBuilder mensajeError = new StringBuilder(Properties.Resources.CONTROLDESCUENTOS_STR5);
+                            mensajeError.Append(Properties.Resources.CONTROLDESCUENTOS_STR6);
 
                             resultado += Util.Item(mensajeError.ToString());
                         }
@@ -189,7 +188,7 @@ namespace PuntoDeVenta
             {
                 if (!Util.EsDecimal(ImporteText.Text))
                 {
-                    resultado += Util.Item(Resources.CONTROLDESCUENTOS_STR7);
+                    resultado += Util.Item(Properties.Resources.CONTROLDESCUENTOS_STR7);
                 }
                 else
                 {
@@ -201,14 +200,14 @@ namespace PuntoDeVenta
                         // pass this check.
                         if (descuentoImporte > _facturaVo.total)
                         {
-                            resultado += Util.Item(Resources.CONTROLDESCUENTOS_STR8);
+                            resultado += Util.Item(Properties.Resources.CONTROLDESCUENTOS_STR8);
                         }
                     }
                     else
                     {
                         if (descuentoImporte > _presupuestoVo.total)
                         {
-                            resultado += Util.Item(Resources.CONTROLDESCUENTOS_STR8);
+                            resultado += Util.Item(Properties.Resources.CONTROLDESCUENTOS_STR8);
                         }
                     }
 
@@ -218,8 +217,8 @@ namespace PuntoDeVenta
                     {
                         if ((_facturaVo.total - descuentoImporte) < _facturaVo.Pagos.Sum(pago => pago.Importe))
                         {
-                            StringBuilder mensajeError = new StringBuilder(Resources.CONTROLDESCUENTOS_STR5);
-                            mensajeError.Append(Resources.CONTROLDESCUENTOS_STR6);
+                            StringBuilder mensajeError = new StringBuilder(Properties.Resources.CONTROLDESCUENTOS_STR5);
+                            mensajeError.Append(Properties.Resources.CONTROLDESCUENTOS_STR6);
 
                             resultado += Util.Item(mensajeError.ToString());
                         }
@@ -267,22 +266,22 @@ namespace PuntoDeVenta
 
         private void Initializar()
         {
-            label3.Text = Resources.CONTROLDESCUENTOS_STR9;
+            label3.Text = Properties.Resources.CONTROLDESCUENTOS_STR9;
         }
 
         private void Link3_Click(object sender, RoutedEventArgs e)
         {
-            Util.ShowInfo(Resources.CONTROLDESCUENTOS_STR10, Resources.CONTROLDESCUENTOS_STR11);
+            Util.ShowInfo(Properties.Resources.CONTROLDESCUENTOS_STR10, Properties.Resources.CONTROLDESCUENTOS_STR11);
         }
 
         private void Link4_Click(object sender, RoutedEventArgs e)
         {
-            Util.ShowInfo(Resources.CONTROLDESCUENTOS_STR10, Resources.CONTROLDESCUENTOS_STR12);
+            Util.ShowInfo(Properties.Resources.CONTROLDESCUENTOS_STR10, Properties.Resources.CONTROLDESCUENTOS_STR12);
         }
 
         private void Link5_Click(object sender, RoutedEventArgs e)
         {
-            Util.ShowInfo(Resources.CONTROLDESCUENTOS_STR10, Resources.CONTROLDESCUENTOS_STR13);
+            Util.ShowInfo(Properties.Resources.CONTROLDESCUENTOS_STR10, Properties.Resources.CONTROLDESCUENTOS_STR13);
         }
 
         /// <summary>

@@ -393,7 +393,7 @@ Si el Email es incorrecto cancele la operación", emailCliente), null)) {
                     Util.ShowInfo("Percepción Anulada", "Se anuló la percepción en esta factura de Shopping");
                     if (Util.ShowQuestion("Corregir Monto Factura", "Desea corregir el monto de la factura actual con el que indica el Shopping? ", null))
                     {
-                        var frm = new InputWindow("Importe Total", "Importe Total", this._Factura.total.ToString(BaseUtil.FormatoMoneda), false);
+                        var frm = new InputWindow("Importe Total", "Importe Total", this._Factura.total.ToString(BaseUtil.FormatoImporte), false);
                         if (frm.ShowDialog().Value)
                         {
                             var newMontoFactura = Util.ParseIntelligent(frm.GetInputField());

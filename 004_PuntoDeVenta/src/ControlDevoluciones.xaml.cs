@@ -167,7 +167,7 @@ namespace PuntoDeVenta
                 }
                 if (!_productoSeleccionadoDevolucion.iva.HasValue)
                 {
-                    _productoSeleccionadoDevolucion.iva = Configuraciones.IvaDefault;
+                    _productoSeleccionadoDevolucion.iva = Cache.IvaDefault;
                     GlobalEntities.SaveChanges();
                 }
                 ListaPrecios listaPrecios = cbxListaPreciosDevolucion.SelectedItem as ListaPrecios;
@@ -199,7 +199,7 @@ namespace PuntoDeVenta
                 }
                 if (!_productoSeleccionadoCambio.iva.HasValue)
                 {
-                    _productoSeleccionadoCambio.iva = Configuraciones.IvaDefault;
+                    _productoSeleccionadoCambio.iva = Cache.IvaDefault;
                     GlobalEntities.SaveChanges();
                 }
                 ListaPrecios listaPrecios = cbxListaPreciosCambio.SelectedItem as ListaPrecios;

@@ -307,7 +307,7 @@ namespace PuntoDeVenta
             Caja movimientoCaja = orquestador.CrearMovimiento(false, cajaVO, App.CommonStrings.Cobranza + ": " + clienteSeleccionado.razonSocial,TipoCajaEnum.CobranzaCtaCte);
             // The cta cte movement is stored first and the caja movement second. If the caja
             // insert fails, the cta cte movement is already stored.
-            CtaCte movimiento = this.orquestador.CrearMovimiento(true, monto, txtMotivo.Text,clienteSeleccionado.id);
+            CtaCte movimiento = this.orquestador.CrearMovimiento(true, monto, txtMotivo.Text,clienteSeleccionado.id, null);
             movimiento.Cliente = clienteSeleccionado;
             ResultadoOperacion ret = this.orquestador.IngresarMovimiento(movimiento, true);
             if (!Util.EvaluarResultadoOperacionSinOk(ret, "IngresarMovimientoCliente"))

@@ -25,7 +25,7 @@ namespace PuntoDeVenta
                 // ConsultarRecibos reads SelectedDate.Value, and the query needs both dates set.
                 this.dpDesde.SelectedDate = DateTime.Today;
                 this.dpHasta.SelectedDate = DateTime.Today;
-                this.textBlockTituloComprobante.Text = TipoFactura.Recibo.NombreMostrar();
+                this.textBlockTituloComprobante.Text = TipoFacturaEnum.Recibo.NombreMostrar();
                 ConsultarRecibos();
             }
             catch (Exception ex)

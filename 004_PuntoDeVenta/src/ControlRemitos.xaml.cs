@@ -23,7 +23,7 @@ namespace PuntoDeVenta
 
                 this.DatePickerDesde.SelectedDate = DateTime.Today;
                 this.DatePickerHasta.SelectedDate = DateTime.Today;
-                this.textBlockTituloComprobante.Text = TipoFactura.Remito.NombreMostrar();
+                this.textBlockTituloComprobante.Text = TipoFacturaEnum.Remito.NombreMostrar();
 
                 // The query runs before the delete-button check. If the query throws, the catch
                 // skips that check, and the button stays collapsed as set in XAML.

@@ -1,5 +1,6 @@
 using BaseLibrary;
 using ElleVex.Modelo;
+using ElleVex.Facturacion;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,7 +80,7 @@ namespace PuntoDeVenta
             this.CargarListasPrecios();
             this.LimpiarTotales();
             this.MostrarFilaTarjeta(0);
-            this.txtEncabezado.Text = m.gi();
+            this.txtEncabezado.Text = "Señas";
             this.Unloaded += ControlSenia_Unloaded;
         }
 
@@ -661,7 +662,7 @@ namespace PuntoDeVenta
         {
             if (OrquestadorRegionalizacion.FacturaElectronica())
             {
-                if (!i.box()) BaseUtil.LogText(p.hu(1172086162), true);
+                if (!PedidoToken.ValidarToken()) BaseUtil.LogText(p.hu(1172086162), true);
                 // Both the tax id and the point of sale must be configured before a request is
                 // made. A missing value returns an error result that stops Facturar.
                 if (string.IsNullOrEmpty(Cache.Configuraciones.cuit) || string.IsNullOrEmpty(Cache.Configuraciones.PuntoDeVenta))
@@ -671,10 +672,10 @@ namespace PuntoDeVenta
                 }
                 try
                 {
-                    var orquAfip = new h();
+                    var orquAfip = new AltaFacturaElectronica();
                     // A formatting character is stripped from the tax id before it is parsed as a
                     // number.
-                    var resp = orquAfip.db(i.di(), i.dj(), long.Parse(Cache.Configuraciones.cuit.Replace(p.hu(1172086136), string.Empty)),
+                    var resp = orquAfip.SolicitarCAE(PedidoToken.FEToken(), PedidoToken.FESign(), long.Parse(Cache.Configuraciones.cuit.Replace(p.hu(1172086136), string.Empty)),
                         int.Parse(Cache.Configuraciones.PuntoDeVenta), this.factura, out var QrString, out var Base64SVG, 1, null, null, null);
 
                     // A null response leaves CAE and QR unset but still reaches the success result

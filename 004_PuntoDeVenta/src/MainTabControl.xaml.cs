@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
+using BaseLibrary;
 using ElleVex.Modelo;
 using Wpf.Library;
 using ElleVex.Entities;
@@ -91,7 +92,7 @@ namespace PuntoDeVenta
                 }
                 else
                 {
-                    var p = Process.GetProcessesByName("ElleVex").SingleAndCheck();
+                    var p = Process.GetProcessesByName("ElleVex").FirstItemInList();
                     var hWnd = p.MainWindowHandle;
                     // A minimized window is restored first, because bringing it to the foreground
                     // alone would not show it.

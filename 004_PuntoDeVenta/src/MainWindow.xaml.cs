@@ -1147,7 +1147,7 @@ namespace PuntoDeVenta
 
                 try
                 {
-                    File.WriteAllText(Path.Combine(Path.Combine(Cache.Configuraciones.dropbox, ServicioNotificaciones.CarpetaBase, Cache.Configuraciones.nroSucursal), Strings.LastSignOfLifeFileName), DateTime.Now.ToString(BaseUtil.FormatoFechaBD));
+                    File.WriteAllText(Path.Combine(Path.Combine(Cache.Configuraciones.dropbox, ServicioNotificaciones.CarpetaBase, Cache.Configuraciones.nroSucursal), Strings.LastSignOfLifeFileName), DateTime.Now.ToString(BaseUtil.FormatoFecha));
                 }
                 catch (Exception ex)
                 {
