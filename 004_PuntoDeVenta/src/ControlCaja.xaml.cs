@@ -656,7 +656,8 @@ namespace PuntoDeVenta
 				}
 				else
 				{
-					using StreamReader streamReader = File.OpenText(ObtenerPathPlantilla("ReporteCierreCaja"));
+					using (StreamReader streamReader = File.OpenText(ObtenerPathPlantilla("ReporteCierreCaja")))
+					{
 					string text2 = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFecha)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
 						.Replace("{{movimientosCaja}}", ObtenerListadoDeMovimientos(e.Identificador))
 						.Replace("{{tituloLineaSucursal}}", "<img src='/images/imagenes/control1/logo.jpg'/>")
@@ -671,6 +672,7 @@ namespace PuntoDeVenta
 						Subject = EmailHelper.Subject("Cierre de Caja" + text)
 					});
 					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), text2);
+					}
 				}
 				// The per-seller report is a second e-mail sent only when the setting is exactly
 				// "S". It overwrites the same HTML file name only if the timestamp matches to the
