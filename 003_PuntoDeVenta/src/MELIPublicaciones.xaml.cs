@@ -6,6 +6,7 @@ using BaseLibrary;
 using BaseLibrary.MELI;
 using ElleVex.Entities;
 using ElleVex.Modelo;
+using ElleVex.Modelo.Entities;
 using Wpf.Library;
 
 namespace PuntoDeVenta
@@ -189,7 +190,7 @@ namespace PuntoDeVenta
                     descripcion = producto.descripcion,
                     precioLista = producto.precio ?? 0,
                     cantidad = producto.stock ?? 0,
-                    Producto = producto
+                    precio = producto.precio
                 };
                 ProductoText.Text = producto.codigo + " - " + producto.descripcion;
                 ObservacionesText.Text = string.Empty;

@@ -132,7 +132,7 @@ namespace PuntoDeVenta
 
         private void MainControl_Loaded()
         {
-            if (!Global.ControlesPermitidos)
+            if (Global.ControlesPermitidos == null)
                 return;
         }
 

@@ -25,7 +25,7 @@ namespace PuntoDeVenta
         public Validacion(string machineId)
         {
             InitializeComponent();
-            this.SetNoResize();
+            Util.SetNoResize(this);
 
             _machineId = machineId;
         }
