@@ -12,7 +12,6 @@ using Microsoft.Windows.Controls;
 using Wpf.Library;
 using ElleVex.Modelo;
 using ElleVex.Entities;
-using ElleVex.WS.Interfaces.Entities.ValueObjects;
 using ElleVex.Entities.ValueObjects;
 
 namespace PuntoDeVenta

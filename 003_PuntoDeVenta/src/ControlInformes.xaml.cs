@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Library;
-using PuntoDeVenta.Resources;
 using ElleVex.Modelo;
 using ElleVex.Entities;
 namespace PuntoDeVenta

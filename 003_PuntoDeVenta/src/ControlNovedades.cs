@@ -10,7 +10,7 @@ using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using Wpf.Library;
 
 namespace PuntoDeVenta
@@ -239,8 +239,8 @@ namespace PuntoDeVenta
                 // Cleared first so that repeated calls leave a single link in the panel.
                 CreditNotesPanel.Children.Clear();
                 ControlLink controlFaltantes = new ControlLink("", "Ver ventas realizadas");
-                controlFaltantes.AgregarEvento(EventDetalleVentasHoy);
-                controlFaltantes.AgregarEstilo(FontWeights.Bold);
+                controlFaltantes.AgregarEventoClick(EventDetalleVentasHoy);
+                controlFaltantes.CambiarGrosorFuente(FontWeights.Bold);
                 CreditNotesPanel.Children.Add(controlFaltantes);
             }
             catch(Exception ex) {
@@ -260,7 +260,7 @@ namespace PuntoDeVenta
                     Util.ShowInfo("Error al obtener las facturas del día de hoy", "No se han realizado facturas en el día de hoy.");
                     return;
                 }
-                Window w = Util.CrearPopup("Notas de crédito del día de hoy", 800, 350, new ControlNotasCreditoGeneradas(resultado.Valores), false, false);
+                Window w = Util.CrearPopup("Notas de crédito del día de hoy", 800, 350, new ControlNotasCreditoGeneradas(resultado.Valores.Select(FacturaVO.Traducir).ToList()), false, false);
                 w.ShowDialog();
             }
             catch(Exception ex) {
@@ -329,6 +329,37 @@ namespace PuntoDeVenta
                 // not move.
                 this.ReplenishmentButton.Visibility = Visibility.Hidden;
             }));
+        }
+
+        private void AsignarTextoVentasPromedio(decimal promedioAnterior, decimal promedioActual) {
+            AverageSalesLabel.Text = string.Format("Venta promedio diaria: {0}", promedioActual.ToString("C"));
+            SalesTrendLabel.Text = "La venta promedio es" + ObtenerTextoCrecimiento(promedioActual, promedioAnterior);
+        }
+
+        private void AsignarTextoFacturasMesActual(ResultadoOperacion ventasMesAnterior) {
+            SalesPreviousMonthLabel.Text = string.Format("Ventas del mes anterior: {0}", ventasMesAnterior.Valor.ToString("C"));
+        }
+
+        private void AsignarTextoProyeccionVentasMesActual(ResultadoOperacion ventasMesActual) {
+            SalesCurrentMonthLabel.Text = string.Format("Ventas del mes actual: {0}", ventasMesActual.Valor.ToString("C"));
+        }
+
+        private void AsignarTextoVentasMesActualAnterior(ResultadoOperacion proyeccion, decimal ventasMesAnterior) {
+            SalesProjectionLabel.Text = string.Format("Proyección de ventas del mes: {0}", proyeccion.Valor.ToString("C"));
+            ProjectionTrendLabel.Text = "La proyección es" + ObtenerTextoCrecimiento(proyeccion.Valor, ventasMesAnterior);
+        }
+
+        private void AsignarTextoGanancianMesAnteriorActual(ResultadoOperacion gananciaMesAnterior) {
+            ProfitPreviousMonthLabel.Text = string.Format("Ganancia del mes anterior: {0}", gananciaMesAnterior.Valor.ToString("C"));
+        }
+
+        private void AsignarTextoProyeccionGanancias(ResultadoOperacion gananciaMesActual) {
+            ProfitCurrentMonthLabel.Text = string.Format("Ganancia del mes actual: {0}", gananciaMesActual.Valor.ToString("C"));
+        }
+
+        private void AsignarTextoProyeccionGananciasActual(ResultadoOperacion gananciaProyectada, decimal gananciaMesAnterior) {
+            ProfitProjectionLabel.Text = string.Format("Ganancia proyectada del mes: {0}", gananciaProyectada.Valor.ToString("C"));
+            ProfitTrendLabel.Text = "La ganancia proyectada es" + ObtenerTextoCrecimiento(gananciaProyectada.Valor, gananciaMesAnterior);
         }
 
         #endregion

@@ -292,7 +292,7 @@ namespace PuntoDeVenta
             Proveedor prov = GetSelectedItem(null) as Proveedor;
             int? idProv = prov == null ? null : new int?(prov.id);
             // The result is iterated with no check, so a null list throws here.
-            List<FacturaCompra> lstNCs = new OrquestadorCompra().ObtenerNCsProveedores(GetFechaDesde().Value, GetFechaHasta().Value, idProv);
+            List<FacturaCompra> lstNCs = new OrquestadorCompra().ObtenerNCsProveedores(GetFechaDesde().Value, GetFechaHasta().Value, idProv).ToList();
             foreach (var item in lstNCs)
             {
                 dt.Rows.Add(new object[] {  item.fecha.ToShortDateString(),
@@ -345,7 +345,7 @@ namespace PuntoDeVenta
             decimal iva = 0;
             decimal total = 0;
             // There is no check on the dates, so an unset date throws on .Value.
-            List<FacturaCompraVO> ret = new OrquestadorCompra().ObtenerFacturasCompraTipo(GetFechaDesde().Value, GetFechaHasta().Value);
+            List<FacturaCompraVO> ret = new OrquestadorCompra().ObtenerFacturasCompraTipo(GetFechaDesde().Value, GetFechaHasta().Value).ToList();
 
 
             foreach (FacturaCompraVO item in ret)

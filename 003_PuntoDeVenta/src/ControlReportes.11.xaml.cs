@@ -6,7 +6,7 @@ using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities.ValueObjects;
 using Wpf.Library;
 
@@ -96,7 +96,7 @@ namespace PuntoDeVenta
                         // Only the first entry whose code matches counts. A perception the invoice
                         // doesn't carry is written as 0 so every cell of that column holds a
                         // decimal.
-                        var percepcionVo = item.Percepciones.Where(x => x.codigo == percep.codigo).FirstOrDefault();
+                        var percepcionVo = item.Percepciones.Where(x => x.idPercepcion == percep.id).FirstOrDefault();
                         row.Add(percepcionVo != null ? percepcionVo.monto : 0m);
                     }
 
@@ -311,9 +311,9 @@ namespace PuntoDeVenta
 
             // A selected item that is not a ReporteItem makes the as cast yield null, and reading
             // Id then throws.
-            var reporte = (ReportSelector.SelectedItem as ReporteItem).Id;
+            var reporte = (ReportSelector.SelectedItem as ReporteItem).ReporteReferencia;
 
-            CargarPanel(reporte);
+            SetReportView(reporte);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace PuntoDeVenta
 					// Hides the combo box so the panel shows only its label and the free-text
 					// search.
 					FilterComboBox.Visibility = Visibility.Collapsed;
-					div.Text = global::StringTable.Lookup(-210814796);
+					FilterLabel.Text = global::StringTable.Lookup(-210814796);
 					SearchTextBox.Visibility = Visibility.Visible;
 				} else if (IsReport(report, -210882308)) {
 					DatePanel.Visibility = Visibility.Visible;
@@ -119,7 +119,7 @@ namespace PuntoDeVenta
 					DatePanel.Visibility = Visibility.Visible;
 					DefaultFilterPanel.Visibility = Visibility.Visible;
 					FilterComboBox.Visibility = Visibility.Collapsed;
-					div.Text = global::StringTable.Lookup(-210814288);
+					FilterLabel.Text = global::StringTable.Lookup(-210814288);
 					SearchTextBox.Visibility = Visibility.Visible;
 				} else if (IsReport(report, -210882543, -210882473)) {
 					ConfigureSupplierFilter(false, null);
@@ -127,13 +127,13 @@ namespace PuntoDeVenta
 				} else if (IsReport(report, -210880734)) {
 					DefaultFilterPanel.Visibility = Visibility.Visible;
 					FilterComboBox.Visibility = Visibility.Collapsed;
-					div.Text = global::StringTable.Lookup(-210814288);
+					FilterLabel.Text = global::StringTable.Lookup(-210814288);
 					SearchTextBox.Visibility = Visibility.Visible;
 				} else if (IsReport(report, -210879520)) {
 					DatePanel.Visibility = Visibility.Visible;
 					DefaultFilterPanel.Visibility = Visibility.Visible;
 					FilterComboBox.Visibility = Visibility.Collapsed;
-					div.Text = global::StringTable.Lookup(-210868541);
+					FilterLabel.Text = global::StringTable.Lookup(-210868541);
 					SearchTextBox.Visibility = Visibility.Visible;
 				} else if (IsReport(report, -210888106)) {
 					DatePanel.Visibility = Visibility.Visible;

@@ -7,10 +7,10 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Markup;
 using BaseLibrary;
-using Common.Library;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities;
 using ElleVex.Modelo.Entities.ValueObjects;
 using Microsoft.Windows.Controls;
@@ -53,7 +53,7 @@ namespace PuntoDeVenta
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
                 var excelExport =
-                    GetReporteExcel(this.reportData, this.selectedColumns, this.groupColumns);
+                    BuildReport(this.reportData, this.selectedColumns, this.groupColumns);
                 excelExport.ExportReportToExcel(saveFileDialog.FileName, this.reportData);
 
                 Util.ShowInfo("Control", "Reporte exportado");
@@ -155,7 +155,7 @@ namespace PuntoDeVenta
         private void ConfigureCategoryFilter(ComboBox comboFiltros)
         {
             FilterComboBox.DisplayMemberPath = "Descripcion";
-            lblFiltros.Text = Constantes.SELECCION_CATEGORIA;
+            FilterLabel.Text = Constantes.SELECCION_CATEGORIA;
             // When a dedicated combo is passed, categories fill that combo and show CategoryPanel.
             // Otherwise they fill the shared FilterComboBox and show DefaultFilterPanel.
             // FilterComboBox's DisplayMemberPath is set either way.
@@ -180,7 +180,7 @@ namespace PuntoDeVenta
         private void ConfigureSellerFilter()
         {
             FilterComboBox.DisplayMemberPath = "Nombre";
-            lblFiltros.Text = Constantes.SELECCION_VENDEDOR;
+            FilterLabel.Text = Constantes.SELECCION_VENDEDOR;
             FilterComboBox.ItemsSource =
                 new OrquestadorVendedores().ListarVendedoresCombo().Valores;
             FilterComboBox.SelectedIndex = 0;
@@ -191,7 +191,7 @@ namespace PuntoDeVenta
         private void ConfigureClientFilter()
         {
             FilterComboBox.DisplayMemberPath = "RazonSocial";
-            lblFiltros.Text = Constantes.SELECCION_PROVEEDOR;
+            FilterLabel.Text = Constantes.SELECCION_PROVEEDOR;
             FilterComboBox.ItemsSource =
                 new OrquestadorClientes().ListarClientesCombo().Valores;
             FilterComboBox.SelectedIndex = 0;
@@ -202,7 +202,7 @@ namespace PuntoDeVenta
         private void ConfigureAccountFilter()
         {
             FilterComboBox.DisplayMemberPath = "RazonSocial";
-            lblFiltros.Text = Constantes.SELECCION_COMPROBANTE;
+            FilterLabel.Text = Constantes.SELECCION_COMPROBANTE;
             FilterComboBox.ItemsSource =
                 new OrquestadorCuentas().ListarCuentasCombo().Valores;
             FilterComboBox.SelectedIndex = 0;
@@ -213,7 +213,7 @@ namespace PuntoDeVenta
         private void ConfigureUserFilter(bool filtroNuevoUsuario)
         {
             FilterComboBox.DisplayMemberPath = "Nombre";
-            lblFiltros.Text = Constantes.SELECCION_USUARIO;
+            FilterLabel.Text = Constantes.SELECCION_USUARIO;
             FilterComboBox.ItemsSource =
                 new OrquestadorUsuarios().ListarUsuariosCombo().Valores;
             // For a new user, index 1 is preselected instead of 0, skipping the first entry of the
@@ -226,7 +226,7 @@ namespace PuntoDeVenta
         private void ConfigureSupplierFilter(bool filtroNuevoPassword, ComboBox comboBox)
         {
             FilterComboBox.DisplayMemberPath = "RazonSocial";
-            lblFiltros.Text = Constantes.SELECCION_PROVEEDOR;
+            FilterLabel.Text = Constantes.SELECCION_PROVEEDOR;
             var lista = new OrquestadorProveedores().ListarProveedoresComboOrderRazonSocial().Valores;
 
             if (filtroNuevoPassword)
@@ -280,7 +280,7 @@ namespace PuntoDeVenta
         private void ConfigurePriceListFilter()
         {
             FilterComboBox.DisplayMemberPath = "Nombre";
-            lblFiltros.Text = Constantes.LISTAS_DE_PRECIOS_SELECCION;
+            FilterLabel.Text = Constantes.LISTAS_DE_PRECIOS_SELECCION;
             FilterComboBox.ItemsSource =
                 new OrquestadorListaPrecios().ObtenerListasPreciosComboReportes().Valores;
             FilterComboBox.SelectedIndex = 0;
@@ -291,7 +291,7 @@ namespace PuntoDeVenta
         private void ConfigureReportFileFilter()
         {
             FilterComboBox.DisplayMemberPath = "Name";
-            lblFiltros.Text = Constantes.SELECCION_REPORTE_EXPORTADO;
+            FilterLabel.Text = Constantes.SELECCION_REPORTE_EXPORTADO;
             var dir =
                 Path.Combine(BaseUtil.GetBasePath().Parent.FullName, Constantes.CARPETA_JASPER);
             // If the folder is missing, the method returns early and the list source and panel are
@@ -324,7 +324,7 @@ namespace PuntoDeVenta
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         var excelExport =
-                            GetReporteExcel(this.reportData, this.selectedColumns, this.groupColumns);
+                            BuildReport(this.reportData, this.selectedColumns, this.groupColumns);
                         excelExport.ExportReportToExcel(saveFileDialog.FileName, this.reportData);
 
                         Util.ShowInfo(Constantes.CAPTION_MENSAJE,
@@ -355,7 +355,7 @@ namespace PuntoDeVenta
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         var excelExport =
-                            GetReporteExcel(this.reportData, this.selectedColumns, this.groupColumns);
+                            BuildReport(this.reportData, this.selectedColumns, this.groupColumns);
                         // Unlike the Excel path, the report data is not passed again here. Only
                         // the exporter built from it is used.
                         excelExport.ExportReportToCSV(saveFileDialog.FileName);

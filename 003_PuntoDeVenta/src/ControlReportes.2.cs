@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using Wpf.Library;
 using System.Windows.Controls;
 using ElleVex.Modelo;
-using Wpf.Library.DataVisualization;
-using Wpf.Library.DataVisualization.Charting;
 using System.Windows;
 using System.Windows.Threading;
 using System.ServiceModel;
+using Modulos = PuntoDeVenta.ReportKind;
 
 namespace PuntoDeVenta
 {

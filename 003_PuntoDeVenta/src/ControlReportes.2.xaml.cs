@@ -1,6 +1,6 @@
 using BaseLibrary;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using SpreadsheetLight;
 using System;
 using System.Collections.Generic;
@@ -213,7 +213,7 @@ namespace PuntoDeVenta
                     this.ShowReport(dataSet, new List<string>
                 {
                     "j210",
-                    this.GetVariantColumnName(),
+                    this.GetTalleColumnName(),
                     "j1a9"
                 }, new List<string> { "j143" });
                     break;

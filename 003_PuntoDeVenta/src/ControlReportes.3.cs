@@ -273,7 +273,7 @@ namespace PuntoDeVenta
                 resultado.Columns.Add("Total", typeof(decimal));
 
                 string cliente = "";
-                Cliente c = this.clienteCB.SelectedItem as Cliente;
+                Cliente c = this.FilterComboBox.SelectedItem as Cliente;
                 // When no Cliente is selected, null is passed as the client id.
                 var res = new OrquestadorFacturacion().ObtenerNotasCreditosByCliente(this.GetFechaDesde().Value, this.GetFechaHasta().Value, c == null ? (int?)null : c.id);
                 if (!Util.EvaluarResultadoOperacionSinOk(res, "Error al obtener el reporte de notas de credito"))
@@ -328,7 +328,7 @@ namespace PuntoDeVenta
                 string usuario = "";
                 // The same combo box serves as the user selector. When the selected item is not a
                 // Usuario, u is null and null is passed as the id.
-                Usuario u = this.clienteCB.SelectedItem as Usuario;
+                Usuario u = this.FilterComboBox.SelectedItem as Usuario;
                 var res = new OrquestadorFacturacion().ObtenerNotasCreditosByUsuario(this.GetFechaDesde().Value, this.GetFechaHasta().Value, u == null ? (int?)null : u.id);
                 if (!Util.EvaluarResultadoOperacionSinOk(res, "Error al obtener el reporte de notas de credito"))
                 {

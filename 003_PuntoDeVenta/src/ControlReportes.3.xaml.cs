@@ -172,7 +172,7 @@ namespace PuntoDeVenta
         /// Runs off the UI thread, so every touch of a control goes through Dispatcher.Invoke.
         /// Headless mode saves no file and only feeds the preview document.
         /// </summary>
-        private void PublishReport(DataSet dataSource, List<string> groupFields, List<string> totalFields)
+        private void ShowReport(DataSet dataSource, List<string> groupFields, List<string> totalFields)
         {
             if (!IsHeadless)
             {
@@ -364,7 +364,7 @@ namespace PuntoDeVenta
         /// This name titles the column that holds the Talle description. It is "Kg/lt" when
         /// Pintureria is set and "Unidades" otherwise.
         /// </summary>
-        private string GetVariantColumnName()
+        private string GetTalleColumnName()
         {
             if (Cache.Configuraciones.Pintureria)
             {
@@ -382,7 +382,7 @@ namespace PuntoDeVenta
 
             if (Cache.EsIndumentaria)
             {
-                dtResultado.Columns.Add(GetVariantColumnName(), typeof(string));
+                dtResultado.Columns.Add(GetTalleColumnName(), typeof(string));
                 dtResultado.Columns.Add("Color", typeof(string));
             }
 
@@ -457,7 +457,7 @@ namespace PuntoDeVenta
         
         #region Productos
 
-        private DataTable CreateProductReportTable(bool conCosto, bool conStock)
+        private DataTable BuildStockCostoTable(bool conCosto, bool conStock)
         {
             var dtProductos = new DataTable("Precios");
             dtProductos.Columns.Add("Categoria", typeof(string));
@@ -579,7 +579,7 @@ namespace PuntoDeVenta
         
         #region REPORTES
       
-        private DataTable CreateSalesQuantityTable(DateTime? desde, DateTime? hasta)
+        private DataTable LoadVentasPeriodoDetalle(DateTime? desde, DateTime? hasta)
         {
             if (desde == null && hasta == null)
             {
@@ -609,7 +609,7 @@ namespace PuntoDeVenta
             return dt;
         }
 
-        private DataTable CreateSalesTable(DateTime? desde, DateTime? hasta)
+        private DataTable LoadVentasPeriodo(DateTime? desde, DateTime? hasta)
         {
             if (desde == null && hasta == null)
             {
@@ -640,7 +640,7 @@ namespace PuntoDeVenta
             return dt;
         }
 
-        private DataTable CreateEmployeeCategorySalesTable(DateTime? desde, DateTime? hasta)
+        private DataTable LoadVentasPeriodoAgrupadas(DateTime? desde, DateTime? hasta)
         {
             if (desde == null && hasta == null)
             {
@@ -681,7 +681,7 @@ namespace PuntoDeVenta
             return dt;
         }
 
-        private DataTable CreateDailyEmployeeSalesTable(DateTime? desde, DateTime? hasta)
+        private DataTable LoadVentasPeriodoResumen(DateTime? desde, DateTime? hasta)
         {
             if (desde == null && hasta == null)
             {
@@ -709,7 +709,7 @@ namespace PuntoDeVenta
             return dt;
         }
 
-        private DataTable CreateCategorySalesTable(DateTime? desde, DateTime? hasta)
+        private DataTable LoadVentasPeriodoCategoria(DateTime? desde, DateTime? hasta)
         {
             if (desde == null && hasta == null)
             {
@@ -742,7 +742,7 @@ namespace PuntoDeVenta
             return dt;
         }
 
-        private DataTable CreateUserSalesTable(DateTime? desde, DateTime? hasta)
+        private DataTable LoadVentasPeriodoProducto(DateTime? desde, DateTime? hasta)
         {
             if (desde == null && hasta == null)
             {

@@ -36,7 +36,7 @@ namespace PuntoDeVenta
             {
                 idVendedor = vendedor.id;
             }
-            List<ClienteVendedorVO> list = new OrquestadorClientes().ObtenerClientesConListasyVendedores(idVendedor);
+            List<ClienteVendedorVO> list = new OrquestadorClientes().ObtenerClientesConListasyVendedores(idVendedor).ToList();
             foreach (ClienteVendedorVO current in list)
             {
                 dataTable.Rows.Add(new object[]
@@ -97,7 +97,7 @@ namespace PuntoDeVenta
             // The day counts come straight from DeudaVO and are not worked out here.
             dataTable.Columns.Add("Días Desde Último Movimiento", typeof(int));
             dataTable.Columns.Add("Días Desde Último Pago", typeof(int));
-            List<DeudaVO> list = new OrquestadorCtaCte().ListarDeudaClientes();
+            List<DeudaVO> list = new OrquestadorCtaCte().ListarDeudaClientes().ToList();
             foreach (DeudaVO current in list)
             {
                 dataTable.Rows.Add(new object[]

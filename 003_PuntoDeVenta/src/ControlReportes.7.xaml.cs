@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using BaseLibrary;
 using Wpf.Library;
-using ElleVex.Entities.Vistas;
 using ElleVex.Entities;
 using System.Windows.Threading;
 using Control = System.Windows.Controls.Control;
@@ -13,7 +12,7 @@ using MessageBox = System.Windows.MessageBox;
 using ElleVex.Entities.Archivos;
 using System.Data;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Entities.ValueObjects;
 
 namespace PuntoDeVenta
@@ -101,7 +100,7 @@ namespace PuntoDeVenta
 				}
 				catch (Exception ex)
 				{
-					BaseUtil.LogText(string.Format("No se pudo obtener el stock de la sucursal {0} Detalle: {1}", suc.NombreSucursal, ex.Message), isErr: true);
+					BaseUtil.LogText(string.Format("No se pudo obtener el stock de la sucursal {0} Detalle: {1}", suc.NombreSucursal, ex.Message), true);
 				}
 			}
 
@@ -139,7 +138,7 @@ namespace PuntoDeVenta
 				}
 				catch (Exception ex)
 				{
-					BaseUtil.LogText(string.Format("Error al armar la linea de stock de producto por sucursal. Detalle: {0}", ex.Message), isErr: true);
+					BaseUtil.LogText(string.Format("Error al armar la linea de stock de producto por sucursal. Detalle: {0}", ex.Message), true);
 				}
 			}
 			return dt;
@@ -469,7 +468,7 @@ namespace PuntoDeVenta
 				}
 				catch (Exception ex)
 				{
-					BaseUtil.LogText(string.Format("No se pudo obtener las ventas de la sucursal {0} Detalle: {1}", suc.NombreSucursal, ex.Message), isErr: true);
+					BaseUtil.LogText(string.Format("No se pudo obtener las ventas de la sucursal {0} Detalle: {1}", suc.NombreSucursal, ex.Message), true);
 				}
 			}
 			GlobalEntities.Sucursales = false;
@@ -499,7 +498,7 @@ namespace PuntoDeVenta
 				}
 				catch (Exception ex)
 				{
-					BaseUtil.LogText(string.Format("Error al armar la linea de venta por sucursal. Detalle: {0}", ex.Message), isErr: true);
+					BaseUtil.LogText(string.Format("Error al armar la linea de venta por sucursal. Detalle: {0}", ex.Message), true);
 				}
 			}
 			return dt;

@@ -210,7 +210,7 @@ namespace PuntoDeVenta
             dt.Columns.Add("Producto", typeof(string));
             if (ModeloCache.EsIndumentaria)
             {
-                dt.Columns.Add(this.ObtenerTextoRubroTalle(), typeof(string));
+                dt.Columns.Add(this.GetTalleColumnName(), typeof(string));
                 dt.Columns.Add("Color", typeof(string));
             }
             dt.Columns.Add("Stock", typeof(decimal));
@@ -257,7 +257,7 @@ namespace PuntoDeVenta
             dt.Columns.Add("Proveedor/Cliente", typeof(string));
             dt.Columns.Add("Banco", typeof(string));
 
-            List<Cheque> chequesList = new OrquestadorPagos().ObtenerPagosCheque(this.GetFechaDesde(), this.GetFechaHasta());
+            List<Cheque> chequesList = new OrquestadorPagos().ObtenerPagosCheque(this.GetFechaDesde(), this.GetFechaHasta()).ToList();
             foreach (var cheque in chequesList)
             {
                 dt.Rows.Add(new object[] { string.Empty, cheque.fecha, cheque.numero, cheque.importe, cheque.emisorEndosante, cheque.razonSocialProveedor, cheque.banco });
@@ -281,7 +281,7 @@ namespace PuntoDeVenta
             dt.Columns.Add("Proveedor/Cliente", typeof(string));
             dt.Columns.Add("Banco", typeof(string));
 
-            List<Cheque> chequesList = new OrquestadorPagos().ObtenerCobranzasCheque(this.GetFechaDesde(), this.GetFechaHasta());
+            List<Cheque> chequesList = new OrquestadorPagos().ObtenerCobranzasCheque(this.GetFechaDesde(), this.GetFechaHasta()).ToList();
             foreach (var cheque in chequesList)
             {
                 dt.Rows.Add(new object[] { string.Empty, cheque.fecha, cheque.numero, cheque.importe, cheque.emisorEndosante, cheque.razonSocialProveedor, cheque.banco });
@@ -302,7 +302,7 @@ namespace PuntoDeVenta
             dt.Columns.Add("Importe", typeof(decimal));
             dt.Columns.Add("Medio de pago", typeof(string));
 
-            List<CobranzasPagosVO> cobranzasList = new OrquestadorPagos().ObtenerCobranzas(this.GetFechaDesde(), this.GetFechaHasta());
+            List<CobranzasPagosVO> cobranzasList = new OrquestadorPagos().ObtenerCobranzas(this.GetFechaDesde(), this.GetFechaHasta()).ToList();
             foreach (var cobranza in cobranzasList)
             {
                 dt.Rows.Add(new object[] { string.Empty, cobranza.fecha, cobranza.recibo, cobranza.razonSocial, cobranza.fechaFactura, cobranza.factura, cobranza.importe, cobranza.medioPago });
@@ -323,7 +323,7 @@ namespace PuntoDeVenta
             dt.Columns.Add("Medio de pago", typeof(string));
 
 
-            List<CobranzasPagosVO> pagosList = new OrquestadorPagos().ObtenerPagosFC(this.GetFechaDesde(), this.GetFechaHasta());
+            List<CobranzasPagosVO> pagosList = new OrquestadorPagos().ObtenerPagosFC(this.GetFechaDesde(), this.GetFechaHasta()).ToList();
             foreach (var pago in pagosList)
             {
                 dt.Rows.Add(new object[] { string.Empty, pago.fecha, pago.razonSocial, pago.fechaFactura, pago.factura, pago.importe, pago.medioPago });

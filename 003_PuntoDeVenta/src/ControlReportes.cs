@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using BaseLibrary;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using Wpf.Library;
 
 namespace PuntoDeVenta {
@@ -25,35 +25,9 @@ namespace PuntoDeVenta {
 		DataSet reportData;
 		List<string> selectedColumns;
 		List<string> groupColumns;
-		ArrayList LastSections;
+		List<Section> LastSections;
 		bool IsHeadless;
 		Progress progress;
-
-		internal TextBlock FechaDesdeParaMostrar;
-		internal ComboBox ReportSelector;
-		internal CheckBox IncludeDetailsCheckBox;
-		internal WrapPanel DefaultFilterPanel;
-		internal TextBlock FilterLabel;
-		internal ComboBox FilterComboBox;
-		internal TextBox SearchTextBox;
-		internal WrapPanel DatePanel;
-		internal TextBlock DateLabel;
-		internal Microsoft.Windows.Controls.DatePicker FromDatePicker;
-		internal Microsoft.Windows.Controls.DatePicker EndDatePicker;
-		internal WrapPanel CategoryPanel;
-		internal ComboBox CategoriaComboBox;
-		internal WrapPanel SupplierPanel;
-		internal ComboBox ProveedorComboBox;
-		internal WrapPanel ColorPanel;
-		internal ComboBox ColorComboBox;
-		internal Button SearchButton;
-		internal Button PrintButton;
-		internal Button EmailButton;
-		internal Button ExcelButton;
-		internal Button CsvButton;
-		internal Button ResetButton;
-		internal WebBrowser ReportBrowser;
-		internal Frame ReportFrame;
 
 		/// <summary>
 		/// Builds the item list for one area. When a local SQL Server instance is configured, it
@@ -195,7 +169,7 @@ namespace PuntoDeVenta {
 			this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(HideProgress));
 		}
 
-		bool CanShowBranchControls() {
+		bool ShowAdvancedReports() {
 			// With extended security off, only MostrarControlesSucursales decides.
 			return ElleVex.Modelo.Sucursales.MostrarControlesSucursales && (!Configuraciones.UsaSeguridadExtendida || Configuraciones.UsaSeguridadExtendidaSucursalesOK);
 		}

@@ -3,7 +3,7 @@ using System.Linq;
 namespace PuntoDeVenta {
     public sealed partial class ControlReportes : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector, Wpf.Library.IPopupChild, Wpf.Library.IProgressControl {
         [System.Serializable]
-        private sealed class DelegateCache {
+        private sealed partial class DelegateCache {
             public static readonly ControlReportes.DelegateCache Instance;
             public static System.Predicate<ReporteItem> ItemHasTextFilter;
             public static System.Action WaitEndLoad;

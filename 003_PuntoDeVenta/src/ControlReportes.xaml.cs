@@ -23,7 +23,7 @@ namespace PuntoDeVenta
             try
             {
                 var report = ReportSelector.SelectedItem as ReporteItem;
-                var query = report.GetQueryFactories();
+                var query = report.ReporteReferencia;
 
                 if (string.IsNullOrEmpty(query))
                 {

@@ -119,32 +119,32 @@ namespace PuntoDeVenta
         /// </summary>
         private DateTime? GetFechaDesde() {
             DateTime? desde = null;
-            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { desde = dpFechaDesde.SelectedDate; });
+            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { desde = FromDatePicker.SelectedDate; });
             return desde;
         }
         private DateTime? GetFechaHasta() {
             DateTime? hasta = null;
-            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { hasta = dpFechaHasta.SelectedDate; });
+            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { hasta = EndDatePicker.SelectedDate; });
             return hasta;
         }
         private string GetUiText() {
             string fechas = null;
             // Both dates must be selected here, because calling .Value on an empty SelectedDate
             // throws InvalidOperationException.
-            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { fechas = (dpFechaDesde.SelectedDate.Value.ToString(StringTable.nf(-210881116))
-                     + StringTable.nf(-210889171) + StringTable.nf(-210800210) + StringTable.nf(-210889171) + dpFechaHasta.SelectedDate.Value.ToString(StringTable.nf(-210881116))); });
+            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { fechas = (FromDatePicker.SelectedDate.Value.ToString(StringTable.nf(-210881116))
+                     + StringTable.nf(-210889171) + StringTable.nf(-210800210) + StringTable.nf(-210889171) + EndDatePicker.SelectedDate.Value.ToString(StringTable.nf(-210881116))); });
             return fechas;
         }
         private Boolean GetIncludeFlag() {
             Boolean mostrarHora = false;
             // IsChecked.Value throws if the checkbox is in its indeterminate (null) state.
-            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { mostrarHora = cbHoraDetalleVenta.IsChecked.Value; });
+            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { mostrarHora = IncludeDetailsCheckBox.IsChecked.Value; });
             return mostrarHora;
         }
         private object GetSelectedItem(ComboBox cboCboBox = null) {
             object selectedCtrlCombo = null;
-            // With no combo box given, the suppliers combo cboProveedoresOent is read.
-            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { selectedCtrlCombo = (cboCboBox ?? cboProveedoresOent).SelectedItem; });
+            // With no combo box given, the shared FilterComboBox is read.
+            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate { selectedCtrlCombo = (cboCboBox ?? FilterComboBox).SelectedItem; });
             return selectedCtrlCombo;
         }
         private DataTable BuildRemitosReport() {

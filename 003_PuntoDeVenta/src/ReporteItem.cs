@@ -38,6 +38,36 @@ namespace PuntoDeVenta
             }
         }
 
+        /// <summary>
+        /// The report's key (the text BuildReport and SetReportView match), held with GetValue/SetValue.
+        /// </summary>
+        public String ReporteReferencia
+        {
+            get
+            {
+                return _cantidad;
+            }
+            set
+            {
+                _cantidad = value;
+            }
+        }
+
+        public String Tooltip { get; set; }
+
+        /// <summary>
+        /// Marks the advanced reports, listed only when ShowAdvancedReports allows them.
+        /// </summary>
+        public Boolean VisibilityHidden { get; set; }
+
+        /// <summary>
+        /// The advanced reports ask for the extended-security password before they run.
+        /// </summary>
+        public Boolean RequierePasssword()
+        {
+            return VisibilityHidden;
+        }
+
         public Boolean IsSelected()
         {
             return _esTotal;

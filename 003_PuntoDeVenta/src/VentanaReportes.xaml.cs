@@ -36,7 +36,7 @@ namespace PuntoDeVenta
         private void DoLoaded(object sender, RoutedEventArgs e)
         {
             var rep = new ControlReportes(misReportes);
-            rep.SetWidthHeight(Width - 40, Height - 100);
+            Util.SetWidthHeight(rep, Width - 40, Height - 100);
             ContentPanel.Children.Add(rep);
         }
 
