@@ -412,7 +412,7 @@ namespace PuntoDeVenta
                         auxFac.Pagos = this.factura.Pagos;
                     }
 
-                    new OrquestadorRecibos().GenerarReciboDesdeFactura(auxFac);
+                    new OrquestadorRecibos().GenerarReciboDesdeFactura(auxFac, null);
 
                     ImpresionHelper.ImprimirReciboPagoTelerik(auxFac);
                 }
@@ -585,7 +585,7 @@ namespace PuntoDeVenta
 
                 if (this.orqCheques.TieneUnPagoConCheque(this.factura.Pagos))
                 {
-                    orqCheques.RegistrarChequeHaciaProveedor(this.factura);
+                    orqCheques.RegistrarChequeHaciaProveedor(this.factura, null);
                 }
             }
 

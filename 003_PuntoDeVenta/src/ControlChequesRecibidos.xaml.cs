@@ -2,7 +2,6 @@ namespace PuntoDeVenta
 {
     using BaseLibrary;
     using ElleVex.Entities;
-    using ElleVex.Helpers;
     using ElleVex.Modelo;
     using ElleVex.Modelo.Entities;
     using Microsoft.Windows.Controls;

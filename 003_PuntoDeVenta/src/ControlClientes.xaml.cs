@@ -1,7 +1,7 @@
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities.ValueObjects;
 using System;
 using System.Collections.Generic;
@@ -35,7 +35,7 @@ namespace PuntoDeVenta
 		#region Propiedades
 
 		/// <summary>
-		/// Set by the host. MostrarDetalles asks to return to this width.
+		/// Set by the host. VerMas asks to return to this width.
 		/// </summary>
 		public double WindowWidth { get; set; }
 
@@ -884,10 +884,10 @@ namespace PuntoDeVenta
         private void btnVerMasMenos_Click(object sender, RoutedEventArgs e)
         {
             // The button text holds the view state. The compared text must match the lowercase
-            // form of one of the texts set in VerMenos and MostrarDetalles, or the toggle never
+            // form of one of the texts set in VerMenos and VerMas, or the toggle never
             // switches back.
             if (ToggleDetailsButton.Content.ToString().ToLower() != global::StringTable.Lookup(-210823873))
-                this.MostrarDetalles();
+                this.VerMas();
             else
                 this.VerMenos();
         }
@@ -943,7 +943,7 @@ namespace PuntoDeVenta
         /// Puts back the layout declared in the markup. Positions and widths here must match it.
         /// The host is asked to return to WindowWidth.
         /// </summary>
-        public void MostrarDetalles()
+        public void VerMas()
         {
             try
             {

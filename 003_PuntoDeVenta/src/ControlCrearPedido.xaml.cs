@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities;
 using ElleVex.Modelo.Entities.ValueObjects;
 using System.Data;

@@ -17,6 +17,7 @@ using ElleVex.Modelo;
 using Wpf.Library;
 using ElleVex.Entities;
 using System.Data;
+using ControlPopup = Wpf.Library.Popup;
 
 namespace PuntoDeVenta
 {
@@ -226,7 +227,7 @@ namespace PuntoDeVenta
                                 numero = new OrquestadorRecibos().ObtenerNroRecibo(string.Empty),
                                 Detalles = new List<ElleVex.Entities.ValueObjects.FacturaDetalleVO>(),
                                 DescripcionTipoComprobante = Trans.Recibo,
-                                TipoFactura = new TipoFactura() { codigo = TipoFacturaEnum.FAC_SB },
+                                TipoFactura = new TipoFactura() { codigo = "X" },
                                 subtotal = monto,
                                 total = monto,
                                 TextoAdicional = this.DescriptionBox.Text,

@@ -8,7 +8,7 @@ using ElleVex.Entities;
 using System.IO;
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo;
 using System.Collections.Generic;
 

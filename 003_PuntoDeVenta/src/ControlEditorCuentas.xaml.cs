@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Wpf.Library.Common;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Entities;
 using ElleVex.Modelo;

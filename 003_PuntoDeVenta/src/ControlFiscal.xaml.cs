@@ -5,12 +5,13 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using ElleVex.ImpresoraFiscal;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using hfl.argentina;
 using FiscalNET;
 using Wpf.Library;
 using Util = Wpf.Library.Util;
 using BaseLibrary;
+using PuntoDeVenta.Hasar;
 
 #endregion
 

@@ -907,7 +907,7 @@ namespace PuntoDeVenta
             // Compared in lower case, so "Más" and "más" both expand.
             if (this.toggleDetailsButton.Content.ToString().ToLower() == "más")
             {
-                this.ExpandDetails();
+                this.VerMas();
             }
             else
             {
@@ -935,7 +935,7 @@ namespace PuntoDeVenta
                 this.emailBox.Visibility = Visibility.Collapsed;
 
                 // The compact form moves the kept boxes into columns 0–1 and hides columns 2–3 by
-                // giving them zero width. ExpandDetails must restore both.
+                // giving them zero width. VerMas must restore both.
                 this.cuitBox.SetValue(Grid.RowProperty, 2);
                 this.cuitBox.SetValue(Grid.ColumnProperty, 1);
                 this.addressBox.SetValue(Grid.RowProperty, 3);
@@ -966,7 +966,7 @@ namespace PuntoDeVenta
             }
         }
 
-        public void ExpandDetails()
+        public void VerMas()
         {
             try
             {

@@ -1,6 +1,6 @@
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,8 @@
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
-using ElleVex.Modelo.Global;
+using static ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Global;
 using ElleVex.Notificaciones;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,7 @@
+namespace PuntoDeVenta
+{
+    internal static class AppMessages
+    {
+        public const string MensajeListaVaciaTitulo = "Lista vacía";
+    }
+}
