@@ -68,9 +68,9 @@ namespace PuntoDeVenta
 		private void CargarParametrosIniciales()
 		{
 			this.strPais = Configuraciones.pais;
-			this.CuitHeaderColumn.HeaderTemplate = new ValueDataTemplateHeaderConvert().ObtenerHeaderByPais();
-			this.strValorDocumentoCliente = new ValueCuitConverter().ObtenerCuitNombreByPais();
-			CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais();
+			this.CuitHeaderColumn.HeaderTemplate = new ValueDataTemplateHeaderConvert().ObtenerHeaderByPais(true);
+			this.strValorDocumentoCliente = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
+			CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
 		}
 
 		private void CargarInformacion()
@@ -908,7 +908,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                this.TelefonoLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais();
+                this.TelefonoLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
                 this.TelefonoTextBox.Visibility = System.Windows.Visibility.Collapsed;
                 this.LocalidadLabel.Text = global::StringTable.Lookup(-210823857);
                 this.LimiteLabel.Text = new ValueProvinciaConverter().Convert();
@@ -948,7 +948,7 @@ namespace PuntoDeVenta
             try
             {
                 this.TelefonoLabel.Text = global::StringTable.Lookup(-210823809);
-                this.CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais();
+                this.CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
                 this.TelefonoTextBox.Visibility = System.Windows.Visibility.Visible;
                 this.LocalidadLabel.Text = global::StringTable.Lookup(-210823840);
                 this.LimiteLabel.Text = global::StringTable.Lookup(-210823793);
