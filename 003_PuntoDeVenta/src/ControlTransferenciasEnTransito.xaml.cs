@@ -173,11 +173,11 @@ namespace PuntoDeVenta
                             // this branch is always treated as a decrease.
                             if (tpvo.sucursalOrigen == Configuraciones.nroSucursal)
                             {
-                                Ctrl_Abm_Orquestadores.ActualizarDisminucionStock(tpvo, Path);
+                                Ctrl_Abm_Orquestadores.ProcTransferenciaStock(tpvo, Path, string.Empty);
                             }
                             else if (tpvo.sucursalDestino == Configuraciones.nroSucursal)
                             {
-                                Ctrl_Abm_Orquestadores.ActualizarAumentoStock(tpvo, Path);
+                                Ctrl_Abm_Orquestadores.ProcTransferenciaStockCoordinada(tpvo, Path, string.Empty);
                             }
                             else
                             {
