@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ElleVex.Entities;
+using ElleVex.Entities.ValueObjects;
+using ElleVex.Modelo;
+using Telerik.Reporting.Processing;
+using Xunit;
+
+namespace PuntoDeVenta.Tests
+{
+    /// <summary>
+    /// The till's printouts through ImpresionHelper: what the recorded printer got and the PDF
+    /// kept in Comprobantes.
+    /// </summary>
+    [Collection("Impresoras")]
+    public class ImpresionTests
+    {
+        const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==";
+
+        static Cliente Cliente() => new Cliente { razonSocial = "Gómez SA", cuit = "12345678", direccion = "Av. Corrientes 123" };
+
+        static FacturaVO Factura() => new FacturaVO
+        {
+            EsFactura = true, TipoFactura = new TipoFactura { codigo = "B" }, numero = "0003-00000042",
+            fecha = new DateTime(2024, 3, 2), subtotal = 4000, total = 4000, Cliente = Cliente(),
+            Detalles = new List<FacturaDetalleVO>
+            {
+                new FacturaDetalleVO { descripcion = "Remera lisa", cantidad = 2, precio = 1500, iva = 21, total = 3000 },
+                new FacturaDetalleVO { descripcion = "Jean azul", cantidad = 1, precio = 1000, iva = 21, total = 1000 }
+            }
+        };
+
+        static PrintedReport Imprimir(Action imprimir)
+        {
+            int antes = ReportProcessor.PrintedReports.Count;
+            imprimir();
+            return Assert.Single(ReportProcessor.PrintedReports.Skip(antes));
+        }
+
+        static void AssertPdf(string nombre, params string[] textos)
+        {
+            Assert.Equal(nombre, Path.GetFileName(ImpresionHelper.resultado));
+            string pdf = Encoding.GetEncoding(1252).GetString(File.ReadAllBytes(ImpresionHelper.resultado));
+            foreach (string texto in textos)
+                Assert.Contains(texto, pdf);
+        }
+
+        [Fact]
+        public void FacturaElectronica_CarriesNumberClientItemsTotalAndCae()
+        {
+            Cache.Configuraciones = new ConfiguracionesVO { WinForms = true, FacturaElectronica = "true" };
+            var factura = Factura();
+            factura.DescripcionTipoComprobante = "Factura";
+            factura.CAE = "74123456789012";
+            factura.CAEVto = "20240312";
+            factura.QRBase64SVG = Png;
+
+            var lineas = Imprimir(() => ImpresionHelper.ImprimirReporteTelerik(factura)).Lines;
+
+            foreach (string linea in new[]
+            {
+                "B", "0003-00000042", "Gómez SA", "12345678",
+                string.Format("2 | Remera lisa | {0:N2} | {1:N2}", 1500m, 3000m),
+                string.Format("1 | Jean azul | {0:N2} | {0:N2}", 1000m),
+                4000m.ToString("N2"), "CAE: 74123456789012", "Fecha vto.: 12/03/2024"
+            })
+                Assert.Contains(linea, lineas);
+            AssertPdf("Comprobante B 0003-00000042.pdf", "0003-00000042", "CAE: 74123456789012");
+        }
+
+        [Fact]
+        public void Comandera_TicketCarriesNumberClientItemsAndTotal()
+        {
+            Cache.Configuraciones = new ConfiguracionesVO { WinForms = true, comandera = "true" };
+            var factura = Factura();
+            factura.DescripcionTipoComprobante = "FACTURA";
+
+            var impreso = Imprimir(() => ImpresionHelper.ImprimirReporteTelerik(factura));
+
+            Assert.Equal("ReporteFacturaComandera", impreso.ReportName);
+            foreach (string linea in new[] { "0003-00000042", "Gómez SA", "Remera lisa", 3000m.ToString("N2"), "Jean azul", 4000m.ToString("N2") })
+                Assert.Contains(linea, impreso.Lines);
+        }
+
+        [Fact]
+        public void Recibo_CarriesAmountInWordsInvoiceAndPayments()
+        {
+            Cache.Configuraciones = new ConfiguracionesVO { WinForms = true, reciboCopias = "1" };
+            var recibo = new Recibo
+            {
+                Numero = "0001-00000005", Fecha = new DateTime(2024, 3, 2), Cliente = Cliente(),
+                Factura = new Factura { numero = "0003-00000042", subtotal = 4000, total = 4000, importeIva = 694.21m, importeIva105 = 0 }
+            };
+            var pagos = new List<PagoVO> { new PagoVO { IdTipoPago = 3, Importe = 1000 }, new PagoVO { IdTipoPago = 1, Importe = 3000 } };
+
+            var lineas = Imprimir(() => ImpresionHelper.ImprimirReciboTelerik(recibo, pagos)).Lines;
+
+            foreach (string linea in new[]
+            {
+                "RECIBO", "0001-00000005", "Gómez SA", "Recibí(mos) la suma de Cuatro Mil pesos.",
+                "En concepto de Pago Factura Nro. 0003-00000042", "Credito " + 1000m.ToString("C2"), "Efectivo " + 3000m.ToString("C2"),
+                4000m.ToString("N2")
+            })
+                Assert.Contains(linea, lineas);
+            AssertPdf("Recibo 0001-00000005.pdf", "0001-00000005", "Cuatro Mil");
+        }
+    }
+}
