@@ -1132,6 +1132,14 @@ namespace ElleVex.Entities.ValueObjects
         }
 
         /// <summary>
+        /// The report page nombre (an HTML file) in the Reportes folder beside the program's folder.
+        /// </summary>
+        public Uri RutaReportes(string nombre)
+        {
+            return new Uri(System.IO.Path.Combine(BaseLibrary.BaseUtil.GetBasePath().Parent.FullName, "Reportes", nombre + ".html"));
+        }
+
+        /// <summary>
         /// The order differs from MargenesFactura: right comes first, then left, top and bottom.
         /// Code that indexes both arrays the same way gets the side margins swapped for labels.
         /// </summary>
