@@ -1,7 +1,7 @@
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using ElleVex.Modelo.Entities.ValueObjects;
 using System;
 using System.Collections.Generic;
@@ -35,7 +35,7 @@ namespace PuntoDeVenta
 		#region Propiedades
 
 		/// <summary>
-		/// Set by the host. MostrarDetalles asks to return to this width.
+		/// Set by the host. VerMas asks to return to this width.
 		/// </summary>
 		public double WindowWidth { get; set; }
 
@@ -68,9 +68,9 @@ namespace PuntoDeVenta
 		private void CargarParametrosIniciales()
 		{
 			this.strPais = Configuraciones.pais;
-			this.CuitHeaderColumn.HeaderTemplate = new ValueDataTemplateHeaderConvert().ObtenerHeaderByPais();
-			this.strValorDocumentoCliente = new ValueCuitConverter().ObtenerCuitNombreByPais();
-			CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais();
+			this.CuitHeaderColumn.HeaderTemplate = new ValueDataTemplateHeaderConvert().ObtenerHeaderByPais(true);
+			this.strValorDocumentoCliente = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
+			CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
 		}
 
 		private void CargarInformacion()
@@ -884,10 +884,10 @@ namespace PuntoDeVenta
         private void btnVerMasMenos_Click(object sender, RoutedEventArgs e)
         {
             // The button text holds the view state. The compared text must match the lowercase
-            // form of one of the texts set in VerMenos and MostrarDetalles, or the toggle never
+            // form of one of the texts set in VerMenos and VerMas, or the toggle never
             // switches back.
             if (ToggleDetailsButton.Content.ToString().ToLower() != global::StringTable.Lookup(-210823873))
-                this.MostrarDetalles();
+                this.VerMas();
             else
                 this.VerMenos();
         }
@@ -908,7 +908,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                this.TelefonoLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais();
+                this.TelefonoLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
                 this.TelefonoTextBox.Visibility = System.Windows.Visibility.Collapsed;
                 this.LocalidadLabel.Text = global::StringTable.Lookup(-210823857);
                 this.LimiteLabel.Text = new ValueProvinciaConverter().Convert();
@@ -943,12 +943,12 @@ namespace PuntoDeVenta
         /// Puts back the layout declared in the markup. Positions and widths here must match it.
         /// The host is asked to return to WindowWidth.
         /// </summary>
-        public void MostrarDetalles()
+        public void VerMas()
         {
             try
             {
                 this.TelefonoLabel.Text = global::StringTable.Lookup(-210823809);
-                this.CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais();
+                this.CuitLabel.Text = new ValueCuitConverter().ObtenerCuitNombreByPais(true);
                 this.TelefonoTextBox.Visibility = System.Windows.Visibility.Visible;
                 this.LocalidadLabel.Text = global::StringTable.Lookup(-210823840);
                 this.LimiteLabel.Text = global::StringTable.Lookup(-210823793);

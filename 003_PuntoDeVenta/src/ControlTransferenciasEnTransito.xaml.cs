@@ -1,8 +1,8 @@
 using BaseLibrary;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
-using ElleVex.Modelo.Global;
+using static ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Global;
 using ElleVex.Notificaciones;
 using System;
 using System.Collections.Generic;
@@ -173,11 +173,11 @@ namespace PuntoDeVenta
                             // this branch is always treated as a decrease.
                             if (tpvo.sucursalOrigen == Configuraciones.nroSucursal)
                             {
-                                Ctrl_Abm_Orquestadores.ActualizarDisminucionStock(tpvo, Path);
+                                Ctrl_Abm_Orquestadores.ProcTransferenciaStock(tpvo, Path, string.Empty);
                             }
                             else if (tpvo.sucursalDestino == Configuraciones.nroSucursal)
                             {
-                                Ctrl_Abm_Orquestadores.ActualizarAumentoStock(tpvo, Path);
+                                Ctrl_Abm_Orquestadores.ProcTransferenciaStockCoordinada(tpvo, Path, string.Empty);
                             }
                             else
                             {

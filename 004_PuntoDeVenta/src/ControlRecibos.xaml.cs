@@ -2,7 +2,6 @@ using System;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Data.Transactional;
 using Wpf.Library;
 using System.Windows;
 using System.Windows.Controls;
@@ -26,7 +25,7 @@ namespace PuntoDeVenta
                 // ConsultarRecibos reads SelectedDate.Value, and the query needs both dates set.
                 this.dpDesde.SelectedDate = DateTime.Today;
                 this.dpHasta.SelectedDate = DateTime.Today;
-                this.textBlockTituloComprobante.Text = TipoFactura.Recibo.NombreMostrar();
+                this.textBlockTituloComprobante.Text = TipoFacturaEnum.Recibo.NombreMostrar();
                 ConsultarRecibos();
             }
             catch (Exception ex)

@@ -1,9 +1,7 @@
 using System;
 using ElleVex.Entities;
-using ElleVex.Entities.Caja;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Data.Transactional;
 using Wpf.Library;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,7 +23,7 @@ namespace PuntoDeVenta
 
                 this.DatePickerDesde.SelectedDate = DateTime.Today;
                 this.DatePickerHasta.SelectedDate = DateTime.Today;
-                this.textBlockTituloComprobante.Text = TipoFactura.Remito.NombreMostrar();
+                this.textBlockTituloComprobante.Text = TipoFacturaEnum.Remito.NombreMostrar();
 
                 // The query runs before the delete-button check. If the query throws, the catch
                 // skips that check, and the button stays collapsed as set in XAML.
