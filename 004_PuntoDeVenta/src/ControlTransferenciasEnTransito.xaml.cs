@@ -185,9 +185,9 @@ namespace PuntoDeVenta
                             // Origin is checked before destination. If a line names this branch as
                             // both origin and destination, stock is only decreased.
                             if (vo.sucursalOrigen == Configuraciones.nroSucursal) {
-                                orq.ActualizarDisminucionStock(vo, dirBKP);
+                                orq.ProcTransferenciaStock(vo, dirBKP, ruta);
                             } else if (vo.sucursalDestino == Configuraciones.nroSucursal) {
-                                orq.ActualizarAumentoStock(vo, dirBKP);
+                                orq.ProcTransferenciaStockCoordinada(vo, dirBKP, ruta);
                             } else {
                                 BaseUtil.LogText(string.Format(p.hu(1172099442), vo.sucursalOrigen, vo.sucursalDestino, Configuraciones.nroSucursal), true);
                             }

@@ -1189,7 +1189,7 @@ namespace PuntoDeVenta
                 case @"Categoria":
                     Categoria categorias = BaseUtil.MapProperties<Categoria>(nombreEntidad, articulo);
 
-                    orquestador.Actualizar(categorias, idSucursal, rutaBaseDropbox);
+                    orquestador.ProcCategoria(categorias, idSucursal, rutaBaseDropbox);
                     break;
                 case @"Producto":
                     #region producto
@@ -1209,28 +1209,28 @@ namespace PuntoDeVenta
 
                     Cache.LogSucursales.Add(statusSucursalProducto);
 
-                    orquestador.Actualizar(producto, idSucursal, _rutaActual, statusSucursalProducto);
+                    orquestador.ProcProducto(producto, idSucursal, _rutaActual, statusSucursalProducto);
                     #endregion
                     break;
                 case @"Talle":
                     Talle talles = BaseUtil.MapProperties<Talle>(nombreEntidad, articulo);
 
-                    orquestador.Actualizar(talles, idSucursal);
+                    orquestador.ProcTalle(talles, idSucursal);
                     break;
                 case @"Color":
                     Color colores = BaseUtil.MapProperties<Color>(nombreEntidad, articulo);
 
-                    orquestador.Actualizar(colores, idSucursal);
+                    orquestador.ProcColor(colores, idSucursal);
                     break;
                 case @"Material":
                     Material materiales = BaseUtil.MapProperties<Material>(nombreEntidad, articulo);
 
-                    orquestador.Actualizar(materiales, idSucursal);
+                    orquestador.ProcMaterial(materiales, idSucursal);
                     break;
                 case @"Proveedor":
                     Proveedor proveedor = BaseUtil.MapProperties<Proveedor>(nombreEntidad, articulo);
 
-                    orquestador.Actualizar(proveedor, idSucursal);
+                    orquestador.ProcProveedor(proveedor, idSucursal);
                     break;
                 case @"Facturacion":
                     //leo todo lo de la factura y luego agrego los detalles
@@ -1258,7 +1258,7 @@ namespace PuntoDeVenta
                     }
 
 
-                    orquestador.Actualizar(factura, idSucursal, articulo);
+                    orquestador.ProcFacturaCompra(factura, idSucursal);
 
                     break;
                 case @"Transferencia":
@@ -1270,9 +1270,9 @@ namespace PuntoDeVenta
                         Global.Usuario = new Usuario { id = transfer.idUsuario, nombreUsuario = transfer.usuario };
 
                     if (transfer.sucursalOrigen == Cache.Configuraciones.nroSucursal)
-                        orquestador.ActualizarDisminucionStock(transfer, rutaBaseDropbox);
+                        orquestador.ProcTransferenciaStock(transfer, rutaBaseDropbox, _rutaActual);
                     else if (transfer.sucursalDestino == Cache.Configuraciones.nroSucursal)
-                        orquestador.ActualizarAumentoStock(transfer, rutaBaseDropbox);
+                        orquestador.ProcTransferenciaStockCoordinada(transfer, rutaBaseDropbox, _rutaActual);
                     else
                         BaseUtil.LogText(string.Format("La transferencia no tiene posee las sucursales necesarias para esta, sucursal origen: {0} - sucursal destino: {1} - nroSucursal Software: {2}", transfer.sucursalOrigen, transfer.sucursalDestino, Cache.Configuraciones.nroSucursal), false);
 
@@ -1282,7 +1282,7 @@ namespace PuntoDeVenta
                     break;
                 case @"Cliente":
                     Cliente cliente = BaseUtil.MapProperties<Cliente>(nombreEntidad, articulo);
-                    orquestador.Actualizar(cliente, idSucursal);
+                    orquestador.ProcCliente(cliente, idSucursal);
                     break;
                 case @"ListaPrecios":
                     Precios_ListaPrecios producListaPrecios = BaseUtil.MapProperties<Precios_ListaPrecios>(nombreEntidad, articulo);
@@ -1301,11 +1301,11 @@ namespace PuntoDeVenta
 
                     Cache.LogSucursales.Add(statusSucursalProductoListaP);
 
-                    orquestador.Actualizar(producListaPrecios);
+                    orquestador.ProcListaDePrecios(producListaPrecios);
                     break;
                 case @"AperturaCaja":
                     Caja caja = BaseUtil.MapProperties<Caja>(nombreEntidad, articulo);
-                    orquestador.Actualizar(caja);
+                    orquestador.ProcCajaGrande(caja);
                     break;
                 case @"AnulacionFactura":
                     FacturaVO facturaVO = BaseUtil.MapProperties<FacturaVO>(nombreEntidad, articulo);
