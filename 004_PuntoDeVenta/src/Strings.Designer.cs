@@ -74,6 +74,15 @@ namespace PuntoDeVenta {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Validación.
+        /// </summary>
+        internal static string Main_shwTitle {
+            get {
+                return ResourceManager.GetString("Main_shwTitle", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to productos.csv.
         /// </summary>
         internal static string ProductServiceTimeSpanKey {
@@ -106,6 +115,69 @@ namespace PuntoDeVenta {
         internal static string SucursalFileName {
             get {
                 return ResourceManager.GetString("SucursalFileName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Verifique los datos ingresados..
+        /// </summary>
+        internal static string Sucursales_Icono1 {
+            get {
+                return ResourceManager.GetString("Sucursales_Icono1", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to El código debe tener 10 caracteres..
+        /// </summary>
+        internal static string Validacion_p1 {
+            get {
+                return ResourceManager.GetString("Validacion_p1", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Validación.
+        /// </summary>
+        internal static string Validacion_p2 {
+            get {
+                return ResourceManager.GetString("Validacion_p2", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Se extendió el período de prueba..
+        /// </summary>
+        internal static string Validacion_p3 {
+            get {
+                return ResourceManager.GetString("Validacion_p3", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to La licencia se activó..
+        /// </summary>
+        internal static string Validacion_p4 {
+            get {
+                return ResourceManager.GetString("Validacion_p4", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to El código ingresado no es válido para este equipo..
+        /// </summary>
+        internal static string Validacion_p5 {
+            get {
+                return ResourceManager.GetString("Validacion_p5", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Archivo de texto (*.txt)|*.txt.
+        /// </summary>
+        internal static string Validation_Dlg {
+            get {
+                return ResourceManager.GetString("Validation_Dlg", resourceCulture);
             }
         }
 
@@ -169,6 +241,15 @@ namespace PuntoDeVenta {
         internal static string updateVersionMensaje {
             get {
                 return ResourceManager.GetString("updateVersionMensaje", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   The demo-extension code prefix of Validacion: the resources hold no such text.
+        /// </summary>
+        internal static string fake {
+            get {
+                return ResourceManager.GetString("fake", resourceCulture);
             }
         }
     }
