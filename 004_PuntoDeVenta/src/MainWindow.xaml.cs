@@ -457,7 +457,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                TareasProgramadas.Ejecutar();
+                PriceTable.bh();
             }
             catch (Exception ex)
             {
