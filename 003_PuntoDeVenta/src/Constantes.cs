@@ -1,3 +1,5 @@
+using System.Configuration;
+
 namespace PuntoDeVenta
 {
     internal static partial class Constantes
@@ -14,5 +16,15 @@ namespace PuntoDeVenta
         public const string FORMATO_NOMBRE_ARCHIVO_EXPORTACION_FACTURA_F5 = "Comprobante {0} {1} manual.pdf";
         public const string TituloError = "Error";
         public const string TituloFelicitaciones = "Felicitaciones";
+
+        // The payment detail linked from the till reads these, with the till's values.
+        public const string FormatoDecimalSinSeparadorMil = "0.00";
+        public const string CacheClientesCtaCte = "ClientesCtaCte.json";
+        public const string GenericoCuotaCodigo = null;
+
+        public static string CardsManagerURL
+        {
+            get { return ConfigurationManager.AppSettings["CardsManagerURL"]; }
+        }
     }
 }
