@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using BaseLibrary;
 using ElleVex.Entities;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using Microsoft.Windows.Controls;
 using Wpf.Library;
 using System.IO;

@@ -289,7 +289,7 @@ namespace PuntoDeVenta
                     var lstTemporada = new OrquestadorEntidadesSimples().ObtenerTemporadaValores();
                     // A season code missing from the list makes FirstOrDefault return null, and
                     // the dereference throws. The catch reports it and no label is printed.
-                    prod.temporadaDesc = lstTemporada.Where(item => item.Codigo == prod.temporada).FirstOrDefault().Descripcion;
+                    prod.temporadaDesc = lstTemporada.Where(item => item.Id == prod.temporada).FirstOrDefault().Descripcion;
                 }
 
 

@@ -3,7 +3,7 @@ namespace PuntoDeVenta
     using BaseLibrary;
     using ElleVex.Entities;
     using ElleVex.Modelo;
-    using ElleVex.Modelo.Cache;
+    using static ElleVex.Modelo.Cache;
     using Wpf.Library;
     using System;
     using System.Collections.Generic;
@@ -373,7 +373,7 @@ namespace PuntoDeVenta
         private void porcentajeAumentarStockDotLost(object sender, RoutedEventArgs e)
         {
             // An empty box is allowed. Any other non-decimal text is cleared after the warning.
-            if (!string.IsNullOrEmpty(this.percentageTextBox.Text) && !this.percentageTextBox.Text.EsDecimal())
+            if (!string.IsNullOrEmpty(this.percentageTextBox.Text) && !Util.EsDecimal(this.percentageTextBox.Text))
             {
                 Util.ShowWarning(Leyendas.TituloValorNecesarioPorcentaje, Leyendas.MensajeValorNecesarioPorcentaje);
                 this.percentageTextBox.Text = string.Empty;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
+using BaseLibrary;
 using Wpf.Library;
 
 namespace PuntoDeVenta

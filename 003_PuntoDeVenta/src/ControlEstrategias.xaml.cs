@@ -75,9 +75,9 @@ namespace PuntoDeVenta
 					var ctrl = new ControlLink(item.descripcion, txt);
 
 					ctrl.ToolTip = string.Format("({0}) '{1}' - Stock: {2}", i, item.descripcion, item.stock.Value.ToString(Formato.Vista.Moneda));
-					ctrl.SetFont(new FontFamily(Ioc.Init.FontFamilyLetras));
-					ctrl.SetFont(FontWeights.Bold);
-					ctrl.SetMouseDown(LinkClickAReponer);
+					ctrl.CambiarFamiliaFuente(new FontFamily(Ioc.Init.FontFamilyLetras));
+					ctrl.CambiarGrosorFuente(FontWeights.Bold);
+					ctrl.AgregarEventoClick(LinkClickAReponer);
 
 					ReorderPanel.Children.Add(ctrl);
 					i++;

@@ -1,10 +1,9 @@
 using BaseLibrary;
-using ElleVex.Controladores.ValueObjects;
 using ElleVex.Entities;
 using ElleVex.Entities.EntidadesAuxiliares;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Cache;
+using static ElleVex.Modelo.Cache;
 using SpreadsheetLight;
 using System;
 using System.Collections.Generic;

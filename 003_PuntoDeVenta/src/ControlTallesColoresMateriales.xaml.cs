@@ -10,9 +10,6 @@ using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
 using Microsoft.Windows.Controls;
 using Wpf.Library;
-using Wpf.Library.Exceptions;
-using Wpf.Library.Resources;
-using Microsoft.Windows.Controls.Resources;
 using System.Windows.Data;
 using System.IO;
 
