@@ -25,7 +25,7 @@ using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
 
 namespace PuntoDeVenta
 {
-    public sealed partial class ControlBuscadorProductos : UserControl, IPopupChild, IPopupChildClose
+    public sealed partial class ControlBuscadorProductos : UserControl, IPopupChild, IPopupChildClose, IPageControlContract
     {
         #region Constructors
 
@@ -341,9 +341,9 @@ namespace PuntoDeVenta
             ColumnaAcciones.Visibility = Visibility.Visible;
             PaginacionControl.Visibility = Visibility.Visible;
             PaginacionControl.DataContext = this;
-            Binding b = new Binding("SortByRelevancia")
+            Binding b = new Binding("ItemsSource")
             {
-                ElementName = "cboOrdenarPor",
+                ElementName = "PaginacionControl",
                 Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             };
@@ -1659,5 +1659,53 @@ namespace PuntoDeVenta
         {
             EjecutarBusqueda();
         }
+
+        #region IPageControlContract
+
+        private bool _mostrarProductosPadre = false;
+
+        /// <summary>
+        /// With true the search also lists the parent articles of the variants.
+        /// </summary>
+        public void MostrarOcultarProductosPadre(bool mostrar)
+        {
+            _mostrarProductosPadre = mostrar;
+        }
+
+        public int GetTotalCount(object filterTag)
+        {
+            return ProductosDelFiltro(filterTag as FilterTagProductos).Count();
+        }
+
+        public ICollection<object> GetRecordsBy(int startingIndex, int numberOfRecords, object filterTag)
+        {
+            return ProductosDelFiltro(filterTag as FilterTagProductos).Skip(startingIndex).Take(numberOfRecords).Cast<object>().ToList();
+        }
+
+        /// <summary>
+        /// The cached products that FillGrid's filter selects; ids 0 and -1 are the combos' "all"
+        /// entries, and a Temporada of -1 means any season.
+        /// </summary>
+        private IEnumerable<Producto> ProductosDelFiltro(FilterTagProductos filtro)
+        {
+            if (filtro == null)
+                return Enumerable.Empty<Producto>();
+
+            string texto = (filtro.Filtro ?? string.Empty).ToLower();
+            bool eliminados = filtro.Eliminados == true;
+
+            return Cache.GetProductos().Where(p =>
+                p.idUsuarioAnula.HasValue == eliminados
+                && (_mostrarProductosPadre || !p.esProductoPadre)
+                && (texto.Length == 0 || p.NombreCompleto.ToLower().Contains(texto)
+                    || p.NombreCompleto.ToLower().Replace(" ", string.Empty).Contains(texto.Replace(" ", string.Empty)))
+                && (!(filtro.IdCategoria > 0) || (p.Categoria != null && p.Categoria.id == filtro.IdCategoria))
+                && (!(filtro.IdProveedor > 0) || p.ProveedorID == filtro.IdProveedor)
+                && (!(filtro.IdTalle > 0) || p.idTalle == filtro.IdTalle)
+                && (!filtro.Anio.HasValue || p.anio == filtro.Anio)
+                && (filtro.Temporada == -1 || p.temporada == filtro.Temporada));
+        }
+
+        #endregion
     }
 }

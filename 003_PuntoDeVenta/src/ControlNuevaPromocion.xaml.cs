@@ -70,7 +70,7 @@ namespace PuntoDeVenta
 						// Matches by id against the loaded combo list. If no supplier has that id,
 						// FirstOrDefault leaves the combo with no selection.
 						this.SupplierComboBox.SelectedItem =
-							(this.SupplierComboBox.ItemsSource as List<Proveedor>).Where(x => x.id == condPromoProv.Id).FirstOrDefault();
+							(this.SupplierComboBox.ItemsSource as List<Proveedor>).Where(x => x.id == ((PromocionProveedorVO)condPromoProv).idProveedor).FirstOrDefault();
 
 						// A zero minimum leaves the box empty. Saving then reads it back as 0, so
 						// zero and "not set" are stored the same way.
@@ -82,7 +82,7 @@ namespace PuntoDeVenta
 					if (condPromoCat != null)
 					{
 						this.CategoryComboBox.SelectedItem =
-							(this.CategoryComboBox.ItemsSource as List<Categoria>).Where(x => x.id == condPromoCat.Id).FirstOrDefault();
+							(this.CategoryComboBox.ItemsSource as List<Categoria>).Where(x => x.id == ((PromocionCategoriaVO)condPromoCat).idCategoria).FirstOrDefault();
 
 						if (condPromoCat.cantidadMinima > 0) this.CategoryMinQuantityTextBox.Text = condPromoCat.cantidadMinima.ToString();
 						if (condPromoCat.montoMinimo > 0) this.CategoryMinAmountTextBox.Text = condPromoCat.montoMinimo.ToString();
@@ -93,7 +93,7 @@ namespace PuntoDeVenta
 					var accionPromoList = this.promocionEditar.Acciones.Where(x => x is PromocionListaPreciosVO).FirstOrDefault();
 					if (accionPromoList != null)
 					{
-						this.PriceListComboBox.SelectedItem = (this.PriceListComboBox.ItemsSource as List<ListaPrecios>).Where(x => x.id == accionPromoList.Id).FirstOrDefault();
+						this.PriceListComboBox.SelectedItem = (this.PriceListComboBox.ItemsSource as List<ListaPrecios>).Where(x => x.id == ((PromocionListaPreciosVO)accionPromoList).idListaPrecios).FirstOrDefault();
 					}
 				}
 			}
@@ -211,10 +211,10 @@ namespace PuntoDeVenta
 
 			// The handler is attached before ShowDialog because ShowDialog blocks until the popup
 			// closes. Results are delivered while the popup is still open.
-			ctrBuscadorProductos.BusquedaFinalizada += this.CtrBuscadorProductos_BusquedaFinalizada;
+			ctrBuscadorProductos.AddProductoChosen(this.CtrBuscadorProductos_BusquedaFinalizada);
 
 			this.UpdateLayout();
-			ctrBuscadorProductos.tbBuscar.Focus();
+			ctrBuscadorProductos.BuscarTextBox.Focus();
 			ctrBuscadorProductos.MostrarOcultarProductosPadre(true);
 
 			popup.ShowDialog();
