@@ -276,7 +276,7 @@ namespace PuntoDeVenta
         /// Example: titles in row 1 filling A to F (6 cells) and data in row 2 filling A to H (8
         /// cells) give row 2.
         /// </summary>
-        private int locateRendOfHeaders(SLDocument fromWho)
+        internal int locateRendOfHeaders(SLDocument fromWho)
         {
             Dictionary<int, int> rowColumnAmounts = new Dictionary<int, int>();
             int cAmount = 0;
