@@ -56,4 +56,16 @@ namespace ElleVex.Modelo
 
         public decimal Costo { get; set; }
     }
+
+    /// <summary>A product in stock with no sale in the recent weeks.</summary>
+    public class ProductoSinVentaVO
+    {
+        public string descripcion { get; set; }
+
+        /// <summary>Days since its last sale; for a product never sold, since its last purchase.</summary>
+        public int DiasSinVenta { get; set; }
+
+        /// <summary>Puts the products never sold first, then the longest without a sale.</summary>
+        public int OrdenDiasSinVenta { get; set; }
+    }
 }

@@ -69,6 +69,63 @@ namespace ElleVex.Modelo
             return new ResultadoOperacionGenerica<List<ProductoStockSeguridad>>("Los productos se han obtenido correctamente.", resultado);
         }
 
+        /// <summary>The products that ObtenerProductosAReponerConStock selects, as entities.</summary>
+        public ResultadoOperacionGenerica<List<Producto>> ObtenerProductosAReponer(Boolean utilizarStockMinimo)
+        {
+            try
+            {
+                var ids = ObtenerProductosAReponerConStock(utilizarStockMinimo).Valores.Select(p => p.idProducto).Distinct().ToList();
+                var productos = GlobalEntities.Modelo.Producto.Where(p => ids.Contains(p.id)).OrderBy(p => p.descripcion).ToList();
+                return new ResultadoOperacionGenerica<List<Producto>>("Los productos se han obtenido correctamente.", productos);
+            }
+            catch (Exception e)
+            {
+                return new ResultadoOperacionGenerica<List<Producto>>(true, "Los productos no se han podido obtener.", e);
+            }
+        }
+
+        /// <summary>
+        /// Active products in stock with no sale in the last 3 weeks; maximoPorDia is the highest
+        /// daily amount invoiced in those weeks.
+        /// </summary>
+        public ResultadoOperacionGenerica<List<ProductoSinVentaVO>> ObtenerProductosSinVentas(out decimal maximoPorDia)
+        {
+            const int NuncaVendido = 1000000;
+            maximoPorDia = 0;
+            try
+            {
+                DateTime desde = DateTime.Today.AddDays(-21);
+                var facturas = Facturas;
+                var ventasPorDia = GlobalEntities.Modelo.Factura
+                    .Where(f => f.fecha >= desde && f.fechaAnulacion == null && facturas.Contains(f.TipoFactura.id))
+                    .Select(f => new { f.fecha, f.total }).ToList()
+                    .GroupBy(f => f.fecha.Date).Select(g => g.Sum(f => f.total)).ToList();
+                if (ventasPorDia.Any())
+                    maximoPorDia = ventasPorDia.Max();
+
+                List<ProductoSinVentaVO> productos = GlobalEntities.Modelo.Producto
+                    .Where(p => p.idUsuarioAnula == null && p.stock > 0 && (p.ultFechaVenta == null || p.ultFechaVenta < desde))
+                    .Select(p => new { p.descripcion, p.ultFechaVenta, p.ultFechaCompra }).ToList()
+                    .Select(p =>
+                    {
+                        DateTime? desdeCuando = p.ultFechaVenta ?? p.ultFechaCompra;
+                        int dias = desdeCuando.HasValue ? (DateTime.Today - desdeCuando.Value.Date).Days : 0;
+                        return new ProductoSinVentaVO
+                        {
+                            descripcion = p.descripcion,
+                            DiasSinVenta = dias,
+                            OrdenDiasSinVenta = p.ultFechaVenta.HasValue ? dias : NuncaVendido + dias
+                        };
+                    }).ToList();
+
+                return new ResultadoOperacionGenerica<List<ProductoSinVentaVO>>("Los productos se han obtenido correctamente.", productos);
+            }
+            catch (Exception e)
+            {
+                return new ResultadoOperacionGenerica<List<ProductoSinVentaVO>>(true, "Los productos no se han podido obtener.", e);
+            }
+        }
+
         private DateTime GetDate(DateTime fecha)
         {
             return fecha.Date;
