@@ -51,7 +51,7 @@ namespace PuntoDeVenta
                         var os3 = new OrquestadorStock();
                         // This query is deferred. Count() runs it for the confirmation text, and
                         // the foreach runs it again against Cache.GetProductos().
-                        var listado = Cache.GetProductos().Where(x => x.stock.solucountstockgeneral > 0);
+                        var listado = Cache.GetProductos().Where(x => x.stock > 0);
                         if (!Util.ShowQuestion("Aplicación de Acción", $"Cantidad de productos afectados {listado.Count()}?"))
                             return;
                         foreach (var producto in listado)

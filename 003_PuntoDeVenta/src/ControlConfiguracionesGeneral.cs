@@ -64,12 +64,7 @@ namespace PuntoDeVenta
         internal Grid SalesGrid;
         internal RadioButton CashPaymentRadio;
         internal RadioButton CardPaymentRadio;
-        internal ComboBox PaymentTypeCombo;
-        internal DecimalTextBox TaxRateTextBox;
-        internal CheckBox RoundTotalCheck;
-        internal CheckBox ApplyTaxCheck;
         internal TextBox ReceiptHeaderTextBox;
-        internal TextBox ReceiptFooterTextBox;
         internal CheckBox EnableInvoiceCheck;
         internal ComboBox InvoiceTypeCombo;
         internal Button ExportButton;
@@ -94,14 +89,6 @@ namespace PuntoDeVenta
         internal Button ChangePasswordButton;
         internal Button BackupNowButton;
         internal CheckBox AutoUpdateCheck;
-        internal StackPanel ContactPanel;
-        internal TabItem AboutTab;
-        internal TextBlock VersionTextBlock;
-        internal TextBlock LicenseTextBlock;
-        internal TextBlock SupportTextBlock;
-        internal TextBlock CopyrightTextBlock;
-        internal TextBlock BuildTextBlock;
-        internal StackPanel LinksPanel;
 
         private bool isInitialized;
         private bool showAlertsFlag = true;

@@ -8,6 +8,7 @@ using System.IO;
 using Wpf.Library;
 using System.Reflection;
 using BaseLibrary;
+using Dapper;
 
 namespace PuntoDeVenta
 {
@@ -112,7 +113,7 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                     foreach (var item in Cache.GetProductos().Where(PredicateCache.Instance.IsHighIdProducto).OrderBy(PredicateCache.Instance.SelectProductoId))
                     {
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210780606),
-    item.codigo.RC(), item.descripcion.RC(), item.precio.NUL(), item.PrecioNeto.NUL(), item.iva.NUL(), item.costoPromedio.NUL(),
+    item.codigo.RC(), item.descripcion.RC(), item.precio.NUL(), item.precioNeto.NUL(), item.iva.NUL(), item.costoPromedio.NUL(),
     item.Categoria == null ? StringTable.Lookup(-210781148) : item.Categoria.id.ToString(), item.idProductoPadre.NUL(), item.idTalle.NUL(), item.idColor.RC(),
     item.anio.NUL(), item.temporada.NUL(), item.idProveedor.NUL(), item.esProductoPadre ? 1 : 0, item.prodSucId).Replace(StringTable.Lookup(-210781161), StringTable.Lookup(-210781148)));
                     }
@@ -219,7 +220,7 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                             outputFile.WriteLine(StringTable.Lookup(-210782610));
                         }
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210782507),
-    item.codigo.RC(), item.descripcion.RC(), item.precio.NUL(), item.PrecioNeto.NUL(), item.iva.NUL(), item.costoPromedio.NUL(),
+    item.codigo.RC(), item.descripcion.RC(), item.precio.NUL(), item.precioNeto.NUL(), item.iva.NUL(), item.costoPromedio.NUL(),
     item.anio.NUL(), item.temporada.NUL(), item.esProductoPadre ? 1 : 0, item.prodSucId).Replace(StringTable.Lookup(-210781161), StringTable.Lookup(-210781148)));
                         outputFile.WriteLine(StringTable.Lookup(-210781917));
                         outputFile.WriteLine(StringTable.Lookup(-210780241));
@@ -359,6 +360,164 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                 Util.HandleException(ex);
             }
         }
+        #endregion
+
+        public event EventHandler<GenericEventArgs<bool>> DebeCerrar;
+
+        /// <summary>
+        /// The actions Ejecutar runs, one for each case of btnEjecutar_Click, shown by their name.
+        /// </summary>
+        private void InitializeOptions()
+        {
+            string[] acciones =
+            {
+                "Stock.ContrapartidaStock", "Estrategia.EliminarProveedoresDuplicados",
+                "Stock.EliminarStock.TodoExceptoPositivoAcero", "Stock.ExceptoPositivoTablet",
+                "Stock.EliminarStock.TodosExceptoPositivoAceroNegativoTablet", "Base.GenerarPlantillaFiscalDefault",
+                "Base.CrearUpdateIndicesDB", "Categorias.VerificarCategorias", "MELI.EliminarTributos",
+                "Desactivar.Modificacion.Articulo.CodBarras", "Desactivar.Modificacion.Articulo.DescripcionResumida",
+                "Activar.Modificacion.Articulo.DescripcionResumida", "Desactivar.Modificacion.Articulo.IVAAlicuota",
+                "Desactivar.NC.Post.2904.Venta", "SetProductoIVA0Nota.Venta", "UpdateGanancia",
+                "Desactivar.Modificacion.Articulo.NombreCodEnvio", "Desactivar.Modificacion.Articulo.Precio",
+                "desactivar.modif.articulo.proveedor", "Desactivar.Modificacion.Articulo.Rubro",
+                "Desactivar.Modificacion.Articulo.Marca", "desactivar.modif.articulo.unidad",
+                "Activar.Productos.Para.Facturar", "Activar.Servicio.de.FacturacionTra",
+                "Deactivar.Servicio.de.FacturacionTra", "facErrorSolution", "Deactivar.Facturacion.Tr.Validacion",
+                "activafacturacionconcola", "Activar.Facturacion.Reintentos", "activafacturacionconretry",
+                "Desactivar.Servicio.De.Facturacion", "activafacturacionasincronica", "activafacturacionporlotes",
+                "Activar.Facturacion.Notificaciones", "Primer.Mensaje.Siguiente.SeguridadExtendida",
+                "Activar.SeguridadExtendida.Con.Email", "activa.pricecosto.password", "Desactivar.Password.Prices",
+                "Desactivar.SeguridadExtendida.Con.Email", "Unificar.ArticulosConCaracterEspecial",
+                "Desactivar.Articulo.Clon.Post.Ya.Ingresado", "Activa.Clon.Articulo.Post.Ya.Ingresado.Copy",
+                "Activa.Clon.Articulo.Con.Precio", "activa.clon.articulo.stock", "activa.clon.articulo.codigo",
+                "activa.clon.articulo.proveedor", "activa.rangos.alicuotas.por.percepcion", "RANGO.ALICUOTAS.ANTERIOR",
+                "Activa.DescuentosPoneralesCaba", "Activa.DescuentosPoneralesCaba.Multi.Valor",
+                "Desactivar.DescuentosPoneralesCaba.Multi.Valor", "activa.descuentos.por.cliente",
+                "activa.descuentos.por.rubro", "activa.descuentos.por.marca", "activa.descuentos.por.cantidad",
+                "activa.descuentos.por.medio.pago", "activa.descuentos.por.sucursal", "activa.codigos.alternativos",
+                "path.copia.clientes", "activa.actualizador.imagenes.ftp", "Regenerar.Codigos.Productos",
+                "activa.muestra.costo.listado", "activa.muestra.stock.listado", "fechactualizacioncambio",
+                "activa.fecha.vencimiento", "activa.id.externo.formato.sucursal", "desactiva.id.interno",
+                "activa.remito.a.consultar.pagar", "activa.cae.seleccion", "Activa.Aplica.Bonificacion",
+                "Desactiva.Aplica.Bonificacion", "pagosqr", "activa.sales.historico", "activa.envia.transferencias",
+                "movstock.depositovideo", "activar.agrega.factura.colppy.rs", "Activa.Vendedor.Historico",
+                "activar.ocultar.mensaje.driver.fiscal", "activar.oculta.mensaje.driver", "Update.Costos.Detalles",
+                "activa.validar.saldocuentacorriente.disponible", "activa.recargo.en.ctacte",
+                "transferencias.en.transito", "remito.solo.duenio", "soloprodsconstock", "Setea.Moto.Codigo.Barras",
+                "calculadtoafinal", "zebra.fuente.codigo.chica", "Desactivar.Opciones.Impresora.Zebra.TGH263DPro",
+                "activa.prodscompra.listado", "activa.prodscompra.listado.cantidad", "observaciones.en.factura",
+                "numero.factura.f5.abc", "Depurar.Codigos.Ean", "Agregar.Columna.Sucursal.Comprobantes",
+                "mantiene.precioventa.sucursales", "Configura.SearchAndBuy", "activa.envia.fisico.comprobante",
+                "activa.nc.por.fecha", "Agregar.CodBarrasBulto.En.Producto", "activa.pintureria",
+                "retencion.por.monto", "activar.autenticacion.adminarea", "Desactiva.Area.Mayorista.QA",
+                "muestraduenioenlistado", "duenio.franquicia.ocultar", "Desactivar.Duenio.Franquicia.Ocultar",
+                "Activa.Porcentaje.Utilidad.Reporte.Facturas", "Desactivar.Porcentaje.Utilidad.Reporte.Facturas",
+                "activa.focus.en.grilla", "Desactiva.Parametro.Focus.EnGrilla.Despues.Incluir",
+                "activar.autenticacion.adminpint", "activa.colppy.asientos", "activa.percepretenciones",
+                "Limpiar.Log.Sincronizacion", "Limpiar.Log.Auditoria", "Activa.Validar.Max.Porc.Pago.Negativo",
+                "activa.reporte.migra", "activa.transferencias.ingreso.manual", "ruta.exportacion.reportes",
+                "nombre.comandera", "copias.comandera.f5", "Agregar.Lp.Precios.Post.Ingreso",
+                "zebra.codigo.barras.fino", "Impresora.Deseleccionar.Zebra.GK420d", "juki.remito", "epson.remito",
+                "hasar.remito", "Unificar.Tablas.Facturacion", "activa.impresion.ticket.regalo",
+                "activa.bancos.receipts", "Desactiva.Bancos.Por.Recibos", "Generar.Cierre.Shopping",
+                "Reenviar.Cierre.Shopping", "Verificar.Cierre.Shopping", "email.cierre.shopping",
+                "muestra.rc.rango.fechas", "Desactiva.Muestra.RC.RangoFechas", "activa.percepciones.iibb",
+                "activa.retenciones.ganancias", "activa.retenciones.iva", "activa.retenciones.suss"
+            };
+            cmbAcciones.ItemsSource = acciones.Select(a => new ElleVex.Modelo.Entities.ValueObjects.Accion { Nombre = a, Descripcion = a }).ToList();
+        }
+
+        /// <summary>
+        /// The stored settings are read again, so the screen and its actions see the current ones.
+        /// </summary>
+        private void LoadConfiguration()
+        {
+            Cache.RecargarConfiguraciones();
+        }
+
+        /// <summary>
+        /// Registers a service in the services table (hermod), creating the table when it is
+        /// missing. False when the database refuses it.
+        /// </summary>
+        private bool ServicioAdd(string nombre, string valor, int tipo = 0, string parametro = null)
+        {
+            if (!OrquestadorDB.ExisteTabla("hermod"))
+            {
+                OrquestadorDB.EjecutarScriptNoCatch("CREATE TABLE hermod (nombre TEXT, valor TEXT, tipo INT, parametro TEXT)", null, true);
+            }
+            return OrquestadorDB.EjecutarScriptNoCatch("INSERT INTO hermod (nombre, valor, tipo, parametro) VALUES (@nombre, @valor, @tipo, @parametro)",
+                new { nombre, valor, tipo, parametro }, true);
+        }
+
+        #region Cierre shopping
+
+        private const string ClaveUltimoCierre = "cierre.shopping.ultimo";
+        private const string ClaveFechaUltimoCierre = "cierre.shopping.fecha";
+
+        /// <summary>
+        /// The whole day's sales, mailed to the shopping centre's closing address.
+        /// </summary>
+        private void GenerarCierreCompleto()
+        {
+            EnviarCierre(DateTime.Today, DateTime.Today, "Cierre completo");
+        }
+
+        /// <summary>
+        /// The day's sales up to now.
+        /// </summary>
+        private void GenerarCierreParcial()
+        {
+            EnviarCierre(DateTime.Today, DateTime.Now, "Cierre parcial");
+        }
+
+        /// <summary>
+        /// Sends the last closing again.
+        /// </summary>
+        private void ReenviarCierre()
+        {
+            string ultimo = OrquestadorParametros.GetConfig(ClaveUltimoCierre);
+            if (string.IsNullOrEmpty(ultimo))
+                throw new ApplicationException("No hay un cierre enviado para reenviar.");
+            EnviarEmailCierre(ultimo);
+        }
+
+        /// <summary>
+        /// Tells when the last closing was sent.
+        /// </summary>
+        private void VerificarCierre()
+        {
+            string fecha = OrquestadorParametros.GetConfig(ClaveFechaUltimoCierre);
+            Util.ShowInfo("Cierre Shopping", string.IsNullOrEmpty(fecha) ? "No se envió ningún cierre." : "Último cierre enviado: " + fecha);
+        }
+
+        private void EnviarCierre(DateTime desde, DateTime hasta, string titulo)
+        {
+            if (string.IsNullOrEmpty(Cache.Configuraciones.emailCierreIRSA))
+                throw new ApplicationException("Configure el email del cierre (email.cierre.shopping).");
+
+            var ventas = new OrquestadorEstrategias().ObtenerVentas(desde, hasta, false);
+            if (ventas.HuboError)
+                throw new ApplicationException(ventas.Mensaje, ventas.Excepcion);
+
+            string cierre = string.Format("{0} del día {1} ({2}): {3}", titulo, desde.ToString(BaseUtil.FormatoFecha), DateTime.Now.ToString("HH:mm"),
+                ventas.Valores.Sum(v => v.Importe).ToString("N2"));
+            EnviarEmailCierre(cierre);
+
+            OrquestadorParametros.GuardarConfiguracion(ClaveUltimoCierre, cierre);
+            OrquestadorParametros.GuardarConfiguracion(ClaveFechaUltimoCierre, DateTime.Now.ToString(BaseUtil.FormatoFecha + " HH:mm"));
+        }
+
+        private void EnviarEmailCierre(string cierre)
+        {
+            EmailHelper.SendEmail(new Email
+            {
+                FriendlyFrom = Cache.Configuraciones.emailFriendlyFrom,
+                AddressesTo = Cache.Configuraciones.emailCierreIRSA,
+                HtmlMessage = cierre,
+                Subject = EmailHelper.Subject("Cierre Shopping - " + DateTime.Today.ToString(BaseUtil.FormatoFecha))
+            });
+        }
+
         #endregion
     }
 }
