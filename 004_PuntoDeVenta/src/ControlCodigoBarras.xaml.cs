@@ -169,7 +169,7 @@ namespace PuntoDeVenta
             // the label text, so any no-decimals rounding carries into the printed value.
             ImpresionHelper.ImprimirSATO(new ProductoVO()
             {
-                codigo = spCodigo.Text, descripcion = spDescripcion.Text, precio = spPrecioEtiqueta.Text.ParseIntelligent(),
+                codigo = spCodigo.Text, descripcion = spDescripcion.Text, precio = Util.ParseIntelligent(spPrecioEtiqueta.Text),
                 cantidad = cantidad,
                 precio2String = spPrecio2Etiqueta.Text,
                 talle = spTalle.Text,
@@ -318,7 +318,7 @@ namespace PuntoDeVenta
             try
             {
                 // A quantity below 1 throws to the handler, so nothing is added to the list.
-                if (txtCantidad.Text.Parse() <= 0)
+                if (Util.Parse(txtCantidad.Text) <= 0)
                 {
                     throw new ApplicationException("Debe ingresar una cantidad de al menos 1");
                 }
