@@ -158,6 +158,15 @@ namespace PuntoDeVenta.Tests
         }
 
         [Fact]
+        public void Hasar2G_NonFiscalTicketGoesOnlyThroughItsOwnDriver()
+        {
+            var enviados = Enviados(() => Assert.True(Impresora.ImprimirDocumentoNoFiscal(Conexion("HASAR", Hasar2G), Factura("B", "12345678", 4))));
+
+            Assert.NotEmpty(enviados);
+            Assert.All(enviados, e => Assert.StartsWith("127.0.0.1: ", e));
+        }
+
+        [Fact]
         public void CierreZ_GoesToTheConfiguredPrinter_OtherBrandsFail()
         {
             var casos = new[]

@@ -401,14 +401,14 @@ namespace ElleVex.ImpresoraFiscal
                         {
                             if (conexionImpresora.Modelo == "TM-T900FA")
                             { ImprimirDocumentoNFEpson2G(conexionImpresora, remito);}
-                            ImprimirDocumentoNFEpson(conexionImpresora, remito);
+                            else ImprimirDocumentoNFEpson(conexionImpresora, remito);
                             break;
                         }
                         case "HASAR":
                         {
                             if (conexionImpresora.Modelo.Contains("SMH/PT-"))
                             { ImprimirDocumentoNFHasar2G(conexionImpresora, remito); }
-                            ImprimirDocumentoNFHasar(conexionImpresora, remito);
+                            else ImprimirDocumentoNFHasar(conexionImpresora, remito);
                             break;
                         }
                     }
@@ -434,14 +434,14 @@ namespace ElleVex.ImpresoraFiscal
                         {
                             if (conexionImpresora.Modelo == "TM-T900FA")
                             { ImprimirCierreNFEpson2G(conexionImpresora, cierreCaja); }
-                            ImprimirCierreNFEpson(conexionImpresora, cierreCaja);
+                            else ImprimirCierreNFEpson(conexionImpresora, cierreCaja);
                             break;
                         }
                         case "HASAR":
                         {
                             if (conexionImpresora.Modelo.Contains("SMH/PT-"))
                             { ImprimirCierreNFHasar2G(conexionImpresora, cierreCaja); }
-                            ImprimirCierreNFHasar(conexionImpresora, cierreCaja);
+                            else ImprimirCierreNFHasar(conexionImpresora, cierreCaja);
                             break;
                         }
                     }
@@ -467,14 +467,14 @@ namespace ElleVex.ImpresoraFiscal
                         {
                             if (conexionImpresora.Modelo == "TM-T900FA")
                             { ImprimirDocumentoNFEpson2G(conexionImpresora, factura); }
-                            ImprimirDocumentoNFEpson(conexionImpresora, factura);
+                            else ImprimirDocumentoNFEpson(conexionImpresora, factura);
                             break;
                         }
                         case "HASAR":
                         {
                             if (conexionImpresora.Modelo.Contains("SMH/PT-"))
                             { ImprimirDocumentoNFHasar2G(conexionImpresora, factura); }
-                            ImprimirDocumentoNFHasar(conexionImpresora, factura);
+                            else ImprimirDocumentoNFHasar(conexionImpresora, factura);
                             break;
                         }
                     }
