@@ -2,6 +2,7 @@
 // the members BaseLibrary calls, each sent as an HTTP request through RestSharp.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using Newtonsoft.Json;
 using RestSharp;
 
@@ -9,9 +10,12 @@ namespace MercadoLibre.SDK
 {
     public class Meli
     {
-        /// <summary>The marketplace's API and authorization addresses.</summary>
-        public static string ApiUrl = "https://api.mercadolibre.com";
-        public static string AuthUrl = "https://auth.mercadolibre.com.ar/authorization";
+        /// <summary>
+        /// The marketplace's API and authorization addresses; the program's appSettings
+        /// MercadoLibre.ApiUrl / MercadoLibre.AuthUrl point them elsewhere.
+        /// </summary>
+        public static string ApiUrl = ConfigurationManager.AppSettings["MercadoLibre.ApiUrl"] ?? "https://api.mercadolibre.com";
+        public static string AuthUrl = ConfigurationManager.AppSettings["MercadoLibre.AuthUrl"] ?? "https://auth.mercadolibre.com.ar/authorization";
 
         private readonly long clientId;
         private readonly string clientSecret;
