@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Configuration;
 using Newtonsoft.Json;
 using RestSharp;
 
