@@ -13,7 +13,7 @@ namespace ElleVex.Entities
     [Serializable]
     [EdmEntityType(NamespaceName = "PuntoDeVentaModel", Name = "Remito")]
     [DataContract(IsReference = true)]
-    public class Remito : EntityObject
+    public partial class Remito : EntityObject
     {
         #region Primitive Properties
         private int _id;
