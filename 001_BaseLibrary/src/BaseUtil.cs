@@ -48,6 +48,10 @@ namespace BaseLibrary
         public static string FormatoFechaSegundos = "ddMMyyyyHHmmss";
         public static string FormatoFechaSinHora = "dd/MM/yyyy";
         public static string FormatoImporte = "N2";
+        /// <summary>The appSettings key of the till's REST service address.</summary>
+        public static string RestUri = "RestUri";
+        /// <summary>The training database's suffix: Datos{suffix}_v2.sdf.</summary>
+        public static string FacturacionFileEntrenamiento = "Cache_Entrenamiento";
         /// <summary>
         /// When no server is set and the local server is off, this points to a SQL CE file in
         /// DataDirectory, and a non-empty LocalDataFile selects DatosLV_v2.sdf. Otherwise it

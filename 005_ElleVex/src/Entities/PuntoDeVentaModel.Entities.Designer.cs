@@ -1277,9 +1277,9 @@ namespace ElleVex.Entities
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
+        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=false)]
         [DataMemberAttribute()]
-        public Nullable<global::System.Int32> nroCliente
+        public global::System.Int32 nroCliente
         {
             get
             {
@@ -1294,8 +1294,8 @@ namespace ElleVex.Entities
                 OnnroClienteChanged();
             }
         }
-        private Nullable<global::System.Int32> _nroCliente;
-        partial void OnnroClienteChanging(Nullable<global::System.Int32> value);
+        private global::System.Int32 _nroCliente;
+        partial void OnnroClienteChanging(global::System.Int32 value);
         partial void OnnroClienteChanged();
     
         /// <summary>

@@ -16,5 +16,20 @@ namespace ElleVex.Entities
             {1, "Efectivo" },
             {5, "Cta. Cte." }
         };
+
+        /// <summary>
+        /// The text of a message key; a key with no text comes back as it is.
+        /// </summary>
+        public static string Traducir(string clave)
+        {
+            string texto;
+            return Textos.TryGetValue(clave, out texto) ? texto : clave;
+        }
+
+        private static readonly Dictionary<string, string> Textos = new Dictionary<string, string>()
+        {
+            { "Ventas.AltaFacturacion_Fallida", "No se pudo facturar" },
+            { "Ventas.AltaFacturacion_ImporteFacturacionDistintoAImporteCobros", "El importe facturado es distinto del importe cobrado." }
+        };
     }
 }

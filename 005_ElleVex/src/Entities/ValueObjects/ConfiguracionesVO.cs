@@ -431,6 +431,7 @@ namespace ElleVex.Entities.ValueObjects
         public string sucursales  {get;set;}
         public string dropbox  {get;set;}
         public string emailFriendlyFrom  {get;set;}
+        public string MPCierreCaja { get; set; }
         public string manejaCodigoProductoPadre  {get;set;}
         public string permiteEditarCodigo  {get;set;}
         public string ImpresoraFiscalDebug  {get;set;}

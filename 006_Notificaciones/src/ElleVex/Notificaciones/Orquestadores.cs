@@ -1086,6 +1086,20 @@ namespace ElleVex.Notificaciones {
         }
         #endregion
 
+        #region Factura
+
+        /// <summary>
+        /// Voids this branch's copy of an invoice that another branch voided: the one with its
+        /// number and type, when there is one.
+        /// </summary>
+        public void AnularFactura(FacturaVO factura) {
+            Factura local = GlobalEntities.Modelo.Factura.FirstOrDefault(f => f.numero == factura.numero && f.TipoFactura.id == factura.idTipoFactura);
+            if (local != null)
+                new OrquestadorFacturacion().AnularFactura(local.id);
+        }
+
+        #endregion
+
         #region Caja
         /// <summary>
         /// Records a movement in the big cash box, opening one first if none is open. When the user

@@ -75,7 +75,7 @@ namespace Wpf.Library
         /// <summary>
         /// Logs the exception and shows its message; the error stays with the user, not the caller.
         /// </summary>
-        public static void HandleException(Exception ex)
+        public static void HandleException(this Exception ex)
         {
             BaseUtil.LogException(ex);
             string mensaje = ex.Message;
@@ -133,9 +133,9 @@ namespace Wpf.Library
             return BaseUtil.Item(texto);
         }
 
-        public static string ObtenerValorFormateado(decimal valor)
+        public static string ObtenerValorFormateado(decimal? valor)
         {
-            return valor.ToString("N2");
+            return (valor ?? 0).ToString("N2");
         }
 
         #endregion
