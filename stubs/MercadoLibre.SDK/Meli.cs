@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Configuration;
 using Newtonsoft.Json;
 using RestSharp;
 

@@ -11,21 +11,6 @@ namespace System.Data.SqlServerCe
         private SqlCeConnection connection;
         private SqlCeTransaction transaction;
 
-        public SqlCeCommand()
-        {
-        }
-
-        public SqlCeCommand(string commandText)
-        {
-            CommandText = commandText;
-        }
-
-        public SqlCeCommand(string commandText, SqlCeConnection connection)
-        {
-            CommandText = commandText;
-            Connection = connection;
-        }
-
         public override string CommandText
         {
             get { return inner.CommandText; }

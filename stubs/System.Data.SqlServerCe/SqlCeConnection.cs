@@ -71,16 +71,6 @@ namespace System.Data.SqlServerCe
             inner.Close();
         }
 
-        public new SqlCeTransaction BeginTransaction()
-        {
-            return new SqlCeTransaction(this, inner.BeginTransaction());
-        }
-
-        public new SqlCeCommand CreateCommand()
-        {
-            return new SqlCeCommand { Connection = this };
-        }
-
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
             return new SqlCeTransaction(this, inner.BeginTransaction(isolationLevel));
@@ -88,7 +78,7 @@ namespace System.Data.SqlServerCe
 
         protected override DbCommand CreateDbCommand()
         {
-            return CreateCommand();
+            return new SqlCeCommand { Connection = this };
         }
 
         protected override void Dispose(bool disposing)

@@ -1,6 +1,6 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeProviderFactory (SQL Server Compact 4.0, not served
 // by any registry): the factory that DbProviderFactories hands out for the invariant name
-// "System.Data.SqlServerCe.4.0"; its connections and commands go to SQLite.
+// "System.Data.SqlServerCe.4.0"; its connections go to SQLite.
 using System.Data.Common;
 
 namespace System.Data.SqlServerCe
@@ -12,21 +12,6 @@ namespace System.Data.SqlServerCe
         public override DbConnection CreateConnection()
         {
             return new SqlCeConnection();
-        }
-
-        public override DbCommand CreateCommand()
-        {
-            return new SqlCeCommand();
-        }
-
-        public override DbParameter CreateParameter()
-        {
-            return new Microsoft.Data.Sqlite.SqliteParameter();
-        }
-
-        public override DbConnectionStringBuilder CreateConnectionStringBuilder()
-        {
-            return new DbConnectionStringBuilder();
         }
     }
 }

@@ -8,8 +8,6 @@ namespace Telerik.Reporting.Drawing
     {
         Pixel,
         Point,
-        Pica,
-        Inch,
         Mm,
         Cm
     }
@@ -22,28 +20,15 @@ namespace Telerik.Reporting.Drawing
             Type = type;
         }
 
-        public Unit(double value) : this(value, UnitType.Pixel)
-        {
-        }
-
         public double Value { get; }
 
         public UnitType Type { get; }
 
-        public static Unit Pixel(double value) { return new Unit(value, UnitType.Pixel); }
-
         public static Unit Point(double value) { return new Unit(value, UnitType.Point); }
-
-        public static Unit Inch(double value) { return new Unit(value, UnitType.Inch); }
 
         public static Unit Mm(double value) { return new Unit(value, UnitType.Mm); }
 
         public static Unit Cm(double value) { return new Unit(value, UnitType.Cm); }
-
-        public override string ToString()
-        {
-            return Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + Type.ToString().ToLowerInvariant();
-        }
     }
 
     public struct PointU
@@ -117,25 +102,19 @@ namespace Telerik.Reporting.Drawing
     public enum HorizontalAlign
     {
         Left,
-        Center,
-        Right,
-        Justify
+        Center
     }
 
     public enum VerticalAlign
     {
         Top,
-        Middle,
-        Bottom
+        Middle
     }
 
     public enum BorderType
     {
         None,
-        Solid,
-        Dashed,
-        Dotted,
-        Double
+        Solid
     }
 
     public class BorderStyle
@@ -146,8 +125,6 @@ namespace Telerik.Reporting.Drawing
     public class Font
     {
         public Unit Size { get; set; }
-
-        public bool Bold { get; set; }
     }
 
     public class Style

@@ -12,7 +12,7 @@ namespace Telerik.Reporting
     {
         protected ReportItemBase()
         {
-            Items = new ItemCollection(this);
+            Items = new ItemCollection();
             Style = new Style();
             Visible = true;
         }
@@ -24,19 +24,10 @@ namespace Telerik.Reporting
         public ItemCollection Items { get; }
 
         public Style Style { get; }
-
-        public ReportItemBase Parent { get; internal set; }
     }
 
     public class ItemCollection : Collection<ReportItemBase>
     {
-        private readonly ReportItemBase _owner;
-
-        public ItemCollection(ReportItemBase owner)
-        {
-            _owner = owner;
-        }
-
         /// <summary>The item of that name among the direct children, or null.</summary>
         public ReportItemBase this[string name]
         {
@@ -47,12 +38,6 @@ namespace Telerik.Reporting
         {
             foreach (ReportItemBase item in items)
                 Add(item);
-        }
-
-        protected override void InsertItem(int index, ReportItemBase item)
-        {
-            item.Parent = _owner;
-            base.InsertItem(index, item);
         }
     }
 
@@ -160,10 +145,6 @@ namespace Telerik.Reporting
 
     public class ReportParameter
     {
-        public ReportParameter()
-        {
-        }
-
         public ReportParameter(string name)
         {
             Name = name;

@@ -21,20 +21,11 @@ namespace Telerik.Reporting.Processing
         public string ReportName { get; set; }
 
         public IList<string> Lines { get; set; }
-
-        public string Text
-        {
-            get { return string.Join(Environment.NewLine, Lines); }
-        }
     }
 
     public class RenderingResult
     {
         public byte[] DocumentBytes { get; set; }
-
-        public string MimeType { get; set; }
-
-        public string Extension { get; set; }
     }
 
     public class ReportProcessor
@@ -45,11 +36,6 @@ namespace Telerik.Reporting.Processing
         public static IList<PrintedReport> PrintedReports
         {
             get { lock (_printed) return _printed.ToArray(); }
-        }
-
-        public static void ClearPrintedReports()
-        {
-            lock (_printed) _printed.Clear();
         }
 
         public void PrintReport(ReportSource reportSource, PrinterSettings printerSettings)
@@ -72,13 +58,10 @@ namespace Telerik.Reporting.Processing
             lock (_printed) _printed.Add(printed);
         }
 
-        /// <summary>"PDF" gives a PDF document of the report's lines; any other format, the plain text.</summary>
+        /// <summary>A PDF document of the report's lines (the only format asked for).</summary>
         public RenderingResult RenderReport(string format, ReportSource reportSource, Hashtable deviceInfo)
         {
-            IList<string> lines = Render(GetReport(reportSource));
-            if (string.Equals(format, "PDF", StringComparison.OrdinalIgnoreCase))
-                return new RenderingResult { DocumentBytes = SimplePdf.Write(lines), MimeType = "application/pdf", Extension = "pdf" };
-            return new RenderingResult { DocumentBytes = Encoding.UTF8.GetBytes(string.Join(Environment.NewLine, lines)), MimeType = "text/plain", Extension = "txt" };
+            return new RenderingResult { DocumentBytes = SimplePdf.Write(Render(GetReport(reportSource))) };
         }
 
         private static Report GetReport(ReportSource reportSource)
@@ -90,7 +73,7 @@ namespace Telerik.Reporting.Processing
         }
 
         /// <summary>The text of every visible item, in order; a detail section repeats per data row.</summary>
-        public static IList<string> Render(Report report)
+        private static IList<string> Render(Report report)
         {
             List<string> lines = new List<string>();
             object data = Unwrap(report.DataSource);
@@ -201,7 +184,7 @@ namespace Telerik.Reporting.Processing
         /// Plain text is shown as it is; "=Fields.a.b" reads that property path of the data row,
         /// "=Parameters.x.Value" the report parameter, and "='text'" the quoted text.
         /// </summary>
-        public static string Evaluate(string expression, string format, object data, Report report)
+        private static string Evaluate(string expression, string format, object data, Report report)
         {
             if (string.IsNullOrEmpty(expression))
                 return string.Empty;

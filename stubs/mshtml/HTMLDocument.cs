@@ -8,11 +8,6 @@ namespace mshtml
         string innerHTML { get; set; }
     }
 
-    public interface IHTMLTxtRange
-    {
-        void pasteHTML(string html);
-    }
-
     public interface IHTMLSelectionObject
     {
         object createRange();
@@ -63,7 +58,7 @@ namespace mshtml
             }
         }
 
-        public class HTMLTxtRange : IHTMLTxtRange
+        private class HTMLTxtRange
         {
             private readonly IHTMLElement _body;
 
