@@ -1,4 +1,6 @@
+using BaseLibrary;
 using ElleVex.Entities;
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -14,6 +16,19 @@ namespace ElleVex.Modelo
         #region Propiedades
         protected Usuario Usuario { get; set; }
         #endregion
+
+        /// <summary>The value that obtener gives with the ok message, or its failure with the error message.</summary>
+        protected static ResultadoOperacionGenerica<T> Resultado<T>(Func<T> obtener, string ok, string error)
+        {
+            try
+            {
+                return new ResultadoOperacionGenerica<T>(ok, obtener());
+            }
+            catch (Exception ex)
+            {
+                return new ResultadoOperacionGenerica<T>(true, error, ex);
+            }
+        }
 
         #region Serializar
         /// <summary>

@@ -32,18 +32,6 @@ namespace ElleVex.Modelo
             this.Usuario = Global.Usuario;
         }
 
-        private static ResultadoOperacionGenerica<T> Resultado<T>(Func<T> obtener, string ok, string error)
-        {
-            try
-            {
-                return new ResultadoOperacionGenerica<T>(ok, obtener());
-            }
-            catch (Exception ex)
-            {
-                return new ResultadoOperacionGenerica<T>(true, error, ex);
-            }
-        }
-
         private static bool EsNotaCredito(TipoFactura tipo)
         {
             return tipo != null && tipo.codigo != null && tipo.codigo.ToUpper().StartsWith("NC");
@@ -561,7 +549,7 @@ namespace ElleVex.Modelo
                 if (!string.IsNullOrWhiteSpace(filtro))
                 {
                     string texto = filtro.Trim().ToUpper();
-                    var clientes = Cache.GetProductos().Count > 0 ? GlobalEntities.Modelo.Cliente.Where(c => c.razonSocial.ToUpper().Contains(texto)).Select(c => c.id).ToList() : new List<int>();
+                    var clientes = GlobalEntities.Modelo.Cliente.Where(c => c.razonSocial.ToUpper().Contains(texto)).Select(c => c.id).ToList();
                     facturas = facturas.Where(f => (f.numero != null && f.numero.Contains(texto)) || (f.idCliente.HasValue && clientes.Contains(f.idCliente.Value))).ToList();
                 }
                 return facturas;

@@ -6,7 +6,6 @@ namespace ElleVex.Modelo
     using Newtonsoft.Json;
     using System;
     using System.Linq;
-    using System.Net.Mail;
     using System.Reflection;
 
     /// <summary>
@@ -153,23 +152,11 @@ namespace ElleVex.Modelo
 
             bool hayValida = (configuracion.emailCuentas ?? string.Empty)
                 .Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
-                .Any(EsEmailValido);
+                .Any(d => EmailHelper.IsValidEmail(d.Trim()));
             if (!hayValida)
             {
                 configuracion.emailHabilitado = false;
                 GuardarConfiguracion("emailHabilitado", "false");
-            }
-        }
-
-        private static bool EsEmailValido(string direccion)
-        {
-            try
-            {
-                return new MailAddress(direccion.Trim()).Address == direccion.Trim();
-            }
-            catch (FormatException)
-            {
-                return false;
             }
         }
 

@@ -29,18 +29,6 @@ namespace ElleVex.Modelo
             return Cache.GetProductos().Where(p => !p.idUsuarioAnula.HasValue);
         }
 
-        private static ResultadoOperacionGenerica<T> Resultado<T>(Func<T> obtener, string ok, string error)
-        {
-            try
-            {
-                return new ResultadoOperacionGenerica<T>(ok, obtener());
-            }
-            catch (Exception ex)
-            {
-                return new ResultadoOperacionGenerica<T>(true, error, ex);
-            }
-        }
-
         #region Consultas
         public ResultadoOperacionGenerica<Producto> ObtenerProducto(int id)
         {

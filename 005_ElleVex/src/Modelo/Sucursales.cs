@@ -20,7 +20,7 @@ namespace ElleVex.Modelo
     /// The shop's branches. Each branch has a folder named by its number under
     /// dropbox\ElleVex; changes made here are written as one XML element per line
     /// (GenerarXML and friends) for the branches to apply, and goods sent to a branch go as a
-    /// transfer file under dropbox\Transferencias\branch. The Transaccion table remembers how
+    /// transfer file under dropbox\Transferencias\branch. The TransaccionSucursal table remembers how
     /// far each received file was applied.
     /// </summary>
     public static class Sucursales

@@ -59,7 +59,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
         /// Replaces one character at a time, so for a description of n characters the cost grows
         /// with n times the table size.
         /// </summary>
-        private string ReemplazarAcentos(string descripcion)
+        internal static string ReemplazarAcentos(string descripcion)
         {
             string des = descripcion;
             for (int i = 0; i < accents.Length; i++)

@@ -13,9 +13,6 @@ namespace PuntoDeVenta.ImpresoraFiscal
     /// </summary>
     public class Ticket
     {
-        const string accents = "ÀÁÂÃÄÅàáâãäåÒÓÔÕÕÖØòóôõöøÈÉÊËèéêëÇçÐÌÍÎÏìíîïÙÚÛÜùúûüÑñŠšŸÿýŽž";
-        const string replace = "AAAAAAaaaaaaOOOOOOOooooooEEEEeeeeCcDIIIIiiiiUUUUuuuuNnSsYyyZz";
-
         public List<ItemTicket> Items { get; set; }
 
         public List<Pago> Pagos { get; set; }
@@ -24,12 +21,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
 
         public static string ReemplazarAcentos(string texto)
         {
-            string des = texto;
-            for (int i = 0; i < accents.Length; i++)
-            {
-                des = des.Replace(accents[i], replace[i]);
-            }
-            return des;
+            return ItemTicket.ReemplazarAcentos(texto);
         }
 
         /// <summary>
