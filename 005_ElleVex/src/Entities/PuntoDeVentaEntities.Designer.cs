@@ -8,7 +8,6 @@
 //------------------------------------------------------------------------------
 
 using System;
-using System.Data.EntityClient;
 using System.Data.Objects;
 using System.Data.Objects.DataClasses;
 
@@ -97,27 +96,9 @@ namespace ElleVex.Entities
         #region Constructors
     
         /// <summary>
-        /// Initializes a new PuntoDeVentaEntities object using the connection string found in the 'PuntoDeVentaEntities' section of the application configuration file.
-        /// </summary>
-        public PuntoDeVentaEntities() : base("name=PuntoDeVentaEntities", "PuntoDeVentaEntities")
-        {
-            this.ContextOptions.LazyLoadingEnabled = true;
-            OnContextCreated();
-        }
-    
-        /// <summary>
         /// Initialize a new PuntoDeVentaEntities object.
         /// </summary>
         public PuntoDeVentaEntities(string connectionString) : base(connectionString, "PuntoDeVentaEntities")
-        {
-            this.ContextOptions.LazyLoadingEnabled = true;
-            OnContextCreated();
-        }
-    
-        /// <summary>
-        /// Initialize a new PuntoDeVentaEntities object.
-        /// </summary>
-        public PuntoDeVentaEntities(EntityConnection connection) : base(connection, "PuntoDeVentaEntities")
         {
             this.ContextOptions.LazyLoadingEnabled = true;
             OnContextCreated();
@@ -484,22 +465,6 @@ namespace ElleVex.Entities
             }
         }
         private ObjectSet<Parametro> _Parametro;
-    
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        public ObjectSet<Campania> Campania
-        {
-            get
-            {
-                if ((_Campania == null))
-                {
-                    _Campania = base.CreateObjectSet<Campania>("Campania");
-                }
-                return _Campania;
-            }
-        }
-        private ObjectSet<Campania> _Campania;
     
         /// <summary>
         /// No Metadata Documentation available.

@@ -749,25 +749,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Categoria>("PuntoDeVentaModel.FK_Producto_Categoria", "Categoria").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Categoria> CategoriaReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Categoria>("PuntoDeVentaModel.FK_Producto_Categoria", "Categoria");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Categoria>("PuntoDeVentaModel.FK_Producto_Categoria", "Categoria", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -785,25 +766,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Color>("PuntoDeVentaModel.FK_Producto_Color", "Color").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Color> ColorReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Color>("PuntoDeVentaModel.FK_Producto_Color", "Color");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Color>("PuntoDeVentaModel.FK_Producto_Color", "Color", value);
-                }
             }
         }
     
@@ -825,25 +787,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Talle>("PuntoDeVentaModel.FK_Producto_Talle", "Talle").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Talle> TalleReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Talle>("PuntoDeVentaModel.FK_Producto_Talle", "Talle");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Talle>("PuntoDeVentaModel.FK_Producto_Talle", "Talle", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -861,25 +804,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Material>("PuntoDeVentaModel.FK_Producto_Material", "Material").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Material> MaterialReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Material>("PuntoDeVentaModel.FK_Producto_Material", "Material");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Material>("PuntoDeVentaModel.FK_Producto_Material", "Material", value);
-                }
             }
         }
     
@@ -1915,25 +1839,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Categoria>("PuntoDeVentaModel.FK_CategoriaTalle_Categoria", "Categoria").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Categoria> CategoriaReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Categoria>("PuntoDeVentaModel.FK_CategoriaTalle_Categoria", "Categoria");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Categoria>("PuntoDeVentaModel.FK_CategoriaTalle_Categoria", "Categoria", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -1951,25 +1856,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Talle>("PuntoDeVentaModel.FK_CategoriaTalle_Talle", "Talle").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Talle> TalleReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Talle>("PuntoDeVentaModel.FK_CategoriaTalle_Talle", "Talle");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Talle>("PuntoDeVentaModel.FK_CategoriaTalle_Talle", "Talle", value);
-                }
             }
         }
 
@@ -2338,30 +2224,6 @@ namespace ElleVex.Entities
         private global::System.String _descripcion;
         partial void OndescripcionChanging(global::System.String value);
         partial void OndescripcionChanged();
-    
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [EdmScalarPropertyAttribute(EntityKeyProperty=false, IsNullable=true)]
-        [DataMemberAttribute()]
-        public Nullable<global::System.Int32> electronica
-        {
-            get
-            {
-                return _electronica;
-            }
-            set
-            {
-                OnelectronicaChanging(value);
-                ReportPropertyChanging("electronica");
-                _electronica = StructuralObject.SetValidValue(value);
-                ReportPropertyChanged("electronica");
-                OnelectronicaChanged();
-            }
-        }
-        private Nullable<global::System.Int32> _electronica;
-        partial void OnelectronicaChanging(Nullable<global::System.Int32> value);
-        partial void OnelectronicaChanged();
 
         #endregion
 
@@ -3016,25 +2878,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Cliente>("PuntoDeVentaModel.FK_Pago_Cliente", "Cliente").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Cliente> ClienteReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Cliente>("PuntoDeVentaModel.FK_Pago_Cliente", "Cliente");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Cliente>("PuntoDeVentaModel.FK_Pago_Cliente", "Cliente", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -3090,25 +2933,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Recibo>("PuntoDeVentaModel.FK_Pago_Recibo", "Recibo").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Recibo> ReciboReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Recibo>("PuntoDeVentaModel.FK_Pago_Recibo", "Recibo");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Recibo>("PuntoDeVentaModel.FK_Pago_Recibo", "Recibo", value);
-                }
             }
         }
     
@@ -3449,25 +3273,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Tarjeta>("PuntoDeVentaModel.FK_RecaudoTarjeta_Tarjeta", "Tarjeta").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Tarjeta> TarjetaReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Tarjeta>("PuntoDeVentaModel.FK_RecaudoTarjeta_Tarjeta", "Tarjeta");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Tarjeta>("PuntoDeVentaModel.FK_RecaudoTarjeta_Tarjeta", "Tarjeta", value);
-                }
             }
         }
     
@@ -4126,25 +3931,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoCaja>("PuntoDeVentaModel.FK_Caja_TipoCaja", "TipoCaja").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<TipoCaja> TipoCajaReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoCaja>("PuntoDeVentaModel.FK_Caja_TipoCaja", "TipoCaja");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<TipoCaja>("PuntoDeVentaModel.FK_Caja_TipoCaja", "TipoCaja", value);
-                }
-            }
-        }
 
         #endregion
 
@@ -4703,25 +4489,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Compra_Producto", "Producto").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Producto> ProductoReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Compra_Producto", "Producto");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Producto>("PuntoDeVentaModel.FK_Compra_Producto", "Producto", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -4741,25 +4508,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Proveedor>("PuntoDeVentaModel.FK_Compra_Proveedor", "Proveedor").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Proveedor> ProveedorReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Proveedor>("PuntoDeVentaModel.FK_Compra_Proveedor", "Proveedor");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Proveedor>("PuntoDeVentaModel.FK_Compra_Proveedor", "Proveedor", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -4777,25 +4525,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<FacturaCompra>("PuntoDeVentaModel.FK_Compra_FacturaCompra", "FacturaCompra").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<FacturaCompra> FacturaCompraReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<FacturaCompra>("PuntoDeVentaModel.FK_Compra_FacturaCompra", "FacturaCompra");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<FacturaCompra>("PuntoDeVentaModel.FK_Compra_FacturaCompra", "FacturaCompra", value);
-                }
             }
         }
 
@@ -5041,25 +4770,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_RemitoDetalle_Producto", "Producto").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Producto> ProductoReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_RemitoDetalle_Producto", "Producto");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Producto>("PuntoDeVentaModel.FK_RemitoDetalle_Producto", "Producto", value);
-                }
-            }
-        }
 
         #endregion
 
@@ -5195,25 +4905,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_SeniaProducto_Producto", "Producto").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Producto> ProductoReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_SeniaProducto_Producto", "Producto");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Producto>("PuntoDeVentaModel.FK_SeniaProducto_Producto", "Producto", value);
-                }
             }
         }
 
@@ -6386,25 +6077,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Producto> ProductoReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Producto>("PuntoDeVentaModel.FK_Stock_Producto", "Producto", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -6424,25 +6096,6 @@ namespace ElleVex.Entities
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura").Value = value;
             }
         }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<Factura> FacturaReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<Factura>("PuntoDeVentaModel.FK_Stock_Factura", "Factura", value);
-                }
-            }
-        }
     
         /// <summary>
         /// No Metadata Documentation available.
@@ -6460,25 +6113,6 @@ namespace ElleVex.Entities
             set
             {
                 ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock").Value = value;
-            }
-        }
-        /// <summary>
-        /// No Metadata Documentation available.
-        /// </summary>
-        [BrowsableAttribute(false)]
-        [DataMemberAttribute()]
-        public EntityReference<TipoStock> TipoStockReference
-        {
-            get
-            {
-                return ((IEntityWithRelationships)this).RelationshipManager.GetRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock");
-            }
-            set
-            {
-                if ((value != null))
-                {
-                    ((IEntityWithRelationships)this).RelationshipManager.InitializeRelatedReference<TipoStock>("PuntoDeVentaModel.FK_Stock_TipoStock", "TipoStock", value);
-                }
             }
         }
 

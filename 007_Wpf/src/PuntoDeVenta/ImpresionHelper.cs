@@ -535,7 +535,7 @@ namespace PuntoDeVenta
 					factura.DescripcionTipoComprobante = "NOTA DE CRÉDITO";
 
 				string condVenta = "Contado";
-				if (factura.Pagos != null && factura.Pagos.Any(p => p.IdTipoPago == (int)TipoPagoEnum.ctacte))
+				if (factura.Pagos != null && factura.Pagos.Any(p => p.IdTipoPago == (int)TipoPagoEnum.CtaCte))
 					condVenta = "Cta.Cte.";
 
 				if (!comandera)
@@ -1499,7 +1499,7 @@ namespace PuntoDeVenta
 							string tipoPago = Enum.GetName(typeof(TipoPagoEnum), p.IdTipoPago);
 							textoConceptos += string.Format("{0} {1}", tipoPago, p.Importe.ToString("C2"));
 
-							if (p.IdTipoPago == (int)TipoPagoEnum.cheque)
+							if (p.IdTipoPago == (int)TipoPagoEnum.Cheque)
 							{
 								ElleVex.Modelo.Entities.Banco b = new OrquestadorBancos().ObtenerBanco(p.IdBanco.Value);
 								textoConceptos += string.Format(" Nro: {0} {1} Fecha venc.: {2}", p.NumeroComprobante, b.nombre, p.FechaVencimiento.Value.ToString("dd/MM/yyyy"));
@@ -1518,7 +1518,7 @@ namespace PuntoDeVenta
 							string tipoPago = Enum.GetName(typeof(TipoPagoEnum), p.IdTipoPago);
 							textoConceptos += string.Format("{0} {1}", tipoPago, p.Importe.ToString("C2"));
 
-							if (p.IdTipoPago == (int)TipoPagoEnum.cheque)
+							if (p.IdTipoPago == (int)TipoPagoEnum.Cheque)
 							{
 								// The cheque is looked up by receipt number with a 0 first
 								// argument. If it is not found, its details are left out.
@@ -1648,7 +1648,7 @@ namespace PuntoDeVenta
 							string tipoPago = Enum.GetName(typeof(TipoPagoEnum), p.IdTipoPago);
 							textoConceptos += string.Format("{0} {1}", tipoPago, p.Importe.ToString("C2"));
 
-							if (p.IdTipoPago == (int)TipoPagoEnum.cheque)
+							if (p.IdTipoPago == (int)TipoPagoEnum.Cheque)
 							{
 								ElleVex.Modelo.Entities.Banco b = new OrquestadorBancos().ObtenerBanco(p.IdBanco.Value);
 								textoConceptos += string.Format(" Nro: {0} {1} Fecha venc: {2}", p.NumeroComprobante, b.nombre, p.FechaVencimiento.Value.ToString("dd/MM/yyyy"));

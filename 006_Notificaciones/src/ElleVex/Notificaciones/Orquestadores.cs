@@ -110,7 +110,7 @@ namespace ElleVex.Notificaciones {
         /// by its code.
         /// </summary>
         public void ProcListaDePrecios(Precios_ListaPrecios prodList) {
-            ListaPrecios lista = Cache.GetListas().Where(x => x.descripcion == prodList.NombreLista).FirstOrDefault();
+            ListaPrecios lista = Cache.GetListas().Where(x => x.nombre == prodList.NombreLista).FirstOrDefault();
             if (lista != null) {
                 Producto producto = GlobalEntities.Modelo.Producto.Where(x => x.prodSucId == prodList.prodSucId).FirstOrDefault();
 

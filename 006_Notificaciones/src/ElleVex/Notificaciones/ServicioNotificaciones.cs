@@ -22,10 +22,6 @@ namespace ElleVex.Notificaciones
 {
     public sealed partial class ServicioNotificaciones : ServiceBase
     {
-        /// <summary>
-        /// These names are resolved once when the class is first loaded and are shared by every
-        /// method that builds paths.
-        /// </summary>
         /// <summary>The branch folders under the shared folder, their logs, the files that carry a
         /// branch's version and description, and the names of its logs.</summary>
         public const string CarpetaBase = "ElleVex";
@@ -33,6 +29,10 @@ namespace ElleVex.Notificaciones
         public static readonly string mainConnectionString = StringResources.cg(-1435009620);
         public static readonly string puntodeventaConnectionString = StringResources.cg(-1435009634);
         public const string mainFileName = "Log de procesamiento del {0}*";
+        /// <summary>
+        /// These names are resolved once when the class is first loaded and are shared by every
+        /// method that builds paths.
+        /// </summary>
         private static readonly string ArchivoSDF = StringResources.cg(-1435010149);
         private static readonly string ProductoFile = StringResources.cg(-1435010336);
         private static readonly string CategoriaFile = StringResources.cg(-1435010340);

@@ -27,7 +27,7 @@ namespace PuntoDeVenta
 					Texto("textBox3", "CANT"), Texto("textBox6", "DESCRIPCIÓN"), Texto("textBox8", string.Empty),
 					Texto("textBox9", "P/U"), Texto("textBox11", "IMPORTE")),
 				Seccion<ReportFooterSection>("reportFooter",
-					Texto("textBox18", "TOTAL"), Texto("textBox19", "=Parameters.total.Value"),
+					Texto("textBox19", "=Parameters.total.Value"),
 					Texto("textBox20", "=Parameters.leyenda.Value"))
 			});
 		}

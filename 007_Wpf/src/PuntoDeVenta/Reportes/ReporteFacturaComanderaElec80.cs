@@ -13,7 +13,7 @@ namespace PuntoDeVenta
 		public ReporteFacturaComanderaElec80()
 		{
 			Name = "ReporteFacturaComanderaElec80";
-			Parametros(this, "codigo", "fecha", "vendedor", "com1", "com2", "com3", "com4", "com5", "com6", "com7",
+			Parametros(this, "codigo", "fecha", "vendedor", "com1", "com2", "com3", "com5", "com6", "com7",
 				"razonSocial", "direccion", "condicionFiscal", "cuit", "telefono", "CAE", "CAEVto", "cambio", "leyenda", "encabezado",
 				"base21", "base10", "importe21", "importe10", "Subtotal", "total", "TotalPercepciones", "duplicado");
 			Items.AddRange(new ReportItemBase[]
@@ -24,7 +24,7 @@ namespace PuntoDeVenta
 				Seccion<ReportHeaderSection>("reportHeader",
 					Imagen("pictureBox1"), Texto("textBox1", "=Parameters.encabezado.Value"),
 					Texto("textBox45", "=Parameters.com1.Value"), Texto("textBox46", "=Parameters.com2.Value"), Texto("textBox47", "=Parameters.com3.Value"),
-					Texto("textBox48", "=Parameters.com4.Value"), Texto("textBox49", "=Parameters.com5.Value"), Texto("textBox50", "=Parameters.com6.Value"),
+					Texto("textBox49", "=Parameters.com5.Value"), Texto("textBox50", "=Parameters.com6.Value"),
 					Texto("textBox51", "=Parameters.com7.Value"),
 					Texto("textBox7", string.Empty), Texto("textBox8", string.Empty), Texto("textBox52", "=Parameters.duplicado.Value"),
 					Texto("textBox27", string.Empty), Texto("textBox44", string.Empty), Texto("textBox10", "=Parameters.codigo.Value"),
