@@ -73,7 +73,7 @@ namespace PuntoDeVenta
 
         private void ConBuscarPorEnter(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Enter())
+            if (Wpf.Library.Util.Enter(e))
             {
                 Search(false);
             }
@@ -127,7 +127,7 @@ namespace PuntoDeVenta
 
             // Runs on KeyUp, after the KeyDown handler has already searched on the same Enter
             // press.
-            if (e.Enter() && dataGridResults.ItemsSource != null && (dataGridResults.ItemsSource as ListCollectionView).Count > 0)
+            if (Wpf.Library.Util.Enter(e) && dataGridResults.ItemsSource != null && (dataGridResults.ItemsSource as ListCollectionView).Count > 0)
             {
                 this.UpdateLayout();
 
@@ -237,7 +237,7 @@ namespace PuntoDeVenta
 
         private void ConSeleccionarProductoKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Enter())
+            if (Wpf.Library.Util.Enter(e))
             {
                 // Handled in the preview stage so the grid's own Enter handling, which moves to
                 // the next row, never runs.

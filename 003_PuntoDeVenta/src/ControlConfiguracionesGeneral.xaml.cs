@@ -436,15 +436,10 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
         }
 
         /// <summary>
-        /// Registers a service in the services table (hermod), creating the table when it is
-        /// missing. False when the database refuses it.
+        /// Registers a service in the services table (hermod). False when the database refuses it.
         /// </summary>
         private bool ServicioAdd(string nombre, string valor, int tipo = 0, string parametro = null)
         {
-            if (!OrquestadorDB.ExisteTabla("hermod"))
-            {
-                OrquestadorDB.EjecutarScriptNoCatch("CREATE TABLE hermod (nombre TEXT, valor TEXT, tipo INT, parametro TEXT)", null, true);
-            }
             return OrquestadorDB.EjecutarScriptNoCatch("INSERT INTO hermod (nombre, valor, tipo, parametro) VALUES (@nombre, @valor, @tipo, @parametro)",
                 new { nombre, valor, tipo, parametro }, true);
         }

@@ -382,7 +382,7 @@ namespace PuntoDeVenta
 
                 // The currency symbol is stripped before parsing. Unparsable or negative input
                 // sets the price to 0 and returns without marking the row changed.
-                if (!Decimal.TryParse((e.EditingElement as TextBox).Text.Replace(ReportResources.SIMBOLOMONEDA, string.Empty).Trim(), out precioNuevo) || precioNuevo < 0)
+                if (!Decimal.TryParse((e.EditingElement as TextBox).Text.Replace(ReportResources.SimboloMoneda, string.Empty).Trim(), out precioNuevo) || precioNuevo < 0)
                 {
                     precioSelecc.precio = 0;
                     return;

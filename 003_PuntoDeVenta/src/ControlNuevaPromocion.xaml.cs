@@ -154,7 +154,7 @@ namespace PuntoDeVenta
 
 		private void TbCodigoProducto_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
 		{
-			if (e.Enter())
+			if (Util.Enter(e))
 			{
 				try
 				{

@@ -93,7 +93,7 @@ namespace PuntoDeVenta
                         // Under the C# 4 compiler a foreach variable is shared across iterations.
                         var percep = percepcion;
 
-                        // Only the first entry whose code matches counts. A perception the invoice
+                        // Only the first entry of the same perception counts. A perception the invoice
                         // doesn't carry is written as 0 so every cell of that column holds a
                         // decimal.
                         var percepcionVo = item.Percepciones.Where(x => x.idPercepcion == percep.id).FirstOrDefault();

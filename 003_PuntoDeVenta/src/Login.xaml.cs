@@ -8,7 +8,6 @@ using System.ComponentModel;
 using ElleVex.Entities;
 using BaseLibrary;
 using ElleVex.Modelo;
-using SplashScreen = BaseLibrary.SplashScreen;
 using Wpf.Library;
 
 namespace PuntoDeVenta

@@ -54,12 +54,6 @@ public sealed class ReportResources {
         return GetResourceManager().GetString("NombreEmpresa", resourceCulture);
     }
     
-    internal static string SIMBOLOMONEDA {
-        get {
-            return GetResourceManager().GetString("SimboloMoneda", resourceCulture);
-        }
-    }
-    
     internal static string SimboloMoneda {
         get {
             return GetResourceManager().GetString("SimboloMoneda", resourceCulture);

@@ -40,7 +40,7 @@ namespace PuntoDeVenta
                 InitializeComponent();
                 var splash = new Splash();
                 splash.ShowDialog();
-                if (splash.HasError())
+                if (splash.HasError() || !splash.IsConnected())
                 {
                     Application.Current.Shutdown();
                     return;
