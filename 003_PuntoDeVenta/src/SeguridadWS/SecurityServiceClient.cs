@@ -1,10 +1,6 @@
 namespace PuntoDeVenta.SeguridadWS {
     
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface ISecurityServiceChannel : PuntoDeVenta.SeguridadWS.ISecurityService, System.ServiceModel.IClientChannel {
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class SecurityServiceClient : System.ServiceModel.ClientBase<PuntoDeVenta.SeguridadWS.ISecurityService>, PuntoDeVenta.SeguridadWS.ISecurityService {
