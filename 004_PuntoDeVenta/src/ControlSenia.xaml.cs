@@ -80,7 +80,7 @@ namespace PuntoDeVenta
             this.CargarListasPrecios();
             this.LimpiarTotales();
             this.MostrarFilaTarjeta(0);
-            this.txtEncabezado.Text = "Señas";
+            this.txtEncabezado.Text = m.gi();
             this.Unloaded += ControlSenia_Unloaded;
         }
 

@@ -8,3 +8,15 @@ internal static class p
         return numero.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }
+
+/// <summary>
+/// Another of the till's hidden strings, asked for without a number: its text is not held here
+/// either, so the call returns an empty text.
+/// </summary>
+internal static class m
+{
+    public static string gi()
+    {
+        return string.Empty;
+    }
+}
