@@ -255,20 +255,20 @@ namespace PuntoDeVenta
 				
 				// A registered taxpayer also needs an address, province and locality. Address and
 				// locality are read from the bound client, not from the text boxes.
-				if (objCliente.CondicionFiscal.id == (int)CondicionFiscalEnum.ResponsableInscripto && string.IsNullOrEmpty(objCliente.direccion))
+				if (objCliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable && string.IsNullOrEmpty(objCliente.direccion))
 				{
 					DireccionTextBox.Focus();
 					Wpf.Library.Util.ShowWarning(global::StringTable.Lookup(-210823106), global::StringTable.Lookup(-210822867));
 					return;
 				}
 				Provincia proviancia = ProvinciaComboBox.SelectedItem as Provincia;
-				if (objCliente.CondicionFiscal.id == (int)CondicionFiscalEnum.ResponsableInscripto && proviancia == null)
+				if (objCliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable && proviancia == null)
 				{
 					ProvinciaComboBox.Focus();
 					Wpf.Library.Util.ShowWarning(global::StringTable.Lookup(-210823106), global::StringTable.Lookup(-210822794));
 					return;
 				}
-				if (objCliente.CondicionFiscal.id == (int)CondicionFiscalEnum.ResponsableInscripto && string.IsNullOrEmpty(objCliente.localidad))
+				if (objCliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable && string.IsNullOrEmpty(objCliente.localidad))
 				{
 					LocalidadTextBox.Focus();
 					Wpf.Library.Util.ShowWarning(global::StringTable.Lookup(-210823106), global::StringTable.Lookup(-210822705));

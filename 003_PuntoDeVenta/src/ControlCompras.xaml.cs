@@ -670,7 +670,7 @@ namespace PuntoDeVenta
                 // Selects invoice types by position, so the combo order must follow
                 // TipoFacturaEnum values starting at 1. Changing the index raises SelectionChanged
                 // and recalculates the totals.
-                if (proveedorSeleccionado.CondicionFiscal != null && proveedorSeleccionado.CondicionFiscal.id == (int)CondicionFiscalEnum.RECEPTOR)
+                if (proveedorSeleccionado.CondicionFiscal != null && proveedorSeleccionado.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable)
                     invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.FA - 1;
                 else
                     invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.FB - 1;

@@ -383,7 +383,7 @@ namespace PuntoDeVenta
 
             // The CUIT is required for every tax condition except Monotributo. Its format is
             // checked only when the country's regionalization asks for it.
-            if (pProveedor.CondicionFiscal.id != CondicionFiscalEnum.Monotributo.GetHashCode())
+            if (pProveedor.CondicionFiscal.id != CondicionFiscalEnum.Monotributista.GetHashCode())
             {
                 if (this.cuitBox.Text.Trim().Length == 0)
                 {

@@ -445,7 +445,7 @@ namespace PuntoDeVenta
         /// </summary>
         private bool AFIP_FACTURACION_PlanElleVex(FacturaVO fac)
         {
-            return fac.Cliente != null && fac.Cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Monotributo;
+            return fac.Cliente != null && fac.Cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Monotributista;
         }
 
         /// <summary>

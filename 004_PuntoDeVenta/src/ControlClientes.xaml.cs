@@ -204,7 +204,7 @@ namespace PuntoDeVenta
 
                 // Countries whose tax id must be validated require it for every tax condition
                 // except consumidor final.
-                if (ElleVex.Modelo.OrquestadorRegionalizacion.RequiereValidarCuitClienteByPais() && txtCUIT.Text.Trim().Length == 0 && idCondicionFiscalSeleccionada != (int)CondicionFiscalEnum.CONSUMIDOR_FINAL)
+                if (ElleVex.Modelo.OrquestadorRegionalizacion.RequiereValidarCuitClienteByPais() && txtCUIT.Text.Trim().Length == 0 && idCondicionFiscalSeleccionada != (int)CondicionFiscalEnum.ConsumidorFinal)
                 {
                     Util.ShowWarning(Labels.CLIENTES, Labels.DEBE_COMPLETAR_CUIT);
                     txtCUIT.Focus();
@@ -213,7 +213,7 @@ namespace PuntoDeVenta
 
                 // Outside consumidor final the tax id is always required. Where the country
                 // validates it, the number must also pass Util.EsCUITValido before saving.
-                if (idCondicionFiscalSeleccionada != (int)CondicionFiscalEnum.CONSUMIDOR_FINAL)
+                if (idCondicionFiscalSeleccionada != (int)CondicionFiscalEnum.ConsumidorFinal)
                 {
                     if (txtCUIT.Text.Trim().Length == 0)
                     {
@@ -252,7 +252,7 @@ namespace PuntoDeVenta
 
                 // Responsable inscripto customers must have an address. Other tax conditions may
                 // save without one.
-                if (cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.RESPONSABLE_INSCRIPTO && String.IsNullOrEmpty(cliente.direccion))
+                if (cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable && String.IsNullOrEmpty(cliente.direccion))
                 {
                     txtDireccion.Focus();
                     Util.ShowWarning(Labels.CLIENTES, Labels.CON_CONDICION_FISCAL_TAL);
@@ -329,7 +329,7 @@ namespace PuntoDeVenta
             {
                 // The duplicate tax id check is skipped for consumidor final, so several such
                 // customers may share an empty or repeated id.
-                if (cliente.CondicionFiscal.id != (int)CondicionFiscalEnum.CONSUMIDOR_FINAL && oc.ExisteCUITCliente(cliente).Valores)
+                if (cliente.CondicionFiscal.id != (int)CondicionFiscalEnum.ConsumidorFinal && oc.ExisteCUITCliente(cliente).Valores)
                 {
                     txtCUIT.Focus();
                     Util.ShowWarning(Labels.ADVERTENCIA, Labels.EL_CUIT_YA_EXISTE);
@@ -614,7 +614,7 @@ namespace PuntoDeVenta
 
             if (ElleVex.Modelo.OrquestadorRegionalizacion.RequiereValidarCuitClienteByPais() && !String.IsNullOrEmpty(txtCUIT.Text) && !Util.EsDecimal(txtCUIT.Text))
             {
-                if (condicionFiscalSeleccionada == null || condicionFiscalSeleccionada.id != (int)CondicionFiscalEnum.CONSUMIDOR_FINAL)
+                if (condicionFiscalSeleccionada == null || condicionFiscalSeleccionada.id != (int)CondicionFiscalEnum.ConsumidorFinal)
                 {
                     // This flag is read by cmbTipoCliente_GotFocus, the next stop after the tax id
                     // field, which returns focus to txtCUIT. It is set when no tax condition is

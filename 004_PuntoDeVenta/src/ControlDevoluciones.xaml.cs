@@ -84,7 +84,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void InicializarFacturaDevolucion()
         {
-            _tipoFacturaDevolucion = (this.GetCondicionFiscal() == CondicionFiscalEnum.MONOTRIBUTISTA) ?
+            _tipoFacturaDevolucion = (this.GetCondicionFiscal() == CondicionFiscalEnum.Monotributista) ?
                 TipoFacturaEnum.NOTA_DE_CREDITO_C : TipoFacturaEnum.NOTA_CREDITO_A;
             _facturaDevolucion = _orquestadorFacturacion.CrearFactura(_tipoFacturaDevolucion.GetHashCode());
             _facturaDevolucion.TipoFactura = _orquestadorFacturacion.ObtenerTipoFactura(_tipoFacturaDevolucion.GetHashCode()).Valores;
@@ -100,7 +100,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void InicializarFacturaCambio()
         {
-            _tipoFacturaCambio = (this.GetCondicionFiscal() == CondicionFiscalEnum.MONOTRIBUTISTA) ? TipoFacturaEnum.FACTURA_C :
+            _tipoFacturaCambio = (this.GetCondicionFiscal() == CondicionFiscalEnum.Monotributista) ? TipoFacturaEnum.FACTURA_C :
                 TipoFacturaEnum.FACTURA_A;
             _facturaCambio = _orquestadorFacturacion.CrearFactura(_tipoFacturaCambio.GetHashCode());
             _facturaCambio.TipoFactura = _orquestadorFacturacion.ObtenerTipoFactura(_tipoFacturaCambio.GetHashCode()).Valores;

@@ -556,7 +556,7 @@ namespace PuntoDeVenta {
                 comboTipoFactura.ItemsSource = orquestadorFacturacion.ObtenerTiposFactura(condicionFiscal, EsNotaCredito()).Valores;
             }
 
-            if (condicionFiscal == CondicionFiscalEnum.ResponsableInscripto) {
+            if (condicionFiscal == CondicionFiscalEnum.Responsable) {
                 // Index = FactB enum value − 1, so the combo order must match the enum order.
                 comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactB.GetHashCode()) - 1;
             } else {

@@ -909,8 +909,8 @@ namespace PuntoDeVenta
 
             switch (condicionFiscalEnum)
             {
-                case ElleVex.Entities.CondicionFiscalEnum.ResponsableInscripto:
-                    this.factura.idTipoFactura = factura.Cliente.CondicionFiscal.id == (int)ElleVex.Entities.CondicionFiscalEnum.ResponsableInscripto ?
+                case ElleVex.Entities.CondicionFiscalEnum.Responsable:
+                    this.factura.idTipoFactura = factura.Cliente.CondicionFiscal.id == (int)ElleVex.Entities.CondicionFiscalEnum.Responsable ?
                                         (int)ElleVex.Entities.TipoFacturaEnum.A :
                                         (int)ElleVex.Entities.TipoFacturaEnum.B;
                     break;

@@ -10,12 +10,6 @@ namespace ElleVex.Entities
         Monotributista = 3,
         ConsumidorFinal = 4,
         PersonaMoral = 5,
-        PersonaFisica = 6,
-        ResponsableInscripto = Responsable,
-        RESPONSABLE_INSCRIPTO = Responsable,
-        RECEPTOR = Responsable,
-        MONOTRIBUTISTA = Monotributista,
-        Monotributo = Monotributista,
-        CONSUMIDOR_FINAL = ConsumidorFinal
+        PersonaFisica = 6
     }
 }
