@@ -430,7 +430,7 @@ namespace PuntoDeVenta
                 {
                     // True for Gerente or a higher role. On error it reports the exception and
                     // returns false.
-                    return Global.EsUsuarioRolOMayor(RolesEnum.Gerente);
+                    return Global.EsUsuarioRolOMayor(RolesEnum.GerenteSucursal);
                 }
                 catch (Exception ex)
                 {

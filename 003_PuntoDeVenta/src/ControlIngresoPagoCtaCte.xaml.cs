@@ -280,7 +280,7 @@ namespace PuntoDeVenta
             {
                 try
                 {
-                    return Global.EsUsuarioRolOMayor(RolesEnum.Gerente);
+                    return Global.EsUsuarioRolOMayor(RolesEnum.GerenteSucursal);
                 }
                 catch (Exception ex)
                 {

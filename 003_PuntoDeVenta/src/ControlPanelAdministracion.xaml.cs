@@ -36,7 +36,7 @@ namespace PuntoDeVenta
 
             // Under the price lock, anyone who is not an administrator loses the Sellers and Price
             // Lists buttons entirely.
-            if (Cache.Configuraciones.BloqueoPreciosNoAdmin && !Global.EsUsuarioRol(RolesEnum.Administrador))
+            if (Cache.Configuraciones.BloqueoPreciosNoAdmin && !Global.EsUsuarioRol(RolesEnum.Duenio))
             {
                 SellersButton.Visibility = Visibility.Collapsed;
                 PriceListsButton.Visibility = Visibility.Collapsed;

@@ -185,7 +185,7 @@ namespace PuntoDeVenta
                 }
 
                 //Por ahora esto no esta permitido. Se busca ser restrictivo.
-                if (!Global.EsUsuarioRolOMayor(res.Valores, RolesEnum.Encargado) && !Cache.Configuraciones.BloqueoPreciosNoAdmin)
+                if (!Global.EsUsuarioRolOMayor(res.Valores, RolesEnum.Supervisor) && !Cache.Configuraciones.BloqueoPreciosNoAdmin)
                 {
                     Util.ShowWarning("Mensaje", "Por medida de seguridad solo está permitido el uso de esta aplicación para Administradores y Encargados, salvo haber habilitado el control de precios");
                     return;

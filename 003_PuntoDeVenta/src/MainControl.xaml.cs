@@ -252,7 +252,7 @@ namespace PuntoDeVenta
 
         public bool HasVendedorRoleOrAbove()
         {
-            return Global.EsUsuarioRolOMayor(RolesEnum.Vendedor);
+            return Global.EsUsuarioRolOMayor(RolesEnum.Empleado);
         }
 
         public bool EsSupervisor
@@ -267,7 +267,7 @@ namespace PuntoDeVenta
         {
             get
             {
-                return Global.EsUsuarioRolOMayor(RolesEnum.Administrador);
+                return Global.EsUsuarioRolOMayor(RolesEnum.Duenio);
             }
         }
 
@@ -277,7 +277,7 @@ namespace PuntoDeVenta
             {
                 // Requires all three: administrator or above, branch controls shown, and extended
                 // security off.
-                return Global.EsUsuarioRolOMayor(RolesEnum.Administrador) && ElleVex.Modelo.Sucursales.MostrarControlesSucursales && !Cache.Configuraciones.UsaSeguridadExtendida;
+                return Global.EsUsuarioRolOMayor(RolesEnum.Duenio) && ElleVex.Modelo.Sucursales.MostrarControlesSucursales && !Cache.Configuraciones.UsaSeguridadExtendida;
             }
         }
 

@@ -407,8 +407,8 @@ namespace PuntoDeVenta
         {
             try
             {
-                // True only for JefeDePiso or a higher role. Any exception counts as false.
-                if (!ElleVex.Modelo.Global.EsUsuarioRolOMayor(ElleVex.Entities.RolesEnum.JefeDePiso))
+                // True only for Supervisor or a higher role. Any exception counts as false.
+                if (!ElleVex.Modelo.Global.EsUsuarioRolOMayor(ElleVex.Entities.RolesEnum.Supervisor))
                 {
                     return false;
                 }

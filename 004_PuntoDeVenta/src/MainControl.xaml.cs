@@ -338,7 +338,7 @@ namespace PuntoDeVenta
         /// </summary>
         public bool VerActividad()
         {
-            return Global.EsUsuarioRolOMayor(RolesEnum.Vendedor);
+            return Global.EsUsuarioRolOMayor(RolesEnum.Empleado);
         }
         #endregion
 

@@ -64,7 +64,7 @@ namespace PuntoDeVenta
             {
                 // Enum GetHashCode returns the underlying value, so this compares role ids with
                 // the Admin enum value.
-                if (!Global.Usuario.Roles.Where(_ => _.Rol.id == RolesEnum.Admin.GetHashCode()).Any())
+                if (!Global.Usuario.Roles.Where(_ => _.Rol.id == RolesEnum.Duenio.GetHashCode()).Any())
                 {
                     Util.ShowWarning("Falta autorizacion", "El usuario actual no posee suficiente autoridad para este cambio.");
                     return;

@@ -10,12 +10,6 @@ namespace ElleVex.Entities
         Supervisor = 3,
         GerenteSucursal = 4,
         Duenio = 5,
-        Desarrollador = 6,
-        Vendedor = Empleado,
-        JefeDePiso = Supervisor,
-        Encargado = Supervisor,
-        Gerente = GerenteSucursal,
-        Administrador = Duenio,
-        Admin = Duenio
+        Desarrollador = 6
     }
 }
