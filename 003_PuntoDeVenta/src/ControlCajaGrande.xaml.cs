@@ -239,14 +239,14 @@ namespace PuntoDeVenta
 
         /// <summary>
         /// Dispatches on the movement type and then on the selected entry. Only the validating
-        /// overload reaches the final else branch, always with IngresoEgresoCaja or
-        /// EgresoPagoPalabra, so there monto always equals the parsed amountBox text. The types
+        /// overload reaches the final else branch, always with Ingreso or
+        /// Egreso, so there monto always equals the parsed amountBox text. The types
         /// used by opening and closing are all handled by the first two branches.
         /// </summary>
         private void GenerarMovimientoCajaGrande(TipoCajaEnum tipoCaja, decimal monto)
         {
             ResultadoOperacion resultadoOperacion = null;
-            if (tipoCaja == TipoCajaEnum.IngresoApertura)
+            if (tipoCaja == TipoCajaEnum.Apertura)
             {
                 resultadoOperacion = this.GenerarApertura(tipoCaja, monto);
             }
@@ -260,7 +260,7 @@ namespace PuntoDeVenta
                 bool isAdd = this.incomeRadio.IsChecked.Value;
                 int clave = 0;
 
-                TipoCajaEnum tipoMovimiento = isAdd ? TipoCajaEnum.IngresoEgresoCaja : TipoCajaEnum.EgresoPagoPalabra;
+                TipoCajaEnum tipoMovimiento = isAdd ? TipoCajaEnum.Ingreso : TipoCajaEnum.Egreso;
 
                 // Entries are matched by their display text, not by Clave. An account whose
                 // Descripcion equals one of the fixed entries therefore takes that entry's branch
@@ -301,7 +301,7 @@ namespace PuntoDeVenta
             // for the same Id.
             if (ElleVex.Modelo.Sucursales.Habilitado && resultadoOperacion != null && !string.IsNullOrEmpty(resultadoOperacion.XmlSucursales))
             {
-                if (tipoCaja == TipoCajaEnum.IngresoEgresoCaja || tipoCaja == TipoCajaEnum.EgresoPagoPalabra)
+                if (tipoCaja == TipoCajaEnum.Ingreso || tipoCaja == TipoCajaEnum.Egreso)
                 {
                     String xmlPath = String.Format("cambiossucursales{0}.xml", resultadoOperacion.Id);
                     File.AppendAllText(xmlPath, resultadoOperacion.XmlSucursales);
@@ -743,7 +743,7 @@ namespace PuntoDeVenta
 
         /// <summary>
         /// An empty reply passes the number check. The counted amount is recorded as an
-        /// IngresoApertura movement.
+        /// Apertura movement.
         /// </summary>
         public void RegisterOpeningCash()
         {
@@ -763,7 +763,7 @@ namespace PuntoDeVenta
 
                     myCoins = Util.Parse(winput.GetInputField());
 
-                    this.GenerarMovimientoCajaGrande(TipoCajaEnum.IngresoApertura, myCoins);
+                    this.GenerarMovimientoCajaGrande(TipoCajaEnum.Apertura, myCoins);
 
                     this.ActualizarInterfaz();
                 }
@@ -846,12 +846,12 @@ namespace PuntoDeVenta
             {
                 if (this.incomeRadio.IsChecked.Value)
                 {
-                    GenerarMovimientoCajaGrande(TipoCajaEnum.IngresoEgresoCaja);
+                    GenerarMovimientoCajaGrande(TipoCajaEnum.Ingreso);
                     this.incomeRadio.Focus();
                 }
                 else
                 {
-                    GenerarMovimientoCajaGrande(TipoCajaEnum.EgresoPagoPalabra);
+                    GenerarMovimientoCajaGrande(TipoCajaEnum.Egreso);
                     this.expenseRadio.Focus();
                 }
             }
@@ -877,7 +877,7 @@ namespace PuntoDeVenta
             {
                 Caja movimiento = this.movementsGrid.SelectedItem as Caja;
 
-                if (movimiento.TipoCaja.id == (int)TipoCajaEnum.CierreCaja)
+                if (movimiento.TipoCaja.id == (int)TipoCajaEnum.Cierre)
                 {
                     Guid identificador = this.orqCaja.ObtenerIdentificadorCierre(movimiento);
                     ResultadoOperacionGenerica<List<Caja>> movimientosPorIdentificador = this.orqCaja.ListarMovimientos(identificador);

@@ -244,7 +244,7 @@ namespace PuntoDeVenta
 			// A withdrawal records two egress movements. The first is the main-till movement, and
 			// the second is the till movement with the typed reason. The second is written only if
 			// the first succeeded.
-			if (tipoCaja == TipoCajaEnum.Extracción)
+			if (tipoCaja == TipoCajaEnum.Egreso)
 			{
 				IngresarMovimientoDepositoParaCheques(tipoCaja, monto);
 			}
@@ -937,7 +937,7 @@ namespace PuntoDeVenta
 					}
 					// The withdrawal goes through the same path as other movements, so the form is
 					// reset and the grid reloaded.
-					IngresarMovimiento(TipoCajaEnum.Extracción, monto);
+					IngresarMovimiento(TipoCajaEnum.Egreso, monto);
 					InicializarComponentes();
 					cajaRapidaDisponible = false;
 					if (cajaCerradaEvent != null)

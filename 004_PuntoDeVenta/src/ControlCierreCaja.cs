@@ -333,11 +333,11 @@ namespace PuntoDeVenta
                     // Only a positive overall difference is a surplus. Zero or negative gives
                     // Faltante, including when totals match but the amounts are split differently
                     // between payment methods.
-                    TipoCajaEnum tipo = TipoCajaEnum.Faltante;
+                    TipoCajaEnum tipo = TipoCajaEnum.DiferenciaEnContra;
 
                     if (diferencias.Diferencia > decimal.Zero)
                     {
-                        tipo = TipoCajaEnum.Sobrante;
+                        tipo = TipoCajaEnum.DiferenciaAFavor;
                     }
                     // The difference movement is recorded before the closing. Its type is never
                     // Cierre, so it never prints a Z or resets the fiscal number.
@@ -350,12 +350,12 @@ namespace PuntoDeVenta
                     // The closing's identifier is stored on data before the transfer and before
                     // data goes out through Movimiento.
                     data.Identificador = this.IngresarMovimientoCierre(TipoCajaEnum.Cierre, data, true);
-                    this.IngresarMovimientoCajaGrande(TipoCajaEnum.IngresoCajaGrande, data);
+                    this.IngresarMovimientoCajaGrande(TipoCajaEnum.Ingreso, data);
                 }
                 else
                 {
                     data.Identificador = this.IngresarMovimientoCierre(TipoCajaEnum.Cierre, data);
-                    this.IngresarMovimientoCajaGrandeUsuarioAnterior(TipoCajaEnum.IngresoCajaGrande, data);
+                    this.IngresarMovimientoCajaGrandeUsuarioAnterior(TipoCajaEnum.Ingreso, data);
                 }
                 if (!Configuraciones.OcultarDatosCierreCaja)
                 {

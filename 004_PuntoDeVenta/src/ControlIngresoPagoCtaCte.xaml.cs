@@ -304,7 +304,7 @@ namespace PuntoDeVenta
             };
             // factura may be null here when Pagos was never used.
             new OrquestadorFacturacion().RegistrarPagos(factura, null, cajaVO);
-            Caja movimientoCaja = orquestador.CrearMovimiento(false, cajaVO, App.CommonStrings.Cobranza + ": " + clienteSeleccionado.razonSocial,TipoCajaEnum.CobranzaCtaCte);
+            Caja movimientoCaja = orquestador.CrearMovimiento(false, cajaVO, App.CommonStrings.Cobranza + ": " + clienteSeleccionado.razonSocial,TipoCajaEnum.Ingreso);
             // The cta cte movement is stored first and the caja movement second. If the caja
             // insert fails, the cta cte movement is already stored.
             CtaCte movimiento = this.orquestador.CrearMovimiento(true, monto, txtMotivo.Text,clienteSeleccionado.id, null);
@@ -334,9 +334,9 @@ namespace PuntoDeVenta
         {
             ///-- Si soy PROVEEDOR debe hacer el egreso de caja y luego el asiento en CtaCteProveedor
             OrquestadorCaja orquestador = new OrquestadorCaja();
-            // For proveedores the caja movement is created with monto and TipoCajaEnum.PagoCtaCte,
+            // For proveedores the caja movement is created with monto and TipoCajaEnum.Egreso,
             // and no surcharge is asked for.
-            Caja movimientoCaja = orquestador.CrearMovimiento(false, monto, App.CommonStrings.Pago + ": " + proveedorSeleccionado.nombre, TipoCajaEnum.PagoCtaCte);
+            Caja movimientoCaja = orquestador.CrearMovimiento(false, monto, App.CommonStrings.Pago + ": " + proveedorSeleccionado.nombre, TipoCajaEnum.Egreso);
             CtaCteProveedor movimiento = this.orquestador.CrearMovimientoProveedor(true, monto, txtMotivo.Text, proveedorSeleccionado.id, null, proveedorSeleccionado);
             // The order is the same as for clientes: cta cte first, then caja.
             ResultadoOperacion ret = this.orquestador.IngresarMovimiento(movimiento, true);

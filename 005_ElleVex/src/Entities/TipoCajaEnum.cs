@@ -16,16 +16,6 @@ namespace ElleVex.Entities
         CajaGrande = 9,
         CierreStatico = 10,
         IngresoReapertura = 11,
-        DisminucionAnulacionCierre = 12,
-        IngresoEgresoCaja = Ingreso,
-        IngresoCajaGrande = Ingreso,
-        CobranzaCtaCte = Ingreso,
-        EgresoPagoPalabra = Egreso,
-        Extracción = Egreso,
-        PagoCtaCte = Egreso,
-        CierreCaja = Cierre,
-        IngresoApertura = Apertura,
-        Sobrante = DiferenciaAFavor,
-        Faltante = DiferenciaEnContra
+        DisminucionAnulacionCierre = 12
     }
 }
