@@ -82,7 +82,7 @@ namespace PuntoDeVenta
 
                 // Percentage is checked on load, so when percentage is not selected the amount
                 // radio is assumed.
-                TipoDescuentoEnum tipoDescuento = rbPorcentaje.IsChecked.Value ? TipoDescuentoEnum.Porcentaje : TipoDescuentoEnum.Importe;
+                TipoDescuentoEnum tipoDescuento = rbPorcentaje.IsChecked.Value ? TipoDescuentoEnum.Porcentaje : TipoDescuentoEnum.Monto;
                 decimal importe = rbPorcentaje.IsChecked.Value ? Util.Parse(PorcentajeText.Text) : Util.Parse(ImporteText.Text);
 
                 // A positive value is a discount. A negative value is a surcharge, and zero

@@ -8,6 +8,5 @@ namespace ElleVex.Entities
         Porcentaje = 1,
         Monto = 2,
         Efectivo = 3,
-        Importe = Monto,
     }
 }
