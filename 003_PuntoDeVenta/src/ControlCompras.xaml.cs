@@ -671,9 +671,9 @@ namespace PuntoDeVenta
                 // TipoFacturaEnum values starting at 1. Changing the index raises SelectionChanged
                 // and recalculates the totals.
                 if (proveedorSeleccionado.CondicionFiscal != null && proveedorSeleccionado.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable)
-                    invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.FA - 1;
+                    invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.A - 1;
                 else
-                    invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.FB - 1;
+                    invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.B - 1;
             }
             catch (Exception ex)
             {

@@ -538,7 +538,7 @@ namespace PuntoDeVenta
             }
             // Only the credit-note invoice types listed here are kept. Any other type returned by
             // the query is dropped.
-            foreach (FacturaVO item in ret.Valores.Where(x => (x.idTipoFactura == (int)TipoFacturaEnum.NC || x.idTipoFactura == (int)TipoFacturaEnum.NCB || x.idTipoFactura == (int)TipoFacturaEnum.NCE || x.idTipoFactura == (int)TipoFacturaEnum.NCM || x.idTipoFactura == (int)TipoFacturaEnum.NCB_MiPyMEs || x.idTipoFactura == (int)TipoFacturaEnum.NCA_MiPyMEs || x.idTipoFactura == (int)TipoFacturaEnum.NCC_MiPyMEs)))
+            foreach (FacturaVO item in ret.Valores.Where(x => (x.idTipoFactura == (int)TipoFacturaEnum.NCC || x.idTipoFactura == (int)TipoFacturaEnum.NCB || x.idTipoFactura == (int)TipoFacturaEnum.NCE || x.idTipoFactura == (int)TipoFacturaEnum.NCM || x.idTipoFactura == (int)TipoFacturaEnum.NCB_MiPyMEs || x.idTipoFactura == (int)TipoFacturaEnum.NCA_MiPyMEs || x.idTipoFactura == (int)TipoFacturaEnum.NCC_MiPyMEs)))
             {
                 dt.Rows.Add(new object[] {  string.Empty, 
                                             item.fecha.ToString("dd/MM/yyyy"),

@@ -85,7 +85,7 @@ namespace PuntoDeVenta
         private void InicializarFacturaDevolucion()
         {
             _tipoFacturaDevolucion = (this.GetCondicionFiscal() == CondicionFiscalEnum.Monotributista) ?
-                TipoFacturaEnum.NOTA_DE_CREDITO_C : TipoFacturaEnum.NOTA_CREDITO_A;
+                TipoFacturaEnum.NCC : TipoFacturaEnum.NCA;
             _facturaDevolucion = _orquestadorFacturacion.CrearFactura(_tipoFacturaDevolucion.GetHashCode());
             _facturaDevolucion.TipoFactura = _orquestadorFacturacion.ObtenerTipoFactura(_tipoFacturaDevolucion.GetHashCode()).Valores;
             _facturaDevolucion.esNotaDeCredito = true;
@@ -100,8 +100,8 @@ namespace PuntoDeVenta
         /// </summary>
         private void InicializarFacturaCambio()
         {
-            _tipoFacturaCambio = (this.GetCondicionFiscal() == CondicionFiscalEnum.Monotributista) ? TipoFacturaEnum.FACTURA_C :
-                TipoFacturaEnum.FACTURA_A;
+            _tipoFacturaCambio = (this.GetCondicionFiscal() == CondicionFiscalEnum.Monotributista) ? TipoFacturaEnum.C :
+                TipoFacturaEnum.A;
             _facturaCambio = _orquestadorFacturacion.CrearFactura(_tipoFacturaCambio.GetHashCode());
             _facturaCambio.TipoFactura = _orquestadorFacturacion.ObtenerTipoFactura(_tipoFacturaCambio.GetHashCode()).Valores;
         }

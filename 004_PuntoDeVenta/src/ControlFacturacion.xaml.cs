@@ -209,13 +209,13 @@ namespace PuntoDeVenta {
                 switch (idTipoFactura.Value) {
                     case TipoFacturaEnum.NCA:
                     case TipoFacturaEnum.NCB:
-                    case TipoFacturaEnum.NC:
+                    case TipoFacturaEnum.NCC:
                         this.SetNotaCredito(true);
                         break;
-                    case TipoFacturaEnum.Remito:
+                    case TipoFacturaEnum.R:
                         this.SetRemito(true);
                         break;
-                    case TipoFacturaEnum.Presupuesto:
+                    case TipoFacturaEnum.P:
                         this.SetPresupuesto(true);
                         break;
                     case TipoFacturaEnum.NDA:
@@ -292,9 +292,9 @@ namespace PuntoDeVenta {
 
                 // Default is C. Outside Argentina, or for "responsable" companies, B is used
                 // instead.
-                string tipoFacturaDefault = "FactC";
+                string tipoFacturaDefault = "C";
                 if (!EsFacturacionEnArgentina() || Cache.Configuraciones.condicionFiscal.ToLower() == "responsable") {
-                    tipoFacturaDefault = "FactB";
+                    tipoFacturaDefault = "B";
                 }
 
                 factura = orquestadorFacturacion.CrearFactura((int)Enum.Parse(typeof(TipoFacturaEnum), tipoFacturaDefault));
@@ -500,7 +500,7 @@ namespace PuntoDeVenta {
 
             // B source invoices select combo index 1, everything else index 0. This relies on the
             // order returned for credit notes.
-            if (facturaAAnular.TipoFactura.id == TipoFacturaEnum.FactB.GetHashCode()) {
+            if (facturaAAnular.TipoFactura.id == TipoFacturaEnum.B.GetHashCode()) {
                 comboTipoFactura.SelectedIndex = 1;
             } else {
                 comboTipoFactura.SelectedIndex = 0;
@@ -557,8 +557,8 @@ namespace PuntoDeVenta {
             }
 
             if (condicionFiscal == CondicionFiscalEnum.Responsable) {
-                // Index = FactB enum value − 1, so the combo order must match the enum order.
-                comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactB.GetHashCode()) - 1;
+                // Index = B enum value − 1, so the combo order must match the enum order.
+                comboTipoFactura.SelectedIndex = (TipoFacturaEnum.B.GetHashCode()) - 1;
             } else {
                 comboTipoFactura.SelectedIndex = 0;
             }
@@ -970,9 +970,9 @@ namespace PuntoDeVenta {
             // "responsable" or "factura m" conditions select type A, others B. Index = enum value
             // − 1.
             if (cliente.CondicionFiscal != null && (cliente.CondicionFiscal.descripcion.ToLower().Contains("responsable") || cliente.CondicionFiscal.descripcion.ToLower().Contains("factura m"))) {
-                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactA.GetHashCode()) - 1;
+                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.A.GetHashCode()) - 1;
             } else {
-                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactB.GetHashCode()) - 1;
+                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.B.GetHashCode()) - 1;
             }
 
             // Changing the customer removes señas of the previous one before new ones are offered.
@@ -1807,7 +1807,7 @@ namespace PuntoDeVenta {
                 // Quotes print as type "X".
                 factura.TipoFactura = new TipoFactura() { codigo = "X" };
                 // A quote printed as type "X" still records whether it was built as an A document.
-                factura.PresupuestoA = factura.idTipoFactura == TipoFacturaEnum.FactA.GetHashCode();
+                factura.PresupuestoA = factura.idTipoFactura == TipoFacturaEnum.A.GetHashCode();
                 hiloPresupuesto.Start(factura);
                 return;
             }
@@ -1918,7 +1918,7 @@ namespace PuntoDeVenta {
                         factura.Descuentos.RemoveAll(d => d.descuento.Contains("Seña"));
                     }
                     foreach (FacturaDetalleVO detalle in factura.Detalles) {
-                        if (factura.idTipoFactura == TipoFacturaEnum.FactA.GetHashCode()) {
+                        if (factura.idTipoFactura == TipoFacturaEnum.A.GetHashCode()) {
                             detalle.SetPrecio(detalle.precio * (1 + detalle.iva.Value / 100), detalle.iva);
                         } else {
                             detalle.SetPrecio(detalle.precio, detalle.iva);
@@ -2407,7 +2407,7 @@ namespace PuntoDeVenta {
                 // Selecting A without a suitable customer reverts to index 1. The handler is
                 // detached meanwhile so the revert does not re-trigger validation.
                 TipoFactura tipoFact = (TipoFactura)e.AddedItems[0];
-                if (tipoFact.id == TipoFacturaEnum.FactA.GetHashCode() ||
+                if (tipoFact.id == TipoFacturaEnum.A.GetHashCode() ||
                     tipoFact.id == TipoFacturaEnum.NCA.GetHashCode()) {
 
                     // A requires a customer first.
@@ -2505,7 +2505,7 @@ namespace PuntoDeVenta {
             foreach (PresupuestoDetalleVO presuDetalle in presupuestoVO.Detalles) {
                 decimal precioConIVA = presuDetalle.precio;
                 // A quote prices are net, so VAT is added. Example: 100 at 21% gives 121.
-                if (presupuestoVO.idTipoPresupuesto == TipoFacturaEnum.FactA.GetHashCode()) {
+                if (presupuestoVO.idTipoPresupuesto == TipoFacturaEnum.A.GetHashCode()) {
                     precioConIVA *= (1 + presuDetalle.Producto.GetIVA().Value / 100);
                 }
                 FacturaDetalleVO factDetalle = orquestadorFacturacion.CrearFacturaDetalle(presuDetalle.cantidad, presuDetalle.descripcion, factura, presuDetalle.nombreProducto, precioConIVA, presuDetalle.Producto, false, presuDetalle.Producto.descripcion, null, presuDetalle.Producto.GetIVA(), null);
@@ -2682,7 +2682,7 @@ namespace PuntoDeVenta {
                     foreach (FacturaDetalle detalleSenia in factura.FacturaSenia.Detalles) {
                         FacturaDetalleVO detalle = factura.Detalles.Where(d => d.idProducto == detalleSenia.idProducto).FirstOrDefault();
                         if (detalle != null) {
-                            if ((comboTipoFactura.SelectedItem as TipoFactura).id == TipoFacturaEnum.FactA.GetHashCode()) {
+                            if ((comboTipoFactura.SelectedItem as TipoFactura).id == TipoFacturaEnum.A.GetHashCode()) {
                                 // For A, a zero-total line takes the seña's net price plus its
                                 // per-unit VAT. Otherwise VAT is added to the net price.
                                 if (detalle.total == decimal.Zero) {

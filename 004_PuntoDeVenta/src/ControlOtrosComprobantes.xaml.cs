@@ -226,7 +226,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                var facturacion = new ControlFacturacion(TipoFacturaEnum.NotaCredito);
+                var facturacion = new ControlFacturacion(TipoFacturaEnum.NCC);
                 facturacion.Desde(this.FacturaCreada);
                 facturacion.ContarFacturas(this.TipoComprobanteElegidoEvento);
                 var popUp = Wpf.Library.Util.CrearPopup("Notas de crédito", Wpf.Library.Util.PopupMaxWidth, Wpf.Library.Util.PopupMaxHeight, facturacion, false, false);
@@ -552,8 +552,8 @@ namespace PuntoDeVenta
 
                 // First pass: the non-electronic document type. The enum's hash code is what the
                 // service call receives as the document type code.
-                var metodoPago = (esAbastos) ? (esNotaDeCredito) ? TipoFacturaEnum.NotaCreditoA.GetHashCode()
-                  : TipoFacturaEnum.FacturaA.GetHashCode() : TipoFacturaEnum.FacturaB.GetHashCode();
+                var metodoPago = (esAbastos) ? (esNotaDeCredito) ? TipoFacturaEnum.NCA.GetHashCode()
+                  : TipoFacturaEnum.A.GetHashCode() : TipoFacturaEnum.B.GetHashCode();
 
                 if (!Program.EsAmbienteDesarrollo())
                 {

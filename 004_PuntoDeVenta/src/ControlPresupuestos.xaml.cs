@@ -215,7 +215,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                var control = new ControlFacturacion(TipoFacturaEnum.Presupuesto);
+                var control = new ControlFacturacion(TipoFacturaEnum.P);
                 var popup = Util.CrearPopup("Crear Presupuesto", Util.PopupMaxWidth, Util.PopupMaxHeight, control, false, false);
                 control.DebeCerrar += PresupuestoCrearDebeCerrar;
                 popup.ShowDialog();

@@ -25,7 +25,7 @@ namespace PuntoDeVenta
                 // ConsultarRecibos reads SelectedDate.Value, and the query needs both dates set.
                 this.dpDesde.SelectedDate = DateTime.Today;
                 this.dpHasta.SelectedDate = DateTime.Today;
-                this.textBlockTituloComprobante.Text = TipoFacturaEnum.Recibo.NombreMostrar();
+                this.textBlockTituloComprobante.Text = TipoFacturaEnum.RA.NombreMostrar();
                 ConsultarRecibos();
             }
             catch (Exception ex)
@@ -101,7 +101,7 @@ namespace PuntoDeVenta
                 nombreVentana = "Recibo";
                 
 
-                var ventana = Util.CrearPopup(nombreVentana, 900, 580, new ControlFacturacion(TipoFacturaEnum.Recibo)) as Window;
+                var ventana = Util.CrearPopup(nombreVentana, 900, 580, new ControlFacturacion(TipoFacturaEnum.RA)) as Window;
                 ventana.ShowDialog();
                 // ShowDialog blocks until the new-receipt window closes. The requery therefore
                 // runs afterwards and picks up any receipt just issued.

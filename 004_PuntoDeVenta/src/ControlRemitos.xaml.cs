@@ -23,7 +23,7 @@ namespace PuntoDeVenta
 
                 this.DatePickerDesde.SelectedDate = DateTime.Today;
                 this.DatePickerHasta.SelectedDate = DateTime.Today;
-                this.textBlockTituloComprobante.Text = TipoFacturaEnum.Remito.NombreMostrar();
+                this.textBlockTituloComprobante.Text = TipoFacturaEnum.R.NombreMostrar();
 
                 // The query runs before the delete-button check. If the query throws, the catch
                 // skips that check, and the button stays collapsed as set in XAML.
@@ -104,7 +104,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                var ventana = Util.CrearPopup("Remito", 900, 580, new ControlFacturacion(TipoFacturaEnum.Remito)) as Window;
+                var ventana = Util.CrearPopup("Remito", 900, 580, new ControlFacturacion(TipoFacturaEnum.R)) as Window;
                 
                 ventana.ShowDialog();
 

@@ -11,9 +11,9 @@ namespace PuntoDeVenta
         {
             switch (tipo)
             {
-                case TipoFacturaEnum.Remito:
+                case TipoFacturaEnum.R:
                     return "Remitos";
-                case TipoFacturaEnum.Recibo:
+                case TipoFacturaEnum.RA:
                     return "Recibos";
                 default:
                     return tipo.ToString();

@@ -28,22 +28,6 @@ namespace ElleVex.Entities
         NCA_MiPyMEs = 22,
         NCB_MiPyMEs = 23,
         NCC_MiPyMEs = 24,
-        RI = 25,
-        FA = A,
-        FactA = A,
-        FacturaA = A,
-        FACTURA_A = A,
-        FB = B,
-        FactB = B,
-        FacturaB = B,
-        FACTURA_C = C,
-        Remito = R,
-        Presupuesto = P,
-        NotaCreditoA = NCA,
-        NOTA_CREDITO_A = NCA,
-        NC = NCC,
-        NotaCredito = NCC,
-        NOTA_DE_CREDITO_C = NCC,
-        Recibo = RA
+        RI = 25
     }
 }
