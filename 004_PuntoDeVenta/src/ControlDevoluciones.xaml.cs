@@ -796,7 +796,7 @@ namespace PuntoDeVenta
                     _facturaCambio.Pagos.Add(
                     new PagoVO()
                     {
-                        IdTipoPago = (_facturaCambio.TipoPagoClienteSeleccionado == TipoPagoEnum.CuentaCorriente.GetHashCode()) ? TipoPagoEnum.CuentaCorriente.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(),
+                        IdTipoPago = (_facturaCambio.TipoPagoClienteSeleccionado == TipoPagoEnum.CtaCte.GetHashCode()) ? TipoPagoEnum.CtaCte.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(),
                         Importe = _facturaDevolucion.total,
                         EsDTOPorNC = true
                     }
@@ -804,7 +804,7 @@ namespace PuntoDeVenta
                     _facturaCambio.Pagos.Add(
                         new PagoVO()
                         {
-                            IdTipoPago = (_facturaCambio.TipoPagoClienteSeleccionado == TipoPagoEnum.CuentaCorriente.GetHashCode()) ? TipoPagoEnum.CuentaCorriente.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(),
+                            IdTipoPago = (_facturaCambio.TipoPagoClienteSeleccionado == TipoPagoEnum.CtaCte.GetHashCode()) ? TipoPagoEnum.CtaCte.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(),
                             Importe = BaseUtil.Round2((_facturaCambio.total - _facturaDevolucion.total))
                         }
                      );
@@ -814,7 +814,7 @@ namespace PuntoDeVenta
                     _facturaCambio.Pagos.Add(
                            new PagoVO()
                            {
-                               IdTipoPago = (_facturaCambio.TipoPagoClienteSeleccionado == TipoPagoEnum.CuentaCorriente.GetHashCode()) ? TipoPagoEnum.CuentaCorriente.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(),
+                               IdTipoPago = (_facturaCambio.TipoPagoClienteSeleccionado == TipoPagoEnum.CtaCte.GetHashCode()) ? TipoPagoEnum.CtaCte.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(),
                                Importe = _facturaCambio.total,
                                EsDTOPorNC = true
                            }
@@ -1677,7 +1677,7 @@ namespace PuntoDeVenta
                 pago.IdTarjeta = null;
                 pago.NombreTarjeta = string.Empty;
                 pago.NumeroComprobante = string.Empty;
-                pago.IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode();
+                pago.IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode();
             }
         }
 
@@ -1694,7 +1694,7 @@ namespace PuntoDeVenta
                     new PagoVO()
                     {
                         Fecha = DateTime.Now,
-                        IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode(),
+                        IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode(),
                         Importe = _facturaDevolucion.total
                     }
                     );
@@ -1708,7 +1708,7 @@ namespace PuntoDeVenta
                     p.NombreTarjeta = string.Empty;
                     p.NumeroComprobante = string.Empty;
                     p.NumeroLote = string.Empty;
-                    p.IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode();
+                    p.IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode();
                 }
             }
         }

@@ -521,8 +521,8 @@ namespace PuntoDeVenta {
                 foreach (Pago pago in facturaAAnular.Pago) {
                     if (pago.IdTipoPago == TipoPagoEnum.Efectivo.GetHashCode()) {
                         factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.Efectivo.GetHashCode(), TipoPagoNombre = "Efectivo", Importe = pago.Importe, ImporteOriginal = facturaAAnular.total });
-                    } else if (pago.IdTipoPago == TipoPagoEnum.CuentaCorriente.GetHashCode()) {
-                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = pago.Importe, ImporteOriginal = facturaAAnular.total });
+                    } else if (pago.IdTipoPago == TipoPagoEnum.CtaCte.GetHashCode()) {
+                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = pago.Importe, ImporteOriginal = facturaAAnular.total });
                     }
                 }
 
@@ -533,7 +533,7 @@ namespace PuntoDeVenta {
                     if (factura.NCDevuelveDineroAnulaTarjetas) {
                         factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.Efectivo.GetHashCode(), TipoPagoNombre = "Efectivo", Importe = facturaAAnular.total - totalPagos, ImporteOriginal = facturaAAnular.total });
                     } else {
-                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = facturaAAnular.total - totalPagos, ImporteOriginal = facturaAAnular.total });
+                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = facturaAAnular.total - totalPagos, ImporteOriginal = facturaAAnular.total });
                     }
                 }
             }
@@ -963,7 +963,7 @@ namespace PuntoDeVenta {
                     // Refund means cash; otherwise current account.
                     factura.TipoPagoClienteSeleccionado = TipoPagoEnum.Efectivo.GetHashCode();
                 } else {
-                    factura.TipoPagoClienteSeleccionado = TipoPagoEnum.CuentaCorriente.GetHashCode();
+                    factura.TipoPagoClienteSeleccionado = TipoPagoEnum.CtaCte.GetHashCode();
                 }
             }
 
@@ -1150,7 +1150,7 @@ namespace PuntoDeVenta {
                 // cleared.
                 factura.Cliente = clienteSeleccionado;
 
-                int idCuentaCorriente = TipoPagoEnum.CuentaCorriente.GetHashCode();
+                int idCuentaCorriente = TipoPagoEnum.CtaCte.GetHashCode();
                 if (clienteSeleccionado != null && clienteSeleccionado.idTipoPago.HasValue) {
                     // The limit applies only to customers whose default payment is current account
                     // and whose limit is positive. Zero or less means no check.
@@ -1754,7 +1754,7 @@ namespace PuntoDeVenta {
                 // if that is the customer's default, cash otherwise. Credit notes against an
                 // invoice are left without one.
                 if (!factura.Pagos.Any() && factura.FacturaAnularNC == null) {
-                    factura.Pagos.Add(new PagoVO() { IdTipoPago = factura.TipoPagoClienteSeleccionado == TipoPagoEnum.CuentaCorriente.GetHashCode() ? TipoPagoEnum.CuentaCorriente.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(), Importe = factura.total });
+                    factura.Pagos.Add(new PagoVO() { IdTipoPago = factura.TipoPagoClienteSeleccionado == TipoPagoEnum.CtaCte.GetHashCode() ? TipoPagoEnum.CtaCte.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(), Importe = factura.total });
                 }
             }
 
@@ -1966,7 +1966,7 @@ namespace PuntoDeVenta {
         }
 
         private Boolean PagosCubrenTotal() {
-            int idCuentaCorriente = TipoPagoEnum.CuentaCorriente.GetHashCode();
+            int idCuentaCorriente = TipoPagoEnum.CtaCte.GetHashCode();
             if (factura.total > decimal.Zero && factura.Pagos != null) {
                 // True only when non-current-account payments exist and cover the whole total.
                 if (factura.Pagos.Where(p => p.IdTipoPago != idCuentaCorriente).Sum(p => p.Importe) > decimal.Zero) {

@@ -925,7 +925,7 @@ namespace PuntoDeVenta
         {
             // This assumes a combo position plus 1 equals the payment type id. The visible list
             // has already had the deposit type removed, and changing its order breaks the match.
-            if ((cmbTipoPago.SelectedIndex + 1) == (int)ElleVex.Entities.TipoPagoEnum.TarjetaCredito)
+            if ((cmbTipoPago.SelectedIndex + 1) == (int)ElleVex.Entities.TipoPagoEnum.Credito)
             {
                 MostrarFilaTarjeta(38);
             }

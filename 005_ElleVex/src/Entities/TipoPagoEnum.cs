@@ -10,10 +10,6 @@ namespace ElleVex.Entities
         Credito = 3,
         Cheque = 4,
         CtaCte = 5,
-        Senia = 6,
-        TarjetaCredito = Credito,
-        cheque = Cheque,
-        CuentaCorriente = CtaCte,
-        ctacte = CtaCte
+        Senia = 6
     }
 }
