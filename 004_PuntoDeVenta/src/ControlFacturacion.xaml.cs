@@ -391,7 +391,7 @@ namespace PuntoDeVenta {
                         brdTotales.Height = 28;
                         grouBoxCondiFiscLegend.Visibility = Visibility.Collapsed;
                         if (!Cache.Configuraciones.F5SinIVA) {
-                            factura.IVAFactura = !sumarIVAPresupuesto ? IVAEnum.NoTomarIVA : IVAEnum.Todo;
+                            factura.IVAFactura = !sumarIVAPresupuesto ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                         }
                     } else if (EsNotaCredito()) {
                         btnConfirmar.Content = "Confirmar NC";
@@ -1484,10 +1484,10 @@ namespace PuntoDeVenta {
                 // Quotes ask about stock like delivery notes.
                 Boolean descuentaStock = Cache.Configuraciones.RemitoDescuentaStock && Util.ShowQuestion("Stock", "¿Desea descontar el stock con el presupuesto?", null);
                 decimal iva = Cache.IvaDefault;
-                // With F5SinIVA, "Medio" halves the default rate and "NoTomarIVA" uses zero.
+                // With F5SinIVA, "IVAMitad" halves the default rate and "IVACero" uses zero.
                 // Example: a default of 21 becomes 10.5 or 0.
-                if (Cache.Configuraciones.F5SinIVA && factura.IVAFactura != IVAEnum.Todo) {
-                    iva = factura.IVAFactura == IVAEnum.Medio ? Cache.IvaDefault / 2 : decimal.Zero;
+                if (Cache.Configuraciones.F5SinIVA && factura.IVAFactura != IVAEnum.IVACompleto) {
+                    iva = factura.IVAFactura == IVAEnum.IVAMitad ? Cache.IvaDefault / 2 : decimal.Zero;
                 }
 
                 resultado = orquestadorPresupuestos.AgregarPresupuesto(factura, iva, comboTipoFactura.SelectedItem as TipoFactura, nroSucursal, descuentaStock);
@@ -2756,7 +2756,7 @@ namespace PuntoDeVenta {
                     if (factura.EsFacturaResponsable()) {
                         // A documents switch the whole invoice VAT mode. Others update each line.
                         // An undetermined checkbox state means half VAT.
-                        factura.IVAFactura = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.Medio : !chkF5SinIva.IsChecked.Value ? IVAEnum.NoTomarIVA : IVAEnum.Todo;
+                        factura.IVAFactura = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.IVAMitad : !chkF5SinIva.IsChecked.Value ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                     } else {
                         // The check state is read per line by ActualizarIVADetalle.
                         factura.Detalles.ForEach(new Action<FacturaDetalleVO>(ActualizarIVADetalle));
@@ -2776,7 +2776,7 @@ namespace PuntoDeVenta {
         private void ActualizarIVADetalle(FacturaDetalleVO eachFact) {
             if (eachFact.Producto != null) {
                 if (eachFact.Producto.Precio.HasValue) {
-                    eachFact.Producto.IVAProducto = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.Medio : !chkF5SinIva.IsChecked.Value ? IVAEnum.NoTomarIVA : IVAEnum.Todo;
+                    eachFact.Producto.IVAProducto = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.IVAMitad : !chkF5SinIva.IsChecked.Value ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                     // Each line is repriced with the current list and document type.
                     orquestadorFacturacion.ActualizarPrecioIVA(eachFact, comboListaPrecios.SelectedItem as ListaPrecios, factura.idTipoFactura);
                 }

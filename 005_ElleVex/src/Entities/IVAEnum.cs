@@ -7,9 +7,6 @@ namespace ElleVex.Entities
     {
         IVACompleto,
         IVAMitad,
-        IVACero,
-        Todo = IVACompleto,
-        Medio = IVAMitad,
-        NoTomarIVA = IVACero
+        IVACero
     }
 }
