@@ -433,11 +433,11 @@ namespace PuntoDeVenta
                 // string, and a missing supplier or brand becomes placeholder text.
                 if (Cache.EsIndumentaria)
                 {
-                    data.AddRange(new object[] { prod.codigo, prod.descripcion, prod.Talle != null ? prod.Talle.descripcion : string.Empty, prod.Color != null ? prod.Color.descripcion : string.Empty, prod.stock, prod.Proveedor != null ? prod.Proveedor.razonSocial : "Producto sin proveedor", prod.Categoria != null ? prod.Categoria.descripcion : "Producto sin marca", prod.costoPromedio, prod.Precio });
+                    data.AddRange(new object[] { prod.codigo, prod.descripcion, prod.Talle != null ? prod.Talle.descripcion : string.Empty, prod.Color != null ? prod.Color.descripcion : string.Empty, prod.stock, prod.Proveedor != null ? prod.Proveedor.razonSocial : "Producto sin proveedor", prod.Categoria != null ? prod.Categoria.descripcion : "Producto sin marca", prod.costoPromedio, prod.precio });
                 }
                 else
                 {
-                    data.AddRange(new object[] { prod.codigo, prod.descripcion, prod.stock, prod.Proveedor != null ? prod.Proveedor.razonSocial : "Producto sin proveedor", prod.Categoria != null ? prod.Categoria.descripcion : "Producto sin marca", prod.costoPromedio, prod.Precio });
+                    data.AddRange(new object[] { prod.codigo, prod.descripcion, prod.stock, prod.Proveedor != null ? prod.Proveedor.razonSocial : "Producto sin proveedor", prod.Categoria != null ? prod.Categoria.descripcion : "Producto sin marca", prod.costoPromedio, prod.precio });
                 }
 
                 if (ventas > 0)
@@ -533,8 +533,8 @@ namespace PuntoDeVenta
                             prod.ProveedorDescripcion,
                             prod.codigo,
                             prod.descripcion,
-                            prod.Precio / (1 + ((decimal?)prod.iva ?? Cache.IvaDefault) / 100),
-                            prod.Precio,
+                            prod.precio / (1 + ((decimal?)prod.iva ?? Cache.IvaDefault) / 100),
+                            prod.precio,
                             prod.stock,
                             prod.AnioString);
                     }
@@ -545,8 +545,8 @@ namespace PuntoDeVenta
                             prod.ProveedorDescripcion,
                             prod.codigo,
                             prod.descripcion,
-                            prod.Precio / (1 + ((decimal?)prod.iva ?? Cache.IvaDefault) / 100),
-                            prod.Precio,
+                            prod.precio / (1 + ((decimal?)prod.iva ?? Cache.IvaDefault) / 100),
+                            prod.precio,
                             prod.AnioString);
                     }
                 }
@@ -557,7 +557,7 @@ namespace PuntoDeVenta
                         prod.ProveedorDescripcion,
                         prod.codigo,
                         prod.descripcion,
-                        prod.Precio,
+                        prod.precio,
                         prod.stock,
                         prod.AnioString);
                 }
@@ -568,7 +568,7 @@ namespace PuntoDeVenta
                         prod.ProveedorDescripcion,
                         prod.codigo,
                         prod.descripcion,
-                        prod.Precio,
+                        prod.precio,
                         prod.AnioString);
                 }
             }

@@ -2775,7 +2775,7 @@ namespace PuntoDeVenta {
 
         private void ActualizarIVADetalle(FacturaDetalleVO eachFact) {
             if (eachFact.Producto != null) {
-                if (eachFact.Producto.Precio.HasValue) {
+                if (eachFact.Producto.precio.HasValue) {
                     eachFact.Producto.IVAProducto = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.IVAMitad : !chkF5SinIva.IsChecked.Value ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                     // Each line is repriced with the current list and document type.
                     orquestadorFacturacion.ActualizarPrecioIVA(eachFact, comboListaPrecios.SelectedItem as ListaPrecios, factura.idTipoFactura);

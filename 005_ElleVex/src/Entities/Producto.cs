@@ -32,12 +32,6 @@ namespace ElleVex.Entities
             get { return this.anio.HasValue ? this.anio.Value.ToString() : string.Empty; }
         }
 
-        public decimal? Precio
-        {
-            get { return this.precio; }
-            set { this.precio = value; }
-        }
-
         public string IdColor
         {
             get { return this.idColor; }
