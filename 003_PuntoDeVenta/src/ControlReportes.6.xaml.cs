@@ -150,7 +150,7 @@ namespace PuntoDeVenta
                 {
                     // Child products are grouped by color, giving one row per color of the parent
                     // with that color's stock spread across the sizes.
-                    var productVo = Cache.GetProductosHijos(p.id).GroupBy(i => i.IdColor).Select(i => i.CreateProductoVo());
+                    var productVo = Cache.GetProductosHijos(p.id).GroupBy(i => i.idColor).Select(i => i.CreateProductoVo());
 
                     foreach (var productoVo in productVo)
                     {
@@ -238,7 +238,7 @@ namespace PuntoDeVenta
             // rows.
             if (!string.IsNullOrEmpty(fIdColor))
             {
-                prodSinPadre = prodSinPadre.Where(p => p.IdColor == fIdColor).ToList();
+                prodSinPadre = prodSinPadre.Where(p => p.idColor == fIdColor).ToList();
             }
 
             productos.AddRange(prodSinPadre);
@@ -255,7 +255,7 @@ namespace PuntoDeVenta
 
                     if (!string.IsNullOrEmpty(fIdColor))
                     {
-                        productVo = productVo.Where(v => v.IdColor == fIdColor).ToList();
+                        productVo = productVo.Where(v => v.idColor == fIdColor).ToList();
                     }
 
                     foreach (var productoVo in productVo)

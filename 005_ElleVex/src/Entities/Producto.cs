@@ -32,12 +32,6 @@ namespace ElleVex.Entities
             get { return this.anio.HasValue ? this.anio.Value.ToString() : string.Empty; }
         }
 
-        public string IdColor
-        {
-            get { return this.idColor; }
-            set { this.idColor = value; }
-        }
-
         public int? ProveedorID
         {
             get { return this.Proveedor != null ? this.Proveedor.id : this.idProveedor; }

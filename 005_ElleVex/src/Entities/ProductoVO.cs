@@ -474,7 +474,6 @@ namespace ElleVex.Entities
         public IList<ProductoVO> ProductosHijos { get; set; }
 
         public string idColor { get; set; }
-        public string IdColor { get { return idColor; } set { idColor = value; } }
         public string color { get; set; }
 
         [FieldTranslation]
