@@ -1700,7 +1700,7 @@ namespace PuntoDeVenta
                 && (texto.Length == 0 || p.NombreCompleto.ToLower().Contains(texto)
                     || p.NombreCompleto.ToLower().Replace(" ", string.Empty).Contains(texto.Replace(" ", string.Empty)))
                 && (!(filtro.IdCategoria > 0) || (p.Categoria != null && p.Categoria.id == filtro.IdCategoria))
-                && (!(filtro.IdProveedor > 0) || p.ProveedorID == filtro.IdProveedor)
+                && (!(filtro.IdProveedor > 0) || p.idProveedor == filtro.IdProveedor)
                 && (!(filtro.IdTalle > 0) || p.idTalle == filtro.IdTalle)
                 && (!filtro.Anio.HasValue || p.anio == filtro.Anio)
                 && (filtro.Temporada == -1 || p.temporada == filtro.Temporada));

@@ -262,7 +262,7 @@ namespace PuntoDeVenta
                 // The filter replaces Valores on the result object itself, and the later steps
                 // read from that same list.
                 resultadoOperacionGenerica.Valores = (from producto in resultadoOperacionGenerica.Valores
-                where producto.ProveedorID == idProveedor
+                where producto.idProveedor == idProveedor
                 select producto).ToList<Producto>();
             }
             // Keeps only products that have an average cost. Without this flag, products without

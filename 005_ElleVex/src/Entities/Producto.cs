@@ -32,11 +32,6 @@ namespace ElleVex.Entities
             get { return this.anio.HasValue ? this.anio.Value.ToString() : string.Empty; }
         }
 
-        public int? ProveedorID
-        {
-            get { return this.Proveedor != null ? this.Proveedor.id : this.idProveedor; }
-        }
-
         public List<TagRFID> TagsRFID { get; set; }
 
         /// <summary>
