@@ -12,16 +12,5 @@ namespace ElleVex.Entities
         public string Vendedor { get; set; }
         public int? IdUsuarioVenta { get; set; }
         public decimal LimiteCtaCte { get; set; }
-
-        public int clienteID
-        {
-            get { return this.id; }
-        }
-
-        public string cp
-        {
-            get { return this.codigoPostal; }
-            set { this.codigoPostal = value; }
-        }
     }
 }
