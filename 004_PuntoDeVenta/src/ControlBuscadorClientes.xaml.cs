@@ -323,7 +323,7 @@ namespace PuntoDeVenta
                     foreach (var cliente in resultado.Valores)
                     {
                         // If the file lists an ID more than once, only the first entry is used.
-                        var clienteCtaCte = clientesCtaCteVO.Where(c => c.ClienteID.Equals(cliente.id)).FirstOrDefault();
+                        var clienteCtaCte = clientesCtaCteVO.Where(c => c.IdCliente.Equals(cliente.id)).FirstOrDefault();
 
                         if (clienteCtaCte != null)
                         {

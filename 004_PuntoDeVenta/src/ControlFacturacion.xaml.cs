@@ -1006,7 +1006,7 @@ namespace PuntoDeVenta {
                 // A null result (no file) skips the check.
                 List<ClienteCtaCteVO> clientesLimite = BaseUtil.GetJSONDecryptedValueFromFile<List<ClienteCtaCteVO>>(BaseUtil.ArchivoCarpetaCC("clientes_limite.txt"));
                 if (clientesLimite != null) {
-                    ClienteCtaCteVO ctacte = clientesLimite.Where(x => x.Id == cliente.id).FirstOrDefault();
+                    ClienteCtaCteVO ctacte = clientesLimite.Where(x => x.IdCliente == cliente.id).FirstOrDefault();
                     if (ctacte != null && ctacte.LimiteCtaCte > 0) {
                         Decimal saldoUltimoMovimiento = new OrquestadorCtaCte().ObtenerSaldo(cliente.id);
                         // Remaining credit = limit − current balance. Example: 1000 − 650 = 350.

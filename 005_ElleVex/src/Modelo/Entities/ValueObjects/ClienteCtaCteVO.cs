@@ -7,10 +7,6 @@ namespace ElleVex.Modelo.Entities.ValueObjects
     {
         public int IdCliente { get; set; }
 
-        public int Id { get { return IdCliente; } }
-
-        public int ClienteID { get { return IdCliente; } }
-
         public string Nombre { get; set; }
 
         public decimal LimiteCtaCte { get; set; }
