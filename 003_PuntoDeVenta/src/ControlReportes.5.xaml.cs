@@ -161,7 +161,7 @@ namespace PuntoDeVenta {
 			// Rank follows the order the list is returned in; it is not re-sorted here.
 			foreach (var item in lista) {
 				dt.Rows.Add(new object[] {
-					string.Empty,i,item.Codigo,item.Descripcion,item.Anio,item.Cantidad,item.Proveedor,item.Stock
+					string.Empty,i,item.Codigo,item.Descripcion,item.Anio,item.Cantidad,item.Proveedor,item.stock
 				});
 				i++;
 			}

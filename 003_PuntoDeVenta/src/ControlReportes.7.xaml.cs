@@ -490,7 +490,7 @@ namespace PuntoDeVenta
 						{
 							// Each branch cell takes the quantity of the first sale found for the
 							// code in that branch, or 0 when there is none.
-							var prod = lstProducto.Where(w => w.SucursalId == suc.Id).FirstOrDefault();
+							var prod = lstProducto.Where(w => w.IdSucursal == suc.Id).FirstOrDefault();
 							drVenta.Add(prod == null ? decimal.Zero : prod.Cantidad);
 						}
 						dt.Rows.Add(drVenta.ToArray());

@@ -40,7 +40,6 @@ namespace ElleVex.Entities
         public string Codigo { get; set; }
         public int IdFactura { get; set; }
         public int IdSucursal { get; set; }
-        public int SucursalId { get { return IdSucursal; } set { IdSucursal = value; } }
         public int Id { get; set; }
         public decimal Subtotal { get; set; }
         public string Sucursal { get; set; }
@@ -79,6 +78,5 @@ namespace ElleVex.Entities
         public decimal TicketPromedio { get; set; }
         public string Lista { get; set; }
         public decimal stock { get; set; }
-        public decimal Stock { get { return stock; } set { stock = value; } }
     }
 }
