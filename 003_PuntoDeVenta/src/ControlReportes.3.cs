@@ -484,12 +484,12 @@ namespace PuntoDeVenta
 
             // Years and months come from both lists, so a month that appears in only one list
             // still gets a row. That row uses 0 for the side that has no entries.
-            foreach (var año in lstGActual.Union(lstGCompleta).Select(g => g.Año).Distinct())
+            foreach (var año in lstGActual.Union(lstGCompleta).Select(g => g.Anio).Distinct())
             {
-                foreach (var mes in lstGActual.Union(lstGCompleta).Where(g => g.Año == año).Select(g => g.Mes).Distinct())
+                foreach (var mes in lstGActual.Union(lstGCompleta).Where(g => g.Anio == año).Select(g => g.Mes).Distinct())
                 {
-                    var gActuales = lstGActual.Where(g => g.Mes == mes && g.Año == año);
-                    var gCompletas = lstGCompleta.Where(g => g.Mes == mes && g.Año == año);
+                    var gActuales = lstGActual.Where(g => g.Mes == mes && g.Anio == año);
+                    var gCompletas = lstGCompleta.Where(g => g.Mes == mes && g.Anio == año);
 
                     var GMes = gActuales != null && gActuales.Count() > 0 ? gActuales.Sum(g => g.Importe) : 0;
                     // GAFIP is the complete Importe less the actual ImporteIva. When the complete
@@ -498,8 +498,8 @@ namespace PuntoDeVenta
                     GMes = GMes + GAFIP;
 
 
-                    var iActuales = lstGActual.Where(g => g.Mes == mes && g.Año == año);
-                    var iCompletas = lstGCompleta.Where(g => g.Mes == mes && g.Año == año);
+                    var iActuales = lstGActual.Where(g => g.Mes == mes && g.Anio == año);
+                    var iCompletas = lstGCompleta.Where(g => g.Mes == mes && g.Anio == año);
 
                     var iMes = iActuales != null && iActuales.Count() > 0 ? iActuales.Sum(g => g.ImporteIva) : 0;
                     // When the complete list has entries for the month, iMes works out to the

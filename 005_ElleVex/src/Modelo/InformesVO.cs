@@ -22,12 +22,6 @@ namespace ElleVex.Modelo
 
         public decimal Descuentos { get; set; }
 
-        /// <summary>The year, under the name the reports use.</summary>
-        public int Año
-        {
-            get { return Anio; }
-        }
-
         /// <summary>The profit less the discounts, with the sign of the document type.</summary>
         public decimal Importe
         {
