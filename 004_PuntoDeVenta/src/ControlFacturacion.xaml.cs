@@ -209,13 +209,13 @@ namespace PuntoDeVenta {
                 switch (idTipoFactura.Value) {
                     case TipoFacturaEnum.NCA:
                     case TipoFacturaEnum.NCB:
-                    case TipoFacturaEnum.NC:
+                    case TipoFacturaEnum.NCC:
                         this.SetNotaCredito(true);
                         break;
-                    case TipoFacturaEnum.Remito:
+                    case TipoFacturaEnum.R:
                         this.SetRemito(true);
                         break;
-                    case TipoFacturaEnum.Presupuesto:
+                    case TipoFacturaEnum.P:
                         this.SetPresupuesto(true);
                         break;
                     case TipoFacturaEnum.NDA:
@@ -292,9 +292,9 @@ namespace PuntoDeVenta {
 
                 // Default is C. Outside Argentina, or for "responsable" companies, B is used
                 // instead.
-                string tipoFacturaDefault = "FactC";
+                string tipoFacturaDefault = "C";
                 if (!EsFacturacionEnArgentina() || Cache.Configuraciones.condicionFiscal.ToLower() == "responsable") {
-                    tipoFacturaDefault = "FactB";
+                    tipoFacturaDefault = "B";
                 }
 
                 factura = orquestadorFacturacion.CrearFactura((int)Enum.Parse(typeof(TipoFacturaEnum), tipoFacturaDefault));
@@ -391,7 +391,7 @@ namespace PuntoDeVenta {
                         brdTotales.Height = 28;
                         grouBoxCondiFiscLegend.Visibility = Visibility.Collapsed;
                         if (!Cache.Configuraciones.F5SinIVA) {
-                            factura.IVAFactura = !sumarIVAPresupuesto ? IVAEnum.NoTomarIVA : IVAEnum.Todo;
+                            factura.IVAFactura = !sumarIVAPresupuesto ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                         }
                     } else if (EsNotaCredito()) {
                         btnConfirmar.Content = "Confirmar NC";
@@ -500,7 +500,7 @@ namespace PuntoDeVenta {
 
             // B source invoices select combo index 1, everything else index 0. This relies on the
             // order returned for credit notes.
-            if (facturaAAnular.TipoFactura.id == TipoFacturaEnum.FactB.GetHashCode()) {
+            if (facturaAAnular.TipoFactura.id == TipoFacturaEnum.B.GetHashCode()) {
                 comboTipoFactura.SelectedIndex = 1;
             } else {
                 comboTipoFactura.SelectedIndex = 0;
@@ -521,8 +521,8 @@ namespace PuntoDeVenta {
                 foreach (Pago pago in facturaAAnular.Pago) {
                     if (pago.IdTipoPago == TipoPagoEnum.Efectivo.GetHashCode()) {
                         factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.Efectivo.GetHashCode(), TipoPagoNombre = "Efectivo", Importe = pago.Importe, ImporteOriginal = facturaAAnular.total });
-                    } else if (pago.IdTipoPago == TipoPagoEnum.CuentaCorriente.GetHashCode()) {
-                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = pago.Importe, ImporteOriginal = facturaAAnular.total });
+                    } else if (pago.IdTipoPago == TipoPagoEnum.CtaCte.GetHashCode()) {
+                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = pago.Importe, ImporteOriginal = facturaAAnular.total });
                     }
                 }
 
@@ -533,7 +533,7 @@ namespace PuntoDeVenta {
                     if (factura.NCDevuelveDineroAnulaTarjetas) {
                         factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.Efectivo.GetHashCode(), TipoPagoNombre = "Efectivo", Importe = facturaAAnular.total - totalPagos, ImporteOriginal = facturaAAnular.total });
                     } else {
-                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CuentaCorriente.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = facturaAAnular.total - totalPagos, ImporteOriginal = facturaAAnular.total });
+                        factura.Pagos.Add(new PagoVO() { Fecha = DateTime.Now, IdTipoPago = TipoPagoEnum.CtaCte.GetHashCode(), TipoPagoNombre = "Cuenta Corriente", Importe = facturaAAnular.total - totalPagos, ImporteOriginal = facturaAAnular.total });
                     }
                 }
             }
@@ -556,9 +556,9 @@ namespace PuntoDeVenta {
                 comboTipoFactura.ItemsSource = orquestadorFacturacion.ObtenerTiposFactura(condicionFiscal, EsNotaCredito()).Valores;
             }
 
-            if (condicionFiscal == CondicionFiscalEnum.ResponsableInscripto) {
-                // Index = FactB enum value − 1, so the combo order must match the enum order.
-                comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactB.GetHashCode()) - 1;
+            if (condicionFiscal == CondicionFiscalEnum.Responsable) {
+                // Index = B enum value − 1, so the combo order must match the enum order.
+                comboTipoFactura.SelectedIndex = (TipoFacturaEnum.B.GetHashCode()) - 1;
             } else {
                 comboTipoFactura.SelectedIndex = 0;
             }
@@ -963,16 +963,16 @@ namespace PuntoDeVenta {
                     // Refund means cash; otherwise current account.
                     factura.TipoPagoClienteSeleccionado = TipoPagoEnum.Efectivo.GetHashCode();
                 } else {
-                    factura.TipoPagoClienteSeleccionado = TipoPagoEnum.CuentaCorriente.GetHashCode();
+                    factura.TipoPagoClienteSeleccionado = TipoPagoEnum.CtaCte.GetHashCode();
                 }
             }
 
             // "responsable" or "factura m" conditions select type A, others B. Index = enum value
             // − 1.
             if (cliente.CondicionFiscal != null && (cliente.CondicionFiscal.descripcion.ToLower().Contains("responsable") || cliente.CondicionFiscal.descripcion.ToLower().Contains("factura m"))) {
-                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactA.GetHashCode()) - 1;
+                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.A.GetHashCode()) - 1;
             } else {
-                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.FactB.GetHashCode()) - 1;
+                this.comboTipoFactura.SelectedIndex = (TipoFacturaEnum.B.GetHashCode()) - 1;
             }
 
             // Changing the customer removes señas of the previous one before new ones are offered.
@@ -1006,7 +1006,7 @@ namespace PuntoDeVenta {
                 // A null result (no file) skips the check.
                 List<ClienteCtaCteVO> clientesLimite = BaseUtil.GetJSONDecryptedValueFromFile<List<ClienteCtaCteVO>>(BaseUtil.ArchivoCarpetaCC("clientes_limite.txt"));
                 if (clientesLimite != null) {
-                    ClienteCtaCteVO ctacte = clientesLimite.Where(x => x.Id == cliente.id).FirstOrDefault();
+                    ClienteCtaCteVO ctacte = clientesLimite.Where(x => x.IdCliente == cliente.id).FirstOrDefault();
                     if (ctacte != null && ctacte.LimiteCtaCte > 0) {
                         Decimal saldoUltimoMovimiento = new OrquestadorCtaCte().ObtenerSaldo(cliente.id);
                         // Remaining credit = limit − current balance. Example: 1000 − 650 = 350.
@@ -1150,7 +1150,7 @@ namespace PuntoDeVenta {
                 // cleared.
                 factura.Cliente = clienteSeleccionado;
 
-                int idCuentaCorriente = TipoPagoEnum.CuentaCorriente.GetHashCode();
+                int idCuentaCorriente = TipoPagoEnum.CtaCte.GetHashCode();
                 if (clienteSeleccionado != null && clienteSeleccionado.idTipoPago.HasValue) {
                     // The limit applies only to customers whose default payment is current account
                     // and whose limit is positive. Zero or less means no check.
@@ -1484,10 +1484,10 @@ namespace PuntoDeVenta {
                 // Quotes ask about stock like delivery notes.
                 Boolean descuentaStock = Cache.Configuraciones.RemitoDescuentaStock && Util.ShowQuestion("Stock", "¿Desea descontar el stock con el presupuesto?", null);
                 decimal iva = Cache.IvaDefault;
-                // With F5SinIVA, "Medio" halves the default rate and "NoTomarIVA" uses zero.
+                // With F5SinIVA, "IVAMitad" halves the default rate and "IVACero" uses zero.
                 // Example: a default of 21 becomes 10.5 or 0.
-                if (Cache.Configuraciones.F5SinIVA && factura.IVAFactura != IVAEnum.Todo) {
-                    iva = factura.IVAFactura == IVAEnum.Medio ? Cache.IvaDefault / 2 : decimal.Zero;
+                if (Cache.Configuraciones.F5SinIVA && factura.IVAFactura != IVAEnum.IVACompleto) {
+                    iva = factura.IVAFactura == IVAEnum.IVAMitad ? Cache.IvaDefault / 2 : decimal.Zero;
                 }
 
                 resultado = orquestadorPresupuestos.AgregarPresupuesto(factura, iva, comboTipoFactura.SelectedItem as TipoFactura, nroSucursal, descuentaStock);
@@ -1754,7 +1754,7 @@ namespace PuntoDeVenta {
                 // if that is the customer's default, cash otherwise. Credit notes against an
                 // invoice are left without one.
                 if (!factura.Pagos.Any() && factura.FacturaAnularNC == null) {
-                    factura.Pagos.Add(new PagoVO() { IdTipoPago = factura.TipoPagoClienteSeleccionado == TipoPagoEnum.CuentaCorriente.GetHashCode() ? TipoPagoEnum.CuentaCorriente.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(), Importe = factura.total });
+                    factura.Pagos.Add(new PagoVO() { IdTipoPago = factura.TipoPagoClienteSeleccionado == TipoPagoEnum.CtaCte.GetHashCode() ? TipoPagoEnum.CtaCte.GetHashCode() : TipoPagoEnum.Efectivo.GetHashCode(), Importe = factura.total });
                 }
             }
 
@@ -1807,7 +1807,7 @@ namespace PuntoDeVenta {
                 // Quotes print as type "X".
                 factura.TipoFactura = new TipoFactura() { codigo = "X" };
                 // A quote printed as type "X" still records whether it was built as an A document.
-                factura.PresupuestoA = factura.idTipoFactura == TipoFacturaEnum.FactA.GetHashCode();
+                factura.PresupuestoA = factura.idTipoFactura == TipoFacturaEnum.A.GetHashCode();
                 hiloPresupuesto.Start(factura);
                 return;
             }
@@ -1918,7 +1918,7 @@ namespace PuntoDeVenta {
                         factura.Descuentos.RemoveAll(d => d.descuento.Contains("Seña"));
                     }
                     foreach (FacturaDetalleVO detalle in factura.Detalles) {
-                        if (factura.idTipoFactura == TipoFacturaEnum.FactA.GetHashCode()) {
+                        if (factura.idTipoFactura == TipoFacturaEnum.A.GetHashCode()) {
                             detalle.SetPrecio(detalle.precio * (1 + detalle.iva.Value / 100), detalle.iva);
                         } else {
                             detalle.SetPrecio(detalle.precio, detalle.iva);
@@ -1966,7 +1966,7 @@ namespace PuntoDeVenta {
         }
 
         private Boolean PagosCubrenTotal() {
-            int idCuentaCorriente = TipoPagoEnum.CuentaCorriente.GetHashCode();
+            int idCuentaCorriente = TipoPagoEnum.CtaCte.GetHashCode();
             if (factura.total > decimal.Zero && factura.Pagos != null) {
                 // True only when non-current-account payments exist and cover the whole total.
                 if (factura.Pagos.Where(p => p.IdTipoPago != idCuentaCorriente).Sum(p => p.Importe) > decimal.Zero) {
@@ -2407,7 +2407,7 @@ namespace PuntoDeVenta {
                 // Selecting A without a suitable customer reverts to index 1. The handler is
                 // detached meanwhile so the revert does not re-trigger validation.
                 TipoFactura tipoFact = (TipoFactura)e.AddedItems[0];
-                if (tipoFact.id == TipoFacturaEnum.FactA.GetHashCode() ||
+                if (tipoFact.id == TipoFacturaEnum.A.GetHashCode() ||
                     tipoFact.id == TipoFacturaEnum.NCA.GetHashCode()) {
 
                     // A requires a customer first.
@@ -2505,7 +2505,7 @@ namespace PuntoDeVenta {
             foreach (PresupuestoDetalleVO presuDetalle in presupuestoVO.Detalles) {
                 decimal precioConIVA = presuDetalle.precio;
                 // A quote prices are net, so VAT is added. Example: 100 at 21% gives 121.
-                if (presupuestoVO.idTipoPresupuesto == TipoFacturaEnum.FactA.GetHashCode()) {
+                if (presupuestoVO.idTipoPresupuesto == TipoFacturaEnum.A.GetHashCode()) {
                     precioConIVA *= (1 + presuDetalle.Producto.GetIVA().Value / 100);
                 }
                 FacturaDetalleVO factDetalle = orquestadorFacturacion.CrearFacturaDetalle(presuDetalle.cantidad, presuDetalle.descripcion, factura, presuDetalle.nombreProducto, precioConIVA, presuDetalle.Producto, false, presuDetalle.Producto.descripcion, null, presuDetalle.Producto.GetIVA(), null);
@@ -2682,7 +2682,7 @@ namespace PuntoDeVenta {
                     foreach (FacturaDetalle detalleSenia in factura.FacturaSenia.Detalles) {
                         FacturaDetalleVO detalle = factura.Detalles.Where(d => d.idProducto == detalleSenia.idProducto).FirstOrDefault();
                         if (detalle != null) {
-                            if ((comboTipoFactura.SelectedItem as TipoFactura).id == TipoFacturaEnum.FactA.GetHashCode()) {
+                            if ((comboTipoFactura.SelectedItem as TipoFactura).id == TipoFacturaEnum.A.GetHashCode()) {
                                 // For A, a zero-total line takes the seña's net price plus its
                                 // per-unit VAT. Otherwise VAT is added to the net price.
                                 if (detalle.total == decimal.Zero) {
@@ -2756,7 +2756,7 @@ namespace PuntoDeVenta {
                     if (factura.EsFacturaResponsable()) {
                         // A documents switch the whole invoice VAT mode. Others update each line.
                         // An undetermined checkbox state means half VAT.
-                        factura.IVAFactura = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.Medio : !chkF5SinIva.IsChecked.Value ? IVAEnum.NoTomarIVA : IVAEnum.Todo;
+                        factura.IVAFactura = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.IVAMitad : !chkF5SinIva.IsChecked.Value ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                     } else {
                         // The check state is read per line by ActualizarIVADetalle.
                         factura.Detalles.ForEach(new Action<FacturaDetalleVO>(ActualizarIVADetalle));
@@ -2775,8 +2775,8 @@ namespace PuntoDeVenta {
 
         private void ActualizarIVADetalle(FacturaDetalleVO eachFact) {
             if (eachFact.Producto != null) {
-                if (eachFact.Producto.Precio.HasValue) {
-                    eachFact.Producto.IVAProducto = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.Medio : !chkF5SinIva.IsChecked.Value ? IVAEnum.NoTomarIVA : IVAEnum.Todo;
+                if (eachFact.Producto.precio.HasValue) {
+                    eachFact.Producto.IVAProducto = !chkF5SinIva.IsChecked.HasValue ? IVAEnum.IVAMitad : !chkF5SinIva.IsChecked.Value ? IVAEnum.IVACero : IVAEnum.IVACompleto;
                     // Each line is repriced with the current list and document type.
                     orquestadorFacturacion.ActualizarPrecioIVA(eachFact, comboListaPrecios.SelectedItem as ListaPrecios, factura.idTipoFactura);
                 }

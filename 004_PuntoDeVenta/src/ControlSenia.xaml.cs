@@ -909,8 +909,8 @@ namespace PuntoDeVenta
 
             switch (condicionFiscalEnum)
             {
-                case ElleVex.Entities.CondicionFiscalEnum.ResponsableInscripto:
-                    this.factura.idTipoFactura = factura.Cliente.CondicionFiscal.id == (int)ElleVex.Entities.CondicionFiscalEnum.ResponsableInscripto ?
+                case ElleVex.Entities.CondicionFiscalEnum.Responsable:
+                    this.factura.idTipoFactura = factura.Cliente.CondicionFiscal.id == (int)ElleVex.Entities.CondicionFiscalEnum.Responsable ?
                                         (int)ElleVex.Entities.TipoFacturaEnum.A :
                                         (int)ElleVex.Entities.TipoFacturaEnum.B;
                     break;
@@ -925,7 +925,7 @@ namespace PuntoDeVenta
         {
             // This assumes a combo position plus 1 equals the payment type id. The visible list
             // has already had the deposit type removed, and changing its order breaks the match.
-            if ((cmbTipoPago.SelectedIndex + 1) == (int)ElleVex.Entities.TipoPagoEnum.TarjetaCredito)
+            if ((cmbTipoPago.SelectedIndex + 1) == (int)ElleVex.Entities.TipoPagoEnum.Credito)
             {
                 MostrarFilaTarjeta(38);
             }
