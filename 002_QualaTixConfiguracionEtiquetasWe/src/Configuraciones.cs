@@ -103,7 +103,7 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
                         cmbOrientacion.SelectedValue = config.Orientacion;
                         cmbTamanio.SelectedValue = config.Tamanio;
                         txtCarpeta.Text = config.CarpetaDescargas;
-                        cmbNombreImpresora.SelectedItem = config.NombreImpresora;
+                        cmbNombreImpresora.Text = config.NombreImpresora;
                         chkPrecio.Checked = config.PrecioEnEtiqueta;
                         chkSegundoPrecio.Checked = config.SegundoPrecioEnEtiqueta;
                         // The designer sets no Minimum or Maximum, so a value outside 0–100 throws
@@ -138,9 +138,12 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
 
             watcher = new FileSystemWatcher();
             watcher.Path = config.CarpetaDescargas;
-            watcher.NotifyFilter = NotifyFilters.Size | NotifyFilters.LastWrite;
+            watcher.NotifyFilter = NotifyFilters.Size | NotifyFilters.LastWrite | NotifyFilters.FileName;
             watcher.Filter = "*.csv";
             watcher.Changed += new FileSystemEventHandler(OnChanged);
+            // A download finishes by a rename or a move into the folder.
+            watcher.Created += new FileSystemEventHandler(OnChanged);
+            watcher.Renamed += new RenamedEventHandler(OnChanged);
             watcher.EnableRaisingEvents = true;
 
             BaseUtil.LogText("Watcher started " + config.CarpetaDescargas, true);
@@ -156,7 +159,8 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
             Cache.Configuraciones.impresoraZebra = config.NombreImpresora;
             Cache.Configuraciones.impresoraEtiquetasMarca = config.ImpresoraMarca;
             Cache.Configuraciones.impresoraEtiquetaPrecioEnEtiqueta = config.PrecioEnEtiqueta.ToString();
-            Cache.Configuraciones.segundoPrecioEtiqueta = config.SegundoPrecioEnEtiqueta.ToString();
+            // The printing reads any text here as "second price on", so off leaves it empty.
+            Cache.Configuraciones.segundoPrecioEtiqueta = config.SegundoPrecioEnEtiqueta ? bool.TrueString : null;
             Cache.Configuraciones.impresoraEtiquetasModoImpresion = config.Tamanio;
             Cache.Configuraciones.impresoraEtiquetasModo = config.Orientacion;
             Cache.Configuraciones.margenEtiquetaIzquierdo = config.MargenIzq.ToString();
@@ -349,8 +353,8 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
             config.PrecioEnEtiqueta = chkPrecio.Checked;
             config.SegundoPrecioEnEtiqueta = chkSegundoPrecio.Checked;
             config.CarpetaDescargas = txtCarpeta.Text;
-            // "(Ninguna)" is saved literally as the printer name when left selected.
-            config.NombreImpresora = cmbNombreImpresora.SelectedItem.ToString();
+            // The name typed or picked; "(Ninguna)" is saved literally when left selected.
+            config.NombreImpresora = cmbNombreImpresora.Text;
             config.MargenIzq = numMargIzq.Value;
             config.MargenDer = numMargDer.Value;
             config.MargenSup = numMargSup.Value;

@@ -72,12 +72,12 @@ namespace PuntoDeVenta.Tests
             return captions;
         }
 
-        void GuardarConfig(string marca, string tamanio, string nombreImpresora)
+        void GuardarConfig(string marca, string tamanio, string nombreImpresora, bool precio = true)
         {
             File.WriteAllText(ConfigFile, JsonConvert.SerializeObject(new Config
             {
                 CarpetaDescargas = carpeta, ImpresoraMarca = marca, Orientacion = "Horizontal", Tamanio = tamanio,
-                PrecioEnEtiqueta = true, NombreImpresora = nombreImpresora
+                PrecioEnEtiqueta = precio, NombreImpresora = nombreImpresora
             }));
         }
 
@@ -119,10 +119,13 @@ namespace PuntoDeVenta.Tests
             Assert.Equal("SATO", ElleVex.Modelo.Cache.Configuraciones.impresoraEtiquetasMarca);
         }
 
-        string SoltarCsv()
+        /// <summary>Writes a CSV (with a second price when given), as a download would under another name first.</summary>
+        string SoltarCsv(string precio2 = "", bool renombrado = false)
         {
             string csv = Path.Combine(carpeta, "etiquetas.csv");
-            File.WriteAllText(csv, "producto;codigo;precio;precio2;cantidad;talle;color\nRemera lisa;7791234567890;1.500,00;;2;M;Azul\n");
+            string escrito = renombrado ? Path.Combine(carpeta, "etiquetas.crdownload") : csv;
+            File.WriteAllText(escrito, "producto;codigo;precio;precio2;cantidad;talle;color\nRemera lisa;7791234567890;1.500,00;" + precio2 + ";2;M;Azul\n");
+            if (renombrado) File.Move(escrito, csv);
             for (int i = 0; i < 100 && Directory.EnumerateFileSystemEntries(carpeta).Any(); i++)
                 Thread.Sleep(100);
             Assert.Empty(Directory.EnumerateFileSystemEntries(carpeta));
@@ -148,6 +151,43 @@ namespace PuntoDeVenta.Tests
         }
 
         [Fact]
+        public void Guardar_KeepsATypedPrinterName()
+        {
+            var form = Abrir();
+            Campo<TextBox>(form, "txtCarpeta").Text = carpeta;
+            Campo<ComboBox>(form, "cmbMarca").SelectedValue = "SATO";
+            Campo<ComboBox>(form, "cmbNombreImpresora").Text = "SATO CG408";
+
+            Assert.Equal(new[] { "" }, Guardar(form));
+
+            Assert.Equal("SATO CG408", JsonConvert.DeserializeObject<Config>(File.ReadAllText(ConfigFile)).NombreImpresora);
+            Assert.Equal("SATO CG408", Campo<ComboBox>(Abrir(), "cmbNombreImpresora").Text);
+        }
+
+        [Fact]
+        public void SecondPriceOff_PrintsOnePriceOnBrotherAndZebra()
+        {
+            Directory.CreateDirectory(Etiquetas);
+            File.WriteAllText(Path.Combine(Etiquetas, "ETIQUETA 62 MM CONTINUO Horizontal.lbx"), "");
+            GuardarConfig("BrotherQL", "ETIQUETA 62 MM CONTINUO", "(Ninguna)");
+            bpac.DocumentClass.ClearPrintedJobs();
+            var brother = Abrir();
+            SoltarCsv("2.000,00");
+            var job = Assert.Single(bpac.DocumentClass.PrintedJobs);
+            Assert.Equal("$ 1.500,00", job.Texts["precio"]);
+            Assert.DoesNotContain("2.000", string.Concat(job.Texts.Values));
+            Campo<FileSystemWatcher>(brother, "watcher").EnableRaisingEvents = false;
+
+            GuardarConfig("Zebra", "50x25 MM", "ZDesigner GK420t");
+            Com.SharpZebra.Printing.ZebraPrinter.ClearSentJobs();
+            Abrir();
+            SoltarCsv("2.000,00");
+            string comandos = string.Concat(Com.SharpZebra.Printing.ZebraPrinter.SentJobs.Select(j => j.Commands));
+            Assert.Contains("^FD$1.500,00^FS", comandos);
+            Assert.DoesNotContain("2.000", comandos);
+        }
+
+        [Fact]
         public void DroppedCsv_IsPrintedOnSato()
         {
             Directory.CreateDirectory(Etiquetas);
@@ -162,13 +202,27 @@ namespace PuntoDeVenta.Tests
         }
 
         [Fact]
-        public void DroppedCsv_IsPrintedOnZebra()
+        public void PriceOff_LeavesTheSatoLabelWithoutPrice()
+        {
+            Directory.CreateDirectory(Etiquetas);
+            File.WriteAllText(Path.Combine(Etiquetas, "etiqueta.prn"), "PRODUCTO|PRECIO|CODIGOLARGOAAAAAAAAA|TALLE|Q1");
+            GuardarConfig("SATO", "50x25 MM", "SATO CG408", precio: false);
+            SATOPrinting.Print.LimpiarEnviados();
+            Abrir();
+
+            SoltarCsv();
+
+            Assert.Equal("Remera lisa||7791234567890|Talle M|Q2", Assert.Single(SATOPrinting.Print.Enviados).Contenido);
+        }
+
+        [Fact]
+        public void CsvRenamedIntoTheFolder_IsPrintedOnZebra()
         {
             GuardarConfig("Zebra", "50x25 MM", "ZDesigner GK420t");
             Com.SharpZebra.Printing.ZebraPrinter.ClearSentJobs();
             Abrir();
 
-            SoltarCsv();
+            SoltarCsv(renombrado: true);
 
             string comandos = string.Concat(Com.SharpZebra.Printing.ZebraPrinter.SentJobs.Select(j => j.Commands));
             Assert.Contains("^FDRemera lisa^FS", comandos);

@@ -1849,7 +1849,7 @@ namespace PuntoDeVenta
                 sato.ReemplazarValores("CODIGOLARGOAAAAAAAAA", codigo);
                 sato.ReemplazarValores("codigolargo123456789tallecolor", codigo);
                 sato.ReemplazarValores("PRODUCTO", producto);
-                sato.ReemplazarValores("PRECIO", precio);
+                sato.ReemplazarValores("PRECIO", aparte ? precio : string.Empty);
                 if(Configuraciones.Pintureria)
                     sato.ReemplazarValores("TALLE", "Lts: " + talle);
                 else
@@ -1917,7 +1917,7 @@ namespace PuntoDeVenta
 				sato.ReemplazarValores("CODIGOLARGOAAAAAAAAA", codigo);
 				sato.ReemplazarValores("codigolargo123456789tallecolor", codigo);
 				sato.ReemplazarValores("PRODUCTO", producto);
-				sato.ReemplazarValores("PRECIO", precio);
+				sato.ReemplazarValores("PRECIO", aparte ? precio : string.Empty);
 				sato.ReemplazarValores("TALLE", "Talle " + talle);
 				sato.ReemplazarValores("Q1", "Q" + copias.ToString());
 				
@@ -1953,6 +1953,7 @@ namespace PuntoDeVenta
 
 				bool aparte = false;
 				bool.TryParse(Configuraciones.impresoraEtiquetaPrecioEnEtiqueta, out aparte);
+				if (string.IsNullOrEmpty(Configuraciones.segundoPrecioEtiqueta)) precio2 = string.Empty;
 				// The .lbx file name is built from mode and variant. For example mode "62" with
 				// variant "x" and no price gives "62 x sin precio.lbx", and a second price adds "
 				// 2P".
@@ -2282,7 +2283,7 @@ namespace PuntoDeVenta
                 bool aparte = false;
 				bool.TryParse(Configuraciones.impresoraEtiquetaPrecioEnEtiqueta, out aparte);
 
-				bool masdeUno = Configuraciones.segundoPrecioEtiqueta != null;
+				bool masdeUno = !string.IsNullOrEmpty(Configuraciones.segundoPrecioEtiqueta);
 				string modoImpresionEtiqueta = ElleVex.Modelo.Cache.Configuraciones.impresoraEtiquetasModoImpresion;
 
                 precio = string.IsNullOrEmpty(precio) || aparte == false ? string.Empty : string.Format("${0}", precio);
