@@ -1379,29 +1379,27 @@ namespace ElleVex.Notificaciones
             try
             {
                 BaseUtil.LogText("Cerrando Servicio", false);
-                // These calls assume OnStart created every timer. If startup failed earlier, the
-                // first null timer throws into the outer catch, and the later timers and
-                // GlobalEntities.Close are skipped.
-                dataTimer.Stop();
-                dataTimer.Dispose();
-                weeklyBackupTimer.Stop();
-                weeklyBackupTimer.Dispose();
-                reloadConfigTimer.Stop();
-                reloadConfigTimer.Dispose();
-                controlDBtimer.Stop();
-                controlDBtimer.Dispose();
-                dailyBackupTimer.Stop();
-                dailyBackupTimer.Dispose();
-                sucursalesUpdateTimer.Stop();
-                sucursalesUpdateTimer.Dispose();
+                // A timer that a failed start never created is skipped.
+                dataTimer?.Stop();
+                dataTimer?.Dispose();
+                weeklyBackupTimer?.Stop();
+                weeklyBackupTimer?.Dispose();
+                reloadConfigTimer?.Stop();
+                reloadConfigTimer?.Dispose();
+                controlDBtimer?.Stop();
+                controlDBtimer?.Dispose();
+                dailyBackupTimer?.Stop();
+                dailyBackupTimer?.Dispose();
+                sucursalesUpdateTimer?.Stop();
+                sucursalesUpdateTimer?.Dispose();
                 try
                 {
                     // The periodic sales timer exists only when LVInforme was on at startup. A
                     // last export of today is written on stop.
                     if (Cache.Configuraciones.LVInforme)
                     {
-                        refrescarProductosDeSucursalTimer.Stop();
-                        refrescarProductosDeSucursalTimer.Dispose();
+                        refrescarProductosDeSucursalTimer?.Stop();
+                        refrescarProductosDeSucursalTimer?.Dispose();
                         ExportarVentasDelDia(DateTime.Today, false);
                     }
                 }
