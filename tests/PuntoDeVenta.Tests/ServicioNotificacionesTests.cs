@@ -35,5 +35,17 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(5, timers.Count);
             Assert.DoesNotContain(timers, t => t.Enabled);
         }
+
+        [Fact]
+        public void Stop_WithoutTimers_LogsNoError()
+        {
+            string antes = LeerLogs();
+
+            typeof(ServicioNotificaciones).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new ServicioNotificaciones(), null);
+
+            string log = LeerLogs().Substring(antes.Length);
+            Assert.DoesNotContain("OnStop", log);
+        }
     }
 }

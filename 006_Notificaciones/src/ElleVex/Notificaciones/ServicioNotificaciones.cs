@@ -1396,7 +1396,7 @@ namespace ElleVex.Notificaciones
                 {
                     // The periodic sales timer exists only when LVInforme was on at startup. A
                     // last export of today is written on stop.
-                    if (Cache.Configuraciones.LVInforme)
+                    if (Cache.Configuraciones?.LVInforme == true)
                     {
                         refrescarProductosDeSucursalTimer?.Stop();
                         refrescarProductosDeSucursalTimer?.Dispose();
