@@ -2204,7 +2204,7 @@ namespace ElleVex.Notificaciones
 
         private String GetHtmlFilePath(string wp)
         {
-            String rutaFichero = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase.Replace("file:///", string.Empty));
+            String rutaFichero = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             return Path.Combine(rutaFichero, wp + ".html");
         }
 
