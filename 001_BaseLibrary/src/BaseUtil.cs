@@ -53,14 +53,20 @@ namespace BaseLibrary
         /// <summary>The training database's suffix: Datos{suffix}_v2.sdf.</summary>
         public static string FacturacionFileEntrenamiento = "Cache_Entrenamiento";
         /// <summary>
-        /// When no server is set and the local server is off, this points to a SQL CE file in
-        /// DataDirectory, and a non-empty LocalDataFile selects DatosLV_v2.sdf. Otherwise it
-        /// connects to database BaseTemp on the local or the remote server, the local one taking
-        /// precedence.
+        /// The local database file: DataDirectory itself when it names the file (the programs'
+        /// start and the training mode set it so), else Datos_v2.sdf (DatosLV_v2.sdf with a
+        /// LocalDataFile) in that folder, as a branch's folder holds it.
+        /// </summary>
+        public static string ArchivoDatos => !Directory.Exists(DataDirectory) ? DataDirectory
+            : Path.Combine(DataDirectory, !string.IsNullOrEmpty(LocalDataFile) ? "DatosLV_v2.sdf" : "Datos_v2.sdf");
+
+        /// <summary>
+        /// When no server is set and the local server is off, this points to the SQL CE file
+        /// ArchivoDatos. Otherwise it connects to database BaseTemp on the local or the remote
+        /// server, the local one taking precedence.
         /// </summary>
         public static string ConnectionString => string.IsNullOrEmpty(SQLServer) && !UsarSQLServerLocal ?
-                                                        (!string.IsNullOrEmpty(LocalDataFile) ? string.Format(@"Data Source={0}\DatosLV_v2.sdf;Persist Security Info=False", DataDirectory)
-                                                        : string.Format(@"Data Source={0}\Datos_v2.sdf;Persist Security Info=False", DataDirectory))
+                                                        string.Format(@"Data Source={0};Persist Security Info=False", ArchivoDatos)
                                                     : string.Format(@"Data Source={0};database={1};User Id=DB_USER;Password=DB_PASSWORD;MultipleActiveResultSets=true",
                                                                         UsarSQLServerLocal ? SQLServerLocal : SQLServer, BaseTemp);
 

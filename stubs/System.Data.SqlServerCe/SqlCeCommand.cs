@@ -1,6 +1,9 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeCommand (SQL Server Compact 4.0, not served by any
-// registry): the command text runs on the SQLite connection as it is written.
+// registry): the command text runs on the SQLite connection as it is written, but for SQL Compact's
+// identity columns, which become SQLite's (an INTEGER primary key); its rows are typed by
+// SqlCeDataReader.
 using System.Data.Common;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -10,11 +13,28 @@ namespace System.Data.SqlServerCe
         private readonly SqliteCommand inner = new SqliteCommand();
         private SqlCeConnection connection;
         private SqlCeTransaction transaction;
+        private string commandText;
+
+        private static readonly Regex identidad = new Regex(
+            @"\[?int\]?(\s+NOT\s+NULL)?\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", RegexOptions.IgnoreCase);
+
+        /// <summary>The CLR type of each column of the first result, where the caller knows it.</summary>
+        internal Type[] TiposEsperados { get; set; }
 
         public override string CommandText
         {
-            get { return inner.CommandText; }
-            set { inner.CommandText = value; }
+            get { return commandText; }
+            set
+            {
+                commandText = value;
+                inner.CommandText = value == null ? null : identidad.Replace(value, m =>
+                {
+                    // The key is declared once: by the table when its statement names one.
+                    int fin = value.IndexOf(';', m.Index);
+                    string resto = value.Substring(m.Index, (fin < 0 ? value.Length : fin) - m.Index);
+                    return resto.IndexOf("PRIMARY KEY", StringComparison.OrdinalIgnoreCase) < 0 ? "INTEGER PRIMARY KEY" : "INTEGER";
+                });
+            }
         }
 
         public override int CommandTimeout
@@ -101,7 +121,7 @@ namespace System.Data.SqlServerCe
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            return inner.ExecuteReader(behavior);
+            return new SqlCeDataReader(inner.ExecuteReader(behavior), TiposEsperados);
         }
 
         protected override void Dispose(bool disposing)

@@ -2,6 +2,7 @@
 // any registry): a connection to the .sdf file named by "Data Source", opened as an SQLite
 // database. The settings only SQL Server Compact knows (Password, Max Database Size, Encrypt,
 // File Mode, ...) are dropped; |DataDirectory| is resolved as SQL Server Compact does.
+// SQL Compact's CHARINDEX is added to SQLite's functions.
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
 
@@ -64,6 +65,10 @@ namespace System.Data.SqlServerCe
         public override void Open()
         {
             inner.Open();
+            // SQL Server Compact's CHARINDEX, which SQLite lacks (the SQL generated for the
+            // model's Contains and IndexOf uses it): the 1-based position, 0 when not found.
+            inner.CreateFunction("CHARINDEX", (string buscado, string texto) => buscado == null || texto == null ? (int?)null
+                : texto.IndexOf(buscado, StringComparison.OrdinalIgnoreCase) + 1, true);
         }
 
         public override void Close()

@@ -3,37 +3,43 @@ using System.Linq;
 using System.Reflection;
 using System.Timers;
 using BaseLibrary;
+using ElleVex.Modelo;
 using ElleVex.Notificaciones;
 using Xunit;
 
 namespace PuntoDeVenta.Tests
 {
-    [Collection("Impresoras")]
+    [Collection("BaseDeDatos")]
     public class ServicioNotificacionesTests
     {
-        static readonly string Logs = Path.Combine(BaseUtil.GetBasePath().Parent.FullName, "Logs");
+        static readonly BindingFlags Privado = BindingFlags.NonPublic | BindingFlags.Instance;
+        readonly BaseDeDatos db;
 
-        static string LeerLogs() =>
-            Directory.Exists(Logs) ? string.Concat(Directory.GetFiles(Logs).OrderBy(f => f).Select(File.ReadAllText)) : string.Empty;
+        public ServicioNotificacionesTests(BaseDeDatos db)
+        {
+            this.db = db;
+        }
 
         /// <summary>
-        /// Here there is no database (the entity model has no mapping yet): the start must log the
-        /// failure where the service keeps its log and stay up without running any timer.
+        /// On a database made from the schema, in the file the service names beside its folder,
+        /// with a branch's settings, the start passes and starts its timers.
         /// </summary>
         [Fact]
-        public void Start_WithoutDatabase_LogsTheFailureAndRunsNoTimer()
+        public void Start_OnTheSchemaDatabase_StartsItsTimers()
         {
+            string carpeta = BaseUtil.GetBasePath().Parent.FullName;
+            db.Reiniciar(Path.Combine(carpeta, (string)typeof(ServicioNotificaciones)
+                .GetField("ArchivoSDF", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)));
+            OrquestadorParametros.GuardarConfiguracion("dropbox", Path.Combine(carpeta, "Dropbox"));
+            OrquestadorParametros.GuardarConfiguracion("nroSucursal", "1");
             var servicio = new ServicioNotificaciones();
-            string antes = LeerLogs();
 
-            typeof(ServicioNotificaciones).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(servicio, new object[] { new string[0] });
+            typeof(ServicioNotificaciones).GetMethod("OnStart", Privado).Invoke(servicio, new object[] { new string[0] });
+            var timers = typeof(ServicioNotificaciones).GetFields(Privado).Where(f => f.FieldType == typeof(Timer))
+                .Select(f => (Timer)f.GetValue(servicio)).Where(t => t != null).ToList();
+            typeof(ServicioNotificaciones).GetMethod("OnStop", Privado).Invoke(servicio, null);
 
-            Assert.Contains("GlobalEntities.RefreshModel", LeerLogs().Substring(antes.Length));
-            var timers = typeof(ServicioNotificaciones).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
-                .Where(f => f.FieldType == typeof(Timer)).Select(f => (Timer)f.GetValue(servicio)).Where(t => t != null).ToList();
-            Assert.Equal(5, timers.Count);
-            Assert.DoesNotContain(timers, t => t.Enabled);
+            Assert.Equal(6, timers.Count);
         }
     }
 }

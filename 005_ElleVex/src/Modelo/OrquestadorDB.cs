@@ -59,17 +59,15 @@ namespace ElleVex.Modelo
         /// <returns></returns>
         public string BackupSDFDatabase(string carpetaBackups, string fileName, bool compress = false)
         {
-            //Determino origen
-            var dir = new DirectoryInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
-            string origen = Path.Combine(dir.Parent.FullName, "PuntoDeVenta.sdf");
+            //Determino origen: el archivo de la conexión
+            string origen = BaseUtil.ArchivoDatos;
             //compongo destino
             string destino = Path.Combine(carpetaBackups, Path.ChangeExtension(fileName, ".sdf"));
             //Si tengo que comprimir
             if (compress)
             {
                 // The zip is named after fileName with its extension changed to .zip, for example
-                // "QualaTix 2020-01-01 10-00.zip". The zip entry keeps the name
-                // PuntoDeVenta.sdf.
+                // "QualaTix 2020-01-01 10-00.zip". The zip entry keeps the database file's name.
                 return CompressFile(origen, Path.ChangeExtension(Path.Combine(carpetaBackups, fileName), ".zip"));
             }
             //No comprimo, realizo la copia

@@ -1,0 +1,47 @@
+using System.Collections;
+using System.Data.Objects;
+using System.Linq;
+using ElleVex.Entities;
+using Xunit;
+
+namespace PuntoDeVenta.Tests
+{
+    [Collection("BaseDeDatos")]
+    public class ModeloTests
+    {
+        public ModeloTests(BaseDeDatos db)
+        {
+            db.Reiniciar();
+        }
+
+        [Fact]
+        public void Producto_ConCategoriaTalleYColor_SeGuardaYSeLeeEnOtroModelo()
+        {
+            var modelo = GlobalEntities.Modelo;
+            var talle = new Talle { descripcion = "M" };
+            var color = new Color { id = "AZ", descripcion = "Azul" };
+            modelo.AddToTalle(talle);
+            modelo.AddToColor(color);
+            modelo.AddToProducto(new Producto { codigo = "P1", descripcion = "Remera", precio = 1500.50m, activo = true,
+                Categoria = new Categoria { descripcion = "Remeras" }, Talle = talle, Color = color });
+            modelo.SaveChanges();
+
+            GlobalEntities.RefreshModel();
+            var leido = GlobalEntities.Modelo.Producto.Single(p => p.codigo == "P1");
+            Assert.Equal(1500.50m, leido.precio);
+            Assert.Equal("Remeras", leido.Categoria.descripcion);
+            Assert.Equal("M", leido.Talle.descripcion);
+            Assert.Equal("Azul", leido.Color.descripcion);
+        }
+
+        [Fact]
+        public void CadaConjuntoDelModelo_SeAbre()
+        {
+            var modelo = GlobalEntities.Modelo;
+            foreach (var conjunto in typeof(PuntoDeVentaEntities).GetProperties().Where(p => p.PropertyType.IsGenericType
+                && p.PropertyType.GetGenericTypeDefinition() == typeof(ObjectSet<>)))
+                ((IEnumerable)conjunto.GetValue(modelo)).Cast<object>().ToList();
+            Assert.Equal("A", modelo.TipoFactura.Single(t => t.id == 1).codigo);
+        }
+    }
+}
