@@ -1,8 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Timers;
 using BaseLibrary;
+using Dapper;
+using ElleVex.Entities;
 using ElleVex.Modelo;
 using ElleVex.Notificaciones;
 using Xunit;
@@ -10,14 +13,27 @@ using Xunit;
 namespace PuntoDeVenta.Tests
 {
     [Collection("BaseDeDatos")]
-    public class ServicioNotificacionesTests
+    public class ServicioNotificacionesTests : IDisposable
     {
         static readonly BindingFlags Privado = BindingFlags.NonPublic | BindingFlags.Instance;
+        static readonly string Logs = BaseUtil.GetLogsDir();
+        static readonly string Carpeta = BaseUtil.GetBasePath().Parent.FullName;
         readonly BaseDeDatos db;
+        readonly string dropbox = Path.Combine(Path.GetTempPath(), "dropbox-" + Guid.NewGuid().ToString("N"));
+        string Sucursal => Path.Combine(dropbox, "ElleVex", "1");
+
+        static string LeerLogs() =>
+            Directory.Exists(Logs) ? string.Concat(Directory.GetFiles(Logs).OrderBy(f => f).Select(File.ReadAllText)) : string.Empty;
 
         public ServicioNotificacionesTests(BaseDeDatos db)
         {
             this.db = db;
+            Directory.CreateDirectory(Sucursal);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dropbox, true);
         }
 
         /// <summary>
@@ -47,11 +63,106 @@ namespace PuntoDeVenta.Tests
         {
             string antes = LeerLogs();
 
-            typeof(ServicioNotificaciones).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(new ServicioNotificaciones(), null);
+            typeof(ServicioNotificaciones).GetMethod("OnStop", Privado).Invoke(new ServicioNotificaciones(), null);
 
             string log = LeerLogs().Substring(antes.Length);
             Assert.DoesNotContain("OnStop", log);
         }
-    }
+
+        /// <summary>
+        /// A fresh database with products 5 and 621 and a branch's settings (and the ones given,
+        /// name then value), in a branch folder of its own.
+        /// </summary>
+        ServicioNotificaciones Servicio(params string[] parametros)
+        {
+            db.Reiniciar(Path.Combine(dropbox, "Datos_v2.sdf"));
+            using (var conexion = GlobalEntities.Connection)
+                conexion.Execute("INSERT INTO Producto (id, codigo, descripcion, prodSucId, esProductoPadre, estampado, activo) VALUES (@id, @codigo, @descripcion, @prodSucId, 0, 0, 1)",
+                    new[] { new { id = 5, codigo = "P5", descripcion = "Viejo", prodSucId = "1-5" }, new { id = 621, codigo = "P621", descripcion = "Remera", prodSucId = "1-621" } });
+            OrquestadorParametros.GuardarConfiguracion("dropbox", dropbox);
+            OrquestadorParametros.GuardarConfiguracion("nroSucursal", "1");
+            for (int i = 0; i < parametros.Length; i += 2)
+                OrquestadorParametros.GuardarConfiguracion(parametros[i], parametros[i + 1]);
+            Cache.CargarConfiguraciones(true);
+            return new ServicioNotificaciones();
+        }
+
+        /// <summary>Runs a method of the service, a timer's handler with no event data.</summary>
+        static void Llamar(ServicioNotificaciones servicio, string metodo) =>
+            typeof(ServicioNotificaciones).GetMethod(metodo, Privado).Invoke(servicio,
+                typeof(ServicioNotificaciones).GetMethod(metodo, Privado).GetParameters().Length == 0 ? null : new object[2]);
+
+        [Fact]
+        public void DataTimer_ImportsTheBranchFileAndArchivesIt()
+        {
+            var servicio = Servicio();
+            ElleVex.Modelo.Sucursales.CrearTablaTransaccionesSucursales();
+            string archivo = Path.Combine(Sucursal, "StockCentral_1.txt");
+            File.WriteAllText(archivo, "<Talle Accion=\"0\" descripcion=\"XL\" />\n");
+            string logs = Directory.CreateDirectory(Path.Combine(dropbox, "ElleVex", "Logs", "1")).FullName;
+
+            Llamar(servicio, "DataTimerElapsed");
+
+            Assert.False(File.Exists(archivo));
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Assert.Single(Directory.GetFiles(logs, "Procesados_al_*.zip"))))
+                Assert.NotNull(zip.GetEntry("StockCentral_1.txt"));
+            using (var conexion = GlobalEntities.Connection)
+                Assert.True(conexion.QuerySingle<bool>("SELECT finalizado FROM TransaccionesSucursales WHERE archivo = @archivo", new { archivo }));
+            Assert.True(File.Exists(Path.Combine(Sucursal, "LastBatchProductsUploaded.txt")));
+        }
+
+        [Fact]
+        public void ReloadConfigTimer_CopiesTheZippedDatabaseToTheBranch()
+        {
+            var servicio = Servicio();
+            Directory.CreateDirectory(Path.Combine(Carpeta, "-1435015751"));
+
+            Llamar(servicio, "ReloadConfigTimerElapsed");
+
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(Sucursal, "-1435015799")))
+                Assert.Equal(new FileInfo(Path.Combine(dropbox, "Datos_v2.sdf")).Length, zip.GetEntry("-1435010149.sdf").Size);
+        }
+
+        [Fact]
+        public void DailyAndUpdateTimers_UploadTodaysPhotosAndTheProductsFile()
+        {
+            var servicio = Servicio("sucursales", "true");
+            string imagenes = Directory.CreateDirectory(Path.Combine(Carpeta, "Imagenes")).FullName;
+            string hoy = "Codigo-" + DateTime.Today.ToString("ddMM") + "-1.jpg", otroDia = "Codigo-" + DateTime.Today.AddDays(-1).ToString("ddMM") + "-1.jpg";
+            File.WriteAllText(Path.Combine(imagenes, hoy), "jpg");
+            File.WriteAllText(Path.Combine(imagenes, otroDia), "jpg");
+
+            Llamar(servicio, "DailyBackupTimerElapsed");
+            Llamar(servicio, "SucursalesUpdateTimerElapsed");
+            File.Delete(Path.Combine(imagenes, hoy));
+            File.Delete(Path.Combine(imagenes, otroDia));
+
+            Assert.Equal(new[] { hoy }, Directory.GetFiles(Path.Combine(dropbox, "ElleVex", "Imagenes", "1")).Select(Path.GetFileName));
+            // One line for product 621: the first 620 ids are left out.
+            Assert.Single(File.ReadAllLines(Path.Combine(Sucursal, "-1435010380")));
+        }
+
+        [Fact]
+        public void InformaProductos_ExportsTheProductsToTheBranch()
+        {
+            var servicio = Servicio();
+
+            Llamar(servicio, "InformaProductosDeSucursal");
+
+            Assert.Contains("1-621\tP621\tRemera", File.ReadAllLines(Path.Combine(Sucursal, "-1435010336")));
+        }
+
+        [Fact]
+        public void WeeklyBackupTimer_CopiesTheDatabaseToBackups()
+        {
+            var servicio = Servicio();
+
+            DateTime antes = DateTime.Now;
+
+            Llamar(servicio, "WeeklyBackupTimerElapsed");
+
+            var copia = new[] { antes, DateTime.Now }.Select(t => new FileInfo(Path.Combine(Carpeta, "Backups", "QualaTix " + t.ToString("yyyy-MM-dd hh-mm") + ".sdf"))).First(f => f.Exists);
+            Assert.Equal(new FileInfo(Path.Combine(dropbox, "Datos_v2.sdf")).Length, copia.Length);
+        }
+}
 }

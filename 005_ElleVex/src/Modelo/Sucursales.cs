@@ -20,7 +20,7 @@ namespace ElleVex.Modelo
     /// The shop's branches. Each branch has a folder named by its number under
     /// dropbox\ElleVex; changes made here are written as one XML element per line
     /// (GenerarXML and friends) for the branches to apply, and goods sent to a branch go as a
-    /// transfer file under dropbox\Transferencias\branch. The TransaccionSucursal table remembers how
+    /// transfer file under dropbox\Transferencias\branch. The TransaccionesSucursales table remembers how
     /// far each received file was applied.
     /// </summary>
     public static class Sucursales
@@ -396,11 +396,11 @@ namespace ElleVex.Modelo
                 conn.Open();
                 try
                 {
-                    conn.Query("SELECT COUNT(*) FROM TransaccionSucursal");
+                    conn.Query("SELECT COUNT(*) FROM TransaccionesSucursales");
                 }
                 catch (Exception)
                 {
-                    conn.Execute(@"CREATE TABLE TransaccionSucursal (identificador nvarchar(50) NOT NULL, archivo nvarchar(500) NOT NULL,
+                    conn.Execute(@"CREATE TABLE TransaccionesSucursales (identificador nvarchar(50) NOT NULL, archivo nvarchar(500) NOT NULL,
                         linea int NOT NULL, finalizado bit NOT NULL, error nvarchar(4000) NULL, fecha datetime NOT NULL)");
                 }
             }
@@ -412,12 +412,12 @@ namespace ElleVex.Modelo
             using (IDbConnection conn = GlobalEntities.Connection)
             {
                 conn.Open();
-                TranSuc transaccion = conn.Query<TranSuc>("SELECT identificador, linea, archivo, finalizado FROM TransaccionSucursal WHERE archivo = @archivo",
+                TranSuc transaccion = conn.Query<TranSuc>("SELECT identificador, linea, archivo, finalizado FROM TransaccionesSucursales WHERE archivo = @archivo",
                     new { archivo }).FirstOrDefault();
                 if (transaccion == null)
                 {
                     transaccion = new TranSuc { identificador = identificador, archivo = archivo, linea = 0, finalizado = false };
-                    conn.Execute("INSERT INTO TransaccionSucursal (identificador, archivo, linea, finalizado, fecha) VALUES (@identificador, @archivo, 0, 0, @fecha)",
+                    conn.Execute("INSERT INTO TransaccionesSucursales (identificador, archivo, linea, finalizado, fecha) VALUES (@identificador, @archivo, 0, 0, @fecha)",
                         new { identificador, archivo, fecha = DateTime.Now });
                 }
                 return transaccion;
@@ -429,7 +429,7 @@ namespace ElleVex.Modelo
             using (IDbConnection conn = GlobalEntities.Connection)
             {
                 conn.Open();
-                conn.Execute("UPDATE TransaccionSucursal SET linea = @linea, finalizado = @finalizado, error = COALESCE(@error, error), fecha = @fecha WHERE identificador = @identificador",
+                conn.Execute("UPDATE TransaccionesSucursales SET linea = @linea, finalizado = @finalizado, error = COALESCE(@error, error), fecha = @fecha WHERE identificador = @identificador",
                     new { identificador, linea, finalizado, error, fecha = DateTime.Now });
             }
         }
