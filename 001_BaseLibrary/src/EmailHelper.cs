@@ -65,7 +65,8 @@ namespace BaseLibrary
                 message.Body = email.isHTML ? email.HtmlMessage : email.PlainMessage;
                 if (email.Attachment != null)
                     message.Attachments.Add(email.Attachment);
-                using (var client = new SmtpClient())
+                // Mono's client takes only the network settings from the configuration.
+                using (var client = new SmtpClient { DeliveryMethod = smtp.DeliveryMethod, PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation })
                     client.Send(message);
             }
         }
