@@ -1,7 +1,7 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeCommand (SQL Server Compact 4.0, not served by any
 // registry): the command text runs on the SQLite connection as it is written, but for SQL Compact's
-// identity columns, which become SQLite's (an INTEGER primary key); its rows are typed by
-// SqlCeDataReader.
+// identity columns, which become SQLite's (an INTEGER primary key), and @@IDENTITY; its rows are
+// typed by SqlCeDataReader.
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -27,11 +27,18 @@ namespace System.Data.SqlServerCe
             set
             {
                 commandText = value;
-                inner.CommandText = value == null ? null : identidad.Replace(value, m =>
+                if (value == null)
+                {
+                    inner.CommandText = null;
+                    return;
+                }
+                // SQL Compact's last identity of the connection is SQLite's last_insert_rowid().
+                string texto = Regex.Replace(value, "@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
+                inner.CommandText = identidad.Replace(texto, m =>
                 {
                     // The key is declared once: by the table when its statement names one.
-                    int fin = value.IndexOf(';', m.Index);
-                    string resto = value.Substring(m.Index, (fin < 0 ? value.Length : fin) - m.Index);
+                    int fin = texto.IndexOf(';', m.Index);
+                    string resto = texto.Substring(m.Index, (fin < 0 ? texto.Length : fin) - m.Index);
                     return resto.IndexOf("PRIMARY KEY", StringComparison.OrdinalIgnoreCase) < 0 ? "INTEGER PRIMARY KEY" : "INTEGER";
                 });
             }

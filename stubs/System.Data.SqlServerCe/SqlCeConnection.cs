@@ -2,7 +2,7 @@
 // any registry): a connection to the .sdf file named by "Data Source", opened as an SQLite
 // database. The settings only SQL Server Compact knows (Password, Max Database Size, Encrypt,
 // File Mode, ...) are dropped; |DataDirectory| is resolved as SQL Server Compact does.
-// SQL Compact's CHARINDEX is added to SQLite's functions.
+// SQL Compact's CHARINDEX and GETDATE are added to SQLite's functions.
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
 
@@ -65,10 +65,12 @@ namespace System.Data.SqlServerCe
         public override void Open()
         {
             inner.Open();
-            // SQL Server Compact's CHARINDEX, which SQLite lacks (the SQL generated for the
-            // model's Contains and IndexOf uses it): the 1-based position, 0 when not found.
+            // SQL Server Compact's CHARINDEX and GETDATE, which SQLite lacks (the SQL generated for
+            // the model's Contains and IndexOf uses CHARINDEX): the 1-based position, 0 when not
+            // found; the local date and time.
             inner.CreateFunction("CHARINDEX", (string buscado, string texto) => buscado == null || texto == null ? (int?)null
                 : texto.IndexOf(buscado, StringComparison.OrdinalIgnoreCase) + 1, true);
+            inner.CreateFunction("GETDATE", () => DateTime.Now, false);
         }
 
         public override void Close()

@@ -16,7 +16,8 @@ namespace PuntoDeVenta.Tests
     /// </summary>
     public class BaseDeDatos : IDisposable
     {
-        public readonly string Archivo = Path.Combine(Path.GetTempPath(), "PuntoDeVenta.Tests", "Datos_v2.sdf");
+        public readonly string Archivo = Path.Combine(Path.GetTempPath(), "PuntoDeVenta.Tests",
+            System.Diagnostics.Process.GetCurrentProcess().Id.ToString(), "Datos_v2.sdf");
 
         public BaseDeDatos()
         {
