@@ -1,7 +1,7 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeCommand (SQL Server Compact 4.0, not served by any
 // registry): the command text runs on the SQLite connection as it is written, but for SQL Compact's
-// identity columns, which become SQLite's (an INTEGER primary key), and @@IDENTITY; its rows are
-// typed by SqlCeDataReader.
+// identity columns, which become SQLite's (an INTEGER primary key), and @@IDENTITY; parameters
+// match their names regardless of case, as in SQL Compact; its rows are typed by SqlCeDataReader.
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -108,12 +108,29 @@ namespace System.Data.SqlServerCe
 
         public override int ExecuteNonQuery()
         {
+            NombrarParametros();
             return inner.ExecuteNonQuery();
         }
 
         public override object ExecuteScalar()
         {
+            NombrarParametros();
             return inner.ExecuteScalar();
+        }
+
+        /// <summary>
+        /// SQL Compact matches parameter names regardless of case, SQLite exactly: each parameter
+        /// takes the spelling the command text gives it.
+        /// </summary>
+        private void NombrarParametros()
+        {
+            foreach (SqliteParameter p in inner.Parameters)
+            {
+                Match m = Regex.Match(inner.CommandText ?? string.Empty,
+                    "[@:$]" + Regex.Escape(p.ParameterName.TrimStart('@', ':', '$')) + @"\b", RegexOptions.IgnoreCase);
+                if (m.Success)
+                    p.ParameterName = m.Value;
+            }
         }
 
         public override void Prepare()
@@ -128,6 +145,7 @@ namespace System.Data.SqlServerCe
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
+            NombrarParametros();
             return new SqlCeDataReader(inner.ExecuteReader(behavior), TiposEsperados);
         }
 

@@ -99,7 +99,8 @@ namespace System.Data.SqlServerCe
         private static string ASqlite(string cadenaCE)
         {
             var ce = new DbConnectionStringBuilder { ConnectionString = cadenaCE };
-            var sqlite = new SqliteConnectionStringBuilder();
+            // No pool: a closed connection lets go of its file, as SQL Compact's does.
+            var sqlite = new SqliteConnectionStringBuilder { Pooling = false };
             object valor;
             if (ce.TryGetValue("Data Source", out valor) || ce.TryGetValue("DataSource", out valor))
                 sqlite.DataSource = ResolverDataDirectory(Convert.ToString(valor));

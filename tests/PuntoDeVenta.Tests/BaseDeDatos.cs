@@ -33,7 +33,7 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.Close();
             archivo = archivo ?? Archivo;
             Directory.CreateDirectory(Path.GetDirectoryName(archivo));
-            File.WriteAllBytes(archivo, new byte[0]);
+            File.Delete(archivo);
             BaseUtil.DataDirectory = archivo;
             string esquema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PuntoDeVentaModel.sql"));
             using (var conexion = GlobalEntities.Connection)

@@ -15,6 +15,9 @@ namespace PuntoDeVenta.Tests
         static readonly BindingFlags Privado = BindingFlags.NonPublic | BindingFlags.Instance;
         readonly BaseDeDatos db;
 
+        static string Archivo(string campo) =>
+            (string)typeof(ServicioNotificaciones).GetField(campo, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
         public ServicioNotificacionesTests(BaseDeDatos db)
         {
             this.db = db;
@@ -22,14 +25,14 @@ namespace PuntoDeVenta.Tests
 
         /// <summary>
         /// On a database made from the schema, in the file the service names beside its folder,
-        /// with a branch's settings, the start passes and starts its timers.
+        /// with a branch's settings and no products file yet, the start passes and starts its timers.
         /// </summary>
         [Fact]
         public void Start_OnTheSchemaDatabase_StartsItsTimers()
         {
             string carpeta = BaseUtil.GetBasePath().Parent.FullName;
-            db.Reiniciar(Path.Combine(carpeta, (string)typeof(ServicioNotificaciones)
-                .GetField("ArchivoSDF", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)));
+            db.Reiniciar(Path.Combine(carpeta, Archivo("ArchivoSDF")));
+            File.Delete(Path.Combine(carpeta, Archivo("ProductosSucursalFile")));
             OrquestadorParametros.GuardarConfiguracion("dropbox", Path.Combine(carpeta, "Dropbox"));
             OrquestadorParametros.GuardarConfiguracion("nroSucursal", "1");
             var servicio = new ServicioNotificaciones();
