@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Net.Configuration;
 using System.Net.Mail;
@@ -66,7 +67,12 @@ namespace BaseLibrary
                 if (email.Attachment != null)
                     message.Attachments.Add(email.Attachment);
                 using (var client = new SmtpClient())
+                {
+                    // A pickup folder named without its path lies beside the program.
+                    if (client.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                        client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, client.PickupDirectoryLocation)).FullName;
                     client.Send(message);
+                }
             }
         }
 

@@ -103,9 +103,7 @@ namespace PuntoDeVenta
                 // EsIngreso maps to index 0 ("ENTRADA") and false to index 1; the change check and
                 // the save read it back the same way.
                 incomeComboBox.SelectedIndex = _cuentaEditada.EsIngreso ? 0 : 1;
-                // EsVisibleCajaVendedor maps to index 1. The change check and the save read it
-                // back through index 1 and Clave "false", so all three must change together.
-                sellerBoxComboBox.SelectedIndex = _cuentaEditada.EsVisibleCajaVendedor ? 1 : 0;
+                sellerBoxComboBox.SelectedIndex = _cuentaEditada.EsVisibleCajaVendedor ? 0 : 1;
 
                 // False switches to form mode: Editar and Borrar are disabled and the form panels
                 // are enabled.
@@ -164,7 +162,7 @@ namespace PuntoDeVenta
                 }
 
                 bool tip = incomeComboBox.SelectedIndex == 0;
-                bool vis = sellerBoxComboBox.SelectedIndex == 1;
+                bool vis = sellerBoxComboBox.SelectedIndex == 0;
 
                 // If an existing account is edited but nothing has changed, the form closes
                 // without calling GuardarCuenta.
@@ -192,7 +190,7 @@ namespace PuntoDeVenta
 
                 _cuentaEditada.Descripcion = descriptionTextBox.Text;
                 _cuentaEditada.EsIngreso = (incomeComboBox.SelectedItem as GenericItemVO).Clave=="true";
-                _cuentaEditada.EsVisibleCajaVendedor = (sellerBoxComboBox.SelectedItem as GenericItemVO).Clave == "false";
+                _cuentaEditada.EsVisibleCajaVendedor = (sellerBoxComboBox.SelectedItem as GenericItemVO).Clave == "true";
 
                 // The form resets only on success. On failure the entered values stay for another
                 // try, and _cuentaEditada keeps the assigned values.

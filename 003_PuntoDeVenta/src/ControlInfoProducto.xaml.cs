@@ -15,7 +15,6 @@ namespace PuntoDeVenta
     public sealed partial class ControlInfoProducto : UserControl, IPopupChild, IPopupChildClose
     {
         private readonly Producto _producto;
-        private readonly bool _esNuevo;
 
         public event EventHandler<GenericEventArgs<bool>> DebeCerrar;
 
@@ -26,7 +25,6 @@ namespace PuntoDeVenta
         public ControlInfoProducto(Producto producto)
         {
             InitializeComponent();
-            _esNuevo = producto == null;
             _producto = producto ?? new Producto { activo = true };
             CodigoTextBox.Text = _producto.codigo;
             DescripcionTextBox.Text = _producto.descripcion;
@@ -34,6 +32,16 @@ namespace PuntoDeVenta
             CostoTextBox.Text = _producto.costoPromedio.HasValue ? _producto.costoPromedio.Value.ToString("0.00") : string.Empty;
             StockMinimoTextBox.Text = _producto.stockMinimo.HasValue ? _producto.stockMinimo.Value.ToString("0.##") : string.Empty;
             StockText.Text = _producto.stock.HasValue ? _producto.stock.Value.ToString("0.##") : "0";
+            CategoriaCombo.ItemsSource = Cache.GetCategorias();
+            CategoriaCombo.SelectedItem = _producto.Categoria;
+            ProveedorCombo.ItemsSource = Cache.GetProveedores();
+            ProveedorCombo.SelectedItem = _producto.Proveedor;
+            IvaCombo.ItemsSource = Cache.IVAs;
+            IvaCombo.SelectedItem = _producto.iva;
+            TalleCombo.ItemsSource = Cache.GetTalles();
+            TalleCombo.SelectedItem = _producto.Talle;
+            ColorCombo.ItemsSource = Cache.GetColores();
+            ColorCombo.SelectedItem = _producto.Color;
         }
 
         private static decimal? LeerImporte(TextBox textBox)
@@ -56,9 +64,12 @@ namespace PuntoDeVenta
                 _producto.precio = LeerImporte(PrecioTextBox);
                 _producto.costoPromedio = LeerImporte(CostoTextBox);
                 _producto.stockMinimo = LeerImporte(StockMinimoTextBox);
-                if (_esNuevo)
-                    GlobalEntities.Modelo.AddToProducto(_producto);
-                GlobalEntities.SaveChanges();
+                _producto.Categoria = CategoriaCombo.SelectedItem as Categoria;
+                _producto.Proveedor = ProveedorCombo.SelectedItem as Proveedor;
+                _producto.iva = IvaCombo.SelectedItem as decimal?;
+                _producto.Talle = TalleCombo.SelectedItem as Talle;
+                _producto.Color = ColorCombo.SelectedItem as Color;
+                new OrquestadorProductos().GuardarProducto(_producto);
 
                 Util.ShowInfo("Producto", "El producto se guardó correctamente.");
                 if (DebeCerrar != null)

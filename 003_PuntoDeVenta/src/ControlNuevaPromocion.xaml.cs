@@ -94,6 +94,7 @@ namespace PuntoDeVenta
 					if (accionPromoList != null)
 					{
 						this.PriceListComboBox.SelectedItem = (this.PriceListComboBox.ItemsSource as List<ListaPrecios>).Where(x => x.id == ((PromocionListaPreciosVO)accionPromoList).idListaPrecios).FirstOrDefault();
+						this.PriceListCheckBox.IsChecked = true;
 					}
 				}
 			}
@@ -415,6 +416,11 @@ namespace PuntoDeVenta
 				    (this.ProductsGrid.ItemsSource as List<PromocionProductoVO>).Count > 0)
 				{
 					condicionesPromo.AddRange(this.ProductsGrid.ItemsSource as List<PromocionProductoVO>);
+				}
+
+				if (this.PriceListCheckBox.IsChecked == true && this.PriceListComboBox.SelectedItem != null)
+				{
+					accionesPromo.Add(new PromocionListaPreciosVO() { idListaPrecios = (this.PriceListComboBox.SelectedItem as ListaPrecios).id });
 				}
 
 				// The name and dates above are already assigned to promocionEditar when either

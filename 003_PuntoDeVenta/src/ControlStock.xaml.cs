@@ -26,7 +26,7 @@ namespace PuntoDeVenta
             string texto = BusquedaTextBox.Text.Trim();
             if (texto.Length == 0)
                 return;
-            StockGrid.ItemsSource = _orquestador.ObtenerProductosCodigo(texto).ToList();
+            StockGrid.ItemsSource = _orquestador.ObtenerProductos(texto).Valores;
         }
 
         private void Buscar_Click(object sender, RoutedEventArgs e)

@@ -108,7 +108,7 @@ namespace PuntoDeVenta
                 MELIPublicacion publicacion = Seleccionada();
                 if (publicacion == null)
                     return;
-                _orquestador.PausarPublicacion(publicacion.id);
+                Util.ShowInfo("MercadoLibre", _orquestador.EjecutarAccionMELI(new[] { publicacion }, publicacion.idMELI, 2));
                 CargarPublicaciones();
             }
             catch (Exception ex)
@@ -124,7 +124,9 @@ namespace PuntoDeVenta
                 MELIPublicacion publicacion = Seleccionada();
                 if (publicacion == null || !Util.ShowQuestion("MercadoLibre", "¿Desea eliminar la publicación " + publicacion.titulo + "?"))
                     return;
-                _orquestador.EliminarPublicacion(publicacion);
+                Util.ShowInfo("MercadoLibre", _orquestador.EjecutarAccionMELI(new[] { publicacion }, publicacion.idMELI, 3));
+                if (publicacion.estado == 3)
+                    _orquestador.EliminarPublicacion(publicacion);
                 CargarPublicaciones();
             }
             catch (Exception ex)
@@ -192,6 +194,8 @@ namespace PuntoDeVenta
                     cantidad = producto.stock ?? 0,
                     precio = producto.precio
                 };
+                _orquestador.CargarHeaderFooter(_producto);
+                TipoPublicacionCombo.DataContext = _producto;
                 ProductoText.Text = producto.codigo + " - " + producto.descripcion;
                 ObservacionesText.Text = string.Empty;
             }

@@ -147,6 +147,7 @@ namespace PuntoDeVenta
 
         private void Logout()
         {
+            OrquestadorMELI.LogOut();
             //Primero obtener nuevos valores
             try
             {
@@ -157,8 +158,6 @@ namespace PuntoDeVenta
             {
                 BaseUtil.LogException(ex);
             }
-            // Logout runs after the login dialog whatever that dialog did, even if it threw.
-            OrquestadorMELI.LogOut();
 
             //Luego cerrar el popup actual (esta ventana)
             if (DebeCerrar != null)

@@ -96,8 +96,13 @@ namespace MercadoLibre.SDK
         private static RestRequest Request(string resource, Method method, List<Parameter> parameters)
         {
             var request = new RestRequest(resource.StartsWith("/") ? resource : "/" + resource, method);
+            // The API takes the callers' UrlSegment values (token, seller, price...) as query
+            // parameters; RestSharp would drop one whose {name} the address lacks.
             foreach (Parameter parameter in parameters ?? new List<Parameter>())
-                request.AddParameter(parameter);
+                if (parameter.Type == ParameterType.UrlSegment && !resource.Contains("{" + parameter.Name + "}") && !resource.Contains(parameter.Name + "="))
+                    request.AddParameter(parameter.Name, parameter.Value, ParameterType.QueryString);
+                else
+                    request.AddParameter(parameter);
             return request;
         }
     }

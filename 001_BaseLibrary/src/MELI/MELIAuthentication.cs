@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace BaseLibrary.MELI
 {
@@ -11,8 +12,8 @@ namespace BaseLibrary.MELI
 	{
 		private MercadoLibre.SDK.Meli meli;
 
-		private long client_id = 0;
-		private string client_secret = "YOUR_CLIENT_SECRET";
+		private long client_id = Convert.ToInt64(ConfigurationManager.AppSettings["MercadoLibre.ClientId"]);
+		private string client_secret = ConfigurationManager.AppSettings["MercadoLibre.ClientSecret"];
 		private string redirectUri = "https://redirect.example/meli/";
 
 		public MELIAuthentication()

@@ -240,6 +240,14 @@ namespace ElleVex.Modelo
             Cache.RefrescarCacheProductos(false);
         }
 
+        /// <summary>Saves the product edited (adding it when new), so that the searches find it.</summary>
+        public void GuardarProducto(Producto producto)
+        {
+            if (producto.EntityState == EntityState.Detached)
+                GlobalEntities.Modelo.AddToProducto(producto);
+            Guardar();
+        }
+
         /// <summary>
         /// Price import: the product with that code takes the cost and price read; null when no
         /// product has the code.

@@ -587,6 +587,10 @@ namespace ElleVex.Entities.ValueObjects
         public string idClienteColppy  {get;set;}
         public string idEmpresaColppy  {get;set;}
         public string razonSocialColppy  {get;set;}
+        public string urlColppy  {get;set;}
+        public string usuarioColppy  {get;set;}
+        public string passwordColppy  {get;set;}
+        public string passwordApiColppy  {get;set;}
         public string ocultarDatosCierreCaja  {get;set;}
         public string pagoobligatorio  {get;set;}
         public string colppy  { get; set; }

@@ -13,9 +13,10 @@ namespace ElleVex.Modelo.Colppy
 {
     public static partial class ColppyAPI
     {
-        private const string apiUrl = "https://login.colppy.com/lib/frontera2/service.php";
-        private const string apiUser = "usuario@proveedor.example";
-        private const string apiPassword = "<API_PASSWORD>";
+        // The address, the user and the passwords (the integration's and the user's) are settings.
+        private static string apiUrl => Cache.Configuraciones.urlColppy ?? "https://login.colppy.com/lib/frontera2/service.php";
+        private static string apiUser => Cache.Configuraciones.usuarioColppy;
+        private static string apiPassword => Cache.Configuraciones.passwordApiColppy;
 
         //Envia la factura a la API
         public static void GenerarComprobante(object currentFactura)
@@ -23,7 +24,7 @@ namespace ElleVex.Modelo.Colppy
             try
             {
                 string apiUsuario = apiUser;
-                string apiPass = "<COLPPY_PASSWORD>";
+                string apiPass = Cache.Configuraciones.passwordColppy;
 
                 // The session is renewed once fewer than 5 minutes remain before the stored
                 // timeout, so with the 55-minute timeout set below a token is reused for about 50
