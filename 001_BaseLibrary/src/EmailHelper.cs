@@ -68,9 +68,11 @@ namespace BaseLibrary
                     message.Attachments.Add(email.Attachment);
                 using (var client = new SmtpClient())
                 {
-                    // A pickup folder named without its path lies beside the program.
-                    if (client.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
-                        client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, client.PickupDirectoryLocation)).FullName;
+                    // The delivery of the settings (Mono's client reads only the host); a pickup folder
+                    // named without its path lies beside the program.
+                    client.DeliveryMethod = smtp.DeliveryMethod;
+                    if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                        client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, smtp.SpecifiedPickupDirectory.PickupDirectoryLocation)).FullName;
                     client.Send(message);
                 }
             }

@@ -35,6 +35,9 @@ namespace ElleVex.Modelo.Colppy
             request.AddHeader("Accept", "application/json");
             request.AddHeader("Content-Type", "application/json");
             request.RequestFormat = DataFormat.Json;
+            // RestSharp 106 gives a request no serializer of its own: the body and the text kept
+            // for a retry share this one.
+            request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             // Must be set before AddBody, which serializes with the request's serializer at that
             // point. A prebuilt JSON string then goes out unchanged.
             if (esJSON)

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using BaseLibrary;
+using BaseLibrary.MELI;
+using ElleVex.Entities;
+using ElleVex.Entities.ValueObjects;
+using ElleVex.Modelo;
+using ElleVex.Modelo.Colppy;
+using Xunit;
+
+namespace PuntoDeVenta.Tests
+{
+    /// <summary>
+    /// The back office's outside services: MercadoLibre and Colppy against a listener on this
+    /// machine, and the campaign e-mail left in the back office's pickup folder.
+    /// </summary>
+    public class IntegracionesTests
+    {
+        /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer.</summary>
+        sealed class Servidor : IDisposable
+        {
+            readonly HttpListener listener = new HttpListener();
+            public readonly List<string> Pedidos = new List<string>();
+            public readonly string Url;
+
+            public Servidor(int estado, string respuesta)
+            {
+                var libre = new TcpListener(IPAddress.Loopback, 0);
+                libre.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port + "/";
+                libre.Stop();
+                listener.Prefixes.Add(Url);
+                listener.Start();
+                Task.Run(() =>
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext c = listener.GetContext();
+                        using (var lector = new StreamReader(c.Request.InputStream))
+                            lock (Pedidos) Pedidos.Add(c.Request.HttpMethod + " " + c.Request.RawUrl + "\n" + lector.ReadToEnd());
+                        byte[] cuerpo = Encoding.UTF8.GetBytes(respuesta);
+                        c.Response.StatusCode = estado;
+                        c.Response.OutputStream.Write(cuerpo, 0, cuerpo.Length);
+                        c.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose() => listener.Close();
+        }
+
+        [Fact]
+        public void PublicacionMELI_LlevaTokenPrecioTipoYCategoria()
+        {
+            using (var servidor = new Servidor(201, "{\"id\":\"MLA9\",\"permalink\":\"http://127.0.0.1/MLA9\"}"))
+            {
+                MercadoLibre.SDK.Meli.ApiUrl = servidor.Url.TrimEnd('/');
+                Cache.MELIToken = new MercadoLibre.SDK.AuthorizationToken { access_token = "TOKEN-1" };
+                Cache.MELIUser = new User { site_id = "MLA" };
+                var producto = new ProductoVO { descripcion = "Remera lisa", precio = 1500, cantidad = 2,
+                    MELICategory = new Category { id = "MLA1234" }, MELIListingType = new ListingType { id = "gold_special" } };
+
+                new OrquestadorMELI().Upload(producto);
+
+                string pedido = servidor.Pedidos.Single();
+                Assert.StartsWith("POST /items?access_token=TOKEN-1", pedido);
+                Assert.Contains("\"price\":1500", pedido);
+                Assert.Contains("\"listing_type_id\":\"gold_special\"", pedido);
+                Assert.Contains("\"category_id\":\"MLA1234\"", pedido);
+            }
+        }
+
+        [Fact]
+        public void FacturaColppy_LlevaElLoginYElComprobante()
+        {
+            using (var servidor = new Servidor(200, "{\"response\":{\"success\":true,\"data\":{\"claveSesion\":\"SESION-1\",\"idFactura\":\"7\"}}}"))
+            {
+                Cache.ColppyToken = null;
+                Cache.Configuraciones = new ConfiguracionesVO { urlColppy = servidor.Url, usuarioColppy = "tienda@example.com",
+                    passwordColppy = "clave", passwordApiColppy = "api", idEmpresaColppy = "11", idClienteColppy = "22" };
+
+                ColppyAPI.GenerarComprobante(new FacturaVO { numero = "0001-00000042", fecha = DateTime.Today, total = 121,
+                    TipoFactura = new TipoFactura { codigo = "B" },
+                    Detalles = new List<FacturaDetalleVO> { new FacturaDetalleVO { descripcion = "Remera", precio = 121, iva = 21 } } });
+
+                string[] pedidos = servidor.Pedidos.ToArray();
+                Assert.Equal(2, pedidos.Length);
+                Assert.Contains("iniciar_sesion", pedidos[0]);
+                Assert.Contains("tienda@example.com", pedidos[0]);
+                Assert.Contains("fbc71ce36cc20790f2eeed2197898e71", pedidos[0]); // MD5 of "clave"
+                Assert.Contains("alta_facturaventa", pedidos[1]);
+                Assert.Contains("SESION-1", pedidos[1]);
+                Assert.Contains("\"numeroventa\":\"00000042\"", pedidos[1]);
+            }
+        }
+
+        [Fact]
+        public void Campania_QuedaEnLaCarpetaDeRetiroConSuPlantilla()
+        {
+            string dir = Path.GetDirectoryName(typeof(IntegracionesTests).Assembly.Location), carpeta = Path.Combine(dir, "Correo");
+            if (Directory.Exists(carpeta))
+                Directory.Delete(carpeta, true);
+            // The back office's own settings (ElleVex.exe.config), as the program runs with them.
+            AppDomain dominio = AppDomain.CreateDomain("ElleVex", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "ElleVex.exe.config") });
+            try
+            {
+                dominio.DoCallBack(EnviarCampania);
+            }
+            finally
+            {
+                AppDomain.Unload(dominio);
+            }
+            string correo = File.ReadAllText(Directory.GetFiles(carpeta, "*.eml").Single());
+            Assert.Contains("cliente@example.com", correo);
+            Assert.Contains("Liquidacion de invierno", correo);
+            Assert.Contains("http://127.0.0.1/logo.jpg", correo);
+        }
+
+        /// <summary>What ControlCampanias sends: the shipped template with its placeholders filled.</summary>
+        static void EnviarCampania()
+        {
+            string plantilla = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ArchivosEmail", "template.htm"));
+            EmailHelper.SendEmail(new Email { FriendlyFrom = "tienda@example.com", AddressesTo = "cliente@example.com", Subject = "Campania",
+                HtmlMessage = plantilla.Replace("{#Logo}", "http://127.0.0.1/logo.jpg").Replace("{#Promo}", "http://127.0.0.1/promo.jpg").Replace("{#Description}", "Liquidacion de invierno") });
+        }
+    }
+}
