@@ -20,6 +20,7 @@ namespace PuntoDeVenta.Tests
     /// The back office's outside services: MercadoLibre and Colppy against a listener on this
     /// machine, and the campaign e-mail left in the back office's pickup folder.
     /// </summary>
+    [Collection("BaseDeDatos")]
     public class IntegracionesTests
     {
         /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer.</summary>

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ElleVex.Entities;
+using ElleVex.Modelo;
+using ElleVex.Modelo.Entities.ValueObjects;
+using Xunit;
+
+namespace PuntoDeVenta.Tests
+{
+    /// <summary>
+    /// The back office's catalogue jobs on the test database, through the orchestrators that the
+    /// screens call: products, accounts, the mass price update and promotions.
+    /// </summary>
+    [Collection("BaseDeDatos")]
+    public class CatalogoTests
+    {
+        readonly BaseDeDatos db;
+
+        public CatalogoTests(BaseDeDatos db)
+        {
+            this.db = db;
+        }
+
+        [Fact]
+        public void ProductoGuardado_SeEncuentraPorDescripcion()
+        {
+            db.Reiniciar();
+            var orquestador = new OrquestadorProductos();
+            orquestador.GuardarProducto(new Producto { codigo = "CAM-01", descripcion = "Campera impermeable", precio = 100, activo = true });
+
+            Producto encontrado = orquestador.ObtenerProductos("impermeable").Valores.Single();
+            Assert.Equal("CAM-01", encontrado.codigo);
+        }
+
+        [Fact]
+        public void CuentaVisible_SeListaEnLaCajaDelVendedor()
+        {
+            db.Reiniciar();
+            var orquestador = new OrquestadorCuentas();
+            Assert.False(orquestador.GuardarCuenta(new Cuenta { Descripcion = "Fletes", EsIngreso = false, EsVisibleCajaVendedor = true }).HuboError);
+            Assert.False(orquestador.GuardarCuenta(new Cuenta { Descripcion = "Retiros", EsIngreso = false, EsVisibleCajaVendedor = false }).HuboError);
+
+            Assert.Equal(new[] { "Fletes" }, orquestador.ListarCuentasPorTipoCajaVendedor(false).Valores.Select(c => c.Descripcion));
+        }
+
+        [Fact]
+        public void ActualizacionMasiva_CambiaSoloLaCategoriaElegida()
+        {
+            db.Reiniciar();
+            var remeras = new Categoria { descripcion = "Remeras" };
+            GlobalEntities.Modelo.AddToCategoria(remeras);
+            var orquestador = new OrquestadorProductos();
+            orquestador.GuardarProducto(new Producto { codigo = "R1", descripcion = "Remera", precio = 100, activo = true, Categoria = remeras });
+            orquestador.GuardarProducto(new Producto { codigo = "P1", descripcion = "Pantalón", precio = 100, activo = true });
+
+            Assert.Equal(1, orquestador.ActualizarMasivamente("Precio", 10, remeras.id, 0, null, 0));
+            Assert.Equal(110, orquestador.ObtenerProducto("R1").Valores.precio);
+            Assert.Equal(100, orquestador.ObtenerProducto("P1").Valores.precio);
+        }
+
+        [Fact(Skip = "GuardarPromocion reads a new promotion's id with SELECT @@IDENTITY, which the SQL Compact stand-in (SQLite) does not answer")]
+        public void Promocion_GuardaSuAccionDeListaDePrecios()
+        {
+            db.Reiniciar();
+            Global.Usuario = new Usuario { id = 1 };
+            var orquestador = new OrquestadorPromociones();
+            orquestador.CrearTablas(); // as ControlPromociones does when they are missing
+            orquestador.GuardarPromocion(new PromocionVO { nombre = "Invierno", fechaVigenciaDesde = DateTime.Today,
+                Condiciones = new List<CondicionPromo> { new PromocionCategoriaVO { idCategoria = 3 } },
+                Acciones = new List<AccionPromo> { new PromocionListaPreciosVO { idListaPrecios = 2 } } });
+
+            PromocionVO guardada = orquestador.ObtenerPromociones().Single();
+            Assert.Equal("Invierno", guardada.nombre);
+            Assert.Equal(2, guardada.Acciones.OfType<PromocionListaPreciosVO>().Single().idListaPrecios);
+        }
+    }
+}
