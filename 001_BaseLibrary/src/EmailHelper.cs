@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Net.Configuration;
 using System.Net.Mail;
@@ -66,7 +67,14 @@ namespace BaseLibrary
                 if (email.Attachment != null)
                     message.Attachments.Add(email.Attachment);
                 using (var client = new SmtpClient())
+                {
+                    // The delivery of the settings (Mono's client reads only the host); a pickup folder
+                    // named without its path lies beside the program.
+                    client.DeliveryMethod = smtp.DeliveryMethod;
+                    if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                        client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, smtp.SpecifiedPickupDirectory.PickupDirectoryLocation)).FullName;
                     client.Send(message);
+                }
             }
         }
 
