@@ -964,7 +964,7 @@ namespace PuntoDeVenta
         /// <summary>
         /// The combo returns to the placeholder once the popup closes, whatever happened inside it.
         /// </summary>
-        private void RegistrarPagoCuentaCorriente()
+        private void RegistrarPagoCuentaCorriente(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -981,7 +981,7 @@ namespace PuntoDeVenta
             }
         }
 
-        private void RegistrarCobroCuentaCorriente()
+        private void RegistrarCobroCuentaCorriente(object sender, RoutedEventArgs e)
         {
             try
             {

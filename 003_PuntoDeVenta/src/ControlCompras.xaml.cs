@@ -90,9 +90,9 @@ namespace PuntoDeVenta
 
         private void SetCondicionFiscal()
         {
-            // Any condition other than this exact text, including none, turns off
+            // Any condition other than the Responsable key, including none, turns off
             // esResponsableInscripto.
-            if (Cache.Configuraciones.condicionFiscal != "IVA RESPONSABLE INSCRIPTO")
+            if (Cache.Configuraciones.condicionFiscal != CondicionesFiscalesEnum.ResponsableInscripto)
                 esResponsableInscripto = false;
         }
 

@@ -132,7 +132,8 @@ namespace PuntoDeVenta
                     Total = Total(),
                     Productos = comprados
                 };
-                new OrquestadorCompra().IngresarFacturaCompra(factura);
+                bool actualizarPreciosVenta = Util.ShowQuestion("ACTUALIZAR PRECIOS", "¿Desea Actualizar los Precios de Venta de los Productos en base al Incremento Porcentual?");
+                new OrquestadorCompra().IngresarFacturaCompra(factura, null, actualizarPreciosVenta);
 
                 Util.ShowInfo("Compras", "La compra se ingresó correctamente.");
                 if (DebeCerrar != null)

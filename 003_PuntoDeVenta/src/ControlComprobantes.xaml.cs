@@ -115,6 +115,9 @@ namespace PuntoDeVenta
 
             filtro.FechaDesde = string.IsNullOrEmpty(FromDatePicker.Text) ? DateTime.MinValue : DateTime.Parse(FromDatePicker.Text);
             filtro.FechaHasta = string.IsNullOrEmpty(ToDatePicker.Text) ? DateTime.MaxValue : DateTime.Parse(ToDatePicker.Text);
+            // One row per batch, card and day, as the batch check boxes and links expect.
+            _pagos = OrquestadorPago.GetComprobantesByFiltrosAgrupados(filtro).ToList();
+            ReceiptsGrid.ItemsSource = _pagos;
         }
 
         private bool SinLotesSeleccionados()

@@ -169,9 +169,6 @@ namespace PuntoDeVenta
 
                 if (!Util.EvaluarResultadoOperacionSinOk(result, Trans.IngresarCajaGrande))
                     throw result.Excepcion;
-                // idCtaCte is set only here, from the cash-book result. It is what
-                // btn_Rev_UltimoMov_Click passes to AnularUltimoMovimiento.
-                idCtaCte = result.Id;
             }
 
             //------Agrego los pagos del recaudo-------//
@@ -208,6 +205,9 @@ namespace PuntoDeVenta
             // One save covers the movement, the cash entry, the payments and the cheques added
             // above.
             GlobalEntities.SaveChanges();
+            // The account movement's id, known after the save, is what btn_Rev_UltimoMov_Click
+            // passes to AnularUltimoMovimiento.
+            idCtaCte = movCtaCte.id;
             #region Comprobante
             
             if (this.cliente is Cliente)
@@ -298,7 +298,7 @@ namespace PuntoDeVenta
                 {
                     // Returns quietly when the undo fails; Util.EvaluarResultadoOperacionSinOk
                     // handles reporting it.
-                    if (!Util.EvaluarResultadoOperacionSinOk(this.orq.AnularUltimoMovimiento(idCtaCte), Trans.Eliminar))
+                    if (!Util.EvaluarResultadoOperacionSinOk((cliente is Proveedor ? this.orq.AnularUltimoMovimientoProveedor(idCtaCte) : this.orq.AnularUltimoMovimiento(idCtaCte)), Trans.Eliminar))
                         return;
 
                     Util.ShowInfo(Trans.Eliminado, Trans.InfoMovimientoEliminado);

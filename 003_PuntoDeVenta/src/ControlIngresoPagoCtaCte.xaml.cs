@@ -24,8 +24,8 @@ namespace PuntoDeVenta
         private EventHandler CtaCteCambia;
         public bool IsSupplierAccount;
         /// <summary>
-        /// This holds the Id returned when the cash register entry is saved, not the account
-        /// entry's Id. It stays 0 until a payment is registered in this control.
+        /// The Id of the account entry last saved here, which the undo voids. It stays 0 until a
+        /// payment is registered in this control.
         /// </summary>
         private int idMovimiento = 0;
 
@@ -210,8 +210,7 @@ namespace PuntoDeVenta
             if (!Util.EvaluarResultadoOperacionSinOk(ro, Constantes.TituloError))
                 return false;
 
-            // ro now holds the cash register result, so its Id is the one kept for undo.
-            idMovimiento = ro.Id;
+            idMovimiento = c.id;
 
             return true;
         }
@@ -231,7 +230,7 @@ namespace PuntoDeVenta
             if (!Util.EvaluarResultadoOperacionSinOk(ro, Constantes.TituloError))
                 return false;
 
-            idMovimiento = ro.Id;
+            idMovimiento = c.id;
 
             return true;
         }

@@ -47,6 +47,7 @@ namespace PuntoDeVenta
                 // Runs on the UI thread before the worker starts, so the sales link is present
                 // even if the background queries fail.
                 ObtenerVentasDiarias();
+                ObtenerFacturasAnuladas();
 
                 // The wait indicator started here is stopped by the worker on both its success and
                 // failure paths.
@@ -242,6 +243,34 @@ namespace PuntoDeVenta
                 controlFaltantes.AgregarEventoClick(EventDetalleVentasHoy);
                 controlFaltantes.CambiarGrosorFuente(FontWeights.Bold);
                 CreditNotesPanel.Children.Add(controlFaltantes);
+            }
+            catch(Exception ex) {
+                Util.HandleException(ex);
+            }
+        }
+
+        private void ObtenerFacturasAnuladas() {
+            try {
+                CancelledInvoicesPanel.Children.Clear();
+                ControlLink controlAnuladas = new ControlLink("", "Ver facturas anuladas");
+                controlAnuladas.AgregarEventoClick(EventDetalleFacturasAnuladasHoy);
+                controlAnuladas.CambiarGrosorFuente(FontWeights.Bold);
+                CancelledInvoicesPanel.Children.Add(controlAnuladas);
+            }
+            catch(Exception ex) {
+                Util.HandleException(ex);
+            }
+        }
+
+        private void EventDetalleFacturasAnuladasHoy(object sender, GenericEventArgs<int> e) {
+            try {
+                var resultado = orquestadorEstrategias.ObtenerFacturasAnuladas(0);
+                if(!Util.EvaluarResultadoOperacionSinOk(resultado, "Error al obtener las facturas anuladas")) return;
+                if(!resultado.Valores.Any()) {
+                    Util.ShowInfo("Facturas anuladas", "No existen Facturas Anuladas.");
+                    return;
+                }
+                Util.CrearPopup("Facturas anuladas del día de hoy", 800, 350, new ControlFacturasAnuladas(resultado.Valores), false, false).ShowDialog();
             }
             catch(Exception ex) {
                 Util.HandleException(ex);

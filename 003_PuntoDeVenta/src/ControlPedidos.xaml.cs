@@ -398,7 +398,7 @@ namespace PuntoDeVenta {
             ds.Tables.Add(dt);
             // The hh pattern is a 12-hour clock with no AM/PM marker. The name carries the
             // day-month-year and time to the second.
-            string path = Path.Combine(Path.GetTempPath(), string.Format("{0}_{1}.pdf", "Pedidos", System.DateTime.Now.ToString("dd-MM-yyyy_hh-mm-ss")));
+            string path = Path.Combine(Path.GetTempPath(), string.Format("{0}_{1}.html", "Pedidos", System.DateTime.Now.ToString("dd-MM-yyyy_hh-mm-ss")));
             Report report = this.CrearReporte(ds, nombre);
             report.SaveReport(path);
             ImpresionHelper.ImprimirHTMLToPrinter(path);

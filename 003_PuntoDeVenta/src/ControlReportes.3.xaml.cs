@@ -165,7 +165,7 @@ namespace PuntoDeVenta
         {
             // The name has one-second resolution (yyyyMMddHHmmss), so two reports published in the
             // same second get the same path.
-            return Path.Combine(reportDirectory, string.Format("p{0}.pdf", DateTime.Now.ToString("yyyyMMddHHmmss")));
+            return Path.Combine(reportDirectory, string.Format("p{0}.html", DateTime.Now.ToString("yyyyMMddHHmmss")));
         }
 
         /// <summary>
@@ -198,6 +198,7 @@ namespace PuntoDeVenta
                     // the button never points at a half-written file.
                     bt_guardar.IsEnabled = true;
                     tb_loading.Text = "Guardado en " + reportTemplatePath;
+                    NavigateToReportFile();
                 }));
             }
             else

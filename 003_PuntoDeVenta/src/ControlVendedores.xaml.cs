@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using BaseLibrary;
@@ -27,6 +28,8 @@ namespace PuntoDeVenta
         {
             InitializeComponent();
             _desdeAsistente = desdeAsistente;
+            // Roles up to the logged user's own; all of them at the first start, when nobody is logged.
+            RolComboBox.ItemsSource = (Global.Usuario != null ? new OrquestadorUsuarios().ListarRoles(Global.Usuario.Roles) : new OrquestadorUsuarios().ListarRoles()).Valores;
             Nuevo();
             CargarVendedores();
         }
@@ -64,6 +67,7 @@ namespace PuntoDeVenta
             TelefonoTextBox.Text = _actual.Vendedor.telefono;
             UsuarioTextBox.Text = _actual.Usuario != null ? _actual.Usuario.nombreUsuario : string.Empty;
             ClavePasswordBox.Password = string.Empty;
+            RolComboBox.SelectedItem = _actual.Usuario != null ? _actual.Usuario.Roles.Select(r => r.Rol).FirstOrDefault() : null;
         }
 
         /// <summary>
@@ -90,6 +94,14 @@ namespace PuntoDeVenta
             _actual.Usuario.nombreUsuario = UsuarioTextBox.Text.Trim();
             if (ClavePasswordBox.Password.Length > 0)
                 _actual.Usuario.password = ClavePasswordBox.Password;
+            Rol rol = RolComboBox.SelectedItem as Rol;
+            if (rol != null && !_actual.Usuario.Roles.Any(r => r.Rol == rol))
+            {
+                new OrquestadorUsuarios().BorrarRolUsuario(_actual.Usuario);
+                UsuarioRol usuarioRol = new UsuarioRol();
+                usuarioRol.RolReference.EntityKey = rol.EntityKey;
+                _actual.Usuario.Roles.Add(usuarioRol);
+            }
 
             ResultadoOperacion res = _orquestador.Guardar(_actual);
             if (res.HuboError)

@@ -54,9 +54,12 @@ namespace ElleVex.Modelo
             return ultimo != null && ultimo.idTipoCaja != (int)TipoCajaEnum.Cierre;
         }
 
+        /// <summary>Opened by the service (CajaGrande) or the back office (Apertura), closed by CierreStatico.</summary>
         public bool EstaCajaGrandeAbierta()
         {
-            return Movimientos(true).Any(c => c.idTipoCaja == (int)TipoCajaEnum.CajaGrande);
+            Caja ultimo = Movimientos(true).Where(c => c.idTipoCaja == (int)TipoCajaEnum.CajaGrande || c.idTipoCaja == (int)TipoCajaEnum.Apertura || c.idTipoCaja == (int)TipoCajaEnum.CierreStatico)
+                .OrderByDescending(c => c.id).FirstOrDefault();
+            return ultimo != null && ultimo.idTipoCaja != (int)TipoCajaEnum.CierreStatico;
         }
 
         /// <summary>The identificador of the big box as the user last opened it, or of the last opening.</summary>
@@ -358,8 +361,9 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
-        /// Saves a big-box movement under the open big box. Income adds to the balance and expense
-        /// takes from it; with actualizarSaldo false the movement keeps the balance it carries.
+        /// Saves a big-box movement under the open big box. Income adds to the balance, expense and the
+        /// closing shortage take from it, and the closing sets it to the counted amount; with
+        /// actualizarSaldo false the movement keeps the balance it carries.
         /// </summary>
         public ResultadoOperacion IngresarMovimientoCajaGrande(Caja caja, bool actualizarSaldo = true)
         {
@@ -372,7 +376,8 @@ namespace ElleVex.Modelo
                 {
                     decimal saldo = ObtenerSaldoCajaGrande();
                     decimal importe = caja.monto + (caja.montoCheque ?? 0) + (caja.montoCredito ?? 0) + (caja.montoDebito ?? 0);
-                    caja.saldo = caja.idTipoCaja == (int)TipoCajaEnum.Egreso ? saldo - importe : saldo + importe;
+                    caja.saldo = caja.idTipoCaja == (int)TipoCajaEnum.CierreStatico ? importe
+                        : caja.idTipoCaja == (int)TipoCajaEnum.Egreso || caja.idTipoCaja == (int)TipoCajaEnum.DisminucionAnulacionCierre ? saldo - importe : saldo + importe;
                 }
                 GlobalEntities.Modelo.AddToCaja(caja);
                 GlobalEntities.SaveChanges();

@@ -37,7 +37,14 @@ namespace ElleVex.Modelo
                 else
                 {
                     // Editing relies on the entity already being tracked by the shared context, so
-                    // saving pending changes is enough; nothing is attached here.
+                    // saving pending changes is enough; only a user named for a salesperson who had
+                    // none is added and linked, as for a new salesperson.
+                    if (vendedorUsuario.Usuario.id == 0 && !string.IsNullOrEmpty(vendedorUsuario.Usuario.nombreUsuario) && new OrquestadorUsuarios().EsValidoUsario(vendedorUsuario.Usuario))
+                    {
+                        GlobalEntities.Modelo.AddToUsuario(vendedorUsuario.Usuario);
+                        GlobalEntities.SaveChanges();
+                        vendedorUsuario.Vendedor.idUsuario = vendedorUsuario.Usuario.id;
+                    }
                     GlobalEntities.SaveChanges();
                     return new ResultadoOperacion("El Dueño ha sido guardado correctamente.", vendedorUsuario.Vendedor.id);
                 }
