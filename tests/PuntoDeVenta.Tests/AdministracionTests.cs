@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ElleVex.Entities;
+using ElleVex.Entities.ValueObjects;
+using ElleVex.Modelo;
+using Xunit;
+
+namespace PuntoDeVenta.Tests
+{
+    /// <summary>
+    /// Back office jobs (purchases, customers and suppliers, accounts, vouchers, big cash box,
+    /// sellers) through the orchestrators their screens call, on a fresh database.
+    /// </summary>
+    [Collection("BaseDeDatos")]
+    public class AdministracionTests
+    {
+        public AdministracionTests(BaseDeDatos db)
+        {
+            db.Reiniciar();
+            Cache.Configuraciones = new ConfiguracionesVO();
+            Global.Usuario = new Usuario { nombre = "Encargado", nombreUsuario = "encargado", password = "1" };
+            GlobalEntities.Modelo.AddToUsuario(Global.Usuario);
+            GlobalEntities.SaveChanges();
+        }
+
+        static Proveedor NuevoProveedor()
+        {
+            var proveedor = new Proveedor { nombre = "Textil Sur", razonSocial = "Textil Sur SA" };
+            Assert.False(new OrquestadorProveedores().Guardar(proveedor).HuboError);
+            return proveedor;
+        }
+
+        static Cliente NuevoCliente()
+        {
+            var cliente = new Cliente { razonSocial = "Ana Perez", nombre = "Ana", saldoCtaCte = 500 };
+            Assert.False(new OrquestadorClientes().Guardar(cliente).HuboError);
+            return cliente;
+        }
+
+        /// <summary>ControlComprasIndumentaria: the user declines the price update.</summary>
+        [Fact(Skip = "SQL Compact stand-in: parameter names are matched case-sensitively (@otrosImpuestos against otrosimpuestos) and select @@IDENTITY is SQL Server's")]
+        public void Compra_SubeElStockYLaCuentaDelProveedor_SinTocarElPrecio()
+        {
+            Proveedor proveedor = NuevoProveedor();
+            var producto = new Producto { codigo = "R-M-AZ", descripcion = "Remera M azul", precio = 1000, costoPromedio = 400, stock = 2, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
+
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001-00000010",
+                FechaCompra = DateTime.Today, Total = 1500, IdTipoPago = (int)TipoPagoEnum.CtaCte,
+                Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 3, PrecioUnitario = 500, Total = 1500 } } }, null, false);
+
+            GlobalEntities.RefreshModel();
+            Producto leido = GlobalEntities.Modelo.Producto.Single(p => p.codigo == "R-M-AZ");
+            Assert.Equal(5, leido.stock);
+            Assert.Equal(1000, leido.precio);
+            Assert.Equal(1500, GlobalEntities.Modelo.CtaCteProveedor.Single(m => m.Proveedor.id == proveedor.id).saldo);
+        }
+
+        /// <summary>The boxes ControlClientes and ControlProveedores bind are stored and read back.</summary>
+        [Fact]
+        public void ClienteYProveedor_GuardanSusDatosDeContacto()
+        {
+            var cliente = new Cliente { razonSocial = "Ana Perez", telefono = "4444-1234", codigoPostal = "1405", observacion = "Paga los viernes", email = "ana@example.com" };
+            var proveedor = new Proveedor { nombre = "Textil Sur", direccion = "Av. Siempreviva 742", codigoPostal = "5000", telefono = "351-555", email = "ventas@example.com", web = "textilsur.example" };
+            Assert.False(new OrquestadorClientes().Guardar(cliente).HuboError);
+            Assert.False(new OrquestadorProveedores().Guardar(proveedor).HuboError);
+
+            GlobalEntities.RefreshModel();
+            Cliente c = GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id);
+            Proveedor p = GlobalEntities.Modelo.Proveedor.Single(x => x.id == proveedor.id);
+            Assert.Equal(new[] { "4444-1234", "1405", "Paga los viernes", "ana@example.com" }, new[] { c.telefono, c.codigoPostal, c.observacion, c.email });
+            Assert.Equal(new[] { "Av. Siempreviva 742", "5000", "351-555", "ventas@example.com", "textilsur.example" }, new[] { p.direccion, p.codigoPostal, p.telefono, p.email, p.web });
+        }
+
+        /// <summary>
+        /// ControlIngresoPagoCtaCte: the payment writes the account and the big box rows, and its
+        /// undo voids the account movement and restores the balance, leaving the cash row alone.
+        /// </summary>
+        [Fact]
+        public void PagoCtaCte_YSuDeshacer_TocanLasFilasCorrectas()
+        {
+            Cliente cliente = NuevoCliente();
+            var orqCtaCte = new OrquestadorCtaCte();
+            var orqCaja = new OrquestadorCaja();
+            orqCaja.IngresarMovimientoCajaGrande(orqCaja.CrearMovimientoCajaGrande(0, "Apertura", TipoCajaEnum.Apertura));
+            Caja mov = orqCaja.CrearMovimientoCajaGrande(200, "Pago Cta. Cte. Ana Perez", TipoCajaEnum.Ingreso);
+            CtaCte c = orqCtaCte.CrearMovimiento(true, 200, "Pago", cliente.id, null);
+            c.Cliente = cliente;
+            Assert.False(orqCtaCte.IngresarMovimiento(c, true).HuboError);
+            Assert.False(orqCaja.IngresarMovimientoCajaGrande(mov, true).HuboError);
+            Assert.Equal(300, GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id).saldoCtaCte);
+
+            Assert.False(orqCtaCte.AnularUltimoMovimiento(c.id).HuboError);
+
+            GlobalEntities.RefreshModel();
+            Assert.Equal(500, GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id).saldoCtaCte);
+            Assert.Equal(Global.Usuario.id, GlobalEntities.Modelo.CtaCte.Single(x => x.id == c.id).idUsuarioAnula);
+            Assert.False(GlobalEntities.Modelo.Caja.Single(x => x.id == mov.id).anulado);
+            Assert.Empty(orqCtaCte.ListarMovimientos(null, null, cliente.id).Valores);
+        }
+
+        /// <summary>ControlComprobantes' filter: unsettled card payments, one row per batch.</summary>
+        [Fact]
+        public void FiltroDeComprobantes_DevuelveLosPagosConTarjetaGuardados()
+        {
+            var visa = new Tarjeta { nombre = "Visa", esCredito = true, Habilitada = true };
+            DateTime hoy = DateTime.Today.AddHours(10);
+            foreach (var pago in new[] { Tarjeta(visa, hoy, 100, "C1", "L7"), Tarjeta(visa, hoy, 250, "C2", "L7"), Tarjeta(visa, hoy, 80, "C3", "L8") })
+                GlobalEntities.Modelo.AddToPago(pago);
+            GlobalEntities.SaveChanges();
+
+            var filtro = new PagoVO { Recaudado = false, NumeroComprobante = "", NumeroLote = "", BuscarNumeroLoteORComprobante = true, IdTarjeta = 0,
+                FechaDesde = DateTime.MinValue, FechaHasta = DateTime.MaxValue };
+            var lotes = new OrquestadorPagos().GetComprobantesByFiltrosAgrupados(filtro).OrderBy(p => p.NumeroLote).ToList();
+
+            Assert.Equal(new[] { "L7", "L8" }, lotes.Select(p => p.NumeroLote));
+            Assert.Equal(new[] { 350m, 80m }, lotes.Select(p => p.Importe));
+            Assert.All(lotes, p => Assert.Equal("Visa", p.NombreTarjeta));
+        }
+
+        static Pago Tarjeta(Tarjeta tarjeta, DateTime fecha, decimal importe, string comprobante, string lote)
+        {
+            return new Pago { Tarjeta = tarjeta, Fecha = fecha, Importe = importe, IdTipoPago = (int)TipoPagoEnum.Credito, numeroComprobante = comprobante, numeroLote = lote };
+        }
+
+        /// <summary>ControlCajaGrande: open, take movements, close on the counted amount.</summary>
+        [Fact]
+        public void CajaGrande_AbreRecibeMovimientosYCierraConLoContado()
+        {
+            var orq = new OrquestadorCaja();
+            Assert.False(orq.EstaCajaGrandeAbierta());
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(100, "Apertura", TipoCajaEnum.Apertura));
+            Assert.True(orq.EstaCajaGrandeAbierta());
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(50, "Venta", TipoCajaEnum.Ingreso));
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(30, "Luz", TipoCajaEnum.Egreso));
+            Assert.Equal(120, orq.ObtenerSaldoCajaGrande());
+
+            // ReconcileCashBalance with 100 counted: the shortage, then the close.
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(20, "", TipoCajaEnum.DisminucionAnulacionCierre));
+            Assert.Equal(100, orq.ObtenerSaldoCajaGrande());
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(100, "", TipoCajaEnum.CierreStatico));
+
+            Assert.Equal(100, orq.ObtenerSaldoCajaGrande());
+            Assert.False(orq.EstaCajaGrandeAbierta());
+        }
+
+        /// <summary>
+        /// ControlVendedores: a new seller's user with the role chosen logs in as the login asks;
+        /// a user named later for a seller who had none is stored and linked.
+        /// </summary>
+        [Fact]
+        public void Vendedor_SuUsuarioNuevoPuedeIngresar()
+        {
+            var orq = new OrquestadorVendedores();
+            Rol supervisor = GlobalEntities.Modelo.Rol.Single(r => r.id == (int)RolesEnum.Supervisor);
+            var nuevo = new VendedorVO { Vendedor = new Vendedor { nombre = "Juan" }, Usuario = new Usuario { nombreUsuario = "juan", password = "clave" } };
+            var usuarioRol = new UsuarioRol();
+            usuarioRol.RolReference.EntityKey = supervisor.EntityKey;
+            nuevo.Usuario.Roles.Add(usuarioRol);
+            Assert.False(orq.Guardar(nuevo).HuboError);
+            var luis = new Vendedor { nombre = "Luis" };
+            GlobalEntities.Modelo.AddToVendedor(luis);
+            GlobalEntities.SaveChanges();
+            Assert.False(orq.Guardar(new VendedorVO { Vendedor = luis, Usuario = new Usuario { nombreUsuario = "luis", password = "clave" } }).HuboError);
+
+            GlobalEntities.RefreshModel();
+            var ingreso = new OrquestadorUsuarios().ObtenerUsuarioAutenticado(new Usuario { nombreUsuario = "juan", password = "clave" });
+            Assert.False(ingreso.HuboError);
+            Assert.True(Global.EsUsuarioRolOMayor(ingreso.Valores, RolesEnum.Supervisor));
+            Assert.Equal("luis", GlobalEntities.Modelo.Usuario.Single(u => u.id == luis.idUsuario).nombreUsuario);
+        }
+    }
+}
