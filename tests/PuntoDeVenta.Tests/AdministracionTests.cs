@@ -39,7 +39,7 @@ namespace PuntoDeVenta.Tests
         }
 
         /// <summary>ControlComprasIndumentaria: the user declines the price update.</summary>
-        [Fact(Skip = "SQL Compact stand-in: parameter names are matched case-sensitively (@otrosImpuestos against otrosimpuestos) and select @@IDENTITY is SQL Server's")]
+        [Fact]
         public void Compra_SubeElStockYLaCuentaDelProveedor_SinTocarElPrecio()
         {
             Proveedor proveedor = NuevoProveedor();

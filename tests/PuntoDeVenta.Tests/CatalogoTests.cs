@@ -59,7 +59,7 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(100, orquestador.ObtenerProducto("P1").Valores.precio);
         }
 
-        [Fact(Skip = "GuardarPromocion reads a new promotion's id with SELECT @@IDENTITY, which the SQL Compact stand-in (SQLite) does not answer")]
+        [Fact]
         public void Promocion_GuardaSuAccionDeListaDePrecios()
         {
             db.Reiniciar();
