@@ -244,7 +244,7 @@ namespace PuntoDeVenta
 			// A withdrawal records two egress movements. The first is the main-till movement, and
 			// the second is the till movement with the typed reason. The second is written only if
 			// the first succeeded.
-			if (tipoCaja == TipoCajaEnum.Egreso)
+			if (tipoCaja == TipoCajaEnum.Extracción)
 			{
 				IngresarMovimientoDepositoParaCheques(tipoCaja, monto);
 			}
@@ -294,7 +294,7 @@ namespace PuntoDeVenta
 			Caja aCaja = orquestadorCaja.CrearMovimiento(crearCama: true, monto, "Extracción " + Global.Usuario.nombre, TipoCajaEnum.Egreso, null);
 			if (Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimientoCajaGrande(aCaja, true), "Control Caja"))
 			{
-				Caja aCaja2 = orquestadorCaja.CrearMovimiento(crearCama: false, monto, txtMonto.Text, tipoCaja, null);
+				Caja aCaja2 = orquestadorCaja.CrearMovimiento(crearCama: false, monto, txtMonto.Text, TipoCajaEnum.Egreso, null);
 				Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimiento(aCaja2), "Control Caja");
 			}
 		}
@@ -917,9 +917,39 @@ namespace PuntoDeVenta
 
 		private void btnCierreCajaParcial_Click(object sender, RoutedEventArgs e)
 		{
-			// Despite the handler name, the open button runs a withdrawal.
 			CierreCajaParcial(mostrarParcial: true);
 			HabilitarBotones();
+		}
+
+		private void btnAbrirCaja_Click(object sender, RoutedEventArgs e)
+		{
+			AbrirCaja();
+			HabilitarBotones();
+		}
+
+		/// <summary>Starts the till's shift with the amount it opens with, as the closing saves its own.</summary>
+		public void AbrirCaja(bool desdeOtroControl = false)
+		{
+			try
+			{
+				InputWindow inputWindow = new InputWindow("Apertura", "Control Caja", null);
+				if (inputWindow.ShowDialog().Value)
+				{
+					if (!decimal.TryParse(inputWindow.GetInputField(), out var monto) || monto < decimal.Zero)
+					{
+						throw new ApplicationException("Monto no es válido");
+					}
+					Caja aCaja = orquestadorCaja.CrearMovimiento(crearCama: false, monto, "Apertura " + Global.Usuario.nombre, TipoCajaEnum.Apertura, null);
+					Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimiento(aCaja), "Control Caja");
+					InicializarComponentes();
+					CargarListaMovimientos();
+					cajaCerradaEvent?.Invoke(this, null);
+				}
+			}
+			catch (Exception e)
+			{
+				Util.HandleException(e);
+			}
 		}
 
 		public void CierreCajaParcial(bool mostrarParcial)
@@ -937,7 +967,7 @@ namespace PuntoDeVenta
 					}
 					// The withdrawal goes through the same path as other movements, so the form is
 					// reset and the grid reloaded.
-					IngresarMovimiento(TipoCajaEnum.Egreso, monto);
+					IngresarMovimiento(TipoCajaEnum.Extracción, monto);
 					InicializarComponentes();
 					cajaRapidaDisponible = false;
 					if (cajaCerradaEvent != null)

@@ -226,8 +226,8 @@ namespace PuntoDeVenta
 			if (!new OrquestadorCaja().EstaCajaAbierta())
 			{
 				if (Util.ShowQuestion(Properties.Resources.NoSeEncuentraAbierta, Properties.Resources.DesearAbrirUnaCajaXPagoCtaCte)){
-					new ControlCaja().CierreCajaParcial(true);
-					// The caja state is checked again after CierreCajaParcial because the user can close
+					new ControlCaja().AbrirCaja(true);
+					// The caja state is checked again after AbrirCaja because the user can close
 					// that dialog without opening one. In that case nothing is recorded.
 					if(!new OrquestadorCaja().EstaCajaAbierta()){
 						return;
@@ -296,6 +296,7 @@ namespace PuntoDeVenta
             }
             var cajaVO = new CajaVO()
             {
+                Monto = monto,
                 MontoEfectivo = 0m,
                 MontoCredito = 0m,
                 MontoDebito = 0m,

@@ -345,7 +345,7 @@ namespace PuntoDeVenta
         /// </summary>
         private void FacturarPresupuestoCajaNoAbierta(object sender, EventArgs e)
         {
-            new ControlCaja().CierreCajaParcial(true);
+            new ControlCaja().AbrirCaja();
         }
         /// <summary>
         /// Este evento se lanza si la caja es controlada y está abierta

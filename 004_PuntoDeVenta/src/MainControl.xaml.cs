@@ -289,7 +289,7 @@ namespace PuntoDeVenta
         /// </summary>
         void UserControlCaja_LogOff(object sender, EventArgs e)
         {
-            tcPrincipal.userControlCaja.CierreCajaParcial(true);
+            tcPrincipal.userControlCaja.AbrirCaja();
             if (new OrquestadorCaja().EstaCajaAbierta())
             {
                 if (new OrquestadorUsuarios().ObtenerCantidadDeUsuarios() > 1)

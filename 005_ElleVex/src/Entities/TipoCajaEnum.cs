@@ -16,6 +16,8 @@ namespace ElleVex.Entities
         CajaGrande = 9,
         CierreStatico = 10,
         IngresoReapertura = 11,
-        DisminucionAnulacionCierre = 12
+        DisminucionAnulacionCierre = 12,
+        // A withdrawal typed in the till; its movements are saved as Egreso.
+        Extracción = 13
     }
 }

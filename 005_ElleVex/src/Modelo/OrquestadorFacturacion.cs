@@ -170,11 +170,14 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// Adds a line to the document on screen. The price given is the final one (VAT
-        /// included); a responsable (A) document shows it without VAT.
+        /// included); a responsable (A) document shows it without VAT. A product sold from a price
+        /// list takes its price in that list, when the list has one.
         /// </summary>
         public FacturaDetalleVO CrearFacturaDetalle(decimal cantidad, string descripcion, FacturaVO factura, string nombreProducto, decimal precio,
             Producto producto, bool fueSugerido, string productoDescripcion, ListaPrecios lista, decimal? iva, string tagRFID = null)
         {
+            if (producto != null && lista != null)
+                precio = GetPrecioFromLista(lista.id, producto.id, precio);
             var detalle = new FacturaDetalleVO
             {
                 cantidad = cantidad,
@@ -204,10 +207,11 @@ namespace ElleVex.Modelo
         /// <summary>Copies a line of an issued invoice onto the document on screen (a credit note that annuls it).</summary>
         public FacturaDetalleVO CrearFacturaDetalleFromDetalle(FacturaVO factura, FacturaDetalle detalle, Factura facturaOrigen)
         {
-            ListaPrecios lista = detalle.idListaPrecio.HasValue ? Cache.GetListas().FirstOrDefault(l => l.id == detalle.idListaPrecio.Value) : null;
             decimal precio = detalle.cantidad != 0 ? (detalle.total + detalle.descuento) / detalle.cantidad : detalle.precio;
+            // The price the invoice charged, not the list's price today.
             FacturaDetalleVO nuevo = CrearFacturaDetalle(detalle.cantidad, detalle.descripcion, factura, detalle.nombreProducto, precio, detalle.Producto,
-                detalle.fueSugerido, detalle.ProductoDescripcion, lista, detalle.iva);
+                detalle.fueSugerido, detalle.ProductoDescripcion, null, detalle.iva);
+            nuevo.idListaPrecio = detalle.idListaPrecio;
             nuevo.precioSenia = detalle.precioSenia ?? 0;
             return nuevo;
         }
@@ -263,7 +267,7 @@ namespace ElleVex.Modelo
             try
             {
                 Factura factura = Guardar(fvo, tipoFactura, nroSucursal);
-                return new ResultadoOperacion("La factura ha sido ingresada correctamente.", factura.id);
+                return new ResultadoOperacion("La factura ha sido ingresada correctamente.", factura.id, factura.numero);
             }
             catch (ApplicationException ex)
             {
@@ -286,13 +290,17 @@ namespace ElleVex.Modelo
                 if (fvo.Detalles != null)
                     foreach (FacturaDetalleVO d in fvo.Detalles.Where(d => !d.iva.HasValue))
                         d.iva = iva;
-                Factura factura = Guardar(fvo, tipoFactura, nroSucursal);
+                // The goods leave the stock with the invoice that uses the deposit, not with this one.
+                Factura factura = Guardar(fvo, tipoFactura, nroSucursal, false);
                 if (senia != null)
                     senia.idFactura = factura.id;
                 if (seniaVO != null)
                     seniaVO.idFactura = factura.id;
+                Caja movimiento = new OrquestadorCaja().ObtenerMovimientoFactura(factura.id);
+                if (movimiento != null && senia != null)
+                    movimiento.idSenia = senia.id;
                 GlobalEntities.SaveChanges();
-                return new ResultadoOperacion("La factura ha sido ingresada correctamente.", factura.id);
+                return new ResultadoOperacion("La factura ha sido ingresada correctamente.", factura.id, factura.numero);
             }
             catch (Exception ex)
             {
@@ -300,7 +308,7 @@ namespace ElleVex.Modelo
             }
         }
 
-        private Factura Guardar(FacturaVO fvo, TipoFactura tipoFactura, string nroSucursal)
+        private Factura Guardar(FacturaVO fvo, TipoFactura tipoFactura, string nroSucursal, bool asentarStock = true)
         {
             tipoFactura = tipoFactura ?? fvo.TipoFactura;
             if (tipoFactura == null)
@@ -312,8 +320,11 @@ namespace ElleVex.Modelo
             fvo.idTipoFactura = tipoFactura.id;
             if (fvo.fecha == DateTime.MinValue)
                 fvo.fecha = DateTime.Now;
+            bool notaCredito = EsNotaCredito(tipoFactura);
+            // Documents saved without printing are numbered apart, under the keys the till reads.
+            string codigo = fvo.origen == "Sin Imprimir" ? (notaCredito ? "NC" : string.Empty) : tipoFactura.codigo;
             if (string.IsNullOrEmpty(fvo.numero))
-                fvo.numero = ObtenerNroFactura(tipoFactura.codigo);
+                fvo.numero = ObtenerNroFactura(codigo);
             if (fvo.importeIVA == null || fvo.importeIVA.Length < 3)
                 fvo.importeIVA = new decimal[3];
 
@@ -332,13 +343,17 @@ namespace ElleVex.Modelo
             GlobalEntities.SaveChanges();
             fvo.id = factura.id;
 
-            bool notaCredito = EsNotaCredito(tipoFactura);
-            if (!Cache.Configuraciones.RemitoDescuentaStock)
+            // A deposit's goods never left the stock, so the note that gives the deposit back
+            // brings none in.
+            if (asentarStock && !fvo.EsNCDevolucionSenia && !Cache.Configuraciones.RemitoDescuentaStock)
                 AsentarStock(factura, notaCredito);
             MoverCaja(fvo, factura, notaCredito);
             MoverCuentaCorriente(fvo, factura, notaCredito);
+            var cheques = new OrquestadorCheques();
+            if (!notaCredito && cheques.TieneUnPagoConCheque(fvo.Pagos ?? new List<PagoVO>()))
+                cheques.RegistrarChequeRecibido(fvo);
             if (fvo.origen != "Fiscal")
-                GuardarUltimoNroFactura(factura.numero, tipoFactura.codigo);
+                GuardarUltimoNroFactura(factura.numero, codigo);
             GlobalEntities.SaveChanges();
             return factura;
         }
@@ -368,9 +383,10 @@ namespace ElleVex.Modelo
             if (!caja.EstaCajaAbierta())
                 return;
             IList<PagoVO> pagos = fvo.Pagos ?? new List<PagoVO>();
-            Func<TipoPagoEnum, decimal> suma = t => pagos.Where(p => p.IdTipoPago == (int)t && !p.EsSenia).Sum(p => p.Importe);
+            // What an exchange's credit note pays (EsDTOPorNC) is no cash.
+            Func<TipoPagoEnum, decimal> suma = t => pagos.Where(p => p.IdTipoPago == (int)t && !p.EsSenia && !p.EsDTOPorNC).Sum(p => p.Importe);
             decimal efectivo = pagos.Count == 0 ? factura.total - (factura.vuelto ?? 0) : suma(TipoPagoEnum.Efectivo) - (factura.vuelto ?? 0);
-            if (notaCredito && !fvo.NCDevolverEfectivo)
+            if (notaCredito && !fvo.NCDevuelveDineroAnulaTarjetas)
                 efectivo = 0;
 
             Caja movimiento = caja.CrearMovimiento(false, Math.Max(efectivo, 0),
@@ -402,26 +418,18 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
-        /// Registers the payments of an account collection: the payments of the document, or the
-        /// amounts of the till movement when there is no document.
+        /// Fills the till amounts of an account collection from its payments, split by kind; with
+        /// no payments detailed, the whole amount is cash. The caller registers the payments once
+        /// the collection is saved.
         /// </summary>
         public void RegistrarPagos(FacturaVO factura, Recibo recibo, CajaVO caja)
         {
-            if (factura != null && factura.Pagos != null && factura.Pagos.Count > 0)
-            {
-                new OrquestadorPagos().RegistrarPagosDesdeFactura(factura, factura.id, recibo, true);
-                return;
-            }
-            if (caja == null)
-                return;
-            var pagos = new List<PagoVO>();
-            if (caja.MontoEfectivo.GetValueOrDefault() > 0) pagos.Add(new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = caja.MontoEfectivo.Value });
-            if (caja.MontoCredito.GetValueOrDefault() > 0) pagos.Add(new PagoVO { IdTipoPago = (int)TipoPagoEnum.Credito, Importe = caja.MontoCredito.Value });
-            if (caja.MontoDebito.GetValueOrDefault() > 0) pagos.Add(new PagoVO { IdTipoPago = (int)TipoPagoEnum.Debito, Importe = caja.MontoDebito.Value });
-            if (caja.MontoCheque.GetValueOrDefault() > 0) pagos.Add(new PagoVO { IdTipoPago = (int)TipoPagoEnum.Cheque, Importe = caja.MontoCheque.Value });
-            var documento = factura ?? new FacturaVO { fecha = DateTime.Now };
-            documento.Pagos = pagos;
-            new OrquestadorPagos().RegistrarPagosDesdeFactura(documento, caja.idFactura ?? 0, recibo, true);
+            IList<PagoVO> pagos = factura != null && factura.Pagos != null ? factura.Pagos : new List<PagoVO>();
+            Func<TipoPagoEnum, decimal> suma = t => pagos.Where(p => p.IdTipoPago == (int)t && !p.EsSenia).Sum(p => p.Importe);
+            caja.MontoEfectivo = pagos.Count == 0 ? caja.Monto : suma(TipoPagoEnum.Efectivo);
+            caja.MontoCredito = suma(TipoPagoEnum.Credito);
+            caja.MontoDebito = suma(TipoPagoEnum.Debito);
+            caja.MontoCheque = suma(TipoPagoEnum.Cheque);
         }
 
         /// <summary>

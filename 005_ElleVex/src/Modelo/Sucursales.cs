@@ -315,7 +315,8 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// Writes the goods sent to the destination branch as a transfer file named
-        /// transferencia_yyyyMMddHHmmss_origin_destination.txt: a header line, then one line per item.
+        /// transferencia_yyyyMMddHHmmss_origin_destination_units.txt, as the transfers screen reads
+        /// it: a header line, then one line per item.
         /// </summary>
         public static void TransferirMercaderia(List<TransferenciaProdVO> items, int nroSucursalDestino, Remito remito = null, int idVendedor = 0)
         {
@@ -324,7 +325,7 @@ namespace ElleVex.Modelo
             string carpeta = CarpetaTransferenciasDe(destino);
             Directory.CreateDirectory(carpeta);
             DateTime ahora = DateTime.Now;
-            string archivo = Path.Combine(carpeta, string.Format("transferencia_{0}_{1}_{2}.txt", ahora.ToString("yyyyMMddHHmmss"), origen, destino));
+            string archivo = Path.Combine(carpeta, string.Format("transferencia_{0}_{1}_{2}_{3:0}.txt", ahora.ToString("yyyyMMddHHmmss"), origen, destino, items.Sum(i => i.cantidad)));
 
             var sb = new StringBuilder();
             sb.AppendLine(string.Format("Transferencia origen={0} destino={1} fecha={2} remito={3} vendedor={4}",

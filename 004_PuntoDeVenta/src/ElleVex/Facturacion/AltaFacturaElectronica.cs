@@ -111,9 +111,9 @@ namespace ElleVex.Facturacion
         }
 
         /// <summary>
-        /// Only the gateway path exists: when FEWeb is off this always throws. On success it
-        /// mutates factura (CodComprobante and numero) and fills both QR outputs; on failure the
-        /// outputs are never assigned because an exception escapes.
+        /// Through the gateway when FEWeb is on, otherwise straight to AFIP's WSFEv1 service
+        /// (AFIPFE, FECAESolicitar), which gives no QR: the printout fetches it. On success it
+        /// mutates factura (CodComprobante and numero); on failure an exception escapes.
         /// </summary>
         public FECAEDetResponse SolicitarCAE(string tokenAFIP, string signAFIP, long cuit, int puntoDeVenta, FacturaVO factura, out string qr, out string qrbase64svg, int concepto, DateTime? fechaServicioDesde, DateTime? fechaServicioHasta, DateTime? fechaVencimientoPago)
         {
@@ -196,7 +196,9 @@ namespace ElleVex.Facturacion
                 }
                 else
                 {
-                    throw new ApplicationException(p.hu(1172090466));
+                    qr = null;
+                    qrbase64svg = null;
+                    fECAEDetResponse = new PuntoDeVenta.AFIPFE().AFIP_Solicitar_CAE(tokenAFIP, signAFIP, cuit, puntoDeVenta, factura, concepto, fechaServicioDesde, fechaServicioHasta, fechaVencimientoPago);
                 }
             }
             catch (Exception exception)
