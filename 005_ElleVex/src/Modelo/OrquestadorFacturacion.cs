@@ -538,11 +538,24 @@ namespace ElleVex.Modelo
             return GlobalEntities.Modelo.Factura.FirstOrDefault(f => f.TipoFactura.id == idTipoFactura && f.numero == numero && (origen == null || f.origen == origen));
         }
 
-        /// <summary>The stored electronic invoice as a document, with its CAE when it was kept.</summary>
+        /// <summary>
+        /// The stored electronic invoice as a document, with the CAE and expiry AFIP gave it, as the
+        /// WSFEv1 client logged them in z_cae under its number (the expiry in AFIP's answer).
+        /// </summary>
         public static FacturaVO ObtenerFacturaElectronicaExistente(int idFactura)
         {
             Factura factura = new OrquestadorFacturacion().ObtenerFacturaConDetalles(idFactura);
-            return factura == null ? null : FacturaVO.Traducir(factura);
+            if (factura == null)
+                return null;
+            FacturaVO fvo = FacturaVO.Traducir(factura);
+            dynamic cae = Consulta<dynamic>("SELECT CAE, response FROM z_cae WHERE nro_factura = @numero AND idfactura IN (@id, 0) AND fecha >= @fecha ORDER BY fecha",
+                new { numero = factura.numero, id = idFactura, fecha = factura.fecha }).FirstOrDefault();
+            if (cae != null)
+            {
+                fvo.CAE = cae.CAE;
+                fvo.CAEVto = (string)Newtonsoft.Json.Linq.JObject.Parse((string)cae.response).SelectToken("FeDetResp[0].CAEFchVto");
+            }
+            return fvo;
         }
 
         /// <summary>Invoices between the dates, filtered by number or customer text (either may be empty).</summary>
