@@ -179,8 +179,8 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// One line: an element named after the entity with the action and every simple property
-        /// as attributes. With relaciones, the ids of the entities it points to go too (as
-        /// idCategoria, idTalle...), so the branch can find them.
+        /// the reader can set back as attributes. With relaciones, the ids of the entities it
+        /// points to go too (as idCategoria, idTalle...), so the branch can find them.
         /// </summary>
         private static string Elemento(string nombre, object entidad, AccionSucursales? accion, bool relaciones, params KeyValuePair<string, object>[] extras)
         {
@@ -191,7 +191,7 @@ namespace ElleVex.Modelo
                 sb.AppendFormat(" {0}=\"{1}\"", extra.Key, SecurityElement.Escape(Valor(extra.Value)));
             foreach (PropertyInfo propiedad in entidad.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!propiedad.CanRead || propiedad.GetIndexParameters().Length > 0 || propiedad.DeclaringType == typeof(System.Data.Objects.DataClasses.EntityObject) ||
+                if (!propiedad.CanRead || !propiedad.CanWrite || propiedad.GetIndexParameters().Length > 0 || propiedad.DeclaringType == typeof(System.Data.Objects.DataClasses.EntityObject) ||
                     propiedad.DeclaringType == typeof(System.Data.Objects.DataClasses.StructuralObject))
                     continue;
                 object valor;

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BaseLibrary;
+using ElleVex.Entities;
+using ElleVex.Entities.ValueObjects;
+using ElleVex.Modelo;
+using Xunit;
+
+namespace PuntoDeVenta.Tests
+{
+    using Sucursales = ElleVex.Modelo.Sucursales;
+
+    /// <summary>The till's jobs, through the orchestrators its screens call.</summary>
+    [Collection("BaseDeDatos")]
+    public class FacturacionTests : IDisposable
+    {
+        private readonly OrquestadorFacturacion facturacion;
+        private readonly OrquestadorCaja caja;
+
+        public FacturacionTests(BaseDeDatos db)
+        {
+            db.Reiniciar();
+            Global.Usuario = new Usuario { id = 1, nombreUsuario = "cajero", nombre = "Cajero" };
+            Cache.Configuraciones = new ConfiguracionesVO { pais = "ARG", condicionFiscal = "Monotributo" };
+            facturacion = new OrquestadorFacturacion();
+            caja = new OrquestadorCaja();
+        }
+
+        /// <summary>The settings and user are read by every later test: they go with this one.</summary>
+        public void Dispose()
+        {
+            Cache.Configuraciones = null;
+            Global.Usuario = null;
+        }
+
+        /// <summary>As ControlCaja.AbrirCaja saves the opening.</summary>
+        private void AbrirCaja(decimal monto)
+        {
+            Assert.False(caja.IngresarMovimiento(caja.CrearMovimiento(false, monto, "Apertura", TipoCajaEnum.Apertura)).HuboError);
+        }
+
+        /// <summary>A product with ten units bought.</summary>
+        private static Producto Producto(string codigo, decimal precio)
+        {
+            var producto = new Producto { codigo = codigo, descripcion = codigo, precio = precio, iva = 21, stock = 10, activo = true };
+            var compra = new FacturaCompra { fecha = DateTime.Today };
+            compra.Compra.Add(new Compra { Producto = producto, cantidad = 10, cantidadRestante = 10, precioUnitario = precio / 2, total = precio * 5, orden = 1 });
+            GlobalEntities.Modelo.FacturaCompra.AddObject(compra);
+            GlobalEntities.SaveChanges();
+            return producto;
+        }
+
+        /// <summary>A document on screen with one line of the product, paid as given.</summary>
+        private FacturaVO Comprobante(TipoFacturaEnum tipo, Producto producto, decimal cantidad, params PagoVO[] pagos)
+        {
+            FacturaVO factura = facturacion.CrearFactura((int)tipo);
+            facturacion.CrearFacturaDetalle(cantidad, producto.descripcion, factura, producto.codigo, producto.precio.Value, producto, false, producto.descripcion, null, producto.iva);
+            factura.Recalcular();
+            factura.Pagos = pagos.ToList();
+            factura.origen = "Impresa";
+            return factura;
+        }
+
+        private static PagoVO Pago(TipoPagoEnum tipo, decimal importe)
+        {
+            return new PagoVO { IdTipoPago = (int)tipo, Importe = importe };
+        }
+
+        [Fact]
+        public void LaCajaAbreConSuMonto()
+        {
+            Assert.False(caja.EstaCajaAbierta());
+            AbrirCaja(500);
+            Assert.True(caja.EstaCajaAbierta());
+            Assert.Equal(500, caja.ObtenerSaldo());
+        }
+
+        [Fact]
+        public void UnaVentaConEfectivoTarjetaYChequeGuardaFacturaPagosCajaChequeYStock()
+        {
+            AbrirCaja(100);
+            Producto producto = Producto("V1", 1000);
+            var cheque = new PagoVO { IdTipoPago = (int)TipoPagoEnum.Cheque, Importe = 500, NumeroComprobante = "CH-1", FechaEmision = DateTime.Today, FechaVencimiento = DateTime.Today.AddDays(30) };
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, producto, 2, Pago(TipoPagoEnum.Efectivo, 700), Pago(TipoPagoEnum.Credito, 800), cheque);
+
+            ResultadoOperacion resultado = facturacion.AgregarFactura(venta, null, "1");
+            new OrquestadorPagos().RegistrarPagosDesdeFactura(venta, resultado.Id, null, true);
+
+            Assert.False(resultado.HuboError, resultado.Mensaje);
+            Factura factura = facturacion.ObtenerFacturaConDetalles(resultado.Id);
+            Assert.Equal(resultado.Sid, factura.numero);
+            Assert.Equal(2000, factura.total);
+            Assert.Equal(3, GlobalEntities.Modelo.Pago.Count(p => p.IdFactura == resultado.Id));
+            Caja movimiento = caja.ObtenerMovimientoFactura(resultado.Id);
+            Assert.Equal(new decimal?[] { 700, 800, 500 }, new[] { movimiento.monto, movimiento.montoCredito, movimiento.montoCheque });
+            Assert.Equal(800, caja.ObtenerSaldo());
+            Assert.Equal(8, producto.stock);
+            Assert.Equal("CH-1", new OrquestadorCheques().ObtenerChequesRecibidos().Single().numero);
+        }
+
+        [Fact]
+        public void UnComprobanteSinImprimirTomaElNumeroSiguiente()
+        {
+            AbrirCaja(0);
+            Producto producto = Producto("S1", 100);
+            foreach (string esperado in new[] { "00000001", "00000002" })
+            {
+                FacturaVO venta = Comprobante(TipoFacturaEnum.B, producto, 1);
+                venta.origen = "Sin Imprimir";
+                venta.numero = facturacion.ObtenerNroFactura(string.Empty);
+                Assert.Equal(esperado, facturacion.AgregarFactura(venta, null, "1").Sid);
+            }
+            Assert.Equal("00000001", facturacion.ObtenerNroFactura("B"));
+        }
+
+        [Fact]
+        public void UnaFacturaElectronicaReimpresaRecuperaSuCAEYVencimiento()
+        {
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("E1", 100), 1);
+            venta.numero = "0001-00000007";
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+            // The row the WSFEv1 client (AFIPFE) logs when AFIP authorizes the invoice.
+            OrquestadorDB.EjecutarScriptNoCatch("INSERT INTO z_cae (idfactura, fecha, nro_factura, CAE, response) VALUES (0, @fecha, @numero, '7123', @response)",
+                new { fecha = DateTime.Now, numero = venta.numero, response = "{\"FeDetResp\":[{\"CAE\":\"7123\",\"CAEFchVto\":\"20300101\"}]}" });
+
+            FacturaVO reimpresa = OrquestadorFacturacion.ObtenerFacturaElectronicaExistente(id);
+
+            Assert.Equal(new[] { "7123", "20300101" }, new[] { reimpresa.CAE, reimpresa.CAEVto });
+        }
+
+        [Fact]
+        public void UnaLineaTomaElPrecioDeSuLista()
+        {
+            Producto producto = Producto("L1", 100);
+            var lista = new ListaPrecios { nombre = "Mayorista", idUsuario = 1 };
+            GlobalEntities.Modelo.AddToPrecios_ListaPrecios(new Precios_ListaPrecios { ListaPrecios = lista, Producto = producto, precio = 80, idUsuario = 1, idUsuarioUltimaModificacion = 1 });
+            GlobalEntities.SaveChanges();
+            Cache.RefrescarCachePreciosListas();
+
+            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
+            FacturaDetalleVO linea = facturacion.CrearFacturaDetalle(2, "L1", venta, "L1", 100, producto, false, "L1", lista, 21);
+
+            Assert.Equal(160, linea.total);
+            Assert.Equal(lista.id, linea.idListaPrecio);
+        }
+
+        [Fact]
+        public void UnaNotaDeCreditoDevuelveEfectivoSoloSiLoDevuelve()
+        {
+            AbrirCaja(1000);
+            Producto producto = Producto("N1", 242);
+            foreach (bool devuelve in new[] { false, true })
+            {
+                FacturaVO nc = Comprobante(TipoFacturaEnum.NCB, producto, 1);
+                nc.NCDevuelveDineroAnulaTarjetas = devuelve;
+                facturacion.AgregarFactura(nc, null, "1");
+            }
+            Assert.Equal(758, caja.ObtenerSaldo());
+            Assert.Equal(12, producto.stock);
+        }
+
+        [Fact]
+        public void UnCambioNoCuentaLaNotaDeCreditoComoEfectivo()
+        {
+            AbrirCaja(0);
+            Producto producto = Producto("C1", 150);
+            var dtoPorNC = new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 100, EsDTOPorNC = true };
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 1, dtoPorNC, Pago(TipoPagoEnum.Efectivo, 50)), null, "1");
+            Assert.Equal(50, caja.ObtenerSaldo());
+        }
+
+        [Fact]
+        public void UnaSeniaGuardaSuMovimientoYElStockSeMueveUnaVez()
+        {
+            AbrirCaja(0);
+            Producto producto = Producto("D1", 400);
+            var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1 };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            var seniaVO = new SeniaVO { idCliente = cliente.id, idTipoPago = (int)TipoPagoEnum.Efectivo, monto = 100, fecha = DateTime.Now, esVigente = true, Duracion = 30,
+                productos = new List<SeniaProductoVO> { new SeniaProductoVO { Producto = producto, Cantidad = 1 } } };
+            Senia senia = new OrquestadorSenia().CrearSenia(seniaVO).Valores;
+
+            FacturaVO facturaSenia = Comprobante(TipoFacturaEnum.B, producto, 1, Pago(TipoPagoEnum.Efectivo, 100));
+            Assert.False(facturacion.AgregarFacturaDesdeSenia(facturaSenia, 21, null, "1", senia, seniaVO).HuboError);
+            Assert.Equal(100, caja.ObtenerMovimientoSenia(senia.id).monto);
+            Assert.Equal(10, producto.stock);
+
+            var pagoSenia = new PagoVO { IdTipoPago = (int)TipoPagoEnum.Senia, Importe = 100, EsSenia = true };
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 1, pagoSenia, Pago(TipoPagoEnum.Efectivo, 300)), null, "1");
+            Assert.Equal(9, producto.stock);
+            Assert.Equal(400, caja.ObtenerSaldo());
+        }
+
+        [Fact]
+        public void UnPagoDeCuentaCorrienteLlevaSuImporteALaCaja()
+        {
+            AbrirCaja(0);
+            var sinDetalle = new CajaVO { Monto = 300, MontoEfectivo = 0 };
+            facturacion.RegistrarPagos(null, null, sinDetalle);
+            var conPagos = new CajaVO { Monto = 500 };
+            facturacion.RegistrarPagos(new FacturaVO { Pagos = new List<PagoVO> { Pago(TipoPagoEnum.Efectivo, 200), Pago(TipoPagoEnum.Debito, 300) } }, null, conPagos);
+
+            caja.IngresarMovimiento(caja.CrearMovimiento(false, sinDetalle, "Cobranza", TipoCajaEnum.Ingreso));
+            Caja movimiento = caja.CrearMovimiento(false, conPagos, "Cobranza", TipoCajaEnum.Ingreso);
+            caja.IngresarMovimiento(movimiento);
+
+            Assert.Equal(500, caja.ObtenerSaldo());
+            Assert.Equal(300, movimiento.montoDebito);
+        }
+
+        [Fact]
+        public void UnaTransferenciaEscritaPorUnaSucursalLaListaLaOtra()
+        {
+            string dropbox = Path.Combine(Path.GetTempPath(), "FacturacionTests." + Guid.NewGuid());
+            Cache.Configuraciones = new ConfiguracionesVO { dropbox = dropbox, SucursalEnUso = "1" };
+
+            Sucursales.TransferirMercaderia(new List<TransferenciaProdVO> { new TransferenciaProdVO { codigo = "T1", cantidad = 3 } }, 2);
+
+            // As ControlTransferenciasEnTransito reads the destination's folder: names, then items.
+            string archivo = Directory.GetFiles(Path.Combine(dropbox, Sucursales.CarpetaTransferencias, "2")).Single();
+            string[] partes = Path.GetFileName(archivo).Split('_');
+            Assert.Equal(new[] { "1", "2", "3" }, new[] { partes[2], partes[3], partes[4].Split('.')[0] });
+            Assert.Equal("T1", Sucursales.ObtenerMovimientosArchivo(archivo).Single().codigo);
+        }
+    }
+}
