@@ -61,8 +61,8 @@ namespace PuntoDeVenta
             // configuraciones.pais. "BRASIL" also hides the tax condition.
             var regiones = new List<ItemConfiguracionVO>
             {
-                new ItemConfiguracionVO{Key = "ARGENTINA", Value = "Argentina"},
-                new ItemConfiguracionVO{Key = "URUGUAY", Value = "Uruguay"},
+                new ItemConfiguracionVO{Key = "ARG", Value = "Argentina"},
+                new ItemConfiguracionVO{Key = "URU", Value = "Uruguay"},
                 new ItemConfiguracionVO{Key = "BRASIL", Value = "Brasil"},
                 new ItemConfiguracionVO{Key = "PARAGUAY", Value = "Paraguay"}
             };
@@ -523,8 +523,8 @@ namespace PuntoDeVenta
         {
             try
             {
-                var value = Int32.Parse((LabelPrinterTypeComboBox.SelectedValue as ItemConfiguracionVO).Key);
-                ConfigurarModelosEtiquetasByTipo(value);
+                // The type is the item's place: 0 the A4 sheet, 1 the label printer.
+                ConfigurarModelosEtiquetasByTipo(LabelPrinterTypeComboBox.SelectedIndex);
 
             }
             catch (Exception ex)

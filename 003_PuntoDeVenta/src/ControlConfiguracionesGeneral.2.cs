@@ -613,8 +613,6 @@ namespace PuntoDeVenta
                         break;
                     case "activa.validar.saldocuentacorriente.disponible":
                         OrquestadorParametros.GuardarConfiguracion("activa.validar.saldocuentacorriente.disponible", "si");
-                        // Updates the cached value directly, so this setting takes effect without
-                        // RecargarConfiguraciones.
                         Cache.Configuraciones.validarSaldoCtaCteCliente = "si";
                         break;
                     case "activa.recargo.en.ctacte":
@@ -1094,6 +1092,8 @@ namespace PuntoDeVenta
                         OrquestadorParametros.GuardarConfiguracion("activa.retenciones.suss", "si");
                         break;
                 }
+                // The saved keys reach their members (and "si" reads as "true") through the loader.
+                Cache.RecargarConfiguraciones();
                 if(todoBien)
                     Util.ShowInfo("Aplicación de Acción", "Aplicación exitosa");
             }

@@ -29,6 +29,17 @@ namespace PuntoDeVenta
 			// Only the network paths that read IpAddressTextBox use an edited value. The BEMATECH
 			// fiscal test connects to Configuraciones.IPFiscal2G directly.
 			IpAddressTextBox.Text = Configuraciones.IPFiscal2G;
+			// The documents and headers that the buttons compare their texts with.
+			Llenar(PrinterModelCombo, -210769571, -210769442, -210821372, -210821364, -210821356, -210821348, -210821338, -210821328);
+			Llenar(Header1Combo, -210770451, -210770437, -210781148, -210770425);
+			Llenar(Header2Combo, -210770451, -210770437, -210781148, -210770425);
+		}
+
+		private static void Llenar(ComboBox combo, params int[] textos)
+		{
+			foreach (int texto in textos)
+				combo.Items.Add(new ComboBoxItem { Content = global::StringTable.Lookup(texto) });
+			combo.SelectedIndex = 0;
 		}
 
 		private void AbrirYCerrarComprobanteNoFiscal(object sender, RoutedEventArgs e)
@@ -37,7 +48,7 @@ namespace PuntoDeVenta
 			{
 				// A missing selection, or an item that is not a ComboBoxItem, throws a
 				// NullReferenceException that the catch below reports. OperationCombo always has a
-				// selection from SelectedIndex 0. ConnectionCombo has none by default.
+				// selection from SelectedIndex 0, as ConnectionCombo has.
 				var operacion = (OperationCombo.SelectedValue as ComboBoxItem).Content.ToString();
 				var puerto = (ConnectionCombo.SelectedValue as ComboBoxItem).Content.ToString();
 

@@ -186,13 +186,13 @@ namespace PuntoDeVenta
             //Publico la actualización en cada sucursal
             foreach (var sucursal in nroSucursales)
             {
-                // The file name is "<yyyyMMdd>_<nroSucursal padded to 2>_AppWeb.zip". For example,
-                // nroSucursal "7" gives "..._07_AppWeb.zip", while "123" stays unpadded.
+                // The file name is "<yyyyMMdd>_<nroSucursal padded to 2>_<file published>_AppWeb.zip". For
+                // example, nroSucursal "7" gives "..._07_...", while "123" stays unpadded.
                 string rutaDestino = Path.Combine(Cache.Configuraciones.dropbox, "adm/actualizaciones/esperando_revision", sucursal,
-                        string.Format("{0}_{1}_AppWeb.zip", DateTime.Now.ToString("yyyyMMdd"), Cache.Configuraciones.nroSucursal.PadLeft(2, '0'), Path.GetFileName(archivoAPublicar)));
+                        string.Format("{0}_{1}_{2}_AppWeb.zip", DateTime.Now.ToString("yyyyMMdd"), Cache.Configuraciones.nroSucursal.PadLeft(2, '0'), Path.GetFileName(archivoAPublicar)));
 
-                // Overwrite is on, so publishing again on the same day replaces that branch's
-                // package. If a copy throws, earlier branches keep their copy, and the backup and
+                // Overwrite is on, so publishing the same file again on the same day replaces that
+                // branch's package. If a copy throws, earlier branches keep their copy, and the backup and
                 // delete below are skipped.
                 File.Copy(archivoAPublicar, rutaDestino, true);
             }

@@ -32,11 +32,14 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// Subscribes to the change of the logged user's data; the handler gets the user name.
+        /// Subscribes to the change of the logged user; the handler gets the user name. The login
+        /// comes before the panels subscribe, so a user already logged in is announced at once.
         /// </summary>
         public static void ejt(EventHandler<GenericEventArgs<string>> handler)
         {
             UsuarioSeCambio += handler;
+            if (Global.Usuario != null)
+                handler(null, new GenericEventArgs<string>(Global.Usuario.nombreUsuario));
         }
 
         private void CargarVendedores()

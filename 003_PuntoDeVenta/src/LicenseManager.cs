@@ -360,7 +360,7 @@ public sealed class LicenseManager
         {
             if (ElleVex.Modelo.Cache.Configuraciones != null && branchesEnabled != null && branchNumber != null)
             {
-                ElleVex.Modelo.Cache.Configuraciones.habilitarSucursales = branchesEnabled;
+                ElleVex.Modelo.Cache.Configuraciones.sucursales = branchesEnabled;
                 int number;
                 ElleVex.Modelo.Cache.Configuraciones.nroSucursal = (int.TryParse(branchNumber, out number) ? number : 1).ToString();
                 new ElleVex.Modelo.OrquestadorParametros().GuardarConfiguraciones(ElleVex.Modelo.Cache.Configuraciones);

@@ -126,6 +126,7 @@ namespace PuntoDeVenta
         }
         private void OnLoad()
         {
+            ActualizarPreTest();
         }
 
         private void VerificarEmails()

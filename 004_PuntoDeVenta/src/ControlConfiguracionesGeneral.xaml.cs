@@ -61,12 +61,11 @@ namespace PuntoDeVenta
                 
                 var menda = !countMoneda.Any() ? null : countMoneda.FirstOrDefault();
                 this.cmbCondicionFiscal.SelectedItem = menda;
-                // The document flags are compared in lowercase, but the clothing setting must be
-                // exactly "si".
-                this.chVerRemito.IsChecked = conf.verRemito.ToLower() == "si";
-                this.chVerRecibo.IsChecked = conf.verRecibo.ToLower() == "si";
-                this.chVerPresupuesto.IsChecked = conf.verPresupuesto.ToLower() == "si";
-                if (conf.indumentaria == "si")
+                // The loader reads the "si" saved below as "true".
+                this.chVerRemito.IsChecked = conf.verRemito.ToLower() == "true";
+                this.chVerRecibo.IsChecked = conf.verRecibo.ToLower() == "true";
+                this.chVerPresupuesto.IsChecked = conf.verPresupuesto.ToLower() == "true";
+                if (ElleVex.Modelo.Cache.EsIndumentaria)
                 {
                     this.radIndumentariaSi.IsChecked = true;
                 }
@@ -139,7 +138,7 @@ namespace PuntoDeVenta
                 configuracionVO.condicionFiscalNombre = (this.cmbCondicionFiscal.SelectedItem as ItemConfiguracionVO).Value;
                 configuracionVO.pais = (this.cmbPais.SelectedItem as ItemConfiguracionVO).Key;
                 configuracionVO.moneda = (this.cmbMoneda.SelectedItem as ItemConfiguracionVO).Key;
-                // Stored as "si"/"no", matching the values read back when the screen loads.
+                // Stored as "si"/"no"; Cache.CargarConfiguraciones reads them back as "true"/"false".
                 configuracionVO.verRemito = this.chVerRemito.IsChecked.Value ? "si" : "no";
                 configuracionVO.verRecibo = this.chVerRecibo.IsChecked.Value ? "si" : "no";
                 configuracionVO.verPresupuesto = this.chVerPresupuesto.IsChecked.Value ? "si" : "no";

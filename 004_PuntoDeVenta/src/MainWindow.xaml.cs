@@ -125,6 +125,8 @@ namespace PuntoDeVenta
                         _timerHora.Tick += ObtenerHora_Tick;
                         _timerHora.Start();
                     }
+
+                    ActualizarVersion();
                 }
 
             }

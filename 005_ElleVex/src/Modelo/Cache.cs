@@ -45,10 +45,25 @@ namespace ElleVex.Modelo
         public static List<FuncionalidadSeguridad> FuncionalidadesSeguridad { get; set; }
 
         /// <summary>
+        /// Keys that the actions of the general settings screen save for a member of another name;
+        /// their other dotted keys name the member without the dots ("remito.solo.duenio").
+        /// </summary>
+        private static readonly Dictionary<string, string> clavesAcciones = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "activa.validar.saldocuentacorriente.disponible", "validarSaldoCtaCteCliente" }, { "activa.recargo.en.ctacte", "recargoCtaCte" },
+            { "calculadtoafinal", "dtoAFinal" }, { "zebra.fuente.codigo.chica", "zebraFuenteChica" }, { "zebra.codigo.barras.fino", "zebraCodigoFino" },
+            { "mantiene.precioventa.sucursales", "mantenerPrecioSucursales" }, { "activa.envia.fisico.comprobante", "fechaEntrega" },
+            { "activa.nc.por.fecha", "fechaNC2904" }, { "activa.pintureria", "pintureria" }, { "retencion.por.monto", "retencionMayorPorMonto" },
+            { "retencion.por.monto.monto", "retencionMayorPorMontoMonto" }, { "retencion.por.monto.porcentaje", "retencionMayorPorMontoPorcentaje" },
+            { "email.cierre.shopping", "emailCierreIRSA" }, { "pwd.sespassword", "sespassword" }
+        };
+
+        /// <summary>
         /// Reads every setting from the Parametro table into Configuraciones: each text property
-        /// takes the value stored under its own name, and keys starting with "fechaCache" fill
-        /// fechasCache. With no setting stored at all Configuraciones is left null (the programs
-        /// then ask for the configuration to be run first) and the answer is false.
+        /// takes the value stored under its own name or under the key a settings action saves it
+        /// with (that one wins), "si" and "no" read as "true" and "false"; keys starting with
+        /// "fechaCache" fill fechasCache. With no setting stored at all Configuraciones is left null
+        /// (the programs then ask for the configuration to be run first) and the answer is false.
         /// </summary>
         public static bool CargarConfiguraciones(bool desdeBase = false, bool refrescarItems = true)
         {
@@ -65,12 +80,23 @@ namespace ElleVex.Modelo
                 foreach (var p in parametros.Where(p => !string.IsNullOrEmpty(p.nombre)))
                     valores[p.nombre] = p.valor;
 
+                var miembros = new Dictionary<string, string>(valores, StringComparer.OrdinalIgnoreCase);
+                foreach (var v in valores)
+                {
+                    string miembro;
+                    if (clavesAcciones.TryGetValue(v.Key, out miembro) || (miembro = v.Key.Replace(".", string.Empty)) != v.Key)
+                        miembros[miembro] = v.Value;
+                }
+
                 var configuraciones = new ConfiguracionesVO();
                 foreach (PropertyInfo propiedad in typeof(ConfiguracionesVO).GetProperties())
                 {
                     string valor;
-                    if (propiedad.PropertyType == typeof(string) && propiedad.CanWrite && valores.TryGetValue(propiedad.Name, out valor))
-                        propiedad.SetValue(configuraciones, valor, null);
+                    if (propiedad.PropertyType == typeof(string) && propiedad.CanWrite && miembros.TryGetValue(propiedad.Name, out valor))
+                    {
+                        string texto = (valor ?? string.Empty).Trim().ToLower();
+                        propiedad.SetValue(configuraciones, texto == "si" ? "true" : texto == "no" ? "false" : valor, null);
+                    }
                 }
                 configuraciones.fechasCache = valores.Where(v => v.Key.StartsWith("fechaCache", StringComparison.OrdinalIgnoreCase))
                     .ToDictionary(v => v.Key, v => BaseUtil.ParseFecha(v.Value));

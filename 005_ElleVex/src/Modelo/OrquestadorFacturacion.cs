@@ -884,6 +884,7 @@ namespace ElleVex.Modelo
                 DateTime fin = BaseUtil.DiaCompleto(hasta ?? DateTime.Today);
                 var ids = Facturas.Concat(NotasCredito).ToArray();
                 var clientes = GlobalEntities.Modelo.Cliente.ToList().ToDictionary(c => c.id);
+                var percepciones = PercepcionesVentas(inicio, fin);
                 return GlobalEntities.Modelo.Factura.Include("TipoFactura")
                     .Where(f => f.fecha >= inicio && f.fecha <= fin && f.fechaAnulacion == null && ids.Contains(f.TipoFactura.id))
                     .OrderBy(f => f.fecha).ToList()
@@ -891,7 +892,8 @@ namespace ElleVex.Modelo
                     {
                         int signo = NotasCredito.Contains(f.TipoFactura.id) ? -1 : 1;
                         Cliente cliente = f.idCliente.HasValue && clientes.ContainsKey(f.idCliente.Value) ? clientes[f.idCliente.Value] : null;
-                        decimal iva21 = f.importeIva ?? 0, iva105 = f.importeIva105 ?? 0;
+                        decimal iva21 = f.importeIva ?? 0, iva105 = f.importeIva105 ?? 0, percepcion = percepciones[f.id].Sum(p => p.monto);
+                        decimal neto21 = BaseUtil.Round(iva21 * 100 / 21), neto105 = BaseUtil.Round(iva105 * 100 / 10.5m);
                         return new IVAVenta
                         {
                             Fecha = f.fecha,
@@ -902,8 +904,12 @@ namespace ElleVex.Modelo
                             RazonSocial = cliente != null ? cliente.razonSocial : "Consumidor Final",
                             IVA_21 = signo * iva21,
                             IVA_105 = signo * iva105,
-                            Neto21 = signo * BaseUtil.Round(iva21 * 100 / 21),
-                            Neto105 = signo * BaseUtil.Round(iva105 * 100 / 10.5m),
+                            Neto21 = signo * neto21,
+                            Neto105 = signo * neto105,
+                            Total21 = signo * neto21,
+                            Total105 = signo * neto105,
+                            Total0 = signo * (f.total - iva21 - iva105 - neto21 - neto105 - percepcion),
+                            Percepciones = signo * percepcion,
                             Neto = signo * (f.total - iva21 - iva105),
                             SubTotal = signo * f.subtotal,
                             Total = signo * f.total
@@ -919,6 +925,8 @@ namespace ElleVex.Modelo
             {
                 DateTime inicio = desde ?? DateTime.MinValue;
                 DateTime fin = BaseUtil.DiaCompleto(hasta ?? DateTime.Today);
+                var percepciones = (OrquestadorDB.ExisteTabla("FACTURACOMPRA_PERCEPCIONES") ? new OrquestadorPercepciones().ObtenerPercepcionesFacturas(inicio, fin)
+                    : Enumerable.Empty<FacturaPercepcionVO>()).ToLookup(p => p.idFacturaCompra);
                 return GlobalEntities.Modelo.FacturaCompra.Include("Proveedor").Include("TipoFactura")
                     .Where(f => f.fecha >= inicio && f.fecha <= fin).OrderBy(f => f.fecha).ToList()
                     .Select(f => new IVAComprasVO
@@ -934,9 +942,18 @@ namespace ElleVex.Modelo
                         Descuentos = f.descuento,
                         IVA = f.importeIva,
                         IVA_21 = f.iva == 21 ? f.importeIva : 0,
-                        IVA_105 = f.iva == 10.5m ? f.importeIva : 0
+                        IVA_105 = f.iva == 10.5m ? f.importeIva : 0,
+                        Total = f.total,
+                        Percepciones = percepciones[f.id]
                     }).ToList();
             }, "El libro de IVA compras se ha obtenido correctamente.", "No se ha podido obtener el libro de IVA compras.");
+        }
+
+        /// <summary>The sales perceptions of the period by invoice; none while their table has not been created.</summary>
+        private static ILookup<int, FacturaPercepcionVO> PercepcionesVentas(DateTime desde, DateTime hasta)
+        {
+            return (OrquestadorDB.ExisteTabla("FACTURA_PERCEPCIONES") ? new OrquestadorPercepciones().ObtenerPercepcionesFacturasVenta(desde, hasta)
+                : Enumerable.Empty<FacturaPercepcionVO>()).ToLookup(p => p.idFactura);
         }
         #endregion
 
@@ -1181,12 +1198,14 @@ namespace ElleVex.Modelo
             return sb.ToString();
         }
 
-        /// <summary>The tax regimes (perceptions) of each invoice: its surcharge as other taxes.</summary>
+        /// <summary>The tax regimes of each invoice: one line per perception it carries.</summary>
         public string ExportarRegimenesBejerman(DateTime desde, DateTime hasta, List<int> idsTipoFactura)
         {
             var sb = new StringBuilder();
-            foreach (Factura f in FacturasExportar(desde, hasta, idsTipoFactura).Where(f => (f.recargo ?? 0) != 0))
-                sb.AppendLine(string.Join(";", f.TipoFactura.codigo, f.numero, (f.recargo ?? 0).ToString("0.00", CultureInfo.InvariantCulture)));
+            var percepciones = PercepcionesVentas(desde, BaseUtil.DiaCompleto(hasta));
+            foreach (Factura f in FacturasExportar(desde, hasta, idsTipoFactura))
+                foreach (FacturaPercepcionVO p in percepciones[f.id])
+                    sb.AppendLine(string.Join(";", f.TipoFactura.codigo, f.numero, p.idPercepcion, p.monto.ToString("0.00", CultureInfo.InvariantCulture)));
             return sb.ToString();
         }
         #endregion

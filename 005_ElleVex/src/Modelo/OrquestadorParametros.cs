@@ -101,6 +101,9 @@ namespace ElleVex.Modelo
         public ResultadoOperacion GuardarConfiguraciones(ConfiguracionesVO configuraciones)
         {
             ResultadoOperacion resultado = GuardarPropiedades(configuraciones, n => n != "SucursalEnUso");
+            // The e-mail flags set with the settings (the first-start wizard) go under their own names.
+            if (!resultado.HuboError && configuraciones.emails != null)
+                resultado = GuardarConfiguracionEmails(configuraciones.emails);
             if (!resultado.HuboError)
                 Cache.Configuraciones = configuraciones;
             return resultado;
@@ -118,7 +121,7 @@ namespace ElleVex.Modelo
 
         public ResultadoOperacion GuardarConfiguracionesNroFacturas(ConfiguracionesVO configuraciones)
         {
-            return GuardarPropiedades(configuraciones, n => n.StartsWith("nroFactura"));
+            return GuardarPropiedades(configuraciones, n => n.StartsWith("nroFactura") || n.StartsWith("nroRecibo") || n == "nroRemito" || n == "nroPresupuesto" || n.StartsWith("talonarioFacturacion"));
         }
 
         public ResultadoOperacion GuardarConfiguracionEmails(ConfiguracionEmailVO configuracion)
