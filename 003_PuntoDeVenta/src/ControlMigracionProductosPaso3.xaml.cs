@@ -15,10 +15,11 @@ namespace PuntoDeVenta
 
     /// <summary>
     /// Last step of the product migration: applies the columns mapped in step 2 to the rows of the
-    /// sheet. The first pass creates the sheet's new categories (in clothing, with the sizes chosen
-    /// for each one in ControlEditorTallesNuevasCategorias) and writes the template to fill,
-    /// ImportarProductosPaso2.xlsx, beside the sheet; the pass over that template creates or
-    /// updates the products by code.
+    /// sheet (MigracionProductos). With the stock or prices option of step 1 it updates those of
+    /// the products by code. Otherwise the first pass creates the sheet's new categories (in
+    /// clothing, with the sizes chosen for each one in ControlEditorTallesNuevasCategorias) and
+    /// writes the template to fill, ImportarProductosPaso2.xlsx, beside the sheet with every mapped
+    /// column; the pass over that template creates or updates the products by code.
     /// </summary>
     public sealed partial class ControlMigracionProductosPaso3 : UserControl, IPopupChild, IPopupChildClose
     {
@@ -27,8 +28,9 @@ namespace PuntoDeVenta
         private readonly string archivo;
         private readonly Dictionary<string, string> mapeo;
         private readonly ControlMigracionProductosPaso2 paso2;
+        private readonly MigrationStep accion;
         private readonly OrquestadorCategorias gestorCategorias = new OrquestadorCategorias();
-        private List<FilaMigracion> filas;
+        private List<Dictionary<string, string>> filas;
 
         public event EventHandler<GenericEventArgs<bool>> DebeCerrar;
 
@@ -38,6 +40,7 @@ namespace PuntoDeVenta
             this.archivo = contexto.Get<string>();
             this.mapeo = contexto.Get<Dictionary<string, string>>() ?? new Dictionary<string, string>();
             this.paso2 = contexto.Get<ControlMigracionProductosPaso2>();
+            this.accion = contexto.Get<MigrationStep>();
             titleTextBlock.Text = Path.GetFileName(this.archivo);
         }
 
@@ -53,6 +56,13 @@ namespace PuntoDeVenta
                 this.filas = this.LeerFilas();
                 this.Informar(string.Format("Filas leídas: {0}", this.filas.Count));
 
+                if (this.accion == MigrationStep.Accion2 || this.accion == MigrationStep.Accion3)
+                {
+                    this.Informar(string.Format("Productos actualizados: {0}", MigracionProductos.Aplicar(this.filas, this.accion)));
+                    this.Terminar();
+                    return;
+                }
+
                 if (this.EsImportacion)
                 {
                     this.ImportarProductos();
@@ -60,7 +70,7 @@ namespace PuntoDeVenta
                     return;
                 }
 
-                List<string> nuevas = this.filas.Select(f => f.Categoria)
+                List<string> nuevas = this.filas.Select(f => MigracionProductos.Valor(f, MigracionProductos.Categoria))
                     .Where(c => !string.IsNullOrWhiteSpace(c))
                     .Select(c => this.gestorCategorias.CrearCategoria(c.Trim()).descripcion)
                     .Distinct(StringComparer.OrdinalIgnoreCase)
@@ -104,7 +114,8 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// Writes the template to import, with one row per row of the sheet, and ends the step.
+        /// Writes the template to import, with one row per row of the sheet and one column per
+        /// mapped option, and ends the step.
         /// </summary>
         public void cmd()
         {
@@ -113,19 +124,15 @@ namespace PuntoDeVenta
                 string plantilla = Path.Combine(Path.GetDirectoryName(this.archivo), NombrePlantilla);
                 using (SLDocument documento = new SLDocument())
                 {
-                    documento.SetCellValue("A1", StringTable.Lookup(-210814288));
-                    documento.SetCellValue("B1", StringTable.Lookup(-210788370));
-                    documento.SetCellValue("C1", StringTable.Lookup(-210778045));
-                    documento.SetCellValue("D1", StringTable.Lookup(-210815868));
-
-                    int i = 2;
-                    foreach (FilaMigracion fila in this.filas)
+                    List<string> opciones = this.filas.Count > 0 ? this.filas[0].Keys.ToList() : new List<string>();
+                    for (int j = 0; j < opciones.Count; j++)
                     {
-                        documento.SetCellValue(i, 1, fila.Codigo);
-                        documento.SetCellValue(i, 2, fila.Descripcion);
-                        documento.SetCellValue(i, 3, string.IsNullOrWhiteSpace(fila.Categoria) ? string.Empty : this.gestorCategorias.CrearCategoria(fila.Categoria.Trim()).descripcion);
-                        documento.SetCellValue(i, 4, fila.Precio);
-                        i++;
+                        documento.SetCellValue(1, j + 1, opciones[j]);
+                        for (int i = 0; i < this.filas.Count; i++)
+                        {
+                            string valor = MigracionProductos.Valor(this.filas[i], opciones[j]);
+                            documento.SetCellValue(i + 2, j + 1, valor != null && opciones[j] == MigracionProductos.Categoria ? this.gestorCategorias.CrearCategoria(valor).descripcion : valor ?? string.Empty);
+                        }
                     }
                     documento.SaveAs(plantilla);
                 }
@@ -141,15 +148,16 @@ namespace PuntoDeVenta
         private void ImportarProductos()
         {
             int creados = 0, actualizados = 0, sinCodigo = 0;
-            foreach (FilaMigracion fila in this.filas)
+            foreach (Dictionary<string, string> fila in this.filas)
             {
-                if (string.IsNullOrWhiteSpace(fila.Codigo))
+                string codigo = MigracionProductos.Valor(fila, MigracionProductos.Codigo), descripcion = MigracionProductos.Valor(fila, MigracionProductos.Descripcion),
+                    precio = MigracionProductos.Valor(fila, MigracionProductos.Precio), categoria = MigracionProductos.Valor(fila, MigracionProductos.Categoria);
+                if (codigo == null)
                 {
                     sinCodigo++;
                     continue;
                 }
 
-                string codigo = fila.Codigo.Trim();
                 Producto producto = Cache.GetProducto(codigo).FirstOrDefault(p => !p.idUsuarioAnula.HasValue);
                 if (producto == null)
                 {
@@ -162,12 +170,12 @@ namespace PuntoDeVenta
                     actualizados++;
                 }
 
-                if (!string.IsNullOrWhiteSpace(fila.Descripcion))
-                    producto.descripcion = fila.Descripcion.Trim();
-                if (!string.IsNullOrWhiteSpace(fila.Precio))
-                    producto.precio = BaseUtil.ParseIntelligent(fila.Precio.Trim());
-                if (!string.IsNullOrWhiteSpace(fila.Categoria))
-                    producto.Categoria = this.gestorCategorias.GetCategoria(fila.Categoria.Trim()) ?? producto.Categoria;
+                if (descripcion != null)
+                    producto.descripcion = this.paso2.NormalizeText(descripcion);
+                if (precio != null)
+                    producto.precio = BaseUtil.ParseIntelligent(precio);
+                if (categoria != null)
+                    producto.Categoria = this.gestorCategorias.GetCategoria(categoria) ?? producto.Categoria;
             }
 
             GlobalEntities.SaveChanges();
@@ -178,58 +186,14 @@ namespace PuntoDeVenta
             this.Informar(string.Format("Filas sin código: {0}", sinCodigo));
         }
 
-        /// <summary>
-        /// The rows under the header row that step 2 found, until the first row with none of the
-        /// mapped columns filled.
-        /// </summary>
-        private List<FilaMigracion> LeerFilas()
+        /// <summary>The rows under the header row that step 2 found.</summary>
+        private List<Dictionary<string, string>> LeerFilas()
         {
-            List<FilaMigracion> leidas = new List<FilaMigracion>();
             using (FileStream stream = File.Open(this.archivo, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 SLDocument documento = new SLDocument(stream);
-                int filaEncabezados = this.paso2.locateRendOfHeaders(documento);
-
-                // The mapping is keyed by header text; each mapped option keeps the first column
-                // with that option, as step 2 keeps the first column of a repeated header.
-                Dictionary<string, string> columnas = new Dictionary<string, string>();
-                for (char c = 'A'; c < 'Z'; c++)
-                {
-                    string encabezado = documento.GetCellValueAsString(c.ToString() + filaEncabezados);
-                    string opcion;
-                    if (!string.IsNullOrEmpty(encabezado) && this.mapeo.TryGetValue(encabezado, out opcion)
-                        && !string.IsNullOrEmpty(opcion) && !columnas.ContainsKey(opcion))
-                    {
-                        columnas.Add(opcion, c.ToString());
-                    }
-                }
-
-                for (int i = filaEncabezados + 1; ; i++)
-                {
-                    FilaMigracion fila = new FilaMigracion
-                    {
-                        Codigo = Celda(documento, columnas, StringTable.Lookup(-210814288), i),
-                        Descripcion = Celda(documento, columnas, StringTable.Lookup(-210788370), i),
-                        Categoria = Celda(documento, columnas, StringTable.Lookup(-210778045), i),
-                        Precio = Celda(documento, columnas, StringTable.Lookup(-210815868), i)
-                    };
-                    if (string.IsNullOrEmpty(fila.Codigo) && string.IsNullOrEmpty(fila.Descripcion)
-                        && string.IsNullOrEmpty(fila.Categoria) && string.IsNullOrEmpty(fila.Precio))
-                    {
-                        break;
-                    }
-                    if (!string.IsNullOrEmpty(fila.Descripcion))
-                        fila.Descripcion = this.paso2.NormalizeText(fila.Descripcion);
-                    leidas.Add(fila);
-                }
+                return MigracionProductos.LeerFilas(documento, this.paso2.locateRendOfHeaders(documento), this.mapeo);
             }
-            return leidas;
-        }
-
-        private static string Celda(SLDocument documento, Dictionary<string, string> columnas, string opcion, int fila)
-        {
-            string columna;
-            return columnas.TryGetValue(opcion, out columna) ? documento.GetCellValueAsString(columna + fila) : string.Empty;
         }
 
         private void Informar(string texto)
@@ -250,14 +214,6 @@ namespace PuntoDeVenta
 
             // The whole wizard ends with this step.
             this.paso2.RequestClose();
-        }
-
-        private class FilaMigracion
-        {
-            public string Codigo { get; set; }
-            public string Descripcion { get; set; }
-            public string Categoria { get; set; }
-            public string Precio { get; set; }
         }
     }
 }
