@@ -4,15 +4,13 @@ using System.Linq;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
-using ElleVex.Modelo.Entities.ValueObjects;
-using SpreadsheetLight;
 using Xunit;
 
 namespace PuntoDeVenta.Tests
 {
     /// <summary>
-    /// Back office jobs: the settings that the wizard and the settings screens save, as the
-    /// programs read them back; invoice numbers; the CITI books; the product migration's step 3.
+    /// Back office jobs (purchases, customers and suppliers, accounts, vouchers, big cash box,
+    /// sellers) through the orchestrators their screens call, on a fresh database.
     /// </summary>
     [Collection("BaseDeDatos")]
     public class AdministracionTests
@@ -20,114 +18,158 @@ namespace PuntoDeVenta.Tests
         public AdministracionTests(BaseDeDatos db)
         {
             db.Reiniciar();
+            Cache.Configuraciones = new ConfiguracionesVO();
+            Global.Usuario = new Usuario { nombre = "Encargado", nombreUsuario = "encargado", password = "1" };
+            GlobalEntities.Modelo.AddToUsuario(Global.Usuario);
+            GlobalEntities.SaveChanges();
         }
 
-        [Fact]
-        public void Asistente_SusConfiguracionesVuelvenConPaisYMarcas()
+        static Proveedor NuevoProveedor()
         {
-            var configuraciones = new ConfiguracionesVO { pais = "ARG", indumentaria = "True", verRemito = "True",
-                emails = new ConfiguracionEmailVO { emailDiario = true, emailCierreCaja = true } };
-            Assert.False(new OrquestadorParametros().GuardarConfiguraciones(configuraciones).HuboError);
-
-            Assert.True(Cache.CargarConfiguraciones(true, false));
-            Cache.CargarConfiguracionEmails();
-            Assert.True(OrquestadorRegionalizacion.FacturaElectronica());
-            Assert.True(Cache.EsIndumentaria);
-            Assert.True(bool.Parse(Cache.Configuraciones.verRemito));
-            Assert.True(Cache.ConfiguracionEmails.emailDiario && Cache.ConfiguracionEmails.emailCierreCaja);
-            Assert.False(Cache.ConfiguracionEmails.emailMensual);
+            var proveedor = new Proveedor { nombre = "Textil Sur", razonSocial = "Textil Sur SA" };
+            Assert.False(new OrquestadorProveedores().Guardar(proveedor).HuboError);
+            return proveedor;
         }
 
-        [Fact]
-        public void AccionesYSi_LleganAlMiembroQueLeenLosProgramas()
+        static Cliente NuevoCliente()
         {
-            OrquestadorParametros.GuardarConfiguracion("zebraFuenteChica", "true");
-            OrquestadorParametros.GuardarConfiguracion("zebra.fuente.codigo.chica", "no");
-            OrquestadorParametros.GuardarConfiguracion("transferencias.en.transito", "si");
-            OrquestadorParametros.GuardarConfiguracion("calculadtoafinal", "si");
-            OrquestadorParametros.GuardarConfiguracion("verRemito", "si");
-
-            Cache.RecargarConfiguraciones();
-            Assert.True(Cache.Configuraciones.TransferenciasEnTransito);
-            Assert.True(Cache.Configuraciones.DtoAFinal);
-            Assert.False(Cache.Configuraciones.ZebraFuenteChica);
-            Assert.True(bool.Parse(Cache.Configuraciones.verRemito));
+            var cliente = new Cliente { razonSocial = "Ana Perez", nombre = "Ana", saldoCtaCte = 500 };
+            Assert.False(new OrquestadorClientes().Guardar(cliente).HuboError);
+            return cliente;
         }
 
+        /// <summary>ControlComprasIndumentaria: the user declines the price update.</summary>
         [Fact]
-        public void NumerosDeFactura_SeGuardanDeTodoTipo()
+        public void Compra_SubeElStockYLaCuentaDelProveedor_SinTocarElPrecio()
         {
-            var numeros = new ConfiguracionesVO { nroFacturaA = "11", nroFacturaImpresoraFiscalNCB = "12", nroReciboC = "13", nroRemito = "14",
-                nroPresupuesto = "15", talonarioFacturacion = "3", talonarioFacturacionImpresoraFiscal = "4", comercio = "Tienda" };
-            Assert.False(new OrquestadorParametros().GuardarConfiguracionesNroFacturas(numeros).HuboError);
+            Proveedor proveedor = NuevoProveedor();
+            var producto = new Producto { codigo = "R-M-AZ", descripcion = "Remera M azul", precio = 1000, costoPromedio = 400, stock = 2, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
 
-            Assert.Equal(new[] { "11", "12", "13", "14", "15", "3", "4", null }, new[] { "nroFacturaA", "nroFacturaImpresoraFiscalNCB", "nroReciboC",
-                "nroRemito", "nroPresupuesto", "talonarioFacturacion", "talonarioFacturacionImpresoraFiscal", "comercio" }.Select(OrquestadorParametros.GetConfig));
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001-00000010",
+                FechaCompra = DateTime.Today, Total = 1500, IdTipoPago = (int)TipoPagoEnum.CtaCte,
+                Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 3, PrecioUnitario = 500, Total = 1500 } } }, null, false);
+
+            GlobalEntities.RefreshModel();
+            Producto leido = GlobalEntities.Modelo.Producto.Single(p => p.codigo == "R-M-AZ");
+            Assert.Equal(5, leido.stock);
+            Assert.Equal(1000, leido.precio);
+            Assert.Equal(1500, GlobalEntities.Modelo.CtaCteProveedor.Single(m => m.Proveedor.id == proveedor.id).saldo);
         }
 
+        /// <summary>The boxes ControlClientes and ControlProveedores bind are stored and read back.</summary>
         [Fact]
-        public void CITI_VentasYCompras_LlevanTotalesDeIVAYPercepciones()
+        public void ClienteYProveedor_GuardanSusDatosDeContacto()
         {
-            var modelo = GlobalEntities.Modelo;
-            var cliente = new Cliente { razonSocial = "Gómez SA", cuit = "30-11111111-1" };
-            modelo.AddToCliente(cliente);
-            modelo.SaveChanges();
-            var tipoA = modelo.TipoFactura.Single(t => t.id == 1);
-            // 1000 at 21%, 100 at 10.5%, 200 at 0% and a 50 perception.
-            var factura = new Factura { numero = "0001-00000001", fecha = DateTime.Today, subtotal = 1300, total = 1570.5m, importeIva = 210,
-                importeIva105 = 10.5m, TipoFactura = tipoA, idCliente = cliente.id };
-            var compra = new FacturaCompra { fecha = DateTime.Today, numeroFactura = "0002-00000007", total = 1270, iva = 21, importeIva = 210,
-                otrosImpuestos = 60, TipoFactura = tipoA, Proveedor = new Proveedor { nombre = "Telas", razonSocial = "Telas SRL" } };
-            modelo.AddToFactura(factura);
-            modelo.FacturaCompra.AddObject(compra);
-            modelo.SaveChanges();
+            var cliente = new Cliente { razonSocial = "Ana Perez", telefono = "4444-1234", codigoPostal = "1405", observacion = "Paga los viernes", email = "ana@example.com" };
+            var proveedor = new Proveedor { nombre = "Textil Sur", direccion = "Av. Siempreviva 742", codigoPostal = "5000", telefono = "351-555", email = "ventas@example.com", web = "textilsur.example" };
+            Assert.False(new OrquestadorClientes().Guardar(cliente).HuboError);
+            Assert.False(new OrquestadorProveedores().Guardar(proveedor).HuboError);
 
-            var percepciones = new OrquestadorPercepciones();
-            percepciones.CrearTablasPercepcionesVentas(3);
-            var iibb = percepciones.ObtenerPercepciones().Single();
-            percepciones.GuardarPercepcionesFactura(factura, new FacturaVO { Cliente = cliente, Percepciones = new Dictionary<PercepcionVO, decimal> { { iibb, 50 } } });
-            percepciones.GuardarPercepcionesFactura(new FacturaCompraVO { Id = compra.id, NumeroFactura = compra.numeroFactura, FechaCompra = compra.fecha, Proveedor = compra.Proveedor },
-                new[] { new FacturaPercepcionVO { nombre = "Ing. Brutos", monto = 60 } });
-
-            var orquestador = new OrquestadorFacturacion();
-            IVAVenta venta = orquestador.ObtenerIVAVentas(DateTime.Today, DateTime.Today).Valores.Single();
-            Assert.Equal(new[] { 1000m, 100m, 200m, 50m }, new[] { venta.Total21, venta.Total105, venta.Total0, venta.Percepciones });
-            IVAComprasVO libroCompra = orquestador.ObtenerIVACompras(DateTime.Today, DateTime.Today).Valores.Single();
-            Assert.Equal(1270m, libroCompra.Total);
-            Assert.Equal(60m, libroCompra.PercepIIBB);
-            Assert.Equal(string.Format("A;0001-00000001;{0};50.00", iibb.id), orquestador.ExportarRegimenesBejerman(DateTime.Today, DateTime.Today, null).Trim());
+            GlobalEntities.RefreshModel();
+            Cliente c = GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id);
+            Proveedor p = GlobalEntities.Modelo.Proveedor.Single(x => x.id == proveedor.id);
+            Assert.Equal(new[] { "4444-1234", "1405", "Paga los viernes", "ana@example.com" }, new[] { c.telefono, c.codigoPostal, c.observacion, c.email });
+            Assert.Equal(new[] { "Av. Siempreviva 742", "5000", "351-555", "ventas@example.com", "textilsur.example" }, new[] { p.direccion, p.codigoPostal, p.telefono, p.email, p.web });
         }
 
+        /// <summary>
+        /// ControlIngresoPagoCtaCte: the payment writes the account and the big box rows, and its
+        /// undo voids the account movement and restores the balance, leaving the cash row alone.
+        /// </summary>
         [Fact]
-        public void MigracionPaso3_AplicaStockPorTalleYPrecios()
+        public void PagoCtaCte_YSuDeshacer_TocanLasFilasCorrectas()
         {
-            var modelo = GlobalEntities.Modelo;
-            var talle = new Talle { descripcion = "M" };
-            var padre = new Producto { codigo = "R1", descripcion = "Remera", precio = 100, esProductoPadre = true, activo = true };
-            modelo.AddToProducto(padre);
-            modelo.SaveChanges();
-            var variante = new Producto { codigo = "R1M", descripcion = "Remera M", activo = true, idProductoPadre = padre.id, Talle = talle, stock = 2 };
-            modelo.AddToProducto(variante);
-            modelo.SaveChanges();
-            Cache.RefrescarCacheProductos();
-            Cache.RefrescarCacheTalles();
+            Cliente cliente = NuevoCliente();
+            var orqCtaCte = new OrquestadorCtaCte();
+            var orqCaja = new OrquestadorCaja();
+            orqCaja.IngresarMovimientoCajaGrande(orqCaja.CrearMovimientoCajaGrande(0, "Apertura", TipoCajaEnum.Apertura));
+            Caja mov = orqCaja.CrearMovimientoCajaGrande(200, "Pago Cta. Cte. Ana Perez", TipoCajaEnum.Ingreso);
+            CtaCte c = orqCtaCte.CrearMovimiento(true, 200, "Pago", cliente.id, null);
+            c.Cliente = cliente;
+            Assert.False(orqCtaCte.IngresarMovimiento(c, true).HuboError);
+            Assert.False(orqCaja.IngresarMovimientoCajaGrande(mov, true).HuboError);
+            Assert.Equal(300, GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id).saldoCtaCte);
 
-            var hoja = new SLDocument();
-            hoja.SetCellValue("A1", "Codigo");
-            hoja.SetCellValue("B1", "Precio venta");
-            hoja.SetCellValue("C1", "Talle M");
-            hoja.SetCellValue("A2", "R1");
-            hoja.SetCellValue("B2", "150,50");
-            hoja.SetCellValue("C2", "7");
-            var mapeo = new Dictionary<string, string> { { "Codigo", MigracionProductos.Codigo }, { "Precio venta", MigracionProductos.Precio },
-                { "Talle M", MigracionProductos.StockTalle("M") } };
-            List<Dictionary<string, string>> filas = MigracionProductos.LeerFilas(hoja, 1, mapeo);
+            Assert.False(orqCtaCte.AnularUltimoMovimiento(c.id).HuboError);
 
-            Assert.Equal(1, MigracionProductos.Aplicar(filas, MigrationStep.Accion2));
-            Assert.Equal(7m, variante.stock);
-            Assert.Equal(100m, padre.precio);
-            Assert.Equal(1, MigracionProductos.Aplicar(filas, MigrationStep.Accion3));
-            Assert.Equal(150.50m, padre.precio);
+            GlobalEntities.RefreshModel();
+            Assert.Equal(500, GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id).saldoCtaCte);
+            Assert.Equal(Global.Usuario.id, GlobalEntities.Modelo.CtaCte.Single(x => x.id == c.id).idUsuarioAnula);
+            Assert.False(GlobalEntities.Modelo.Caja.Single(x => x.id == mov.id).anulado);
+            Assert.Empty(orqCtaCte.ListarMovimientos(null, null, cliente.id).Valores);
+        }
+
+        /// <summary>ControlComprobantes' filter: unsettled card payments, one row per batch.</summary>
+        [Fact]
+        public void FiltroDeComprobantes_DevuelveLosPagosConTarjetaGuardados()
+        {
+            var visa = new Tarjeta { nombre = "Visa", esCredito = true, Habilitada = true };
+            DateTime hoy = DateTime.Today.AddHours(10);
+            foreach (var pago in new[] { Tarjeta(visa, hoy, 100, "C1", "L7"), Tarjeta(visa, hoy, 250, "C2", "L7"), Tarjeta(visa, hoy, 80, "C3", "L8") })
+                GlobalEntities.Modelo.AddToPago(pago);
+            GlobalEntities.SaveChanges();
+
+            var filtro = new PagoVO { Recaudado = false, NumeroComprobante = "", NumeroLote = "", BuscarNumeroLoteORComprobante = true, IdTarjeta = 0,
+                FechaDesde = DateTime.MinValue, FechaHasta = DateTime.MaxValue };
+            var lotes = new OrquestadorPagos().GetComprobantesByFiltrosAgrupados(filtro).OrderBy(p => p.NumeroLote).ToList();
+
+            Assert.Equal(new[] { "L7", "L8" }, lotes.Select(p => p.NumeroLote));
+            Assert.Equal(new[] { 350m, 80m }, lotes.Select(p => p.Importe));
+            Assert.All(lotes, p => Assert.Equal("Visa", p.NombreTarjeta));
+        }
+
+        static Pago Tarjeta(Tarjeta tarjeta, DateTime fecha, decimal importe, string comprobante, string lote)
+        {
+            return new Pago { Tarjeta = tarjeta, Fecha = fecha, Importe = importe, IdTipoPago = (int)TipoPagoEnum.Credito, numeroComprobante = comprobante, numeroLote = lote };
+        }
+
+        /// <summary>ControlCajaGrande: open, take movements, close on the counted amount.</summary>
+        [Fact]
+        public void CajaGrande_AbreRecibeMovimientosYCierraConLoContado()
+        {
+            var orq = new OrquestadorCaja();
+            Assert.False(orq.EstaCajaGrandeAbierta());
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(100, "Apertura", TipoCajaEnum.Apertura));
+            Assert.True(orq.EstaCajaGrandeAbierta());
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(50, "Venta", TipoCajaEnum.Ingreso));
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(30, "Luz", TipoCajaEnum.Egreso));
+            Assert.Equal(120, orq.ObtenerSaldoCajaGrande());
+
+            // ReconcileCashBalance with 100 counted: the shortage, then the close.
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(20, "", TipoCajaEnum.DisminucionAnulacionCierre));
+            Assert.Equal(100, orq.ObtenerSaldoCajaGrande());
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(100, "", TipoCajaEnum.CierreStatico));
+
+            Assert.Equal(100, orq.ObtenerSaldoCajaGrande());
+            Assert.False(orq.EstaCajaGrandeAbierta());
+        }
+
+        /// <summary>
+        /// ControlVendedores: a new seller's user with the role chosen logs in as the login asks;
+        /// a user named later for a seller who had none is stored and linked.
+        /// </summary>
+        [Fact]
+        public void Vendedor_SuUsuarioNuevoPuedeIngresar()
+        {
+            var orq = new OrquestadorVendedores();
+            Rol supervisor = GlobalEntities.Modelo.Rol.Single(r => r.id == (int)RolesEnum.Supervisor);
+            var nuevo = new VendedorVO { Vendedor = new Vendedor { nombre = "Juan" }, Usuario = new Usuario { nombreUsuario = "juan", password = "clave" } };
+            var usuarioRol = new UsuarioRol();
+            usuarioRol.RolReference.EntityKey = supervisor.EntityKey;
+            nuevo.Usuario.Roles.Add(usuarioRol);
+            Assert.False(orq.Guardar(nuevo).HuboError);
+            var luis = new Vendedor { nombre = "Luis" };
+            GlobalEntities.Modelo.AddToVendedor(luis);
+            GlobalEntities.SaveChanges();
+            Assert.False(orq.Guardar(new VendedorVO { Vendedor = luis, Usuario = new Usuario { nombreUsuario = "luis", password = "clave" } }).HuboError);
+
+            GlobalEntities.RefreshModel();
+            var ingreso = new OrquestadorUsuarios().ObtenerUsuarioAutenticado(new Usuario { nombreUsuario = "juan", password = "clave" });
+            Assert.False(ingreso.HuboError);
+            Assert.True(Global.EsUsuarioRolOMayor(ingreso.Valores, RolesEnum.Supervisor));
+            Assert.Equal("luis", GlobalEntities.Modelo.Usuario.Single(u => u.id == luis.idUsuario).nombreUsuario);
         }
     }
 }

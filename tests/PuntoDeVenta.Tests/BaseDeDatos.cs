@@ -16,7 +16,8 @@ namespace PuntoDeVenta.Tests
     /// </summary>
     public class BaseDeDatos : IDisposable
     {
-        public readonly string Archivo = Path.Combine(Path.GetTempPath(), "PuntoDeVenta.Tests", "Datos_v2.sdf");
+        public readonly string Archivo = Path.Combine(Path.GetTempPath(), "PuntoDeVenta.Tests",
+            System.Diagnostics.Process.GetCurrentProcess().Id.ToString(), "Datos_v2.sdf");
 
         public BaseDeDatos()
         {
@@ -32,7 +33,7 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.Close();
             archivo = archivo ?? Archivo;
             Directory.CreateDirectory(Path.GetDirectoryName(archivo));
-            File.WriteAllBytes(archivo, new byte[0]);
+            File.Delete(archivo);
             BaseUtil.DataDirectory = archivo;
             string esquema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PuntoDeVentaModel.sql"));
             using (var conexion = GlobalEntities.Connection)
