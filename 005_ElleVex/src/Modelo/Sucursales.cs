@@ -179,8 +179,8 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// One line: an element named after the entity with the action and every simple property
-        /// as attributes. With relaciones, the ids of the entities it points to go too (as
-        /// idCategoria, idTalle...), so the branch can find them.
+        /// the reader can set back as attributes. With relaciones, the ids of the entities it
+        /// points to go too (as idCategoria, idTalle...), so the branch can find them.
         /// </summary>
         private static string Elemento(string nombre, object entidad, AccionSucursales? accion, bool relaciones, params KeyValuePair<string, object>[] extras)
         {
@@ -191,7 +191,7 @@ namespace ElleVex.Modelo
                 sb.AppendFormat(" {0}=\"{1}\"", extra.Key, SecurityElement.Escape(Valor(extra.Value)));
             foreach (PropertyInfo propiedad in entidad.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!propiedad.CanRead || propiedad.GetIndexParameters().Length > 0 || propiedad.DeclaringType == typeof(System.Data.Objects.DataClasses.EntityObject) ||
+                if (!propiedad.CanRead || !propiedad.CanWrite || propiedad.GetIndexParameters().Length > 0 || propiedad.DeclaringType == typeof(System.Data.Objects.DataClasses.EntityObject) ||
                     propiedad.DeclaringType == typeof(System.Data.Objects.DataClasses.StructuralObject))
                     continue;
                 object valor;
@@ -315,7 +315,8 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// Writes the goods sent to the destination branch as a transfer file named
-        /// transferencia_yyyyMMddHHmmss_origin_destination.txt: a header line, then one line per item.
+        /// transferencia_yyyyMMddHHmmss_origin_destination_units.txt, as the transfers screen reads
+        /// it: a header line, then one line per item.
         /// </summary>
         public static void TransferirMercaderia(List<TransferenciaProdVO> items, int nroSucursalDestino, Remito remito = null, int idVendedor = 0)
         {
@@ -324,7 +325,7 @@ namespace ElleVex.Modelo
             string carpeta = CarpetaTransferenciasDe(destino);
             Directory.CreateDirectory(carpeta);
             DateTime ahora = DateTime.Now;
-            string archivo = Path.Combine(carpeta, string.Format("transferencia_{0}_{1}_{2}.txt", ahora.ToString("yyyyMMddHHmmss"), origen, destino));
+            string archivo = Path.Combine(carpeta, string.Format("transferencia_{0}_{1}_{2}_{3:0}.txt", ahora.ToString("yyyyMMddHHmmss"), origen, destino, items.Sum(i => i.cantidad)));
 
             var sb = new StringBuilder();
             sb.AppendLine(string.Format("Transferencia origen={0} destino={1} fecha={2} remito={3} vendedor={4}",
