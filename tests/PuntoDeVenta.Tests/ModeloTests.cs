@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Data.Objects;
+using System.IO;
 using System.Linq;
+using BaseLibrary;
 using ElleVex.Entities;
 using Xunit;
 
@@ -9,9 +11,25 @@ namespace PuntoDeVenta.Tests
     [Collection("BaseDeDatos")]
     public class ModeloTests
     {
+        readonly BaseDeDatos db;
+
         public ModeloTests(BaseDeDatos db)
         {
+            this.db = db;
             db.Reiniciar();
+        }
+
+        /// <summary>
+        /// The programs' start and the training mode name the database file itself; a branch's
+        /// selection names its folder, which holds Datos_v2.sdf.
+        /// </summary>
+        [Fact]
+        public void Conexion_LlegaAlArchivoQueNombraCadaLlamador()
+        {
+            Assert.Contains("Data Source=" + db.Archivo + ";", BaseUtil.ConnectionString);
+            string carpeta = Path.GetDirectoryName(db.Archivo);
+            BaseUtil.DataDirectory = carpeta;
+            Assert.Contains("Data Source=" + Path.Combine(carpeta, "Datos_v2.sdf") + ";", BaseUtil.ConnectionString);
         }
 
         [Fact]
