@@ -15,8 +15,10 @@ namespace System.Data.SqlServerCe
         private SqlCeTransaction transaction;
         private string commandText;
 
+        // SQL Compact's identity column (with its key, when the column declares it) is SQLite's
+        // INTEGER PRIMARY KEY.
         private static readonly Regex identidad = new Regex(
-            @"\[?int\]?(\s+NOT\s+NULL)?\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", RegexOptions.IgnoreCase);
+            @"\[?int\]?(\s+NOT\s+NULL)?\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?(\s+PRIMARY\s+KEY)?", RegexOptions.IgnoreCase);
 
         /// <summary>The CLR type of each column of the first result, where the caller knows it.</summary>
         internal Type[] TiposEsperados { get; set; }
@@ -27,20 +29,9 @@ namespace System.Data.SqlServerCe
             set
             {
                 commandText = value;
-                if (value == null)
-                {
-                    inner.CommandText = null;
-                    return;
-                }
                 // SQL Compact's last identity of the connection is SQLite's last_insert_rowid().
-                string texto = Regex.Replace(value, "@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
-                inner.CommandText = identidad.Replace(texto, m =>
-                {
-                    // The key is declared once: by the table when its statement names one.
-                    int fin = texto.IndexOf(';', m.Index);
-                    string resto = texto.Substring(m.Index, (fin < 0 ? texto.Length : fin) - m.Index);
-                    return resto.IndexOf("PRIMARY KEY", StringComparison.OrdinalIgnoreCase) < 0 ? "INTEGER PRIMARY KEY" : "INTEGER";
-                });
+                inner.CommandText = value == null ? null
+                    : identidad.Replace(Regex.Replace(value, "@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase), "INTEGER PRIMARY KEY");
             }
         }
 

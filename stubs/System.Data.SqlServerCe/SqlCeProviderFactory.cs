@@ -27,11 +27,6 @@ namespace System.Data.SqlServerCe
             return new SqlCeConnection();
         }
 
-        public override DbCommand CreateCommand()
-        {
-            return new SqlCeCommand();
-        }
-
         public object GetService(Type serviceType)
         {
             return serviceType == typeof(DbProviderServices) ? SqlCeProviderServices.Instance : null;
