@@ -377,7 +377,7 @@ namespace PuntoDeVenta
                 // CommandParameter is bound to idFactura on the grid row.
                 int idFactura = (int)((Hyperlink)sender).CommandParameter;
                 var query = ElleVex.Entities.GlobalEntities.Modelo.Factura
-                        .Include("Detalles").Include("Pagos").Include("Cajas");
+                        .Include("Detalles").Include("Pago");
                 var factura =
                     query.Where(c => c.id == idFactura).FirstOrDefault();
 
@@ -398,7 +398,7 @@ namespace PuntoDeVenta
             {
                 int idFactura = (int)((Hyperlink)sender).CommandParameter;
                 var query = ElleVex.Entities.GlobalEntities.Modelo.FacturaCompra
-                        .Include("Detalles");
+                        .Include("Compra");
                 var factura =
                     query.Where(c => c.id == idFactura).FirstOrDefault();
                 // Invoices whose number contains the receipt label open only a warning and cannot

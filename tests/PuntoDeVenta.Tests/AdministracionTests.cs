@@ -171,5 +171,87 @@ namespace PuntoDeVenta.Tests
             Assert.True(Global.EsUsuarioRolOMayor(ingreso.Valores, RolesEnum.Supervisor));
             Assert.Equal("luis", GlobalEntities.Modelo.Usuario.Single(u => u.id == luis.idUsuario).nombreUsuario);
         }
+
+        /// <summary>ControlCtaCte on a supplier: after an undo the next payment builds on the balance the undo left.</summary>
+        [Fact]
+        public void CtaCteProveedor_ElPagoTrasUnDeshacerPartaDelSaldoRestaurado()
+        {
+            Proveedor proveedor = NuevoProveedor();
+            var orq = new OrquestadorCtaCte();
+            Assert.False(orq.IngresarMovimiento(orq.CrearMovimientoProveedor(false, 1815, "Factura", proveedor.id, null, proveedor)).HuboError);
+            CtaCteProveedor pago = orq.CrearMovimientoProveedor(true, 500, "Pago", proveedor.id, null, proveedor);
+            Assert.False(orq.IngresarMovimiento(pago).HuboError);
+            Assert.False(orq.AnularUltimoMovimientoProveedor(pago.id).HuboError);
+
+            CtaCteProveedor otro = orq.CrearMovimientoProveedor(true, 200, "Pago", proveedor.id, null, proveedor);
+            Assert.False(orq.IngresarMovimiento(otro).HuboError);
+
+            GlobalEntities.RefreshModel();
+            Assert.Equal(1615, GlobalEntities.Modelo.CtaCteProveedor.Single(m => m.id == otro.id).saldo);
+            Assert.Equal(1615, GlobalEntities.Modelo.Proveedor.Single(p => p.id == proveedor.id).saldoCtaCte);
+        }
+
+        /// <summary>ControlCtaCte: the account payment's big-box row, saved with the movement, runs on from the box's balance.</summary>
+        [Fact]
+        public void CajaGrande_ElMovimientoDesdeLaCuentaSigueElSaldo()
+        {
+            Cliente cliente = NuevoCliente();
+            var orqCaja = new OrquestadorCaja();
+            var orqCtaCte = new OrquestadorCtaCte();
+            orqCaja.IngresarMovimientoCajaGrande(orqCaja.CrearMovimientoCajaGrande(1000, "Apertura", TipoCajaEnum.Apertura));
+            CtaCte c = orqCtaCte.CrearMovimiento(true, 200, "Pago", cliente.id, null);
+            c.Cliente = cliente;
+            Assert.False(orqCtaCte.IngresarMovimiento(c, false).HuboError);
+            Caja mov = orqCaja.CrearMovimientoCajaGrande(200, "Pago", TipoCajaEnum.Ingreso, null);
+            Assert.False(orqCaja.IngresarMovimientoCajaGrande(mov, false).HuboError);
+            GlobalEntities.SaveChanges();
+
+            Assert.Equal(1200, orqCaja.ObtenerSaldoCajaGrande());
+            Assert.Equal(300, GlobalEntities.Modelo.Cliente.Single(x => x.id == cliente.id).saldoCtaCte);
+        }
+
+        /// <summary>ControlCtaCte's "Ver" and "Editar" links: the invoice with its lines and payments, the purchase with its lines.</summary>
+        [Fact]
+        public void CtaCte_LasConsultasDeVerYEditarCargan()
+        {
+            var factura = new Factura { numero = "0001-00000005", fecha = DateTime.Today, subtotal = 300, total = 300, importeIva = 52.07m, idUsuario = Global.Usuario.id };
+            factura.Detalles.Add(new FacturaDetalle { nombreProducto = "Remera", cantidad = 1, precio = 300, total = 300 });
+            factura.Pago.Add(new Pago { Fecha = DateTime.Today, Importe = 300, IdTipoPago = (int)TipoPagoEnum.CtaCte });
+            GlobalEntities.Modelo.AddToFactura(factura);
+            GlobalEntities.SaveChanges();
+            Proveedor proveedor = NuevoProveedor();
+            var producto = new Producto { codigo = "P-1", descripcion = "Pantalon", precio = 900, stock = 0, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001-00000011",
+                FechaCompra = DateTime.Today, Total = 800, IdTipoPago = (int)TipoPagoEnum.CtaCte,
+                Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 2, PrecioUnitario = 400, Total = 800 } } }, null, false);
+            GlobalEntities.RefreshModel();
+            int idCompra = GlobalEntities.Modelo.FacturaCompra.Single().id;
+
+            Factura venta = GlobalEntities.Modelo.Factura.Include("Detalles").Include("Pago").Where(c => c.id == factura.id).FirstOrDefault();
+            FacturaCompra compra = GlobalEntities.Modelo.FacturaCompra.Include("Compra").Where(c => c.id == idCompra).FirstOrDefault();
+
+            Assert.Equal("Remera", venta.ObtenerDetallesYDescuentos().Single().nombreProducto);
+            Assert.Equal(300, venta.Pago.Single().Importe);
+            Assert.Equal(2, compra.Compra.Single().cantidad);
+        }
+
+        /// <summary>Unificar (general settings): the surviving supplier's balance is its rebuilt account's.</summary>
+        [Fact]
+        public void Unificar_ElProveedorQueQuedaTieneElSaldoDeSusMovimientos()
+        {
+            Proveedor uno = NuevoProveedor(), dos = NuevoProveedor();
+            var orq = new OrquestadorCtaCte();
+            Assert.False(orq.IngresarMovimiento(orq.CrearMovimientoProveedor(false, 600, "Factura", uno.id, null, uno)).HuboError);
+            Assert.False(orq.IngresarMovimiento(orq.CrearMovimientoProveedor(false, 100, "Factura", dos.id, null, dos)).HuboError);
+
+            OrquestadorProveedores.Unificar();
+
+            GlobalEntities.RefreshModel();
+            Proveedor queda = GlobalEntities.Modelo.Proveedor.Single();
+            Assert.Equal(700, GlobalEntities.Modelo.CtaCteProveedor.Where(m => m.Proveedor.id == queda.id).OrderByDescending(m => m.id).First().saldo);
+            Assert.Equal(700, queda.saldoCtaCte);
+        }
     }
 }

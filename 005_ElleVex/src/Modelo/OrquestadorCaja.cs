@@ -363,24 +363,22 @@ namespace ElleVex.Modelo
         /// <summary>
         /// Saves a big-box movement under the open big box. Income adds to the balance, expense and the
         /// closing shortage take from it, and the closing sets it to the counted amount; with
-        /// actualizarSaldo false the movement keeps the balance it carries.
+        /// save false the caller's later SaveChanges stores it.
         /// </summary>
-        public ResultadoOperacion IngresarMovimientoCajaGrande(Caja caja, bool actualizarSaldo = true)
+        public ResultadoOperacion IngresarMovimientoCajaGrande(Caja caja, bool save = true)
         {
             try
             {
                 caja.cajaGrande = true;
                 if (caja.identificador == Guid.Empty)
                     caja.identificador = ObtenerIdentificadorGrande(caja.idUsuario);
-                if (actualizarSaldo)
-                {
-                    decimal saldo = ObtenerSaldoCajaGrande();
-                    decimal importe = caja.monto + (caja.montoCheque ?? 0) + (caja.montoCredito ?? 0) + (caja.montoDebito ?? 0);
-                    caja.saldo = caja.idTipoCaja == (int)TipoCajaEnum.CierreStatico ? importe
-                        : caja.idTipoCaja == (int)TipoCajaEnum.Egreso || caja.idTipoCaja == (int)TipoCajaEnum.DisminucionAnulacionCierre ? saldo - importe : saldo + importe;
-                }
+                decimal saldo = ObtenerSaldoCajaGrande();
+                decimal importe = caja.monto + (caja.montoCheque ?? 0) + (caja.montoCredito ?? 0) + (caja.montoDebito ?? 0);
+                caja.saldo = caja.idTipoCaja == (int)TipoCajaEnum.CierreStatico ? importe
+                    : caja.idTipoCaja == (int)TipoCajaEnum.Egreso || caja.idTipoCaja == (int)TipoCajaEnum.DisminucionAnulacionCierre ? saldo - importe : saldo + importe;
                 GlobalEntities.Modelo.AddToCaja(caja);
-                GlobalEntities.SaveChanges();
+                if (save)
+                    GlobalEntities.SaveChanges();
                 return new ResultadoOperacion("El movimiento de caja se ha ingresado correctamente.", caja.id);
             }
             catch (Exception ex)

@@ -447,7 +447,7 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
-        /// Returns the saldo of the latest movement ordered by fecha, then id. A supplier with no
+        /// Returns the saldo of the latest movement not voided, ordered by fecha, then id. A supplier with no
         /// movements gives 0 through FirstOrDefault, and a null saldo is turned into 0 by COALESCE.
         /// </summary>
         private decimal ObtenerSaldoCtaCteProveedor(int idProveedor)
@@ -456,7 +456,7 @@ namespace ElleVex.Modelo
             using(var cn = GlobalEntities.Connection)
             {
                 cn.Open();
-                saldoActual = cn.Query<decimal>(@"SELECT COALESCE(saldo, 0) FROM CTACTEPROVEEDOR WHERE idProveedor = @idProveedor order by fecha desc, id desc", new {idProveedor}).FirstOrDefault();
+                saldoActual = cn.Query<decimal>(@"SELECT COALESCE(saldo, 0) FROM CTACTEPROVEEDOR WHERE idProveedor = @idProveedor AND idUsuarioAnula IS NULL order by fecha desc, id desc", new {idProveedor}).FirstOrDefault();
 
                 cn.Close();
             }

@@ -325,7 +325,8 @@ namespace ElleVex.Modelo
                     
                     // The survivor's account now mixes entries from several suppliers, so running
                     // balances are rebuilt in id order from zero. Example: importes 100, -40, 25
-                    // give saldos 100, 60, 85, each saldoAnterior being the previous saldo.
+                    // give saldos 100, 60, 85, each saldoAnterior being the previous saldo; the last
+                    // one becomes the survivor's balance.
                     var ctactes = cone.Query<CtaCteProveedorVO>("select * from ctacteproveedor where idProveedor = @id order by id", new { id = idPrincipal });
 
                     decimal saldoActual = 0;
@@ -337,6 +338,7 @@ namespace ElleVex.Modelo
 
                         saldoActual += ctacte.importe;
                     }
+                    cone.Execute("update proveedor set saldoCtaCte = @saldo where id = @id", new { saldo = saldoActual, id = idPrincipal });
                 }
 
                 cone.Close();
