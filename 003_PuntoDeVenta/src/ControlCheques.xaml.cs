@@ -88,7 +88,7 @@ namespace PuntoDeVenta
                     recibido = cheque.recibido ,
                     cobrado = cheque.cobrado ,
                     facturaNumero = GetFacturaNumero(cheque.idFactura),
-                    banco = bancos.Where(nombre=> nombre.id==cheque.idBanco).FirstOrDefault().nombre,
+                    banco = bancos.Where(nombre=> nombre.id==cheque.idBanco).FirstOrDefault()?.nombre,
                     puedeCobrar = !cheque.cobrado,
                     razonSocialCliente = cheque.razonSocialCliente,
                     razonSocialProveedor = cheque.razonSocialProveedor

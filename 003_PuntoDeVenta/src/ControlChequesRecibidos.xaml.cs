@@ -178,7 +178,7 @@ namespace PuntoDeVenta
                                                recibido = c.recibido,
                                                cobrado = c.cobrado,
                                                facturaNumero = this.ObtenerFacturaNumero(c.idFactura),
-                                               banco = bancos.Where(b => b.id == c.idBanco).FirstOrDefault().nombre,
+                                               banco = bancos.Where(b => b.id == c.idBanco).FirstOrDefault()?.nombre,
                                                puedeCobrar = !c.cobrado,
                                                estado = c.cobrado ? "Cobrado" : "Disponible",
                                                razonSocialCliente = c.razonSocialCliente,

@@ -27,9 +27,6 @@ namespace PuntoDeVenta
         public ControlConfiguraciones()
         {
             InitializeComponent();            
-
-            // The result of an update check arrives through this static event.
-            AutoUpdater.CheckForUpdateEvent += new AutoUpdater.CheckForUpdateEventHandler(AutoUpdater_CheckForUpdate);
         }
 
         /// <summary>
@@ -100,7 +97,14 @@ namespace PuntoDeVenta
                 }
 
                 string url = MensajeCommerce.ObtenerMensaje(MensajesCommerce.urlActualizacion);
-                AutoUpdater.Start(url);
+                // The result of this check arrives through the static event, heard only while it runs.
+                AutoUpdater.CheckForUpdateEvent += AutoUpdater_CheckForUpdate;
+                try {
+                    AutoUpdater.Start(url);
+                }
+                finally {
+                    AutoUpdater.CheckForUpdateEvent -= AutoUpdater_CheckForUpdate;
+                }
             }
             catch (Exception ex) {
                 // Any failure to start the check is shown as an unreachable server and then
