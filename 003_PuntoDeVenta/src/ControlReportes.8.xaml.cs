@@ -361,7 +361,7 @@ namespace PuntoDeVenta
             {
                 // The bank name is looked up in the full bank list, so each cheque's idBanco must
                 // exist in that list. cobrado maps to "Cobrado", otherwise "En Cartera".
-                dt.Rows.Add(new object[] { string.Empty, cheque.fechaEmision, cheque.fechaVencimiento, cheque.numero, cheque.emisorEndosante, bancos.Where(b => b.id == cheque.idBanco).FirstOrDefault().nombre, cheque.cobrado ? "Cobrado" : "En Cartera", cheque.importe });
+                dt.Rows.Add(new object[] { string.Empty, cheque.fechaEmision, cheque.fechaVencimiento, cheque.numero, cheque.emisorEndosante, bancos.Where(b => b.id == cheque.idBanco).FirstOrDefault()?.nombre, cheque.cobrado ? "Cobrado" : "En Cartera", cheque.importe });
             }
 
             return dt;
@@ -394,7 +394,7 @@ namespace PuntoDeVenta
             foreach (var cheque in chequesList)
             {
                 // Each cheque's idBanco must exist in the bank list for its name to be read.
-                dt.Rows.Add(new object[] { string.Empty, cheque.fechaEmision, cheque.fechaVencimiento, cheque.numero, bancos.Where(b => b.id == cheque.idBanco).FirstOrDefault().nombre, cheque.cobrado ? "Cobrado" : "En Cartera", cheque.importe });
+                dt.Rows.Add(new object[] { string.Empty, cheque.fechaEmision, cheque.fechaVencimiento, cheque.numero, bancos.Where(b => b.id == cheque.idBanco).FirstOrDefault()?.nombre, cheque.cobrado ? "Cobrado" : "En Cartera", cheque.importe });
             }
 
             return dt;
