@@ -199,10 +199,10 @@ namespace PuntoDeVenta
 
         private void LoadBranches()
         {
-            // The branch folder is <dropbox>\Sucursales\<nroSucursal>. For example, dropbox
-            // "D:\Box" and nroSucursal "3" give "D:\Box\Sucursales\3". A null part makes
+            // The branch folder is <dropbox>\ElleVex\<nroSucursal>. For example, dropbox
+            // "D:\Box" and nroSucursal "3" give "D:\Box\ElleVex\3". A null part makes
             // Path.Combine throw, which the caller logs, and the branch list is then skipped.
-            string text = Path.Combine(Cache.Configuraciones.dropbox, "Sucursales", Cache.Configuraciones.nroSucursal);
+            string text = Path.Combine(Cache.Configuraciones.dropbox, ElleVex.Modelo.Sucursales.CarpetaSucursales, Cache.Configuraciones.nroSucursal);
             if (Directory.Exists(text) && HasBranchConfiguration(text))
             {
                 CopyrightTextBlock.Foreground = new SolidColorBrush(Colors.DarkGreen);

@@ -186,13 +186,12 @@ namespace PuntoDeVenta
             //Publico la actualización en cada sucursal
             foreach (var sucursal in nroSucursales)
             {
-                // The file name is "<yyyyMMdd>_<nroSucursal padded to 2>_<file published>_AppWeb.zip". For
+                // The file name is "<yyyyMMddHHmmss>_<nroSucursal padded to 2>_<file published>_AppWeb.zip". For
                 // example, nroSucursal "7" gives "..._07_...", while "123" stays unpadded.
                 string rutaDestino = Path.Combine(Cache.Configuraciones.dropbox, "adm/actualizaciones/esperando_revision", sucursal,
-                        string.Format("{0}_{1}_{2}_AppWeb.zip", DateTime.Now.ToString("yyyyMMdd"), Cache.Configuraciones.nroSucursal.PadLeft(2, '0'), Path.GetFileName(archivoAPublicar)));
+                        string.Format("{0}_{1}_{2}_AppWeb.zip", DateTime.Now.ToString("yyyyMMddHHmmss"), Cache.Configuraciones.nroSucursal.PadLeft(2, '0'), Path.GetFileName(archivoAPublicar)));
 
-                // Overwrite is on, so publishing the same file again on the same day replaces that
-                // branch's package. If a copy throws, earlier branches keep their copy, and the backup and
+                // If a copy throws, earlier branches keep their copy, and the backup and
                 // delete below are skipped.
                 File.Copy(archivoAPublicar, rutaDestino, true);
             }
@@ -207,7 +206,7 @@ namespace PuntoDeVenta
                 Directory.CreateDirectory(dirToCreate);
             }
 
-            string compressedFile = new OrquestadorDB().CompressFile(archivoAPublicar, Path.Combine(new[] { string.Format("AppWeb_{0}.zip", DateTime.Now.ToString("yyyyMMdd")) }));
+            string compressedFile = new OrquestadorDB().CompressFile(archivoAPublicar, Path.Combine(new[] { string.Format("AppWeb_{0}.zip", DateTime.Now.ToString("yyyyMMddHHmmss")) }));
             File.Move(compressedFile, Path.Combine(dirToCreate, compressedFile));
             // The source is deleted only after every copy and the backup move succeed.
             File.Delete(archivoAPublicar);
