@@ -34,6 +34,21 @@ namespace PuntoDeVenta.Tests
         }
 
         [Fact]
+        public void ProductoNuevo_LaCajaLoCobraConElDescuentoDeLaLista()
+        {
+            db.Reiniciar();
+            Global.Usuario = new Usuario { id = 1 };
+            Cache.RefrescarCachePreciosListas(); // the prices cached from the other tests' databases
+            var lista = new ListaPrecios { nombre = "Mayorista", idTipoLista = 1, porcentaje = 10 };
+            Assert.False(new OrquestadorListaPrecios().GuardarListaPrecios(lista, null).HuboError);
+
+            var producto = new Producto { codigo = "B1", descripcion = "Buzo", precio = 100, activo = true };
+            new OrquestadorProductos().GuardarProducto(producto);
+
+            Assert.Equal(90, new OrquestadorFacturacion().GetPrecioFromLista(lista.id, producto.id, producto.precio.Value));
+        }
+
+        [Fact]
         public void CuentaVisible_SeListaEnLaCajaDelVendedor()
         {
             db.Reiniciar();

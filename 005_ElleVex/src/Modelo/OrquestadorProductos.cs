@@ -240,12 +240,18 @@ namespace ElleVex.Modelo
             Cache.RefrescarCacheProductos(false);
         }
 
-        /// <summary>Saves the product edited (adding it when new), so that the searches find it.</summary>
+        /// <summary>
+        /// Saves the product edited (adding it when new, and then to the price lists), so that the
+        /// searches find it.
+        /// </summary>
         public void GuardarProducto(Producto producto)
         {
-            if (producto.EntityState == EntityState.Detached)
+            bool nuevo = producto.EntityState == EntityState.Detached;
+            if (nuevo)
                 GlobalEntities.Modelo.AddToProducto(producto);
             Guardar();
+            if (nuevo)
+                new OrquestadorListaPrecios().AgregarProductoAListasDePrecios(producto.id);
         }
 
         /// <summary>
