@@ -515,7 +515,7 @@ namespace PuntoDeVenta
 
             var emailsList = new StringBuilder();
 
-            emails = new OrquestadorClientes().ObtenerClientes(string.Empty).Valores.Select(i => i.email).ToList();
+            emails = new OrquestadorClientes().ObtenerClientes(string.Empty).Valores.Select(i => i.email).Where(e => !string.IsNullOrWhiteSpace(e)).ToList();
             var saveEmail = new OrquestadorCampania().ObtenerEmails().Select(i => i.Email).ToList();
 
             emails.AddRange(saveEmail);

@@ -116,7 +116,7 @@ namespace PuntoDeVenta
 
                 // Empty date pickers pass null, the same as the first load.
                 PromotionsGrid.ItemsSource =
-                    new OrquestadorPromociones().ObtenerPromociones(FromDatePicker.SelectedDate, ToDatePicker.SelectedDate, includeExpired);
+                    new OrquestadorPromociones().ObtenerPromociones(FromDatePicker.SelectedDate, ToDatePicker.SelectedDate, !includeExpired);
             }
             catch (Exception ex)
             {
