@@ -46,12 +46,14 @@ namespace PuntoDeVenta.Tests
             OrquestadorParametros.GuardarConfiguracion("transferencias.en.transito", "si");
             OrquestadorParametros.GuardarConfiguracion("calculadtoafinal", "si");
             OrquestadorParametros.GuardarConfiguracion("verRemito", "si");
+            OrquestadorParametros.GuardarConfiguracion("activar.agrega.factura.colppy.rs", "si");
 
             Cache.RecargarConfiguraciones();
             Assert.True(Cache.Configuraciones.TransferenciasEnTransito);
             Assert.True(Cache.Configuraciones.DtoAFinal);
             Assert.False(Cache.Configuraciones.ZebraFuenteChica);
             Assert.True(bool.Parse(Cache.Configuraciones.verRemito));
+            Assert.True(Cache.Configuraciones.UsarColppy);
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace ElleVex.Modelo
             { "mantiene.precioventa.sucursales", "mantenerPrecioSucursales" }, { "activa.envia.fisico.comprobante", "fechaEntrega" },
             { "activa.nc.por.fecha", "fechaNC2904" }, { "activa.pintureria", "pintureria" }, { "retencion.por.monto", "retencionMayorPorMonto" },
             { "retencion.por.monto.monto", "retencionMayorPorMontoMonto" }, { "retencion.por.monto.porcentaje", "retencionMayorPorMontoPorcentaje" },
-            { "email.cierre.shopping", "emailCierreIRSA" }, { "pwd.sespassword", "sespassword" }
+            { "email.cierre.shopping", "emailCierreIRSA" }, { "pwd.sespassword", "sespassword" }, { "activar.agrega.factura.colppy.rs", "colppy" }
         };
 
         /// <summary>
