@@ -241,9 +241,8 @@ namespace PuntoDeVenta
 
 		private void IngresarMovimiento(TipoCajaEnum tipoCaja, decimal monto)
 		{
-			// A withdrawal records two egress movements. The first is the main-till movement, and
-			// the second is the till movement with the typed reason. The second is written only if
-			// the first succeeded.
+			// A withdrawal records two movements: the amount going into the big box, then the till
+			// egress with the typed reason. The second is written only if the first succeeded.
 			if (tipoCaja == TipoCajaEnum.Extracción)
 			{
 				IngresarMovimientoDepositoParaCheques(tipoCaja, monto);
@@ -291,7 +290,7 @@ namespace PuntoDeVenta
 
 		private void IngresarMovimientoDepositoParaCheques(TipoCajaEnum tipoCaja, decimal monto)
 		{
-			Caja aCaja = orquestadorCaja.CrearMovimiento(crearCama: true, monto, "Extracción " + Global.Usuario.nombre, TipoCajaEnum.Egreso, null);
+			Caja aCaja = orquestadorCaja.CrearMovimiento(crearCama: true, monto, "Extracción " + Global.Usuario.nombre, TipoCajaEnum.Ingreso, null);
 			if (Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimientoCajaGrande(aCaja, true), "Control Caja"))
 			{
 				Caja aCaja2 = orquestadorCaja.CrearMovimiento(crearCama: false, monto, txtMonto.Text, TipoCajaEnum.Egreso, null);

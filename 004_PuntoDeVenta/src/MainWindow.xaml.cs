@@ -611,6 +611,13 @@ namespace PuntoDeVenta
             }
             catch (Exception ex)
             {
+                // Before the update window opens only the check has run: a feed that can't be read
+                // is logged and the start goes on.
+                if (_ventanaActualizacion == null)
+                {
+                    BaseUtil.LogException(ex);
+                    return;
+                }
                 _ventanaActualizacion.Close();
                 Util.HandleException(ex);
             }

@@ -226,5 +226,54 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { "1", "2", "3" }, new[] { partes[2], partes[3], partes[4].Split('.')[0] });
             Assert.Equal("T1", Sucursales.ObtenerMovimientosArchivo(archivo).Single().codigo);
         }
+
+        /// <summary>As ControlCaja.CierreCajaParcial saves a withdrawal: into the big box, out of the till.</summary>
+        [Fact]
+        public void UnRetiroLlevaSuMontoDeLaCajaALaCajaGrande()
+        {
+            AbrirCaja(600);
+
+            Assert.False(caja.IngresarMovimientoCajaGrande(caja.CrearMovimiento(true, 200, "Extracción Cajero", TipoCajaEnum.Ingreso), true).HuboError);
+            Assert.False(caja.IngresarMovimiento(caja.CrearMovimiento(false, 200, "Retiro", TipoCajaEnum.Egreso)).HuboError);
+
+            Assert.Equal(400, caja.ObtenerSaldo());
+            Assert.Equal(200, caja.ObtenerSaldoCajaGrande());
+        }
+
+        /// <summary>As ControlSenia bills a deposit and ControlListaSenia cancels it with a credit note.</summary>
+        [Fact]
+        public void UnaSeniaFacturadaAnuladaDejaUnaNotaDeCreditoDeSuFactura()
+        {
+            AbrirCaja(0);
+            Producto producto = Producto("A1", 400);
+            var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1 };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            var seniaVO = new SeniaVO { idCliente = cliente.id, idTipoPago = (int)TipoPagoEnum.Efectivo, monto = 100, fecha = DateTime.Now, esVigente = true, Duracion = 30,
+                productos = new List<SeniaProductoVO> { new SeniaProductoVO { Producto = producto, Cantidad = 1 } } };
+            var orquestadorSenia = new OrquestadorSenia();
+            Senia senia = orquestadorSenia.CrearSenia(seniaVO).Valores;
+            FacturaVO facturaSenia = Comprobante(TipoFacturaEnum.B, producto, 1, Pago(TipoPagoEnum.Efectivo, 100));
+            int idFactura = facturacion.AgregarFacturaDesdeSenia(facturaSenia, 21, null, "1", senia, seniaVO).Id;
+            new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaSenia, idFactura, null, true);
+
+            orquestadorSenia.EliminarSenia(senia.id, true);
+
+            Factura nc = GlobalEntities.Modelo.Factura.Single(f => f.idFacturaAnuladaNC == idFactura);
+            Assert.Equal("NCB", nc.TipoFactura.codigo);
+            Assert.Equal(senia.id, caja.ObtenerMovimientoFactura(nc.id).idSenia);
+        }
+
+        /// <summary>As ControlCierreCaja saves a close that counts 550 of the 600 expected: the shortfall, then the closing.</summary>
+        [Fact]
+        public void UnFaltanteAlCierreDejaElSaldoEnLoContado()
+        {
+            AbrirCaja(600);
+
+            var faltante = new CajaVO { MontoEfectivo = 50, MontoCredito = 0, MontoDebito = 0, MontoCheque = 0 };
+            Assert.False(caja.IngresarMovimiento(caja.CrearMovimiento(false, faltante, "Cierre", TipoCajaEnum.DiferenciaEnContra)).HuboError);
+
+            Assert.Equal(550, caja.ObtenerSaldo());
+        }
     }
 }

@@ -53,13 +53,14 @@ namespace ElleVex.Modelo
                     senia.SeniaProductos.Load();
                 }
 
-                // Only the first payment's invoice is used; a deposit paid across several invoices
-                // credits just one of them.
+                // The invoice the deposit was billed on, which the deposit keeps, unless a payment
+                // names the deposit: then only the first payment's invoice is used, and a deposit
+                // paid across several invoices credits just one of them.
                 var pagos = (from m in GlobalEntities.Modelo.Pago
                              where m.idSenia == senia.id
                              select m);
 
-                int? idFactura = null;
+                int? idFactura = senia.idFactura;
                 if (pagos.Any())
                 {
                     idFactura = pagos.FirstOrDefault().IdFactura;
