@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -166,6 +167,27 @@ namespace PuntoDeVenta.Tests
 
             var copia = new[] { antes, DateTime.Now }.Select(t => new FileInfo(Path.Combine(Carpeta, "Backups", "QualaTix " + t.ToString("yyyy-MM-dd hh-mm") + ".sdf"))).First(f => f.Exists);
             Assert.Equal(new FileInfo(Path.Combine(dropbox, "Datos_v2.sdf")).Length, copia.Length);
+        }
+
+        /// <summary>A branch file's change (action 1) to this branch's own product 621, as AppSession hands it on.</summary>
+        [Fact]
+        public void ProcProducto_ChangesTheOwnProductAndAddsNone()
+        {
+            Servicio();
+            GlobalEntities.Modelo.Producto.Single(p => p.id == 621).stock = 3;
+            GlobalEntities.SaveChanges();
+            var linea = new Producto { prodSucId = "1-621", codigo = "P621", descripcion = "Remera lisa", stock = 7, sucursalOrigen = "1" };
+
+            new Orquestadores().ProcProducto(linea, 1, "1", new ElleVex.Modelo.Entities.ValueObjects.StatusSucursalesProductos());
+
+            using (var conexion = GlobalEntities.Connection)
+            {
+                Assert.Equal(2, conexion.QuerySingle<int>("SELECT COUNT(*) FROM Producto"));
+                Assert.Equal("Remera lisa", conexion.QuerySingle<string>("SELECT descripcion FROM Producto WHERE id = 621"));
+                Assert.Equal(7, conexion.QuerySingle<decimal>("SELECT stock FROM Producto WHERE id = 621"));
+                object[] movimiento = ((IDictionary<string, object>)conexion.QuerySingle("SELECT idProducto, cantidad, cantidadAnterior, stockActual FROM Stock")).Values.ToArray();
+                Assert.Equal(new decimal[] { 621, 4, 3, 7 }, movimiento.Select(Convert.ToDecimal));
+            }
         }
 }
 }

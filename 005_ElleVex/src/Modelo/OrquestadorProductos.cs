@@ -323,17 +323,6 @@ namespace ElleVex.Modelo
             return cambios;
         }
 
-        /// <summary>Saves stock that arrived from another branch, recording the control movement.</summary>
-        public void ModificarStock(List<Producto> productos)
-        {
-            var stock = new OrquestadorStock();
-            foreach (Producto p in productos)
-            {
-                stock.IngresarAumentoControlStock(p, p.stock ?? 0, "Sucursales");
-            }
-            Guardar();
-        }
-
         /// <summary>Annuls the product (it stays, with the user who annulled it) and tells the branches.</summary>
         public ResultadoOperacion EliminarProducto(Producto producto)
         {

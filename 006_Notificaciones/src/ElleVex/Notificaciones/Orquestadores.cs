@@ -506,15 +506,14 @@ namespace ElleVex.Notificaciones {
                 case 3:
                     if (productoG != null) {
                         status.Log += h.bu(-2082099112) + Environment.NewLine;
-                        ProcAsentoOModificoProducto(producto, productoG, tieneQueAsentarStock);
                         // For opc 0 the stock field may be copied, but no stock movement is
-                        // recorded. Only opc 1 and 3 post one through ModificarStock.
-                        if (opc == 0) { tieneQueAsentarStock = false; }
-
-                        if (tieneQueAsentarStock) {
+                        // recorded. Only opc 1 and 3 post one, on the stored product before the
+                        // line's stock replaces its own.
+                        if (opc != 0 && tieneQueAsentarStock && producto.stock != null) {
                             status.Log += h.bu(-2082099089) + Environment.NewLine;
-                            new OrquestadorProductos().ModificarStock(new List<Producto> { producto });
+                            new OrquestadorStock().IngresarAumentoControlStock(productoG, producto.stock.Value, "Sucursales");
                         }
+                        ProcAsentoOModificoProducto(producto, productoG, tieneQueAsentarStock);
                     }
                     else {
                         status.Log += h.bu(-2082099200) + Environment.NewLine;
