@@ -125,6 +125,7 @@ namespace PuntoDeVenta
 				decimalMonto.IsEnabled = true;
 				btnAbrirCaja.IsEnabled = false;
 				btnCerrarCaja.IsEnabled = true;
+				btnCierreCajaParcial.IsEnabled = true;
 				cbTipoMovimiento.IsEnabled = true;
 				// The list is rebuilt from the current radio button each time and reset to the
 				// placeholder.
@@ -135,6 +136,7 @@ namespace PuntoDeVenta
 			{
 				btnAbrirCaja.IsEnabled = true;
 				btnCerrarCaja.IsEnabled = false;
+				btnCierreCajaParcial.IsEnabled = false;
 				txtMonto.IsEnabled = false;
 				decimalMonto.IsEnabled = false;
 				cbTipoMovimiento.IsEnabled = false;
