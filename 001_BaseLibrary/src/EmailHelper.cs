@@ -55,7 +55,9 @@ namespace BaseLibrary
 
         public static void DoSend(Email email)
         {
-            var smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+            // Read from the program's own settings file: under Mono, the entity model's first load
+            // starts System.Web, whose configuration system then answers GetSection without it.
+            var smtp = (SmtpSection)ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("system.net/mailSettings/smtp");
             using (var message = new MailMessage())
             {
                 message.From = new MailAddress(smtp.From, email.FriendlyFrom);

@@ -1,7 +1,11 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeCommand (SQL Server Compact 4.0, not served by any
-// registry): the command text runs on the SQLite connection as it is written, but for SQL Compact's
-// identity columns, which become SQLite's (an INTEGER primary key), and @@IDENTITY; parameters
-// match their names regardless of case, as in SQL Compact; its rows are typed by SqlCeDataReader.
+// registry): the command text runs on the SQLite connection as it is written, but for the SQL
+// Compact forms the programs' SQL uses, handed over to SQLite's: identity columns (an INTEGER
+// AUTOINCREMENT primary key, so no value is handed out twice), @@IDENTITY, the catalog view
+// INFORMATION_SCHEMA.INDEXES, CREATE NONCLUSTERED INDEX, SELECT TOP n, DATEPART's first argument
+// (quoted for the DATEPART function of SqlCeConnection) and + joining a quoted text (||);
+// parameters match their names regardless of case, as in SQL Compact; its rows are typed by
+// SqlCeDataReader.
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -16,9 +20,12 @@ namespace System.Data.SqlServerCe
         private string commandText;
 
         // SQL Compact's identity column (with its key, when the column declares it) is SQLite's
-        // INTEGER PRIMARY KEY.
+        // INTEGER PRIMARY KEY, AUTOINCREMENT as SQL Compact never reuses a value.
         private static readonly Regex identidad = new Regex(
             @"\[?int\]?(\s+NOT\s+NULL)?\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?(\s+PRIMARY\s+KEY)?", RegexOptions.IgnoreCase);
+
+        // A quoted text (or a comment) with the + on either side of it.
+        private static readonly Regex textoSumado = new Regex(@"--[^\n]*|(\+\s*)?('(?:[^']|'')*')(\s*\+)?");
 
         /// <summary>The CLR type of each column of the first result, where the caller knows it.</summary>
         internal Type[] TiposEsperados { get; set; }
@@ -29,10 +36,22 @@ namespace System.Data.SqlServerCe
             set
             {
                 commandText = value;
-                // SQL Compact's last identity of the connection is SQLite's last_insert_rowid().
-                inner.CommandText = value == null ? null
-                    : identidad.Replace(Regex.Replace(value, "@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase), "INTEGER PRIMARY KEY");
+                inner.CommandText = value == null ? null : ASqlite(value);
             }
+        }
+
+        /// <summary>The SQLite text of a SQL Compact command.</summary>
+        private static string ASqlite(string texto)
+        {
+            // SQL Compact's last identity of the connection is SQLite's last_insert_rowid().
+            texto = Regex.Replace(texto, "@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
+            texto = identidad.Replace(texto, "INTEGER PRIMARY KEY AUTOINCREMENT");
+            texto = Regex.Replace(texto, @"CREATE\s+NONCLUSTERED\s+INDEX", "CREATE INDEX", RegexOptions.IgnoreCase);
+            texto = Regex.Replace(texto, @"INFORMATION_SCHEMA\.INDEXES", "(SELECT name AS INDEX_NAME, tbl_name AS TABLE_NAME FROM sqlite_master WHERE type = 'index')", RegexOptions.IgnoreCase);
+            texto = Regex.Replace(texto, @"^\s*SELECT\s+TOP\s+(\d+)\s+([\s\S]*?)\s*;?\s*$", "SELECT $2 LIMIT $1", RegexOptions.IgnoreCase);
+            texto = Regex.Replace(texto, @"DATEPART\s*\(\s*(\w+)\s*,", "DATEPART('$1',", RegexOptions.IgnoreCase);
+            return textoSumado.Replace(texto, m => m.Groups[2].Success
+                ? (m.Groups[1].Success ? "|| " : string.Empty) + m.Groups[2].Value + (m.Groups[3].Success ? " ||" : string.Empty) : m.Value);
         }
 
         public override int CommandTimeout

@@ -2,8 +2,10 @@
 // any registry): a connection to the .sdf file named by "Data Source", opened as an SQLite
 // database. The settings only SQL Server Compact knows (Password, Max Database Size, Encrypt,
 // File Mode, ...) are dropped; |DataDirectory| is resolved as SQL Server Compact does.
-// SQL Compact's CHARINDEX and GETDATE are added to SQLite's functions.
+// SQL Compact's CHARINDEX, GETDATE, CONVERT (to nchar(n)/nvarchar(n), style 103) and DATEPART
+// (year, month) are added to SQLite's functions.
 using System.Data.Common;
+using System.Globalization;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -71,6 +73,37 @@ namespace System.Data.SqlServerCe
             inner.CreateFunction("CHARINDEX", (string buscado, string texto) => buscado == null || texto == null ? (int?)null
                 : texto.IndexOf(buscado, StringComparison.OrdinalIgnoreCase) + 1, true);
             inner.CreateFunction("GETDATE", () => DateTime.Now, false);
+            // CONVERT(nchar(n) or nvarchar(n), value[, 103]): the type is the text that the nchar and
+            // nvarchar functions give; style 103 writes a date dd/mm/yyyy; n cuts the text, and
+            // nchar pads it to n.
+            inner.CreateFunction("nchar", (int n) => "nchar " + n, true);
+            inner.CreateFunction("nvarchar", (int n) => "nvarchar " + n, true);
+            inner.CreateFunction("CONVERT", (string tipo, string valor) => Convertir(tipo, valor, null), true);
+            inner.CreateFunction("CONVERT", (string tipo, string valor, int estilo) => Convertir(tipo, valor, estilo), true);
+            // DATEPART('year' or 'month', date): SqlCeCommand quotes the part's name.
+            inner.CreateFunction("DATEPART", (string parte, string fecha) => fecha == null ? (int?)null
+                : parte.Equals("year", StringComparison.OrdinalIgnoreCase) ? Fecha(fecha).Year
+                : parte.Equals("month", StringComparison.OrdinalIgnoreCase) ? Fecha(fecha).Month
+                : throw new NotSupportedException("DATEPART " + parte), true);
+        }
+
+        /// <summary>A date as SQLite holds it (the text Microsoft.Data.Sqlite writes).</summary>
+        private static DateTime Fecha(string valor)
+        {
+            return DateTime.Parse(valor, CultureInfo.InvariantCulture);
+        }
+
+        private static string Convertir(string tipo, string valor, int? estilo)
+        {
+            if (valor == null)
+                return null;
+            if (estilo == 103)
+                valor = Fecha(valor).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            else if (estilo != null)
+                throw new NotSupportedException("CONVERT style " + estilo);
+            int n = int.Parse(tipo.Substring(tipo.IndexOf(' ') + 1), CultureInfo.InvariantCulture);
+            valor = valor.Length > n ? valor.Substring(0, n) : valor;
+            return tipo.StartsWith("nchar", StringComparison.Ordinal) ? valor.PadRight(n) : valor;
         }
 
         public override void Close()

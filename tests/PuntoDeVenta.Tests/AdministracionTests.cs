@@ -58,6 +58,25 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(1500, GlobalEntities.Modelo.CtaCteProveedor.Single(m => m.Proveedor.id == proveedor.id).saldo);
         }
 
+        /// <summary>EditorFacturaCompra: the purchase is cancelled, its stock left as it is.</summary>
+        [Fact]
+        public void AnularCompra_MarcaSuNumeroYSuMovimientoComoAnulados()
+        {
+            Proveedor proveedor = NuevoProveedor();
+            var producto = new Producto { codigo = "P-1", descripcion = "Pantalon", activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001-00000011",
+                FechaCompra = DateTime.Today, Total = 800, IdTipoPago = (int)TipoPagoEnum.CtaCte,
+                Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 1, PrecioUnitario = 800, Total = 800 } } }, null, false);
+            FacturaCompra compra = GlobalEntities.Modelo.FacturaCompra.Single();
+
+            new OrquestadorCompra().AnularFacturaCompra(compra.id, compra.numero, compra.Proveedor, false, null);
+
+            GlobalEntities.RefreshModel();
+            Assert.Equal("0001-00000011 (ANULADA)", GlobalEntities.Modelo.FacturaCompra.Single().numeroFactura);
+            Assert.Contains("FACTURA 0001-00000011 (ANULADA)", GlobalEntities.Modelo.CtaCteProveedor.Select(m => m.descripcion));
+        }
+
         /// <summary>The boxes ControlClientes and ControlProveedores bind are stored and read back.</summary>
         [Fact]
         public void ClienteYProveedor_GuardanSusDatosDeContacto()

@@ -3,7 +3,9 @@ using System.Data.Objects;
 using System.IO;
 using System.Linq;
 using BaseLibrary;
+using Dapper;
 using ElleVex.Entities;
+using ElleVex.Modelo;
 using Xunit;
 
 namespace PuntoDeVenta.Tests
@@ -60,6 +62,27 @@ namespace PuntoDeVenta.Tests
                 && p.PropertyType.GetGenericTypeDefinition() == typeof(ObjectSet<>)))
                 ((IEnumerable)conjunto.GetValue(modelo)).Cast<object>().ToList();
             Assert.Equal("A", modelo.TipoFactura.Single(t => t.id == 1).codigo);
+        }
+
+        /// <summary>The back office's start checks and creates its indexes on every start.</summary>
+        [Fact]
+        public void IndicesSDF_SeCreanUnaVezYSeReconocenAlVolverAEntrar()
+        {
+            OrquestadorDB.CrearIndicesSDF();
+            OrquestadorDB.CrearIndicesSDF();
+
+            Assert.True(OrquestadorDB.ExisteIndiceSDF("IX_FD"));
+            Assert.True(OrquestadorDB.ExisteIndiceSDF("idxFacturaDescuento"));
+        }
+
+        /// <summary>What ControlCampanias saves before sending.</summary>
+        [Fact]
+        public void Campania_SeGuarda()
+        {
+            new OrquestadorCampania().CrearCampania(new Campania { Descripcion = "Liquidacion", Asunto = "Invierno", PathLogo = "logo.jpg" });
+
+            using (var conexion = GlobalEntities.Connection)
+                Assert.Equal("Invierno", conexion.QuerySingle<string>("SELECT Asunto FROM Campania WHERE Descripcion = 'Liquidacion'"));
         }
     }
 }

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Timers;
 using BaseLibrary;
 using Dapper;
 using ElleVex.Entities;
+using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
 using ElleVex.Notificaciones;
 using Xunit;
@@ -166,6 +169,54 @@ namespace PuntoDeVenta.Tests
 
             var copia = new[] { antes, DateTime.Now }.Select(t => new FileInfo(Path.Combine(Carpeta, "Backups", "QualaTix " + t.ToString("yyyy-MM-dd hh-mm") + ".sdf"))).First(f => f.Exists);
             Assert.Equal(new FileInfo(Path.Combine(dropbox, "Datos_v2.sdf")).Length, copia.Length);
+        }
+
+        /// <summary>
+        /// The daily report, sent as the service sends it at its hour with its own settings (the
+        /// pickup folder Correo beside the program), after a sale of the day at the till.
+        /// </summary>
+        [Fact]
+        public void EmailDiario_LlegaALaCarpetaDeRetiroConLaVentaDelDia()
+        {
+            Servicio("emailHabilitado", "true", "emailDiario", "true", "emailCuentas", "duenio@example.com", "pais", "ARG", "condicionFiscal", "Monotributo");
+            Producto remera = GlobalEntities.Modelo.Producto.Single(p => p.id == 621);
+            remera.precio = 1000;
+            remera.costoPromedio = 400;
+            var facturacion = new OrquestadorFacturacion();
+            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
+            facturacion.CrearFacturaDetalle(2, remera.descripcion, venta, remera.codigo, 1000, remera, false, remera.descripcion, null, 21);
+            venta.Recalcular();
+            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 2000 } };
+            Assert.False(facturacion.AgregarFactura(venta, null, "1").HuboError);
+            GlobalEntities.Close();
+            string dir = Path.GetDirectoryName(typeof(ServicioNotificaciones).Assembly.Location), correo = Path.Combine(dir, "Correo");
+            if (Directory.Exists(correo))
+                Directory.Delete(correo, true);
+
+            AppDomain dominio = AppDomain.CreateDomain("Servicio", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "ElleVex.Notificaciones.exe.config") });
+            try
+            {
+                dominio.SetData("sdf", Path.Combine(dropbox, "Datos_v2.sdf"));
+                dominio.DoCallBack(EnviarDiario);
+            }
+            finally
+            {
+                AppDomain.Unload(dominio);
+            }
+            string email = File.ReadAllText(Directory.GetFiles(correo, "*.eml").Single());
+            string html = Encoding.UTF8.GetString(Convert.FromBase64String(email.Substring(email.IndexOf("\r\n\r\n"))));
+            Assert.Contains("To: duenio@example.com", email);
+            Assert.Contains("<td>P621</td><td>Remera</td><td>2000</td>", html);
+            // The profit of the day: two at 1000 bought at 400.
+            Assert.Contains("<tr><td>1200</td></tr>", html);
+        }
+
+        static void EnviarDiario()
+        {
+            BaseUtil.DataDirectory = (string)AppDomain.CurrentDomain.GetData("sdf");
+            Cache.CargarConfiguraciones(true);
+            Cache.CargarConfiguracionEmails();
+            Llamar(new ServicioNotificaciones(), "DoDailyEmail");
         }
 }
 }

@@ -236,6 +236,17 @@ CREATE TABLE [EmailCampania] (
     [Email] nvarchar(4000)
 );
 GO
+CREATE TABLE [Campania] (
+    [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Descripcion] nvarchar(4000),
+    [Asunto] nvarchar(4000),
+    [EmailEnvio] nvarchar(4000),
+    [PathLogo] nvarchar(4000),
+    [PathImage] nvarchar(4000),
+    [PathEmailClientes] nvarchar(4000),
+    [PathEmailHTML] nvarchar(4000)
+);
+GO
 CREATE TABLE [Stock] (
     [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [fecha] datetime NOT NULL,
@@ -729,4 +740,15 @@ GO
 INSERT INTO [Iva] ([id], [valor], [pais]) VALUES (2, 10.5, 'ARG');
 GO
 INSERT INTO [Iva] ([id], [valor], [pais]) VALUES (3, 0, 'ARG');
+GO
+
+-- The settings the first start reads: both programs begin with their first-start setup while both
+-- esPrimeraEjecucion* are "true"; quotes and delivery notes count on from their last number.
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroPresupuesto', '00000000');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroRemito', '00000000');
 GO

@@ -835,14 +835,30 @@ namespace ElleVex.Modelo
         #endregion
 
         #region Ganancias e IVA
+        /// <summary>
+        /// The profit rows of the daily and per-product queries, whose fechasinhora is the day as
+        /// CONVERT's style 103 writes it (dd/mm/yyyy).
+        /// </summary>
+        private static List<GananciaVO> ConsultaGanancias(string sql, DateTime? desde, DateTime? hasta)
+        {
+            using (IDbConnection conn = GlobalEntities.Connection)
+            {
+                return conn.Query<string, GananciaVO, GananciaVO>(sql, (dia, ganancia) =>
+                {
+                    ganancia.FechaSinHora = DateTime.ParseExact(dia.Trim(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                    return ganancia;
+                }, Rango(desde, hasta), splitOn: "idtipofactura").ToList();
+            }
+        }
+
         public List<GananciaVO> ObtenerGananciaDiaria(DateTime? desde, DateTime? hasta)
         {
-            return Consulta<GananciaVO>(SQL.InformeGananciaDiario, Rango(desde, hasta));
+            return ConsultaGanancias(SQL.InformeGananciaDiario, desde, hasta);
         }
 
         public ResultadoOperacionGenerica<List<GananciaVO>> ObtenerGanaciaPorProducto(DateTime? desde, DateTime? hasta)
         {
-            return Resultado(() => Consulta<GananciaVO>(SQL.InformeGananciaProducto, Rango(desde, hasta)), "Las ganancias se han obtenido correctamente.", "No se han podido obtener las ganancias.");
+            return Resultado(() => ConsultaGanancias(SQL.InformeGananciaProducto, desde, hasta), "Las ganancias se han obtenido correctamente.", "No se han podido obtener las ganancias.");
         }
 
         public List<GananciaVO> ObtenerGanaciaPorProveedor(DateTime? desde, DateTime? hasta)
