@@ -242,10 +242,11 @@ namespace PuntoDeVenta.Tests
 
         /// <summary>As ControlSenia bills a deposit and ControlListaSenia cancels it with a credit note.</summary>
         [Fact]
-        public void UnaSeniaFacturadaAnuladaDejaUnaNotaDeCreditoDeSuFactura()
+        public void UnaSeniaFacturadaAnuladaDejaUnaNotaDeCreditoDeSuFacturaYDevuelveLaSenia()
         {
-            AbrirCaja(0);
-            Producto producto = Producto("A1", 400);
+            AbrirCaja(500);
+            // ControlSenia bills the deposit's amount (AgregarFacturaAVenta).
+            Producto producto = Producto("A1", 100);
             var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1 };
             GlobalEntities.Modelo.AddToCliente(cliente);
             GlobalEntities.SaveChanges();
@@ -257,11 +258,15 @@ namespace PuntoDeVenta.Tests
             int idFactura = facturacion.AgregarFacturaDesdeSenia(facturaSenia, 21, null, "1", senia, seniaVO).Id;
             new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaSenia, idFactura, null, true);
 
+            Assert.Equal(600, caja.ObtenerSaldo());
+
             orquestadorSenia.EliminarSenia(senia.id, true);
 
             Factura nc = GlobalEntities.Modelo.Factura.Single(f => f.idFacturaAnuladaNC == idFactura);
             Assert.Equal("NCB", nc.TipoFactura.codigo);
-            Assert.Equal(senia.id, caja.ObtenerMovimientoFactura(nc.id).idSenia);
+            Caja devolucion = caja.ObtenerMovimientoFactura(nc.id);
+            Assert.Equal(senia.id, devolucion.idSenia);
+            Assert.Equal(new object[] { (int)TipoCajaEnum.Egreso, 100m, 500m }, new object[] { devolucion.idTipoCaja, devolucion.monto, caja.ObtenerSaldo() });
         }
 
         /// <summary>As ControlCierreCaja saves a close that counts 550 of the 600 expected: the shortfall, then the closing.</summary>
@@ -274,6 +279,22 @@ namespace PuntoDeVenta.Tests
             Assert.False(caja.IngresarMovimiento(caja.CrearMovimiento(false, faltante, "Cierre", TipoCajaEnum.DiferenciaEnContra)).HuboError);
 
             Assert.Equal(550, caja.ObtenerSaldo());
+        }
+
+        /// <summary>As ControlFacturacion.GuardarSegunTipo saves a sale on a new database: the invoice, its receipt, its payments.</summary>
+        [Fact]
+        public void LaPrimeraVentaDeUnaBaseNuevaGuardaSuPagoYSuRecibo()
+        {
+            Assert.False(new OrquestadorParametros().GuardarConfiguraciones(new ConfiguracionesVO { pais = "ARG", condicionFiscal = "Monotributo" }).HuboError);
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.C, Producto("P1", 400), 1, Pago(TipoPagoEnum.Efectivo, 400));
+
+            ResultadoOperacion resultado = facturacion.AgregarFactura(venta, facturacion.ObtenerTipoFactura((int)TipoFacturaEnum.C).Valores, "1");
+            Recibo recibo = new OrquestadorRecibos().GenerarReciboDesdeFactura(venta, resultado.Id).Valores;
+            new OrquestadorPagos().RegistrarPagosDesdeFactura(venta, resultado.Id, recibo, true);
+
+            Pago pago = GlobalEntities.Modelo.Pago.Include("Recibo").Single(p => p.IdFactura == resultado.Id);
+            Assert.Equal(new object[] { 400m, "00000001" }, new object[] { pago.Importe, pago.Recibo.Numero });
         }
     }
 }

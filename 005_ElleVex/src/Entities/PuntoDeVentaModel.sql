@@ -743,7 +743,8 @@ INSERT INTO [Iva] ([id], [valor], [pais]) VALUES (3, 0, 'ARG');
 GO
 
 -- The settings the first start reads: both programs begin with their first-start setup while both
--- esPrimeraEjecucion* are "true"; quotes and delivery notes count on from their last number.
+-- esPrimeraEjecucion* are "true"; quotes, delivery notes and the receipts of the invoice types
+-- the till sells under (A, B, C) count on from their last number.
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -751,4 +752,10 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroPresupuesto', '00000000');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroRemito', '00000000');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboA', '00000000');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboB', '00000000');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboC', '00000000');
 GO

@@ -445,6 +445,7 @@ namespace ElleVex.Modelo
             nc.Cliente = original.Cliente;
             nc.FacturaAnularNC = facturaSenia;
             nc.EsNCDevolucionSenia = true;
+            nc.NCDevuelveDineroAnulaTarjetas = true;
             foreach (FacturaDetalle detalle in facturaSenia.Detalles)
                 CrearFacturaDetalleFromDetalle(nc, detalle, facturaSenia);
             nc.subtotal = facturaSenia.subtotal;
