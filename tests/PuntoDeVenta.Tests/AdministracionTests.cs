@@ -263,6 +263,8 @@ namespace PuntoDeVenta.Tests
             Proveedor uno = NuevoProveedor(), dos = NuevoProveedor();
             var orq = new OrquestadorCtaCte();
             Assert.False(orq.IngresarMovimiento(orq.CrearMovimientoProveedor(false, 600, "Factura", uno.id, null, uno)).HuboError);
+            var pago = orq.CrearMovimientoProveedor(true, 500, "Pago", uno.id, null, uno);
+            Assert.False(orq.IngresarMovimiento(pago).HuboError || orq.AnularUltimoMovimientoProveedor(pago.id).HuboError); // an undone payment
             Assert.False(orq.IngresarMovimiento(orq.CrearMovimientoProveedor(false, 100, "Factura", dos.id, null, dos)).HuboError);
 
             OrquestadorProveedores.Unificar();

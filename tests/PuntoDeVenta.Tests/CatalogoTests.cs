@@ -46,6 +46,12 @@ namespace PuntoDeVenta.Tests
             new OrquestadorProductos().GuardarProducto(producto);
 
             Assert.Equal(90, new OrquestadorFacturacion().GetPrecioFromLista(lista.id, producto.id, producto.precio.Value));
+
+            var remeras = new Categoria { descripcion = "Remeras" }; // a category attaches the new product as Added
+            GlobalEntities.Modelo.AddToCategoria(remeras);
+            var remera = new Producto { codigo = "R1", descripcion = "Remera", precio = 250.50m, activo = true, Categoria = remeras };
+            new OrquestadorProductos().GuardarProducto(remera);
+            Assert.Equal(225.45m, new OrquestadorFacturacion().GetPrecioFromLista(lista.id, remera.id, remera.precio.Value));
         }
 
         [Fact]

@@ -246,8 +246,8 @@ namespace ElleVex.Modelo
         /// </summary>
         public void GuardarProducto(Producto producto)
         {
-            bool nuevo = producto.EntityState == EntityState.Detached;
-            if (nuevo)
+            bool nuevo = producto.EntityState == EntityState.Detached || producto.EntityState == EntityState.Added;
+            if (producto.EntityState == EntityState.Detached)
                 GlobalEntities.Modelo.AddToProducto(producto);
             Guardar();
             if (nuevo)

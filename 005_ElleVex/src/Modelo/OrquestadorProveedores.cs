@@ -324,10 +324,11 @@ namespace ElleVex.Modelo
                     }
                     
                     // The survivor's account now mixes entries from several suppliers, so running
-                    // balances are rebuilt in id order from zero. Example: importes 100, -40, 25
+                    // balances are rebuilt in id order from zero, over the rows not voided (as
+                    // ObtenerSaldoCtaCteProveedor reads them). Example: importes 100, -40, 25
                     // give saldos 100, 60, 85, each saldoAnterior being the previous saldo; the last
                     // one becomes the survivor's balance.
-                    var ctactes = cone.Query<CtaCteProveedorVO>("select * from ctacteproveedor where idProveedor = @id order by id", new { id = idPrincipal });
+                    var ctactes = cone.Query<CtaCteProveedorVO>("select * from ctacteproveedor where idProveedor = @id and idUsuarioAnula is null order by id", new { id = idPrincipal });
 
                     decimal saldoActual = 0;
                     foreach (CtaCteProveedorVO ctacte in ctactes)

@@ -746,7 +746,7 @@ namespace ElleVex.Notificaciones {
                             .Where(x => x.descripcion.Trim().ToLower() == producto.descripcion.Trim().ToLower() && x.idUsuarioAnula == null)
                             .Count();
                         if (cantProds == 1) {
-                            productoG = productosG.FirstOrDefault();
+                            productoG = productosG.FirstOrDefault(x => x.descripcion.Trim().ToLower() == producto.descripcion.Trim().ToLower() && x.idUsuarioAnula == null);
                         }
                     }
 
