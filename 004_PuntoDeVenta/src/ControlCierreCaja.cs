@@ -333,22 +333,15 @@ namespace PuntoDeVenta
                     // Only a positive overall difference is a surplus. Zero or negative gives
                     // Faltante, including when totals match but the amounts are split differently
                     // between payment methods.
-                    TipoCajaEnum tipo = TipoCajaEnum.DiferenciaEnContra;
+                    TipoCajaEnum tipo = TipoCajaEnum.Diferencia;
 
                     if (diferencias.Diferencia > decimal.Zero)
                     {
                         tipo = TipoCajaEnum.DiferenciaAFavor;
                     }
                     // The difference movement is recorded before the closing. Its type is never
-                    // Cierre, so it never prints a Z or resets the fiscal number. A shortfall is
-                    // saved as the amounts missing, which its type takes out of the till.
-                    this.IngresarMovimientoCierre(tipo, tipo == TipoCajaEnum.DiferenciaAFavor ? diferencias : new CajaVO()
-                    {
-                        MontoEfectivo = -diferencias.MontoEfectivo,
-                        MontoCredito = -diferencias.MontoCredito,
-                        MontoDebito = -diferencias.MontoDebito,
-                        MontoCheque = -diferencias.MontoCheque
-                    }, true);
+                    // Cierre, so it never prints a Z or resets the fiscal number.
+                    this.IngresarMovimientoCierre(tipo, diferencias, true);
                 }
                 // When _IsFinCaja is set, the previous user's variants record both the closing and
                 // the main cash box transfer.

@@ -264,16 +264,23 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(senia.id, caja.ObtenerMovimientoFactura(nc.id).idSenia);
         }
 
-        /// <summary>As ControlCierreCaja saves a close that counts 550 of the 600 expected: the shortfall, then the closing.</summary>
+        /// <summary>
+        /// As ControlCierreCaja saves a close that counts 550 of the 600 expected: the difference,
+        /// read by the back office's "Faltantes de caja" and cash-differences report.
+        /// </summary>
         [Fact]
         public void UnFaltanteAlCierreDejaElSaldoEnLoContado()
         {
+            GlobalEntities.Modelo.AddToUsuario(Global.Usuario);
+            GlobalEntities.SaveChanges();
             AbrirCaja(600);
 
-            var faltante = new CajaVO { MontoEfectivo = 50, MontoCredito = 0, MontoDebito = 0, MontoCheque = 0 };
-            Assert.False(caja.IngresarMovimiento(caja.CrearMovimiento(false, faltante, "Cierre", TipoCajaEnum.DiferenciaEnContra)).HuboError);
+            var diferencias = new CajaVO { MontoEfectivo = 550 - 600, MontoCredito = 0, MontoDebito = 0, MontoCheque = 0 };
+            Assert.False(caja.IngresarMovimiento(caja.CrearMovimiento(false, diferencias, "Cierre", TipoCajaEnum.Diferencia)).HuboError);
 
             Assert.Equal(550, caja.ObtenerSaldo());
+            Assert.Equal(50, new OrquestadorEstrategias().ObtenerFaltanteCaja().Valores.Single().Diferencia);
+            Assert.Equal(-50, caja.ObtenerDiferenciaCajaPorUsuario(null, null, null).Valores.Single().monto);
         }
     }
 }

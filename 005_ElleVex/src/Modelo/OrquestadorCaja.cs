@@ -42,10 +42,13 @@ namespace ElleVex.Modelo
             return Movimientos(false).Where(c => c.identificador == identificador).OrderBy(c => c.id).ToList();
         }
 
-        /// <summary>Cash moves in on these types and out on the others.</summary>
+        /// <summary>
+        /// Cash moves out on these types and in on the others. A close's Diferencia is stored with
+        /// its sign (a shortfall negative), so it is added as it is.
+        /// </summary>
         private static int Signo(int idTipoCaja)
         {
-            return idTipoCaja == (int)TipoCajaEnum.Egreso || idTipoCaja == (int)TipoCajaEnum.DiferenciaEnContra || idTipoCaja == (int)TipoCajaEnum.Diferencia ? -1 : 1;
+            return idTipoCaja == (int)TipoCajaEnum.Egreso || idTipoCaja == (int)TipoCajaEnum.DiferenciaEnContra ? -1 : 1;
         }
 
         public bool EstaCajaAbierta()
