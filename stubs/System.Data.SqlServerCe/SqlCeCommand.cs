@@ -1,7 +1,8 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeCommand (SQL Server Compact 4.0, not served by any
 // registry): the command text runs on the SQLite connection as it is written, but for the SQL
 // Compact forms the programs' SQL uses, handed over to SQLite's: identity columns (an INTEGER
-// AUTOINCREMENT primary key, so no value is handed out twice), @@IDENTITY, the catalog view
+// AUTOINCREMENT primary key, so no value is handed out twice), money and numeric/decimal columns
+// (stored as REAL, so their arithmetic stays decimal), @@IDENTITY, the catalog view
 // INFORMATION_SCHEMA.INDEXES, CREATE NONCLUSTERED INDEX, SELECT TOP n, DATEPART's first argument
 // (quoted for the DATEPART function of SqlCeConnection) and + joining a quoted text (||);
 // parameters match their names regardless of case, as in SQL Compact; its rows are typed by
@@ -46,6 +47,11 @@ namespace System.Data.SqlServerCe
             // SQL Compact's last identity of the connection is SQLite's last_insert_rowid().
             texto = Regex.Replace(texto, "@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
             texto = identidad.Replace(texto, "INTEGER PRIMARY KEY AUTOINCREMENT");
+            // SQL Compact's money and numeric/decimal columns keep their arithmetic decimal, where
+            // SQLite's NUMERIC affinity stores a whole amount as an integer (iva/100 would be 0):
+            // declared "money real" (REAL affinity), the first word still types their values.
+            if (Regex.IsMatch(texto, @"^\s*(CREATE|ALTER)\s+TABLE\b", RegexOptions.IgnoreCase | RegexOptions.Multiline))
+                texto = Regex.Replace(texto, @"\b(money|numeric|decimal)\b", "$1 real", RegexOptions.IgnoreCase);
             texto = Regex.Replace(texto, @"CREATE\s+NONCLUSTERED\s+INDEX", "CREATE INDEX", RegexOptions.IgnoreCase);
             texto = Regex.Replace(texto, @"INFORMATION_SCHEMA\.INDEXES", "(SELECT name AS INDEX_NAME, tbl_name AS TABLE_NAME FROM sqlite_master WHERE type = 'index')", RegexOptions.IgnoreCase);
             texto = Regex.Replace(texto, @"^\s*SELECT\s+TOP\s+(\d+)\s+([\s\S]*?)\s*;?\s*$", "SELECT $2 LIMIT $1", RegexOptions.IgnoreCase);

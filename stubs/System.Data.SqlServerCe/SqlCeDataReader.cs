@@ -1,7 +1,8 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeDataReader (SQL Server Compact 4.0, not served by any
 // registry): the rows of the SQLite reader, each value typed as SQL Server Compact types it, by the
-// column's declared store type (int -> Int32, money -> Decimal, bit -> Boolean, ...) or, for the
-// commands Entity Framework generates, by the type the model expects.
+// column's declared store type (int -> Int32, money -> Decimal, bit -> Boolean, ...; a REAL value of
+// no declared type, money arithmetic, -> Decimal) or, for the commands Entity Framework generates,
+// by the type the model expects.
 using System.Collections;
 using System.Data.Common;
 using System.Globalization;
@@ -24,7 +25,12 @@ namespace System.Data.SqlServerCe
         {
             if (esperados != null && i < esperados.Length && esperados[i] != null)
                 return esperados[i];
-            switch (inner.GetDataTypeName(i).Trim('[', ']').ToLowerInvariant())
+            string nombre = inner.GetDataTypeName(i);
+            // A value of no declared type (an expression) that SQLite holds as REAL comes from the
+            // arithmetic of money and numeric columns, which SQL Compact gives as decimal.
+            if (nombre == "REAL")
+                return typeof(decimal);
+            switch (nombre.Trim('[', ']').Split(' ')[0].ToLowerInvariant())
             {
                 case "int": return typeof(int);
                 case "bigint": return typeof(long);
@@ -51,8 +57,9 @@ namespace System.Data.SqlServerCe
                 return inner.GetDateTime(ordinal);
             if (tipo == typeof(Guid))
                 return inner.GetGuid(ordinal);
+            // SQLite holds money and numeric values as REAL: the decimal amount of its 15 digits.
             if (tipo == typeof(decimal))
-                return inner.GetDecimal(ordinal);
+                return (decimal)inner.GetDouble(ordinal);
             if (tipo == typeof(byte[]))
                 return inner.GetFieldValue<byte[]>(ordinal);
             return Convert.ChangeType(inner.GetValue(ordinal), tipo, CultureInfo.InvariantCulture);
@@ -63,7 +70,7 @@ namespace System.Data.SqlServerCe
         public override byte GetByte(int ordinal) { return (byte)GetValue(ordinal); }
         public override char GetChar(int ordinal) { return inner.GetChar(ordinal); }
         public override DateTime GetDateTime(int ordinal) { return inner.GetDateTime(ordinal); }
-        public override decimal GetDecimal(int ordinal) { return inner.GetDecimal(ordinal); }
+        public override decimal GetDecimal(int ordinal) { return (decimal)inner.GetDouble(ordinal); }
         public override double GetDouble(int ordinal) { return inner.GetDouble(ordinal); }
         public override float GetFloat(int ordinal) { return inner.GetFloat(ordinal); }
         public override Guid GetGuid(int ordinal) { return inner.GetGuid(ordinal); }

@@ -275,5 +275,22 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(550, caja.ObtenerSaldo());
         }
+
+        /// <summary>
+        /// A discount of 50 (ControlDescuentos) on a B line at 21%, in the day's profit that the back
+        /// office's report and the till's daily e-mail read: without its VAT, as the report rounds it.
+        /// </summary>
+        [Fact]
+        public void ElDescuentoDeUnaLineaBEnLaGananciaDelDiaVaSinIva()
+        {
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("R1", 1000), 1, Pago(TipoPagoEnum.Efectivo, 950));
+            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 50, venta.Detalles.Single(), Global.Usuario.id);
+            venta.Recalcular();
+            Assert.False(facturacion.AgregarFactura(venta, null, "1").HuboError);
+
+            GananciaVO ganancia = facturacion.ObtenerGananciaDiaria(DateTime.Today, DateTime.Today).Single();
+
+            Assert.Equal(41.32m, BaseUtil.Round2(ganancia.Descuentos));
+        }
     }
 }
