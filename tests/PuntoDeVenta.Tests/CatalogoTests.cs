@@ -38,6 +38,7 @@ namespace PuntoDeVenta.Tests
         {
             db.Reiniciar();
             Global.Usuario = new Usuario { id = 1 };
+            Cache.CargarConfiguraciones(true, false); // as MainWindow's start
             Cache.RefrescarCachePreciosListas(); // the prices cached from the other tests' databases
             var lista = new ListaPrecios { nombre = "Mayorista", idTipoLista = 1, porcentaje = 10 };
             Assert.False(new OrquestadorListaPrecios().GuardarListaPrecios(lista, null).HuboError);
