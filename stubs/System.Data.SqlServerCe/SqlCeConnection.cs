@@ -74,11 +74,11 @@ namespace System.Data.SqlServerCe
                 : texto.IndexOf(buscado, StringComparison.OrdinalIgnoreCase) + 1, true);
             inner.CreateFunction("GETDATE", () => DateTime.Now, false);
             // CONVERT(nchar(n) or nvarchar(n), value[, 103]): the type is the text that the nchar and
-            // nvarchar functions give; style 103 writes a date dd/mm/yyyy; n cuts the text, and
-            // nchar pads it to n.
+            // nvarchar functions give; style 103 writes a date dd/mm/yyyy; a money or numeric value
+            // (held as REAL) is written with two decimals; n cuts the text, and nchar pads it to n.
             inner.CreateFunction("nchar", (int n) => "nchar " + n, true);
             inner.CreateFunction("nvarchar", (int n) => "nvarchar " + n, true);
-            inner.CreateFunction("CONVERT", (string tipo, string valor) => Convertir(tipo, valor, null), true);
+            inner.CreateFunction("CONVERT", (string tipo, object valor) => Convertir(tipo, valor is double ? ((double)valor).ToString("0.00", CultureInfo.InvariantCulture) : valor as string ?? (valor is DBNull ? null : Convert.ToString(valor, CultureInfo.InvariantCulture)), null), true);
             inner.CreateFunction("CONVERT", (string tipo, string valor, int estilo) => Convertir(tipo, valor, estilo), true);
             // DATEPART('year' or 'month', date): SqlCeCommand quotes the part's name.
             inner.CreateFunction("DATEPART", (string parte, string fecha) => fecha == null ? (int?)null

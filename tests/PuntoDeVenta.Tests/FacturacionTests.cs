@@ -314,11 +314,13 @@ namespace PuntoDeVenta.Tests
             FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("R1", 1000), 1, Pago(TipoPagoEnum.Efectivo, 950));
             venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 50, venta.Detalles.Single(), Global.Usuario.id);
             venta.Recalcular();
-            Assert.False(facturacion.AgregarFactura(venta, null, "1").HuboError);
+            ResultadoOperacion resultado = facturacion.AgregarFactura(venta, null, "1");
 
             GananciaVO ganancia = facturacion.ObtenerGananciaDiaria(DateTime.Today, DateTime.Today).Single();
 
             Assert.Equal(41.32m, BaseUtil.Round2(ganancia.Descuentos));
+            // The till's cash report (ControlCaja) shows the line's discount as SQL Compact writes money.
+            Assert.Equal("DTO. $50.00", new OrquestadorEstrategias().ObtenerMovimientosCajaChicaDetalles(new List<int> { resultado.Id }).Single().descuentoString);
         }
     }
 }
