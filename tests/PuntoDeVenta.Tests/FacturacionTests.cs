@@ -322,5 +322,34 @@ namespace PuntoDeVenta.Tests
             // The till's cash report (ControlCaja) shows the line's discount as SQL Compact writes money.
             Assert.Equal("DTO. $50.00", new OrquestadorEstrategias().ObtenerMovimientosCajaChicaDetalles(new List<int> { resultado.Id }).Single().descuentoString);
         }
-    }
+
+        /// <summary>As ControlCaja undoes the sale row chosen in its grid: the invoice is annulled and its cash leaves the till.</summary>
+        [Fact]
+        public void DeshacerUnaVentaDesdeLaCajaSacaSuMovimiento()
+        {
+            AbrirCaja(100);
+            int id = facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, Producto("U1", 300), 1, Pago(TipoPagoEnum.Efectivo, 300)), null, "1").Id;
+
+            facturacion.AnularFacturaManual(facturacion.ObtenerFacturaParaAnulacion(id));
+
+            Assert.Equal(100, caja.ObtenerSaldo());
+            Assert.DoesNotContain(caja.ListarMovimientos().Valores, m => m.idFactura == id);
+        }
+
+        /// <summary>
+        /// As ControlCaja takes an account payment paid through its multiple-payment window (F8):
+        /// each means of payment goes to its own column, as the close expects them.
+        /// </summary>
+        [Fact]
+        public void UnCobroDeCuentaCorrienteConPagoMultipleSeparaLosMedios()
+        {
+            AbrirCaja(0);
+            var facturaEnCaja = new FacturaVO { Pagos = new List<PagoVO> { Pago(TipoPagoEnum.Efectivo, 200), Pago(TipoPagoEnum.Debito, 300) } };
+
+            Assert.False(caja.IngresarMovimiento(caja.CrearMovimientoCliente(500, "Cuenta-Corriente", TipoCajaEnum.Ingreso, 1, false, true, facturaEnCaja)).HuboError);
+
+            CajaVO esperado = caja.ObtenerSaldoCierreCaja();
+            Assert.Equal(new decimal?[] { 200, 300 }, new[] { esperado.MontoEfectivo, esperado.MontoDebito });
+        }
+}
 }

@@ -168,6 +168,7 @@ namespace ElleVex.Modelo
             caja.idCliente = idCliente;
             if (factura != null && factura.id > 0)
                 caja.idFactura = factura.id;
+            SepararPagos(caja, factura);
             return caja;
         }
 
@@ -177,7 +178,22 @@ namespace ElleVex.Modelo
             caja.idProveedor = idProveedor;
             if (factura != null && factura.id > 0)
                 caja.idFactura = factura.id;
+            SepararPagos(caja, factura);
             return caja;
+        }
+
+        /// <summary>
+        /// The payments taken in the multiple-payment window (F8): credit, debit and cheque go to
+        /// their own amounts and the rest of the amount stays as cash.
+        /// </summary>
+        private static void SepararPagos(Caja caja, FacturaVO factura)
+        {
+            if (factura == null || factura.Pagos == null || factura.Pagos.Count == 0)
+                return;
+            caja.montoCredito = factura.Pagos.Where(p => p.IdTipoPago == (int)TipoPagoEnum.Credito).Sum(p => p.Importe);
+            caja.montoDebito = factura.Pagos.Where(p => p.IdTipoPago == (int)TipoPagoEnum.Debito).Sum(p => p.Importe);
+            caja.montoCheque = factura.Pagos.Where(p => p.IdTipoPago == (int)TipoPagoEnum.Cheque).Sum(p => p.Importe);
+            caja.monto -= caja.montoCredito.Value + caja.montoDebito.Value + caja.montoCheque.Value;
         }
 
         public Caja CrearMovimientoCuenta(decimal monto, string descripcion, TipoCajaEnum tipo, int idCuenta, bool aplicaBalance)

@@ -510,10 +510,13 @@ namespace ElleVex.Modelo
             return string.Format("Se anuló la factura {0}.", factura.numero);
         }
 
-        /// <summary>Annuls the invoice whose till movement is being undone.</summary>
+        /// <summary>Annuls the invoice whose till movement is being undone, and that movement with it.</summary>
         public void AnularFacturaManual(Factura factura)
         {
             Anular(factura);
+            Caja movimiento = new OrquestadorCaja().ObtenerMovimientoFactura(factura.id);
+            if (movimiento != null)
+                movimiento.anulado = true;
             GlobalEntities.SaveChanges();
         }
         #endregion
