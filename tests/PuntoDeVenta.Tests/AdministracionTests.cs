@@ -270,9 +270,43 @@ namespace PuntoDeVenta.Tests
             OrquestadorProveedores.Unificar();
 
             GlobalEntities.RefreshModel();
-            Proveedor queda = GlobalEntities.Modelo.Proveedor.Single();
+            Proveedor queda = GlobalEntities.Modelo.Proveedor.Single(p => p.nombre == "Textil Sur");
             Assert.Equal(700, GlobalEntities.Modelo.CtaCteProveedor.Where(m => m.Proveedor.id == queda.id).OrderByDescending(m => m.id).First().saldo);
             Assert.Equal(700, queda.saldoCtaCte);
+        }
+
+        /// <summary>ControlReportes' purchase reports on a new database: the purchases totalled by supplier.</summary>
+        [Fact]
+        public void ReporteDeCompras_TotalizaLasComprasPorProveedor()
+        {
+            Proveedor proveedor = NuevoProveedor();
+            var producto = new Producto { codigo = "P-1", descripcion = "Pantalon", activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001-00000012",
+                FechaCompra = DateTime.Today, Total = 800, IdTipoPago = (int)TipoPagoEnum.CtaCte,
+                Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 1, PrecioUnitario = 800, Total = 800 } } }, null, false);
+
+            var compras = new OrquestadorCompra().ObtenerFacturasComprasTotalizadas(DateTime.Today, DateTime.Today, null);
+
+            Assert.False(compras.HuboError, compras.Mensaje);
+            Assert.Equal(800, compras.Valores.Single(c => c.ProveedorNombre == "Textil Sur").Total);
+        }
+
+        /// <summary>ControlReportes' detailed sales report: each line sold, with its product and document type.</summary>
+        [Fact]
+        public void ReporteDeVentasDetallado_ListaLasLineasVendidas()
+        {
+            var producto = new Producto { codigo = "R-1", descripcion = "Remera", precio = 300, activo = true };
+            var factura = new Factura { numero = "00000005", fecha = DateTime.Today, subtotal = 300, total = 300, idUsuario = Global.Usuario.id,
+                TipoFactura = GlobalEntities.Modelo.TipoFactura.Single(t => t.id == (int)TipoFacturaEnum.B) };
+            factura.Detalles.Add(new FacturaDetalle { Producto = producto, nombreProducto = "R-1", cantidad = 2, precio = 150, descuento = 0, total = 300 });
+            GlobalEntities.Modelo.AddToFactura(factura);
+            GlobalEntities.SaveChanges();
+
+            FacturaDetalleVO linea = new OrquestadorFacturacion().ObtenerFacturasCompletas2(DateTime.Today, DateTime.Today, false, false).Single();
+
+            Assert.Equal(new[] { "B", "R-1", "Remera" }, new[] { linea.codFac, linea.codigo, linea.descripcion });
+            Assert.Equal(300, linea.total);
         }
     }
 }

@@ -742,6 +742,13 @@ GO
 INSERT INTO [Iva] ([id], [valor], [pais]) VALUES (3, 0, 'ARG');
 GO
 
+-- The two suppliers the programs find by id and by name: the owner (id 1, 'Propietario') and the
+-- one the purchase reports leave out ('Sin proveedor', OrquestadorProveedores.ObtenerSinProveedor).
+INSERT INTO [Proveedor] ([id], [nombre], [razonSocial], [idUsuario]) VALUES (1, 'Propietario', 'Propietario', 1);
+GO
+INSERT INTO [Proveedor] ([id], [nombre], [razonSocial], [idUsuario]) VALUES (2, 'Sin proveedor', 'Sin proveedor', 1);
+GO
+
 -- The settings the first start reads: both programs begin with their first-start setup while both
 -- esPrimeraEjecucion* are "true"; quotes, delivery notes and the receipts of the invoice types
 -- the till sells under (A, B, C) count on from their last number.

@@ -630,7 +630,7 @@ namespace ElleVex.Modelo
         /// <summary>Every line sold in the period (with the price list name when porLista), with or without credit notes.</summary>
         public List<FacturaDetalleVO> ObtenerFacturasCompletas2(DateTime desde, DateTime hasta, bool porLista, bool conNotasCredito)
         {
-            var lineas = Consulta<FacturaDetalleVO>(porLista ? SQL.InformeFacturasCompletasListas : SQL.InformeFacturasCompletas, Rango(desde, hasta));
+            var lineas = Consulta<FacturaDetalleVO>((porLista ? SQL.InformeFacturasCompletasListas : SQL.InformeFacturasCompletas).Replace("[[ORIGEN]]", string.Empty), Rango(desde, hasta));
             return conNotasCredito ? lineas : lineas.Where(l => l.codFac == null || !l.codFac.ToUpper().StartsWith("NC")).ToList();
         }
 
