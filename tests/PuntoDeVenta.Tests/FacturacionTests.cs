@@ -322,5 +322,38 @@ namespace PuntoDeVenta.Tests
             // The till's cash report (ControlCaja) shows the line's discount as SQL Compact writes money.
             Assert.Equal("DTO. $50.00", new OrquestadorEstrategias().ObtenerMovimientosCajaChicaDetalles(new List<int> { resultado.Id }).Single().descuentoString);
         }
+
+        /// <summary>
+        /// As ControlDevoluciones issues the receipt of a customer's credit (and ControlCaja a till
+        /// receipt): a receipt of no invoice, on the plain receipt counter.
+        /// </summary>
+        [Fact]
+        public void UnReciboSinFacturaTomaElNumeroDeLosRecibos()
+        {
+            var orquestador = new OrquestadorRecibos();
+            var credito = new FacturaVO { fecha = DateTime.Now, numero = orquestador.ObtenerNroRecibo(string.Empty), Detalles = new List<FacturaDetalleVO>(),
+                TipoFactura = new TipoFactura { codigo = "1" }, subtotal = 50, total = 50, Pagos = new List<PagoVO>() };
+
+            Recibo recibo = orquestador.GenerarReciboDesdeFactura(credito, null).Valores;
+
+            Assert.Equal(new[] { "00000001", "00000001", "00000002" }, new[] { credito.numero, recibo.Numero, orquestador.ObtenerNroRecibo(string.Empty) });
+        }
+
+        /// <summary>As ControlFacturacion.CargarFacturaAAnular copies an A invoice onto its credit note.</summary>
+        [Fact]
+        public void LaNotaDeCreditoDeUnaFacturaADevuelveSuTotal()
+        {
+            AbrirCaja(0);
+            ResultadoOperacion factura = facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.A, Producto("F1", 121), 2, Pago(TipoPagoEnum.Efectivo, 242)), null, "1");
+            Factura facturaAAnular = facturacion.ObtenerFacturasConPagos(factura.Sid).Single();
+
+            FacturaVO nc = facturacion.CrearFactura((int)TipoFacturaEnum.NCA);
+            nc.FacturaAnularNC = facturaAAnular;
+            foreach (FacturaDetalle detalle in facturaAAnular.Detalles)
+                facturacion.CrearFacturaDetalleFromDetalle(nc, detalle, facturaAAnular);
+            nc.Recalcular();
+
+            Assert.Equal(new[] { 242m, 242m, 42m }, new[] { facturaAAnular.total, nc.total, nc.importeIVA[2] });
+        }
     }
 }

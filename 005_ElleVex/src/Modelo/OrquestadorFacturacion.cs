@@ -208,6 +208,9 @@ namespace ElleVex.Modelo
         public FacturaDetalleVO CrearFacturaDetalleFromDetalle(FacturaVO factura, FacturaDetalle detalle, Factura facturaOrigen)
         {
             decimal precio = detalle.cantidad != 0 ? (detalle.total + detalle.descuento) / detalle.cantidad : detalle.precio;
+            // An A invoice keeps its lines without VAT; the line takes the final price.
+            if (facturaOrigen.TipoFactura.id == (int)TipoFacturaEnum.A)
+                precio *= 1 + (detalle.iva ?? 0) / 100;
             // The price the invoice charged, not the list's price today.
             FacturaDetalleVO nuevo = CrearFacturaDetalle(detalle.cantidad, detalle.descripcion, factura, detalle.nombreProducto, precio, detalle.Producto,
                 detalle.fueSugerido, detalle.ProductoDescripcion, null, detalle.iva);

@@ -61,7 +61,8 @@ namespace ElleVex.Modelo
         {
             try
             {
-                return new ResultadoOperacionGenerica<Parametro>("El parámetro se ha obtenido correctamente.", ObtenerParametro(nombre));
+                // A missing parameter is an error, as the callers read it (ObtenerNroRecibo then creates the plain counter).
+                return new ResultadoOperacionGenerica<Parametro>("El parámetro se ha obtenido correctamente.", GlobalEntities.Modelo.Parametro.First(p => p.nombre == nombre));
             }
             catch (Exception ex)
             {
