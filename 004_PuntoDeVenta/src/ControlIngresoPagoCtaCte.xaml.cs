@@ -29,8 +29,8 @@ namespace PuntoDeVenta
         //status
         public bool esModoProveedores = false;
         /// <summary>
-        /// This holds the id returned by the last caja insert in this control, and Anular passes it
-        /// on. It stays 0 until a payment is entered here.
+        /// This holds the id of the last cta cte movement entered in this control, and Anular passes
+        /// it on. It stays 0 until a payment is entered here.
         /// </summary>
         int idUltimoMovimiento = 0;
         /// <summary>
@@ -319,8 +319,8 @@ namespace PuntoDeVenta
             ret = orquestador.IngresarMovimiento(movimientoCaja);
             if (!Util.EvaluarResultadoOperacionSinOk(ret, "-IngresarMovimientoCliente"))
                 return false;
-            // The id comes from the caja insert, not from the cta cte insert.
-            idUltimoMovimiento = ret.Id;
+            // The cta cte movement is the one the undo voids.
+            idUltimoMovimiento = movimiento.id;
             //registrar pagos si corresponde
             if (factura != null && factura.Pagos != null && factura.Pagos.Count > 0)
             {
@@ -347,7 +347,7 @@ namespace PuntoDeVenta
             ret = orquestador.IngresarMovimiento(movimientoCaja);
             if (!Util.EvaluarResultadoOperacionSinOk(ret, "-IngresarMovimientoProveedor"))
                 return false;
-            idUltimoMovimiento = ret.Id;
+            idUltimoMovimiento = movimiento.id;
             //registrar pagos si corresponde
             if (factura != null && factura.Pagos != null && factura.Pagos.Count > 0)
             {
