@@ -254,5 +254,18 @@ namespace PuntoDeVenta.Tests
             using (var conexion = GlobalEntities.Connection)
                 Assert.Equal(new decimal[] { 100, 900 }, conexion.Query<decimal>("SELECT precio FROM Producto WHERE codigo = 'DUP' ORDER BY id"));
         }
+
+        /// <summary>A branch's big-box income while the big box is closed, as a branch file's cash line hands it on.</summary>
+        [Fact]
+        public void ProcCajaGrande_AbreLaCajaGrandeYAsientaElIngreso()
+        {
+            Servicio();
+
+            new Orquestadores().ProcCajaGrande(new Caja { idTipoCaja = (int)TipoCajaEnum.Ingreso, monto = 200, descripcion = "Ingreso sucursal", nombreUsuario = "otro" });
+
+            using (var conexion = GlobalEntities.Connection)
+                Assert.Equal(new[] { (int)TipoCajaEnum.CajaGrande, (int)TipoCajaEnum.Ingreso }, conexion.Query<int>("SELECT idTipoCaja FROM Caja WHERE cajaGrande = 1 ORDER BY id"));
+            Assert.Equal(200, new OrquestadorCaja().ObtenerSaldoCajaGrande());
+        }
 }
 }

@@ -1114,7 +1114,7 @@ namespace ElleVex.Notificaciones {
                     identificador = Guid.NewGuid(),
                     fecha = DateTime.Now,
                     cajaGrande = true,
-                    TipoCaja = GlobalEntities.Modelo.TipoCaja.Where(x => x.id == TipoCajaEnum.CajaGrande.GetHashCode()).FirstOrDefault(),
+                    TipoCaja = GlobalEntities.Modelo.TipoCaja.Where(x => x.id == (int)TipoCajaEnum.CajaGrande).FirstOrDefault(),
                     idUsuario = u != null ? u.id : 0,
                     nombreUsuario = caja.nombreUsuario
                 };
