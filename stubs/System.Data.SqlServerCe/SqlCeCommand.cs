@@ -162,7 +162,7 @@ namespace System.Data.SqlServerCe
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             NombrarParametros();
-            return new SqlCeDataReader(inner.ExecuteReader(behavior), TiposEsperados);
+            return new SqlCeDataReader(inner.ExecuteReader(behavior), TiposEsperados, commandText);
         }
 
         protected override void Dispose(bool disposing)

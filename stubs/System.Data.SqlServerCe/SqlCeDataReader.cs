@@ -2,10 +2,11 @@
 // registry): the rows of the SQLite reader, each value typed as SQL Server Compact types it, by the
 // column's declared store type (int -> Int32, money -> Decimal, bit -> Boolean, ...; a REAL value of
 // no declared type, money arithmetic, -> Decimal) or, for the commands Entity Framework generates,
-// by the type the model expects.
+// by the type the model expects; a column of the select list named as the query writes it.
 using System.Collections;
 using System.Data.Common;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -14,11 +15,15 @@ namespace System.Data.SqlServerCe
     {
         private readonly SqliteDataReader inner;
         private Type[] esperados;
+        private readonly string lista;
 
-        internal SqlCeDataReader(SqliteDataReader inner, Type[] esperados)
+        internal SqlCeDataReader(SqliteDataReader inner, Type[] esperados, string texto = null)
         {
             this.inner = inner;
             this.esperados = esperados;
+            // The select list: SQL Compact names its columns as it writes them, SQLite a plain
+            // column as its table declares it (idproducto comes back as idProducto).
+            lista = texto == null ? null : Regex.Match(texto, @"^\s*SELECT\b(.*?)\bFROM\b", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
         }
 
         private Type Tipo(int i)
@@ -81,7 +86,12 @@ namespace System.Data.SqlServerCe
         public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) { return inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length); }
         public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) { return inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length); }
         public override string GetDataTypeName(int ordinal) { return inner.GetDataTypeName(ordinal); }
-        public override string GetName(int ordinal) { return inner.GetName(ordinal); }
+        public override string GetName(int ordinal)
+        {
+            string nombre = inner.GetName(ordinal);
+            Match escrito = string.IsNullOrEmpty(lista) ? Match.Empty : Regex.Match(lista, @"(?<![\w@])" + Regex.Escape(nombre) + @"(?!\w)", RegexOptions.IgnoreCase);
+            return escrito.Success ? escrito.Value : nombre;
+        }
         public override int GetOrdinal(string name) { return inner.GetOrdinal(name); }
         public override bool IsDBNull(int ordinal) { return inner.IsDBNull(ordinal); }
         public override object this[int ordinal] { get { return GetValue(ordinal); } }

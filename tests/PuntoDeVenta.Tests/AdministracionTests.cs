@@ -308,5 +308,21 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { "B", "R-1", "Remera" }, new[] { linea.codFac, linea.codigo, linea.descripcion });
             Assert.Equal(300, linea.total);
         }
-    }
+
+        /// <summary>General settings' Stock.ContrapartidaStock: the stock the administrator loaded by hand is undone.</summary>
+        [Fact]
+        public void ContrapartidaStock_AsientaElControlYDejaElStockEnCero()
+        {
+            var producto = new Producto { codigo = "J-1", descripcion = "Jean", precio = 900, stock = 12, activo = true };
+            GlobalEntities.Modelo.AddToStockProducto(new StockProducto { fecha = DateTime.Today, Producto = producto, cantidad = 12, stockActual = 12,
+                idTipoStock = (int)TipoStockEnum.Ingreso, idUsuario = Global.Usuario.id, nombreUsuario = "admin", origen = "Carga" });
+            GlobalEntities.SaveChanges();
+
+            new OrquestadorStock().ContrapartidaStock();
+
+            GlobalEntities.RefreshModel();
+            Assert.Equal(0, GlobalEntities.Modelo.Producto.Single(p => p.codigo == "J-1").stock);
+            Assert.Equal(-12, GlobalEntities.Modelo.StockProducto.Single(s => s.origen == "Control Stock").cantidad);
+        }
+}
 }

@@ -259,7 +259,7 @@ CREATE TABLE [Stock] (
     [origen] nvarchar(4000),
     [anulado] bit NOT NULL,
     [costo] money,
-    [orden] int NOT NULL,
+    [orden] int NOT NULL DEFAULT 0,
     [idProducto] int,
     [idFactura] int
 );
