@@ -23,7 +23,7 @@ namespace System.Data.SqlServerCe
             this.esperados = esperados;
             // The select list: SQL Compact names its columns as it writes them, SQLite a plain
             // column as its table declares it (idproducto comes back as idProducto).
-            lista = texto == null ? null : Regex.Match(texto, @"^\s*SELECT\b(.*?)\bFROM\b", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+            lista = texto == null ? null : Regex.Match(texto, @"^\s*SELECT\b(.*?)\bFROM\b", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value.TrimEnd();
         }
 
         private Type Tipo(int i)
@@ -89,7 +89,7 @@ namespace System.Data.SqlServerCe
         public override string GetName(int ordinal)
         {
             string nombre = inner.GetName(ordinal);
-            Match escrito = string.IsNullOrEmpty(lista) ? Match.Empty : Regex.Match(lista, @"(?<![\w@])" + Regex.Escape(nombre) + @"(?!\w)", RegexOptions.IgnoreCase);
+            Match escrito = string.IsNullOrEmpty(lista) ? Match.Empty : Regex.Match(lista, @"(?<![\w@])" + Regex.Escape(nombre) + @"(?=\s*(,|$))", RegexOptions.IgnoreCase);
             return escrito.Success ? escrito.Value : nombre;
         }
         public override int GetOrdinal(string name) { return inner.GetOrdinal(name); }
