@@ -104,23 +104,29 @@ namespace PuntoDeVenta.Tests
         [Fact]
         public void Campania_QuedaEnLaCarpetaDeRetiroConSuPlantilla()
         {
+            // The back office's own settings (ElleVex.exe.config), as the program runs with them.
+            string correo = Correo("ElleVex.exe.config", EnviarCampania);
+            Assert.Contains("cliente@example.com", correo);
+            Assert.Contains("Liquidacion de invierno", correo);
+            Assert.Contains("http://127.0.0.1/logo.jpg", correo);
+        }
+
+        /// <summary>Runs envio with a program's settings file and gives the one e-mail it left in the pickup folder.</summary>
+        static string Correo(string configuracion, CrossAppDomainDelegate envio)
+        {
             string dir = Path.GetDirectoryName(typeof(IntegracionesTests).Assembly.Location), carpeta = Path.Combine(dir, "Correo");
             if (Directory.Exists(carpeta))
                 Directory.Delete(carpeta, true);
-            // The back office's own settings (ElleVex.exe.config), as the program runs with them.
-            AppDomain dominio = AppDomain.CreateDomain("ElleVex", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "ElleVex.exe.config") });
+            AppDomain dominio = AppDomain.CreateDomain(configuracion, null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, configuracion) });
             try
             {
-                dominio.DoCallBack(EnviarCampania);
+                dominio.DoCallBack(envio);
             }
             finally
             {
                 AppDomain.Unload(dominio);
             }
-            string correo = File.ReadAllText(Directory.GetFiles(carpeta, "*.eml").Single());
-            Assert.Contains("cliente@example.com", correo);
-            Assert.Contains("Liquidacion de invierno", correo);
-            Assert.Contains("http://127.0.0.1/logo.jpg", correo);
+            return File.ReadAllText(Directory.GetFiles(carpeta, "*.eml").Single());
         }
 
         /// <summary>What ControlCampanias sends: the shipped template with its placeholders filled.</summary>
@@ -129,6 +135,22 @@ namespace PuntoDeVenta.Tests
             string plantilla = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ArchivosEmail", "template.htm"));
             EmailHelper.SendEmail(new Email { FriendlyFrom = "tienda@example.com", AddressesTo = "cliente@example.com", Subject = "Campania",
                 HtmlMessage = plantilla.Replace("{#Logo}", "http://127.0.0.1/logo.jpg").Replace("{#Promo}", "http://127.0.0.1/promo.jpg").Replace("{#Description}", "Liquidacion de invierno") });
+        }
+
+        [Fact]
+        public void RetiroDeCaja_ElCorreoDeLaCajaQuedaEnLaCarpetaDeRetiro()
+        {
+            // The till's own settings (AdministracionCC.exe.config).
+            string correo = Correo("AdministracionCC.exe.config", EnviarRetiro);
+            Assert.Contains("cuentas@example.com", correo);
+            Assert.Contains("Retiro de dinero", correo);
+        }
+
+        /// <summary>What ControlCaja sends on a withdrawal (EnviarEmailCierreCajaParcialCaja).</summary>
+        static void EnviarRetiro()
+        {
+            EmailHelper.SendEmail(new Email { FriendlyFrom = "Tienda", AddressesTo = "cuentas@example.com",
+                HtmlMessage = "<p><h1><center>Retiro de dinero</center></b><p>Usuario Cajero <p><h4>Monto: 500,00</ br></ table></b>", Subject = EmailHelper.Subject("Retiro de dinero") });
         }
     }
 }
