@@ -308,5 +308,26 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { "B", "R-1", "Remera" }, new[] { linea.codFac, linea.codigo, linea.descripcion });
             Assert.Equal(300, linea.total);
         }
+
+        /// <summary>MELIVentas sends a MercadoLibre sale to the branch chosen in its combo (SelectedValuePath "IdSucursal").</summary>
+        [Fact]
+        public void VentaMELI_SeTransfiereALaSucursalElegida()
+        {
+            string dropbox = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "AdministracionTests." + Guid.NewGuid());
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dropbox, ElleVex.Modelo.Sucursales.CarpetaSucursales, "2"));
+            Cache.Configuraciones = new ConfiguracionesVO { dropbox = dropbox, SucursalEnUso = "1" };
+            var producto = new Producto { codigo = "M-1", descripcion = "Campera", stock = 5, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
+            Cache.RefrescarCacheProductos();
+            OrquestadorMELI.HabilitarMELI();
+            OrquestadorDB.EjecutarScriptNoCatch("INSERT INTO MELIPublicacionVenta (idMELI, cantidad, idProducto) VALUES ('MLA9', 2, @id)", new { id = producto.id });
+
+            Sucursal sucursal = ElleVex.Modelo.Sucursales.ObtenerSucursales().Single();
+            new OrquestadorMELI().TransferirItemASucursal(1, (int)System.ComponentModel.TypeDescriptor.GetProperties(sucursal)["IdSucursal"].GetValue(sucursal));
+
+            Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(dropbox, ElleVex.Modelo.Sucursales.CarpetaTransferencias, "2")));
+            Assert.Equal(2, new OrquestadorMELI().ObtenerVenta(1).nroSucursal);
+        }
     }
 }

@@ -3,6 +3,12 @@ namespace ElleVex.Modelo
     public class Sucursal
     {
         public int Id { get; set; }
+
+        /// <summary>The branch number as MELIVentas' branch combo takes it (SelectedValuePath).</summary>
+        public int IdSucursal
+        {
+            get { return Id; }
+        }
         public string Carpeta { get; set; }
 
         string _nombreSucursal;
