@@ -119,13 +119,16 @@ namespace PuntoDeVenta.Tests
             Assert.Equal("SATO", ElleVex.Modelo.Cache.Configuraciones.impresoraEtiquetasMarca);
         }
 
-        /// <summary>Writes a CSV (with a second price when given), as a download would under another name first.</summary>
+        /// <summary>
+        /// Drops a whole CSV (with a second price when given) into the folder: moved in from outside it, or, as a
+        /// download, renamed there from another name (a file written in place can be taken before its text).
+        /// </summary>
         string SoltarCsv(string precio2 = "", bool renombrado = false)
         {
             string csv = Path.Combine(carpeta, "etiquetas.csv");
-            string escrito = renombrado ? Path.Combine(carpeta, "etiquetas.crdownload") : csv;
+            string escrito = renombrado ? Path.Combine(carpeta, "etiquetas.crdownload") : carpeta + ".csv";
             File.WriteAllText(escrito, "producto;codigo;precio;precio2;cantidad;talle;color\nRemera lisa;7791234567890;1.500,00;" + precio2 + ";2;M;Azul\n");
-            if (renombrado) File.Move(escrito, csv);
+            File.Move(escrito, csv);
             for (int i = 0; i < 100 && Directory.EnumerateFileSystemEntries(carpeta).Any(); i++)
                 Thread.Sleep(100);
             Assert.Empty(Directory.EnumerateFileSystemEntries(carpeta));
