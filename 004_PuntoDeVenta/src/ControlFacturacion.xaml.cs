@@ -1803,7 +1803,7 @@ namespace PuntoDeVenta {
                 // delivery-note path starts its thread without it.
                 Thread hiloPresupuesto = new Thread(new ParameterizedThreadStart(ImpresionHelper.ImprimirReporteTelerik));
                 hiloPresupuesto.SetApartmentState(ApartmentState.STA);
-                factura.DescripcionTipoComprobante = "Presupuesto";
+                factura.DescripcionTipoComprobante = "PRESUPUESTO";
                 // Quotes print as type "X".
                 factura.TipoFactura = new TipoFactura() { codigo = "X" };
                 // A quote printed as type "X" still records whether it was built as an A document.
@@ -1814,7 +1814,7 @@ namespace PuntoDeVenta {
 
             if (EsRemito()) {
                 Thread hiloRemito = new Thread(new ParameterizedThreadStart(ImpresionHelper.ImprimirRemitoTelerik));
-                factura.DescripcionTipoComprobante = "Remito";
+                factura.DescripcionTipoComprobante = "REMITO";
                 // Delivery notes print as "R" for "responsable" companies and as "X" otherwise.
                 factura.TipoFactura = new TipoFactura() { codigo = Cache.Configuraciones.condicionFiscal.ToLower() == "responsable" ? "R" : "X" };
                 hiloRemito.Start(factura);
@@ -1831,7 +1831,7 @@ namespace PuntoDeVenta {
             if (factura.ImpresionF5) {
                 factura.DescripcionTipoComprobante = "Ticket";
             } else {
-                factura.DescripcionTipoComprobante = "Factura";
+                factura.DescripcionTipoComprobante = "FACTURA";
             }
             hilo.Start(factura);
         }

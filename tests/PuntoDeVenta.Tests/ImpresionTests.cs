@@ -53,7 +53,7 @@ namespace PuntoDeVenta.Tests
         {
             Cache.Configuraciones = new ConfiguracionesVO { WinForms = true, FacturaElectronica = "true" };
             var factura = Factura();
-            factura.DescripcionTipoComprobante = "Factura";
+            factura.DescripcionTipoComprobante = "FACTURA"; // as ControlFacturacion prints a sale
             factura.CAE = "74123456789012";
             factura.CAEVto = "20240312";
             factura.QRBase64SVG = Png;
