@@ -345,5 +345,23 @@ namespace PuntoDeVenta.Tests
             Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(dropbox, ElleVex.Modelo.Sucursales.CarpetaTransferencias, "2")));
             Assert.Equal(2, new OrquestadorMELI().ObtenerVenta(1).nroSucursal);
         }
+
+        /// <summary>
+        /// ControlReportes' seller commissions with the filter's first item, "(Todos los vendedores)"
+        /// (ListarVendedoresCombo): every seller's sales, net of VAT, with the commission.
+        /// </summary>
+        [Fact]
+        public void ComisionesPorVendedor_ConTodosLosVendedoresListaLasVentasDeCadaUno()
+        {
+            GlobalEntities.Modelo.AddToVendedor(new Vendedor { nombre = "Juan", idUsuario = Global.Usuario.id, porcentajeComision = 10 });
+            GlobalEntities.Modelo.AddToFactura(new Factura { numero = "00000007", fecha = DateTime.Today, subtotal = 1210, total = 1210, importeIva = 210,
+                idUsuario = Global.Usuario.id, idUsuarioVenta = Global.Usuario.id, TipoFactura = GlobalEntities.Modelo.TipoFactura.Single(t => t.id == (int)TipoFacturaEnum.B) });
+            GlobalEntities.SaveChanges();
+            Vendedor todos = new OrquestadorVendedores().ListarVendedoresCombo().Valores.First();
+
+            FacturacionVendedorVO fila = new OrquestadorFacturacion().ComisionesPorVendedor(DateTime.Today, DateTime.Today, todos, false, false).Valores.Single();
+
+            Assert.Equal(new object[] { "Juan", 1000m, 100m }, new object[] { fila.NombreVendedor, fila.Importe, fila.TotalConsolidado });
+        }
     }
 }

@@ -801,7 +801,7 @@ namespace ElleVex.Modelo
                 var ids = Facturas.Concat(NotasCredito).ToArray();
                 var facturas = GlobalEntities.Modelo.Factura.Where(f => f.fecha >= inicio && f.fecha <= fin && f.fechaAnulacion == null && ids.Contains(f.TipoFactura.id) && f.idUsuarioVenta != null)
                     .Select(f => new { f.idUsuarioVenta, f.idCliente, f.total, iva = (f.importeIva ?? 0) + (f.importeIva105 ?? 0), NC = NotasCredito.Contains(f.TipoFactura.id) }).ToList();
-                var vendedores = GlobalEntities.Modelo.Vendedor.ToList().Where(v => vendedor == null || v.id == vendedor.id).ToList();
+                var vendedores = GlobalEntities.Modelo.Vendedor.ToList().Where(v => vendedor == null || vendedor.id == 0 || v.id == vendedor.id).ToList();
                 var clientes = porCliente ? GlobalEntities.Modelo.Cliente.ToList().ToDictionary(c => c.id, c => c.razonSocial) : new Dictionary<int, string>();
                 var lista = new List<FacturacionVendedorVO>();
                 foreach (Vendedor v in vendedores)
