@@ -384,5 +384,25 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(new[] { 242m, 242m, 42m }, new[] { facturaAAnular.total, nc.total, nc.importeIVA[2] });
         }
+
+        /// <summary>
+        /// As ControlDetallesPago lists a credit note's payment types and selects the customer's
+        /// (the entry at its id less one): a note that goes to the customer's account credits it.
+        /// </summary>
+        [Fact]
+        public void UnaNotaDeCreditoACuentaCorrienteAcreditaAlCliente()
+        {
+            AbrirCaja(0);
+            var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1, saldoCtaCte = 500 };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            TipoPago elegido = facturacion.ObtenerTiposPagoValidoClienteDefault().Valores[(int)TipoPagoEnum.CtaCte - 1];
+            FacturaVO nc = Comprobante(TipoFacturaEnum.NCB, Producto("K1", 200), 1, Pago((TipoPagoEnum)elegido.id, 200));
+            nc.idCliente = cliente.id;
+
+            Assert.False(facturacion.AgregarFactura(nc, null, "1").HuboError);
+
+            Assert.Equal(300, cliente.saldoCtaCte);
+        }
     }
 }

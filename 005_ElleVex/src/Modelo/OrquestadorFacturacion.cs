@@ -87,11 +87,11 @@ namespace ElleVex.Modelo
             return Resultado(() => GlobalEntities.Modelo.TipoPago.OrderBy(t => t.id).ToList(), "Los tipos de pago se han obtenido correctamente.", "No se han podido obtener los tipos de pago.");
         }
 
-        /// <summary>The payment types a customer can have as default: all but the current account.</summary>
+        /// <summary>The payment types a customer can have as default: all but the deposit (seña).</summary>
         public ResultadoOperacionGenerica<List<TipoPago>> ObtenerTiposPagoValidoClienteDefault()
         {
-            int ctaCte = (int)TipoPagoEnum.CtaCte;
-            return Resultado(() => GlobalEntities.Modelo.TipoPago.Where(t => t.id != ctaCte).OrderBy(t => t.id).ToList(),
+            int senia = (int)TipoPagoEnum.Senia;
+            return Resultado(() => GlobalEntities.Modelo.TipoPago.Where(t => t.id != senia).OrderBy(t => t.id).ToList(),
                 "Los tipos de pago se han obtenido correctamente.", "No se han podido obtener los tipos de pago.");
         }
         #endregion
