@@ -322,7 +322,7 @@ namespace PuntoDeVenta.Tests
 
             GlobalEntities.RefreshModel();
             Assert.Equal(0, GlobalEntities.Modelo.Producto.Single(p => p.codigo == "J-1").stock);
-            Assert.Equal(-12, GlobalEntities.Modelo.StockProducto.Single(s => s.origen == "Control Stock").cantidad);
+            Assert.Equal(0, GlobalEntities.Modelo.StockProducto.Single(s => s.origen == "Control Stock").cantidad);
         }
 
         /// <summary>MELIVentas sends a MercadoLibre sale to the branch chosen in its combo (SelectedValuePath "IdSucursal").</summary>
@@ -344,6 +344,27 @@ namespace PuntoDeVenta.Tests
 
             Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(dropbox, ElleVex.Modelo.Sucursales.CarpetaTransferencias, "2")));
             Assert.Equal(2, new OrquestadorMELI().ObtenerVenta(1).nroSucursal);
+        }
+
+        /// <summary>
+        /// Stock counts (OrquestadorStock.ControlStock, as the stock import and the settings' actions
+        /// run it, and the settings' clearing of negative stock) are read back by ControlReportes'
+        /// RFID control report: 8 before and 5 counted, -2 before and 0 after.
+        /// </summary>
+        [Fact]
+        public void ControlDeStock_ElInformeDeControlMuestraLoContadoYLaDiferencia()
+        {
+            var producto = new Producto { codigo = "C-1", descripcion = "Campera", costoPromedio = 200, stock = 8, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.Modelo.AddToProducto(new Producto { codigo = "C-2", descripcion = "Chaleco", costoPromedio = 100, stock = -2, activo = true });
+            GlobalEntities.SaveChanges();
+
+            new OrquestadorStock().ControlStock(producto, 5);
+            new OrquestadorStock().EliminarStock(true, true);
+
+            var filas = new OrquestadorProductos().ListarControlStockPorProductoRFID(DateTime.Today, DateTime.Today).OrderBy(f => f.codigo).ToList();
+            Assert.Equal(new[] { 8m, 5m, -3m, -600m, -2m, 0m, 2m, 200m }, filas.SelectMany(f => new[] { f.stockAnterior, f.stock.Value, f.diferencia, f.diferenciaPesos }));
+            Assert.Equal(5, GlobalEntities.Modelo.Producto.Single(p => p.codigo == "C-1").stock);
         }
     }
 }

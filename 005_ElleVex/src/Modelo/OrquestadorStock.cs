@@ -165,10 +165,14 @@ namespace ElleVex.Modelo
             return movimiento;
         }
 
-        /// <summary>Sets the stock to stockNuevo with a control movement for the difference.</summary>
+        /// <summary>
+        /// Sets the stock to stockNuevo with a "Control Stock" movement whose cantidad is the stock
+        /// counted, as the control report (SQL.InformeControlStockRFID) reads it against cantidadAnterior.
+        /// </summary>
         public void ControlStock(Producto producto, decimal stockNuevo)
         {
-            Mover(producto, stockNuevo - (producto.stock ?? 0), TipoStockEnum.Control, "Control Stock");
+            Registrar(producto, stockNuevo, stockNuevo, TipoStockEnum.Control, "Control Stock");
+            producto.stock = stockNuevo;
             GlobalEntities.SaveChanges();
         }
         #endregion
@@ -176,7 +180,7 @@ namespace ElleVex.Modelo
         #region Mantenimiento
         /// <summary>
         /// Undoes the stock that the administrator loaded by hand: each product with such entries
-        /// gets a control movement for their total, and its stock goes down by the same amount.
+        /// gets a control movement to its stock less their total, and its stock goes down by that total.
         /// </summary>
         public void ContrapartidaStock()
         {
@@ -188,7 +192,7 @@ namespace ElleVex.Modelo
                     decimal stock = (decimal)fila.stock;
                     decimal total = (decimal)fila.total;
                     decimal stockActual = stock - total;
-                    conn.Execute(SQL.StockContrapartidaInsert, new { fecha = DateTime.Now, idproducto = (int)fila.idproducto, cantidad = -total, cantidadAnterior = stock, stockactual = stockActual });
+                    conn.Execute(SQL.StockContrapartidaInsert, new { fecha = DateTime.Now, idproducto = (int)fila.idproducto, cantidad = stockActual, cantidadAnterior = stock, stockactual = stockActual });
                     conn.Execute(SQL.StockUpdateProducto, new { StockActual = stockActual, Id = (int)fila.idproducto });
                 }
             }
@@ -205,9 +209,8 @@ namespace ElleVex.Modelo
             foreach (var producto in productos)
             {
                 if (registrarMovimientos)
-                    Mover(producto, -(producto.stock ?? 0), TipoStockEnum.Control, "Control Stock");
-                else
-                    producto.stock = 0;
+                    Registrar(producto, 0, 0, TipoStockEnum.Control, "Control Stock");
+                producto.stock = 0;
             }
             GlobalEntities.SaveChanges();
         }
