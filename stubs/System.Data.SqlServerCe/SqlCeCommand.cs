@@ -2,9 +2,10 @@
 // registry): the command text runs on the SQLite connection as it is written, but for the SQL
 // Compact forms the programs' SQL uses, handed over to SQLite's: identity columns (an INTEGER
 // AUTOINCREMENT primary key, so no value is handed out twice), money and numeric/decimal columns
-// (stored as REAL, so their arithmetic stays decimal), @@IDENTITY, the catalog view
-// INFORMATION_SCHEMA.INDEXES, CREATE NONCLUSTERED INDEX, SELECT TOP n, DATEPART's first argument
-// (quoted for the DATEPART function of SqlCeConnection) and + joining a quoted text (||);
+// (stored as REAL, so their arithmetic stays decimal), text columns compared regardless of case,
+// @@IDENTITY, the catalog view INFORMATION_SCHEMA.INDEXES, CREATE NONCLUSTERED INDEX, SELECT TOP n,
+// DATEPART's first argument (quoted for the DATEPART function of SqlCeConnection) and + joining a
+// quoted text (||);
 // parameters match their names regardless of case, as in SQL Compact; its rows are typed by
 // SqlCeDataReader.
 using System.Data.Common;
@@ -49,9 +50,13 @@ namespace System.Data.SqlServerCe
             texto = identidad.Replace(texto, "INTEGER PRIMARY KEY AUTOINCREMENT");
             // SQL Compact's money and numeric/decimal columns keep their arithmetic decimal, where
             // SQLite's NUMERIC affinity stores a whole amount as an integer (iva/100 would be 0):
-            // declared "money real" (REAL affinity), the first word still types their values.
+            // declared "money real" (REAL affinity), the first word still types their values. Its
+            // text columns compare without regard to case (its default collation): COLLATE NOCASE.
             if (Regex.IsMatch(texto, @"^\s*(CREATE|ALTER)\s+TABLE\b", RegexOptions.IgnoreCase | RegexOptions.Multiline))
+            {
                 texto = Regex.Replace(texto, @"\b(money|numeric|decimal)\b", "$1 real", RegexOptions.IgnoreCase);
+                texto = Regex.Replace(texto, @"\b(nvarchar|nchar|ntext)\b(\s*\([^)]*\))?", "$0 COLLATE NOCASE", RegexOptions.IgnoreCase);
+            }
             texto = Regex.Replace(texto, @"CREATE\s+NONCLUSTERED\s+INDEX", "CREATE INDEX", RegexOptions.IgnoreCase);
             texto = Regex.Replace(texto, @"INFORMATION_SCHEMA\.INDEXES", "(SELECT name AS INDEX_NAME, tbl_name AS TABLE_NAME FROM sqlite_master WHERE type = 'index')", RegexOptions.IgnoreCase);
             texto = Regex.Replace(texto, @"^\s*SELECT\s+TOP\s+(\d+)\s+([\s\S]*?)\s*;?\s*$", "SELECT $2 LIMIT $1", RegexOptions.IgnoreCase);

@@ -131,5 +131,15 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(1, MigracionProductos.Aplicar(filas, MigrationStep.Accion3));
             Assert.Equal(150.50m, padre.precio);
         }
+
+        /// <summary>The till's start saves "Version" and its general settings "version": one setting, as SQL Compact compares text.</summary>
+        [Fact]
+        public void Version_EsUnaSolaConfiguracionSinImportarMayusculas()
+        {
+            OrquestadorParametros.GuardarConfiguracion("version", "1.0");
+            OrquestadorParametros.GuardarConfiguracion("Version", "2.0");
+
+            Assert.Equal("2.0", GlobalEntities.Modelo.Parametro.Where(p => p.nombre.ToLower() == "version").Select(p => p.valor).Single());
+        }
     }
 }
