@@ -76,7 +76,7 @@ namespace PuntoDeVenta.Tests
             orquestador.GuardarProducto(new Producto { codigo = "R1", descripcion = "Remera", precio = 100, activo = true, Categoria = remeras });
             orquestador.GuardarProducto(new Producto { codigo = "P1", descripcion = "Pantalón", precio = 100, activo = true });
 
-            Assert.Equal(1, orquestador.ActualizarMasivamente("Precio", 10, remeras.id, 0, null, 0));
+            Assert.Equal(1, orquestador.ActualizarMasivamente("Precio", 10, remeras.id, 0, null, 2)); // the screen's default choice
             Assert.Equal(110, orquestador.ObtenerProducto("R1").Valores.precio);
             Assert.Equal(100, orquestador.ObtenerProducto("P1").Valores.precio);
         }

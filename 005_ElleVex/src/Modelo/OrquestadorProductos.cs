@@ -295,9 +295,8 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// Raises by valor percent the cost (when atributo names the cost) or the price of the
-        /// products of a category, supplier and season (0 or null: any). With listaUtilidad above
-        /// 0 the price in that price list changes instead of the base price. Returns how many
-        /// products changed.
+        /// products of a category, supplier and season (0 or null: any). listaUtilidad is the
+        /// screen's 0-2 choice (2 by default), no price list id. Returns how many products changed.
         /// </summary>
         public int ActualizarMasivamente(string atributo, decimal valor, int idCategoria, int idProveedor, int? idTemporada, int listaUtilidad)
         {
@@ -311,12 +310,6 @@ namespace ElleVex.Modelo
                 {
                     if (!p.costoPromedio.HasValue) continue;
                     p.costoPromedio = BaseUtil.Round(p.costoPromedio.Value * factor);
-                }
-                else if (listaUtilidad > 0)
-                {
-                    Precios_ListaPrecios precio = Cache.GetPrecioLista(p.id, listaUtilidad, true);
-                    if (precio == null) continue;
-                    precio.precio = BaseUtil.Round(precio.precio * factor);
                 }
                 else
                 {
