@@ -404,5 +404,28 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(300, cliente.saldoCtaCte);
         }
+            /// <summary>
+        /// As ControlDevoluciones saves an exchange where the delivery note moves the stock
+        /// (RemitoDescuentaStock): the credit note brings the returned goods back (no delivery note
+        /// does), the exchange's delivery note takes the new ones out; undoing the note in ControlCaja
+        /// takes them out again.
+        /// </summary>
+        [Fact]
+        public void UnCambioConRemitoQueDescuentaStockDevuelveLoDevuelto()
+        {
+            Cache.Configuraciones.remitoDescuentaStock = "true";
+            AbrirCaja(0);
+            Producto devuelto = Producto("DV1", 100), llevado = Producto("DV2", 100);
+            FacturaVO nc = Comprobante(TipoFacturaEnum.NCC, devuelto, 1, Pago(TipoPagoEnum.Efectivo, 100));
+            FacturaVO cambio = Comprobante(TipoFacturaEnum.C, llevado, 1, new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 100, EsDTOPorNC = true });
+
+            int idNC = facturacion.AgregarFactura(nc, nc.TipoFactura, "1").Id;
+            int id = facturacion.AgregarFactura(cambio, cambio.TipoFactura, "1").Id;
+            new OrquestadorRemitos().GenerarRemitoDesdeFactura(cambio, id, Cache.Configuraciones.RemitoDescuentaStock);
+
+            Assert.Equal(new decimal?[] { 11, 9 }, new[] { devuelto.stock, llevado.stock });
+            facturacion.AnularFacturaManual(facturacion.ObtenerFacturaParaAnulacion(idNC));
+            Assert.Equal(10, devuelto.stock);
+        }
     }
 }

@@ -347,8 +347,8 @@ namespace ElleVex.Modelo
             fvo.id = factura.id;
 
             // A deposit's goods never left the stock, so the note that gives the deposit back
-            // brings none in.
-            if (asentarStock && !fvo.EsNCDevolucionSenia && !Cache.Configuraciones.RemitoDescuentaStock)
+            // brings none in. A credit note has no delivery note, so it brings its goods back itself.
+            if (asentarStock && !fvo.EsNCDevolucionSenia && (notaCredito || !Cache.Configuraciones.RemitoDescuentaStock))
                 AsentarStock(factura, notaCredito);
             MoverCaja(fvo, factura, notaCredito);
             MoverCuentaCorriente(fvo, factura, notaCredito);
@@ -482,10 +482,10 @@ namespace ElleVex.Modelo
             factura.idUsuarioAnulacion = Usuario != null ? Usuario.id : 0;
             foreach (FacturaDetalle detalle in factura.Detalles)
                 detalle.idUsuarioAnulacion = factura.idUsuarioAnulacion;
-            if (!Cache.Configuraciones.RemitoDescuentaStock)
+            bool notaCredito = EsNotaCredito(factura.TipoFactura);
+            if (notaCredito || !Cache.Configuraciones.RemitoDescuentaStock)
             {
                 var stock = new OrquestadorStock();
-                bool notaCredito = EsNotaCredito(factura.TipoFactura);
                 foreach (FacturaDetalle detalle in factura.Detalles.Where(d => d.Producto != null && !d.EsDescuento))
                     stock.DoIngresarStock(detalle.Producto, detalle.cantidad, notaCredito ? TipoStockEnum.Disminucion : TipoStockEnum.Ingreso, factura, detalle.Producto.costoPromedio, 0, "Anulación");
             }
