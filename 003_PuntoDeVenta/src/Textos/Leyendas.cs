@@ -21,9 +21,9 @@ namespace PuntoDeVenta
         public const string MensajeConfirmarCantidadArticulosAActualizar = "Se recomienda usar los filtros. Artículos a actualizar: ";
 
         /// <summary>
-        /// The setting's text that turns off the update of the other lists, in lower case.
+        /// The setting's text that turns off the update of the other lists, as Cache loads it ("si" reads "true").
         /// </summary>
-        public const string NoActualizarListasPreciosTerminoBooleano_YES = "si";
+        public const string NoActualizarListasPreciosTerminoBooleano_YES = "true";
 
         /// <summary>
         /// Values of the price-list rounding setting (redondeoListaPrecios), as the price-list
