@@ -427,5 +427,29 @@ namespace PuntoDeVenta.Tests
             facturacion.AnularFacturaManual(facturacion.ObtenerFacturaParaAnulacion(idNC));
             Assert.Equal(10, devuelto.stock);
         }
+
+        /// <summary>
+        /// With IIBB perceptions on sales (set up in the back office), an A sale to a registered
+        /// customer charges the catalogue's perception and keeps it with the invoice, where the
+        /// invoice detail, the shopping data and the IIBB report read it.
+        /// </summary>
+        [Fact]
+        public void UnaVentaAConPercepcionIIBBLaGuardaConLaFactura()
+        {
+            var percepciones = new OrquestadorPercepciones();
+            percepciones.CrearTablasPercepcionesVentas(3);
+            Cache.Configuraciones.ingresosBrutosVentas = "true";
+            var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1, cuit = "20123456789" };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            FacturaVO venta = Comprobante(TipoFacturaEnum.A, Producto("IB1", 121), 1);
+            venta.Cliente = cliente;
+            venta.idCliente = cliente.id;
+            venta.Recalcular();
+
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+
+            Assert.Equal(3m, percepciones.ObtenerPercepcionesFacturaVenta(id).Single().monto);
+        }
     }
 }

@@ -157,7 +157,8 @@ namespace ElleVex.Modelo
                 Descuentos = new List<DescuentoVO>(),
                 Pagos = new List<PagoVO>(),
                 RecargosFacturaDetalle = new List<FacturaDetalleVO>(),
-                Percepciones = new Dictionary<PercepcionVO, decimal>(),
+                // The catalogue's perceptions, worked out by Recalcular and kept with the invoice.
+                Percepciones = Cache.Configuraciones.IngresosBrutosVentas ? new OrquestadorPercepciones().ObtenerPercepciones().ToDictionary(p => p, p => 0m) : new Dictionary<PercepcionVO, decimal>(),
                 EsFactura = Facturas.Contains(idTipoFactura) || NotasCredito.Contains(idTipoFactura),
                 esNotaDeCredito = NotasCredito.Contains(idTipoFactura),
                 idUsuarioVendedor = Global.Usuario != null ? Global.Usuario.id : (int?)null,
@@ -345,6 +346,8 @@ namespace ElleVex.Modelo
             GlobalEntities.Modelo.AddToFactura(factura);
             GlobalEntities.SaveChanges();
             fvo.id = factura.id;
+            if (fvo.Percepciones != null && factura.idCliente.HasValue && fvo.Cliente != null)
+                new OrquestadorPercepciones().GuardarPercepcionesFactura(factura, fvo);
 
             // A deposit's goods never left the stock, so the note that gives the deposit back
             // brings none in. A credit note has no delivery note, so it brings its goods back itself.
