@@ -384,5 +384,26 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { 8m, 5m, -3m, -600m, -2m, 0m, 2m, 200m }, filas.SelectMany(f => new[] { f.stockAnterior, f.stock.Value, f.diferencia, f.diferenciaPesos }));
             Assert.Equal(5, GlobalEntities.Modelo.Producto.Single(p => p.codigo == "C-1").stock);
         }
-    }
+    
+
+        /// <summary>
+        /// ControlReportes' VAT sales book (BuildSalesIvaTable): each invoice's PROVINCIA column is
+        /// its customer's province.
+        /// </summary>
+        [Fact]
+        public void LibroIVAVentas_MuestraLaProvinciaDelCliente()
+        {
+            var cliente = new Cliente { razonSocial = "Ana Perez", nombre = "Ana", Provincia = new Provincia { descripcion = "Córdoba", pais = "Argentina" } };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            GlobalEntities.Modelo.AddToFactura(new Factura { numero = "00000009", fecha = DateTime.Today, subtotal = 1210, total = 1210, importeIva = 210,
+                idUsuario = Global.Usuario.id, idCliente = cliente.id, TipoFactura = GlobalEntities.Modelo.TipoFactura.Single(t => t.id == (int)TipoFacturaEnum.B) });
+            GlobalEntities.SaveChanges();
+
+            var libro = new OrquestadorFacturacion().ObtenerIVAVentas(DateTime.Today, DateTime.Today);
+
+            Assert.False(libro.HuboError, libro.Mensaje);
+            Assert.Equal("Córdoba", libro.Valores.Single().Provincia);
+        }
+}
 }

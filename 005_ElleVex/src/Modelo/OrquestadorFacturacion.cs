@@ -927,7 +927,7 @@ namespace ElleVex.Modelo
                 DateTime inicio = desde ?? DateTime.MinValue;
                 DateTime fin = BaseUtil.DiaCompleto(hasta ?? DateTime.Today);
                 var ids = Facturas.Concat(NotasCredito).ToArray();
-                var clientes = GlobalEntities.Modelo.Cliente.ToList().ToDictionary(c => c.id);
+                var clientes = GlobalEntities.Modelo.Cliente.Include("Provincia").ToList().ToDictionary(c => c.id);
                 var percepciones = PercepcionesVentas(inicio, fin);
                 return GlobalEntities.Modelo.Factura.Include("TipoFactura")
                     .Where(f => f.fecha >= inicio && f.fecha <= fin && f.fechaAnulacion == null && ids.Contains(f.TipoFactura.id))
@@ -956,7 +956,8 @@ namespace ElleVex.Modelo
                             Percepciones = signo * percepcion,
                             Neto = signo * (f.total - iva21 - iva105),
                             SubTotal = signo * f.subtotal,
-                            Total = signo * f.total
+                            Total = signo * f.total,
+                            Provincia = cliente != null && cliente.Provincia != null ? cliente.Provincia.descripcion : null
                         };
                     }).ToList();
             }, "El libro de IVA ventas se ha obtenido correctamente.", "No se ha podido obtener el libro de IVA ventas.");
