@@ -671,10 +671,10 @@ namespace PuntoDeVenta
                 dt.Rows.Add(
                     string.Empty,
                     venta.Fecha,
-                    venta.Nombre,
                     venta.Categoria,
                     venta.Codigo,
                     venta.Producto,
+                    venta.Nombre,
                     venta.CodFactura != null && venta.CodFactura.StartsWith("NC") ? (venta.Unidades * -1) : venta.Unidades,
                     venta.Importe);
             }
