@@ -405,5 +405,23 @@ namespace PuntoDeVenta.Tests
             Assert.False(libro.HuboError, libro.Mensaje);
             Assert.Equal("Córdoba", libro.Valores.Single().Provincia);
         }
+
+        /// <summary>ControlCajaGrande's grid after the box is closed and opened again: only the reopened box's movements.</summary>
+        [Fact]
+        public void CajaGrande_AlReabrirListaSoloLosMovimientosDeLaNuevaApertura()
+        {
+            var orq = new OrquestadorCaja();
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(100, "Apertura 1", TipoCajaEnum.Apertura));
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(50, "Venta", TipoCajaEnum.Ingreso));
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(150, "", TipoCajaEnum.CierreStatico));
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(150, "Apertura 2", TipoCajaEnum.Apertura));
+            orq.IngresarMovimientoCajaGrande(orq.CrearMovimientoCajaGrande(20, "Luz", TipoCajaEnum.Egreso));
+
+            var lista = orq.ListarMovimientosCajaGrande();
+
+            Assert.False(lista.HuboError, lista.Mensaje);
+            Assert.Equal(new[] { "Apertura 2", "Luz" }, lista.Valores.Select(c => c.descripcion));
+            Assert.Equal(130, orq.ObtenerSaldoCajaGrande());
+        }
 }
 }

@@ -16,7 +16,7 @@ namespace ElleVex.Modelo
     /// The till (caja chica) and the big cash box (caja grande, cajaGrande = true). A till shift
     /// starts with an Apertura movement that gets a new identificador; every movement until the
     /// Cierre carries that identificador, and saldo is the cash in the till after each movement.
-    /// The big box keeps one identificador per opening (a CajaGrande movement) and its own
+    /// The big box keeps one identificador per opening (a CajaGrande movement of the service or an Apertura of the back office) and its own
     /// running saldo.
     /// </summary>
     public class OrquestadorCaja : OrquestadorBase
@@ -65,11 +65,10 @@ namespace ElleVex.Modelo
             return ultimo != null && ultimo.idTipoCaja != (int)TipoCajaEnum.CierreStatico;
         }
 
-        /// <summary>The identificador of the big box as the user last opened it, or of the last opening.</summary>
+        /// <summary>The identificador of the big box's last opening (by the service or the back office), whoever opened it.</summary>
         public Guid ObtenerIdentificadorGrande(int idUsuario)
         {
-            var aperturas = Movimientos(true).Where(c => c.idTipoCaja == (int)TipoCajaEnum.CajaGrande).OrderByDescending(c => c.id);
-            Caja apertura = aperturas.FirstOrDefault(c => c.idUsuario == idUsuario) ?? aperturas.FirstOrDefault();
+            Caja apertura = Movimientos(true).Where(c => c.idTipoCaja == (int)TipoCajaEnum.CajaGrande || c.idTipoCaja == (int)TipoCajaEnum.Apertura).OrderByDescending(c => c.id).FirstOrDefault();
             return apertura != null ? apertura.identificador : Guid.Empty;
         }
 
@@ -381,7 +380,7 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// Saves a big-box movement under the open big box. Income adds to the balance, expense and the
-        /// closing shortage take from it, and the closing sets it to the counted amount; with
+        /// closing shortage take from it, and the opening and the closing set it to the counted amount; with
         /// save false the caller's later SaveChanges stores it.
         /// </summary>
         public ResultadoOperacion IngresarMovimientoCajaGrande(Caja caja, bool save = true)
@@ -390,10 +389,10 @@ namespace ElleVex.Modelo
             {
                 caja.cajaGrande = true;
                 if (caja.identificador == Guid.Empty)
-                    caja.identificador = ObtenerIdentificadorGrande(caja.idUsuario);
+                    caja.identificador = caja.idTipoCaja == (int)TipoCajaEnum.Apertura ? Guid.NewGuid() : ObtenerIdentificadorGrande(caja.idUsuario);
                 decimal saldo = ObtenerSaldoCajaGrande();
                 decimal importe = caja.monto + (caja.montoCheque ?? 0) + (caja.montoCredito ?? 0) + (caja.montoDebito ?? 0);
-                caja.saldo = caja.idTipoCaja == (int)TipoCajaEnum.CierreStatico ? importe
+                caja.saldo = caja.idTipoCaja == (int)TipoCajaEnum.CierreStatico || caja.idTipoCaja == (int)TipoCajaEnum.Apertura ? importe
                     : caja.idTipoCaja == (int)TipoCajaEnum.Egreso || caja.idTipoCaja == (int)TipoCajaEnum.DisminucionAnulacionCierre ? saldo - importe : saldo + importe;
                 GlobalEntities.Modelo.AddToCaja(caja);
                 if (save)
