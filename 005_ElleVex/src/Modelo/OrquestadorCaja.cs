@@ -16,8 +16,8 @@ namespace ElleVex.Modelo
     /// The till (caja chica) and the big cash box (caja grande, cajaGrande = true). A till shift
     /// starts with an Apertura movement that gets a new identificador; every movement until the
     /// Cierre carries that identificador, and saldo is the cash in the till after each movement.
-    /// The big box keeps one identificador per opening (a CajaGrande movement of the service or an Apertura of the back office) and its own
-    /// running saldo.
+    /// The big box keeps one identificador per opening (a CajaGrande movement of the service or an
+    /// Apertura of the back office) and its own running saldo.
     /// </summary>
     public class OrquestadorCaja : OrquestadorBase
     {
