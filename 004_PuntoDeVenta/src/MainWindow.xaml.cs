@@ -255,7 +255,7 @@ namespace PuntoDeVenta
                 }
                 else
                 {
-                    bkSDF = op.BackupSDFDatabase(archivoSQLServer, Strings.nombreArchivoSQLServer, false);
+                    bkSDF = op.BackupSDFDatabase(Path.GetTempPath(), Strings.nombreArchivoSQLServer, false);
                 }
 
                 if (!string.IsNullOrEmpty(bkSDF))

@@ -78,7 +78,7 @@ namespace System.Data.SqlServerCe
             // (held as REAL) is written with two decimals; n cuts the text, and nchar pads it to n.
             inner.CreateFunction("nchar", (int n) => "nchar " + n, true);
             inner.CreateFunction("nvarchar", (int n) => "nvarchar " + n, true);
-            inner.CreateFunction("CONVERT", (string tipo, object valor) => Convertir(tipo, valor is double ? ((double)valor).ToString("0.00", CultureInfo.InvariantCulture) : valor as string ?? (valor is DBNull ? null : Convert.ToString(valor, CultureInfo.InvariantCulture)), null), true);
+            inner.CreateFunction("CONVERT", (string tipo, object valor) => Convertir(tipo, valor is double ? ((double)valor).ToString("0.00", CultureInfo.InvariantCulture) : valor as string ?? (valor == null ? null : Convert.ToString(valor, CultureInfo.InvariantCulture)), null), true);
             inner.CreateFunction("CONVERT", (string tipo, string valor, int estilo) => Convertir(tipo, valor, estilo), true);
             // DATEPART('year' or 'month', date): SqlCeCommand quotes the part's name.
             inner.CreateFunction("DATEPART", (string parte, string fecha) => fecha == null ? (int?)null

@@ -451,5 +451,23 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(3m, percepciones.ObtenerPercepcionesFacturaVenta(id).Single().monto);
         }
+
+        /// <summary>The till's cash report (ControlCaja) shows no discount on a line sold without one.</summary>
+        [Fact]
+        public void UnaLineaSinDescuentoEnElDetalleDeCajaNoMuestraDescuento()
+        {
+            int id = facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, Producto("S1", 100), 1, Pago(TipoPagoEnum.Efectivo, 100)), null, "1").Id;
+
+            Assert.Equal("", new OrquestadorEstrategias().ObtenerMovimientosCajaChicaDetalles(new List<int> { id }).Single().descuentoString);
+        }
+
+        /// <summary>The cheque screens open on the cheques not cashed yet: on a new database, none.</summary>
+        [Fact]
+        public void LasListasDeChequesDeUnaBaseNuevaEstanVacias()
+        {
+            var cheques = new OrquestadorCheques();
+            Assert.Empty(cheques.ObtenerChequesRecibidos());
+            Assert.Empty(cheques.ObtenerChequesEmitidos());
+        }
     }
 }

@@ -1,6 +1,6 @@
 -- The tables of the installed empty local database (SQL Server Compact 4.0, Datos_v2.sdf): those the
 -- model (PuntoDeVentaModel.ssdl) maps and those the programs' SQL reads and writes. The tables the
--- programs create themselves (Cheque, Pedido, Percepciones, Promociones, ...) are not here.
+-- programs create themselves (Pedido, Percepciones, Promociones, ...) are not here; Cheque is (its lists read it first).
 
 CREATE TABLE [Producto] (
     [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
@@ -610,6 +610,10 @@ GO
 CREATE TABLE [prod_cod_alt] ([codigoBarra] nvarchar(100) NOT NULL PRIMARY KEY, [datosStock_id] int, [enable] bit);
 GO
 CREATE TABLE [ean] ([codigoBarra] nvarchar(100) NOT NULL PRIMARY KEY, [datosStock_id] int);
+GO
+CREATE TABLE [Cheque] ([id] INT NOT NULL IDENTITY (443,1), [numero] NVARCHAR(50), [emisorEndosante] NVARCHAR(50), [importe] DECIMAL(10,2),
+    [fechaEmision] DATETIME NOT NULL, [fechaVencimiento] DATETIME, [idBanco] INT, [idFactura] INT, [idFacturaCompra] INT, [idCliente] INT, [idProveedor] INT,
+    [emitido] BIT NOT NULL, [recibido] BIT NOT NULL, [cobrado] BIT NOT NULL, [fechaCobro] DATETIME, [fecha] DATETIME, [idUsuarioCreacion] INT NOT NULL);
 GO
 
 -- The rows of the lookup tables, one per value of the enums that name them (TipoFacturaEnum, ...).
