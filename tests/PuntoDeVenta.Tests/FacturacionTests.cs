@@ -451,5 +451,52 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(3m, percepciones.ObtenerPercepcionesFacturaVenta(id).Single().monto);
         }
+
+        /// <summary>
+        /// ControlReportes' stock movements (BuildStockMovementsTable) pass the period's text
+        /// (GetUiText): a sale and its credit note today are both listed.
+        /// </summary>
+        [Fact]
+        public void LosMovimientosDeStockDelDiaListanLaVentaYSuDevolucion()
+        {
+            Producto producto = Producto("M1", 100);
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 2), null, "1");
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.NCB, producto, 1), null, "1");
+            string periodo = DateTime.Today.ToString("dd/MM/yyyy") + " - " + DateTime.Today.ToString("dd/MM/yyyy");
+
+            var movimientos = new OrquestadorStock().ListarMovimientosStock(DateTime.Today, DateTime.Today, periodo);
+
+            Assert.Equal(new[] { "Venta", "Devolución" }, movimientos.Valores.Select(m => m.origen));
+        }
+
+        /// <summary>
+        /// ControlReportes' profit per product (BuildProductProfitTable) and cost of sales
+        /// (BuildSalesCostTable): 2 sold and returned count as none.
+        /// </summary>
+        [Fact]
+        public void LaGananciaYElCostoDeVentaRestanLaNotaDeCredito()
+        {
+            Producto producto = Producto("G1", 1000);
+            producto.costoPromedio = 500;
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 2), null, "1");
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.NCB, producto, 2), null, "1");
+
+            GananciaVO ganancia = facturacion.ObtenerGananciaProductosCompleta(DateTime.Today, DateTime.Today, null).Single();
+            CostoVentaVO costo = facturacion.ObtenerCostosVenta(DateTime.Today, DateTime.Today, null).Valores.Single();
+
+            Assert.Equal(new[] { 0m, 0m, 0m, 0m }, new[] { ganancia.Cantidad, ganancia.Total, costo.Cantidad, costo.Costo });
+        }
+
+        /// <summary>ControlReportes' monthly sales (BuildMonthlySalesReport): 2000 + 500 sold, the 2000 returned.</summary>
+        [Fact]
+        public void LasVentasMensualesRestanLasNotasDeCredito()
+        {
+            Producto producto = Producto("V2", 500);
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 4), null, "1");
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 1), null, "1");
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.NCB, producto, 4), null, "1");
+
+            Assert.Equal(500, facturacion.ObtenerVentasMensual().Valores.Single().Importe);
+        }
     }
 }

@@ -728,10 +728,10 @@ namespace ElleVex.Modelo
             return Resultado(() =>
             {
                 DateTime desde = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-11);
-                return GlobalEntities.Modelo.Factura.Where(f => f.fecha >= desde && f.fechaAnulacion == null && Facturas.Contains(f.TipoFactura.id))
-                    .Select(f => new { f.fecha.Year, f.fecha.Month, f.total }).ToList()
+                return GlobalEntities.Modelo.Factura.Where(f => f.fecha >= desde && f.fechaAnulacion == null && (Facturas.Contains(f.TipoFactura.id) || NotasCredito.Contains(f.TipoFactura.id)))
+                    .Select(f => new { f.fecha.Year, f.fecha.Month, f.total, NC = NotasCredito.Contains(f.TipoFactura.id) }).ToList()
                     .GroupBy(f => new { f.Year, f.Month }).OrderBy(g => g.Key.Year).ThenBy(g => g.Key.Month)
-                    .Select(g => new VentasVO { Fecha = string.Format("{0:00}/{1}", g.Key.Month, g.Key.Year), FechaDate = new DateTime(g.Key.Year, g.Key.Month, 1), Importe = g.Sum(f => f.total) })
+                    .Select(g => new VentasVO { Fecha = string.Format("{0:00}/{1}", g.Key.Month, g.Key.Year), FechaDate = new DateTime(g.Key.Year, g.Key.Month, 1), Importe = g.Sum(f => f.NC ? -f.total : f.total) })
                     .ToList();
             }, "Las ventas se han obtenido correctamente.", "No se han podido obtener las ventas.");
         }
@@ -907,10 +907,10 @@ namespace ElleVex.Modelo
                     Categoria = g.Key.Categoria != null ? g.Key.Categoria.descripcion : string.Empty,
                     Proveedor = g.Key.Proveedor != null ? g.Key.Proveedor.nombre : string.Empty,
                     ProductoPadre = g.Key.idProductoPadre.HasValue ? Cache.GetProducto(g.Key.idProductoPadre.Value) : null,
-                    Cantidad = g.Sum(d => d.cantidad),
-                    Total = g.Sum(d => d.total),
-                    Ganancia = g.Sum(d => d.ganancia ?? 0),
-                    Ganancia2 = g.Sum(d => d.ganancia ?? 0)
+                    Cantidad = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * d.cantidad),
+                    Total = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * d.total),
+                    Ganancia = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * (d.ganancia ?? 0)),
+                    Ganancia2 = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * (d.ganancia ?? 0))
                 }).OrderBy(v => v.Categoria).ThenBy(v => v.Producto).ToList();
         }
 

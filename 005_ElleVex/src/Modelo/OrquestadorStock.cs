@@ -235,17 +235,15 @@ namespace ElleVex.Modelo
             }
         }
 
-        /// <summary>Movements in the period whose product code or description contains filtro.</summary>
-        public ResultadoOperacionGenerica<List<StockProducto>> ListarMovimientosStock(DateTime? fechaDesde, DateTime? fechaHasta, string filtro)
+        /// <summary>Movements in the period; periodo is the period's text the report passes, not a product filter.</summary>
+        public ResultadoOperacionGenerica<List<StockProducto>> ListarMovimientosStock(DateTime? fechaDesde, DateTime? fechaHasta, string periodo)
         {
             try
             {
                 if (fechaHasta.HasValue)
                     fechaHasta = BaseUtil.DiaCompleto(fechaHasta.Value);
-                filtro = filtro ?? string.Empty;
                 var movimientos = GlobalEntities.Modelo.StockProducto.Include("Producto").Include("TipoStock").Where(s => !s.anulado &&
-                        (!fechaDesde.HasValue || s.fecha >= fechaDesde.Value) && (!fechaHasta.HasValue || s.fecha <= fechaHasta.Value) &&
-                        (filtro == "" || s.Producto.codigo.Contains(filtro) || s.Producto.descripcion.Contains(filtro)))
+                        (!fechaDesde.HasValue || s.fecha >= fechaDesde.Value) && (!fechaHasta.HasValue || s.fecha <= fechaHasta.Value))
                     .OrderBy(s => s.fecha).ToList();
                 return new ResultadoOperacionGenerica<List<StockProducto>>("Los movimientos de stock se han obtenido correctamente.", movimientos);
             }
