@@ -451,5 +451,25 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(3m, percepciones.ObtenerPercepcionesFacturaVenta(id).Single().monto);
         }
+
+        /// <summary>As ControlDetalleFactura reprints an e-invoice whose line has a discount (ControlDescuentos).</summary>
+        [Fact]
+        public void UnaFacturaConDescuentoEnUnaLineaSeReimprimeConSusLineasYElDescuento()
+        {
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("R1", 1000), 1);
+            Producto r2 = Producto("R2", 500);
+            FacturaDetalleVO linea = facturacion.CrearFacturaDetalle(1, "R2", venta, "R2", 500, r2, false, "R2", null, 21);
+            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 100, linea, Global.Usuario.id);
+            venta.Recalcular();
+            venta.ObtenerDetallesYDescuentosBC(); // ControlFacturacion's grid
+            venta.Pagos = new List<PagoVO> { Pago(TipoPagoEnum.Efectivo, 1400) };
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+
+            FacturaVO reimpresa = OrquestadorFacturacion.ObtenerFacturaElectronicaExistente(id);
+
+            Assert.Equal(new[] { 1000m, 400m }, reimpresa.Detalles.Select(d => d.total));
+            Assert.Equal(100m, reimpresa.Detalles[1].Descuentos.Single().importe);
+        }
     }
 }

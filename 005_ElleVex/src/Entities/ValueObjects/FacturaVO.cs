@@ -1368,6 +1368,7 @@ namespace ElleVex.Entities.ValueObjects
                     totalConDtos = det.total,
                     total = det.total,
                     idListaPrecio = det.idListaPrecio == null ? new int?() : det.idListaPrecio,
+                    Descuentos = new List<DescuentoVO>(),
                     fecha = fvo.fecha
                 };
                 fd.SetPrecio(det.precio, det.iva);
