@@ -703,7 +703,7 @@ namespace PuntoDeVenta
             DateTime? date = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                date = null;
+                date = this.dpFechaDesde.SelectedDate;
             });
 
             return date;
@@ -714,7 +714,7 @@ namespace PuntoDeVenta
             DateTime? date = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                date = null;
+                date = this.dpFechaHasta.SelectedDate;
             });
 
             return date;
@@ -725,7 +725,7 @@ namespace PuntoDeVenta
             DateTime? Now = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                Now = null;
+                Now = this.dpFechaVencimiento.SelectedDate;
             });
 
             return Now;
@@ -736,7 +736,7 @@ namespace PuntoDeVenta
             string text = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                text = null;
+                text = this.txtDescripcion.Text;
             });
 
             return text;
@@ -747,7 +747,7 @@ namespace PuntoDeVenta
             string text = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                text = null;
+                text = this.txtCuit.Text;
             });
 
             return text;
@@ -758,7 +758,7 @@ namespace PuntoDeVenta
             string text = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                text = null;
+                text = this.txtPuntoVenta.Text;
             });
 
             return text;
@@ -769,7 +769,7 @@ namespace PuntoDeVenta
             bool seleccionada = false;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                seleccionada = false;
+                seleccionada = this.chkSeleccionar.IsChecked.Value;
             });
 
             return seleccionada;
