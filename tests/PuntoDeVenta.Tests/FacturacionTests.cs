@@ -451,5 +451,30 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(3m, percepciones.ObtenerPercepcionesFacturaVenta(id).Single().monto);
         }
+    
+
+        /// <summary>
+        /// As ControlDetalleFactura reprints a stored sale with a discount of 100 on one line: the
+        /// line shows its amount before the discount and the discount below it, as the sale printed.
+        /// </summary>
+        [Fact]
+        public void LaReimpresionDeUnaVentaConDescuentoDeLineaLoMuestraUnaVez()
+        {
+            Cache.Configuraciones.WinForms = true;
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("RI1", 500), 1, Pago(TipoPagoEnum.Efectivo, 400));
+            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 100, venta.Detalles.Single(), Global.Usuario.id);
+            venta.Recalcular();
+            venta.ObtenerDetallesYDescuentosBC(); // the sale's grid (ActualizarDgData)
+            Factura factura = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
+            int antes = Telerik.Reporting.Processing.ReportProcessor.PrintedReports.Count;
+
+            PuntoDeVenta.ImpresionHelper.ImprimirFacturaTelerik(factura, null, null);
+
+            IList<string> lineas = Telerik.Reporting.Processing.ReportProcessor.PrintedReports.Skip(antes).Single().Lines;
+            Assert.Contains(string.Format("1 | RI1 | {0:N2} | {0:N2}", 500m), lineas);
+            Assert.Contains(string.Format("1 | DTO. {0:C2}  | {1:N2} | {1:N2}", 100m, -100m), lineas);
+        }
+    
     }
 }

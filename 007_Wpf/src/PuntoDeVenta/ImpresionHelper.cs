@@ -1279,7 +1279,7 @@ namespace PuntoDeVenta
 						iva = r.iva,
 						Producto = r.Producto,
 						importeIva = r.importeIva.Value,
-						total = r.total
+						total = r.total + r.descuento
 					};
 					// A line without a product is priced with 0 VAT.
 					d.SetPrecio(r.precio, r.Producto != null ? r.Producto.GetIVA() : 0m);
@@ -1347,7 +1347,7 @@ namespace PuntoDeVenta
 						iva = r.iva,
 						Producto = r.Producto,
 						importeIva = r.importeIva.Value,
-						total = r.total
+						total = r.total + r.descuento
 					};
 
 					d.SetPrecio(r.precio, r.Producto != null ? r.Producto.GetIVA() : 0m);
