@@ -451,7 +451,6 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(3m, percepciones.ObtenerPercepcionesFacturaVenta(id).Single().monto);
         }
-    
 
         /// <summary>
         /// As ControlDetalleFactura reprints a stored sale with a discount of 100 on one line: the
@@ -475,6 +474,26 @@ namespace PuntoDeVenta.Tests
             Assert.Contains(string.Format("1 | RI1 | {0:N2} | {0:N2}", 500m), lineas);
             Assert.Contains(string.Format("1 | DTO. {0:C2}  | {1:N2} | {1:N2}", 100m, -100m), lineas);
         }
-    
+
+        /// <summary>
+        /// On a new database, with the settings the till's start loads: the delivery note of a sale
+        /// (GenerarRemito) and its receipt (GenerarRecibo) print.
+        /// </summary>
+        [Fact]
+        public void EnUnaBaseNuevaElRemitoYElReciboDeUnaVentaSeImprimen()
+        {
+            Cache.CargarConfiguraciones(true, false); // as MainWindow's start
+            Cache.Configuraciones.condicionFiscal = "Monotributo";
+            Cache.Configuraciones.WinForms = true;
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.C, Producto("RR1", 300), 1, Pago(TipoPagoEnum.Efectivo, 300));
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+            int antes = Telerik.Reporting.Processing.ReportProcessor.PrintedReports.Count;
+
+            PuntoDeVenta.ImpresionHelper.ImprimirRemitoTelerik(new OrquestadorRemitos().GenerarRemitoDesdeFactura(venta, id, false).Valores, null, false);
+            PuntoDeVenta.ImpresionHelper.ImprimirReciboTelerik(new OrquestadorRecibos().GenerarReciboDesdeFactura(venta, id).Valores, venta.Pagos.ToList());
+
+            Assert.Equal(new[] { "ReporteRemito", "ReporteFacturaAlineada" }, Telerik.Reporting.Processing.ReportProcessor.PrintedReports.Skip(antes).Select(r => r.ReportName));
+        }
     }
 }

@@ -751,7 +751,8 @@ GO
 
 -- The settings the first start reads: both programs begin with their first-start setup while both
 -- esPrimeraEjecucion* are "true"; quotes, delivery notes and the receipts of the invoice types
--- the till sells under (A, B, C) count on from their last number.
+-- the till sells under (A, B, C) count on from their last number; delivery notes and receipts
+-- print one copy (remitoCopias, reciboCopias: ImpresionHelper reads them as numbers).
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -765,4 +766,8 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboB', '00000000');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboC', '00000000');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('remitoCopias', '1');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('reciboCopias', '1');
 GO
