@@ -4,6 +4,7 @@ using System.Linq;
 using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
+using ElleVex.Modelo.Entities;
 using Xunit;
 
 namespace PuntoDeVenta.Tests
@@ -422,6 +423,22 @@ namespace PuntoDeVenta.Tests
             Assert.False(lista.HuboError, lista.Mensaje);
             Assert.Equal(new[] { "Apertura 2", "Luz" }, lista.Valores.Select(c => c.descripcion));
             Assert.Equal(130, orq.ObtenerSaldoCajaGrande());
+        }
+
+        /// <summary>
+        /// ControlChequesRecibidos and ControlCheques filtered from a date with the end date left
+        /// empty (DateTime.MaxValue): the cheques issued from then on.
+        /// </summary>
+        [Fact]
+        public void Cheques_FiltroSoloDesdeUnaFecha()
+        {
+            var orq = new OrquestadorCheques();
+            orq.AgregarCheque(new Cheque { numero = "123", importe = 500, fechaEmision = DateTime.Today, fechaVencimiento = DateTime.Today.AddDays(30), recibido = true });
+            orq.AgregarCheque(new Cheque { numero = "456", importe = 300, fechaEmision = DateTime.Today, fechaVencimiento = DateTime.Today.AddDays(30), emitido = true });
+            var filtro = new ChequeVO { fechaFiltroDesde = DateTime.Today, fechaFiltroHasta = DateTime.MaxValue };
+
+            Assert.Equal("123", orq.ObtenerChequesRecibidosByFiltros(filtro).Single().numero);
+            Assert.Equal("456", orq.ObtenerChequesEmitidosByFiltros(filtro).Single().numero);
         }
 }
 }

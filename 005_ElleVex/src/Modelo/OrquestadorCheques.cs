@@ -153,15 +153,15 @@ namespace ElleVex.Modelo
                 DateTime fechaHasta = DateTime.MinValue;
 
                 // The range filter only applies when Desde is set; fechaFiltroHasta is then
-                // expected to be set too, or the upper bound falls on the day after
+                // expected to be set too, or the upper bound falls on the day of
                 // DateTime.MinValue.
                 if (filtro.fechaFiltroDesde != DateTime.MinValue)
                 {
                     selectSql += " AND c.fechaEmision BETWEEN @fechaFiltroDesde AND @fechaFiltroHasta ";
-                    // The upper bound is moved to midnight of the next day so cheques issued at
-                    // any hour of the last day match. For example, a Hasta of 10 March 15:30
-                    // becomes 11 March 00:00.
-                    fechaHasta = filtro.fechaFiltroHasta.Date.AddDays(1);
+                    // The upper bound is moved to the end of its day so cheques issued at any hour
+                    // of the last day match. For example, a Hasta of 10 March 15:30 becomes 10
+                    // March 23:59:59; an empty Hasta (DateTime.MaxValue) stays the last day.
+                    fechaHasta = BaseLibrary.BaseUtil.DiaCompleto(filtro.fechaFiltroHasta);
                 }
 
                 // The numero and emisorEndosante patterns are always sent with surrounding
@@ -223,7 +223,7 @@ namespace ElleVex.Modelo
                     // With Desde set, this appends the same BETWEEN condition a second time; both
                     // use identical parameters, so the result is unchanged.
                     selectSql += " AND c.fechaEmision BETWEEN @fechaFiltroDesde AND @fechaFiltroHasta ";
-                    fechaHasta = filtro.fechaFiltroHasta.Date.AddDays(1);
+                    fechaHasta = BaseLibrary.BaseUtil.DiaCompleto(filtro.fechaFiltroHasta);
                 }
 
                 cheques = db.Query<Cheque>(selectSql, new
