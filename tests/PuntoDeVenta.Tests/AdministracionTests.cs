@@ -423,5 +423,23 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { "Apertura 2", "Luz" }, lista.Valores.Select(c => c.descripcion));
             Assert.Equal(130, orq.ObtenerSaldoCajaGrande());
         }
+
+        /// <summary>ControlReportes' units per product: a product of season 1 is named as the season combos name 1.</summary>
+        [Fact]
+        public void VentasPorUnidades_NombraLaTemporada1ComoLosCombos()
+        {
+            var producto = new Producto { codigo = "R-1", descripcion = "Remera", precio = 300, temporada = 1, activo = true };
+            var factura = new Factura { numero = "00000005", fecha = DateTime.Today, subtotal = 300, total = 300, idUsuario = Global.Usuario.id,
+                TipoFactura = GlobalEntities.Modelo.TipoFactura.Single(t => t.id == (int)TipoFacturaEnum.B) };
+            factura.Detalles.Add(new FacturaDetalle { Producto = producto, nombreProducto = "R-1", descripcion = "Remera", cantidad = 2, precio = 150, total = 300,
+                fecha = DateTime.Today, idTipoFactura = (int)TipoFacturaEnum.B });
+            GlobalEntities.Modelo.AddToFactura(factura);
+            GlobalEntities.SaveChanges();
+
+            var ventas = new OrquestadorEstrategias().ObtenerVentasProductoUnidades(DateTime.Today, DateTime.Today, false);
+
+            Assert.False(ventas.HuboError, ventas.Mensaje);
+            Assert.Equal("Otoño - Invierno", ventas.Valores.Single().Temporada);
+        }
 }
 }

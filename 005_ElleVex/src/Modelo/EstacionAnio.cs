@@ -5,7 +5,7 @@ namespace ElleVex.Modelo
     /// </summary>
     public enum EstacionAnio
     {
-        Primavera_Verano = 1,
-        Otoño_Invierno = 2
+        Otoño_Invierno = 1,
+        Primavera_Verano = 2
     }
 }
