@@ -441,5 +441,66 @@ namespace PuntoDeVenta.Tests
             Assert.False(ventas.HuboError, ventas.Mensaje);
             Assert.Equal("Otoño - Invierno", ventas.Valores.Single().Temporada);
         }
+
+        /// <summary>Two R-1 sold to Ana Perez (B, cost 400 each) and one returned on a credit note (NCB), as the till stores them.</summary>
+        static void VentaYNotaDeCredito()
+        {
+            Cliente cliente = NuevoCliente();
+            var producto = new Producto { codigo = "R-1", descripcion = "Remera", precio = 1000, activo = true };
+            foreach (var tipo in new[] { TipoFacturaEnum.B, TipoFacturaEnum.NCB })
+            {
+                decimal cantidad = tipo == TipoFacturaEnum.B ? 2 : 1;
+                var factura = new Factura { numero = "00000001", fecha = DateTime.Today, subtotal = 1000 * cantidad, total = 1000 * cantidad, idUsuario = Global.Usuario.id,
+                    idCliente = cliente.id, TipoFactura = GlobalEntities.Modelo.TipoFactura.Single(t => t.id == (int)tipo) };
+                factura.Detalles.Add(new FacturaDetalle { Producto = producto, nombreProducto = "R-1", descripcion = "Remera", cantidad = cantidad, precio = 1000, total = 1000 * cantidad,
+                    costo = 400 * cantidad, ganancia = 600 * cantidad, fecha = DateTime.Today, idTipoFactura = (int)tipo });
+                GlobalEntities.Modelo.AddToFactura(factura);
+            }
+            GlobalEntities.SaveChanges();
+        }
+
+        /// <summary>ControlReportes' credit notes and invoice detail reports: each document with its type and customer.</summary>
+        [Fact]
+        public void FacturasConNC_CadaComprobanteLlevaSuTipoYSuCliente()
+        {
+            VentaYNotaDeCredito();
+
+            var comprobantes = new OrquestadorFacturacion().ObtenerFacturasCompletasConNC(DateTime.Today, DateTime.Today);
+
+            Assert.False(comprobantes.HuboError, comprobantes.Mensaje);
+            Assert.Equal(new[] { "B Ana Perez", "NCB Ana Perez" }, comprobantes.Valores.Select(f => (TipoFacturaEnum)f.idTipoFactura + " " + f.razonSocial));
+        }
+
+        /// <summary>ControlReportes' profit per product and ranking: the credit note's line subtracts.</summary>
+        [Fact]
+        public void GananciaPorProducto_LaNotaDeCreditoResta()
+        {
+            VentaYNotaDeCredito();
+
+            var ganancias = new OrquestadorFacturacion().ObtenerGanaciaPorProducto(DateTime.Today, DateTime.Today).Valores;
+
+            Assert.Equal(new[] { 1m, 1000m, 600m }, new[] { ganancias.Sum(g => g.Cantidad), ganancias.Sum(g => g.Total), ganancias.Sum(g => g.Ganancia) });
+        }
+
+        /// <summary>ControlReportes' detailed sales with cost: the credit note's line subtracts.</summary>
+        [Fact]
+        public void VentasDetalladasConCosto_LaNotaDeCreditoResta()
+        {
+            VentaYNotaDeCredito();
+
+            var lineas = new OrquestadorFacturacion().ObtenerVentasDetalladasCosto(DateTime.Today, DateTime.Today);
+
+            Assert.Equal(new[] { 1m, 400m, 1000m }, new[] { lineas.Sum(l => l.Cantidad), lineas.Sum(l => l.costo), lineas.Sum(l => l.total) });
+        }
+
+        /// <summary>ControlReportes' customer list by seller, "(Todos los vendedores)", on a new database where no customer list was read yet.</summary>
+        [Fact]
+        public void ClientesPorVendedor_EnUnaBaseNuevaListaLosClientes()
+        {
+            GlobalEntities.Modelo.AddToCliente(new Cliente { razonSocial = "Ana Perez", nombre = "Ana" });
+            GlobalEntities.SaveChanges();
+
+            Assert.Equal("Ana Perez", new OrquestadorClientes().ObtenerClientesConListasyVendedores(0).Single().RazonSocial);
+        }
 }
 }

@@ -427,6 +427,9 @@ CREATE TABLE [Vendedor] (
     [idProvincia] int
 );
 GO
+-- As OrquestadorClientes creates it on its first customer list; the customer list by seller reads it first.
+CREATE TABLE [CLIENTES_VENDEDORES] ([id] int IDENTITY (18,1) NOT NULL, [idCliente] int NOT NULL, [idVendedor] int NOT NULL, [idUsuarioVenta] int NOT NULL);
+GO
 CREATE TABLE [Presupuesto] (
     [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Fecha] datetime NOT NULL,

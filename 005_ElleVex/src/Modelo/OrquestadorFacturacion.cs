@@ -632,7 +632,13 @@ namespace ElleVex.Modelo
                 DateTime fin = BaseUtil.DiaCompleto(hasta);
                 var ids = Facturas.Concat(NotasCredito).ToArray();
                 return GlobalEntities.Modelo.Factura.Include("TipoFactura").Where(f => f.fecha >= desde && f.fecha <= fin && f.fechaAnulacion == null && ids.Contains(f.TipoFactura.id))
-                    .OrderBy(f => f.fecha).ToList().Select(FacturaVO.Traducir).ToList();
+                    .OrderBy(f => f.fecha).ToList().Select(f =>
+                    {
+                        FacturaVO vo = FacturaVO.Traducir(f);
+                        vo.idTipoFactura = f.TipoFactura.id;
+                        vo.razonSocial = vo.Cliente != null ? vo.Cliente.razonSocial : null;
+                        return vo;
+                    }).ToList();
             }, "Las facturas se han obtenido correctamente.", "No se han podido obtener las facturas.");
         }
 
@@ -741,23 +747,23 @@ namespace ElleVex.Modelo
             return Consulta<Venta>(SQL.InformeTicketPromedio, Rango(desde, hasta));
         }
 
-        /// <summary>Each line sold in the period with its cost and discount.</summary>
+        /// <summary>Each line sold in the period with its cost and discount; a credit note's lines subtract.</summary>
         public List<Venta> ObtenerVentasDetalladasCosto(DateTime desde, DateTime hasta)
         {
             DateTime fin = BaseUtil.DiaCompleto(hasta);
-            return GlobalEntities.Modelo.FacturaDetalle.Include("Factura").Where(d => d.Factura.fecha >= desde && d.Factura.fecha <= fin && d.Factura.fechaAnulacion == null)
+            return GlobalEntities.Modelo.FacturaDetalle.Include("Factura.TipoFactura").Where(d => d.Factura.fecha >= desde && d.Factura.fecha <= fin && d.Factura.fechaAnulacion == null)
                 .OrderBy(d => d.Factura.fecha).ToList()
                 .Select(d => new Venta
                 {
                     Fecha = d.Factura.fecha.ToString(BaseUtil.FormatoFecha),
                     FechaDate = d.Factura.fecha,
-                    Cantidad = d.cantidad,
+                    Cantidad = NotasCredito.Contains(d.Factura.TipoFactura.id) ? -d.cantidad : d.cantidad,
                     Nombre = d.nombreProducto,
                     Descripcion = d.descripcion,
-                    costo = d.costo ?? 0,
+                    costo = NotasCredito.Contains(d.Factura.TipoFactura.id) ? -(d.costo ?? 0) : d.costo ?? 0,
                     precio = d.precio,
-                    descuento = d.descuento,
-                    total = d.total
+                    descuento = NotasCredito.Contains(d.Factura.TipoFactura.id) ? -d.descuento : d.descuento,
+                    total = NotasCredito.Contains(d.Factura.TipoFactura.id) ? -d.total : d.total
                 }).ToList();
         }
 
@@ -847,7 +853,8 @@ namespace ElleVex.Modelo
         #region Ganancias e IVA
         /// <summary>
         /// The profit rows of the daily and per-product queries, whose fechasinhora is the day as
-        /// CONVERT's style 103 writes it (dd/mm/yyyy).
+        /// CONVERT's style 103 writes it (dd/mm/yyyy); a credit note's rows (types 7-9) subtract,
+        /// as the other profit reports' SQL signs them.
         /// </summary>
         private static List<GananciaVO> ConsultaGanancias(string sql, DateTime? desde, DateTime? hasta)
         {
@@ -856,6 +863,14 @@ namespace ElleVex.Modelo
                 return conn.Query<string, GananciaVO, GananciaVO>(sql, (dia, ganancia) =>
                 {
                     ganancia.FechaSinHora = DateTime.ParseExact(dia.Trim(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                    if (NotasCredito.Contains(ganancia.IdTipoFactura))
+                    {
+                        ganancia.Cantidad = -ganancia.Cantidad;
+                        ganancia.Total = -ganancia.Total;
+                        ganancia.Costos = -ganancia.Costos;
+                        ganancia.Ganancia = -ganancia.Ganancia;
+                        ganancia.Descuentos = -ganancia.Descuentos;
+                    }
                     return ganancia;
                 }, Rango(desde, hasta), splitOn: "idtipofactura").ToList();
             }
