@@ -1,6 +1,6 @@
 -- The tables of the installed empty local database (SQL Server Compact 4.0, Datos_v2.sdf): those the
 -- model (PuntoDeVentaModel.ssdl) maps and those the programs' SQL reads and writes. The tables the
--- programs create themselves (Pedido, Percepciones, Promociones, ...) are not here; Cheque is (its lists read it first).
+-- programs create themselves (Pedido, Percepciones, Promociones, ...) are not here; Cheque and CLIENTES_VENDEDORES are (their lists read them first).
 
 CREATE TABLE [Producto] (
     [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
@@ -426,6 +426,9 @@ CREATE TABLE [Vendedor] (
     [idUsuarioRelacionado] int NOT NULL,
     [idProvincia] int
 );
+GO
+-- As OrquestadorClientes creates it on its first customer list; the customer list by seller reads it first.
+CREATE TABLE [CLIENTES_VENDEDORES] ([id] int IDENTITY (18,1) NOT NULL, [idCliente] int NOT NULL, [idVendedor] int NOT NULL, [idUsuarioVenta] int NOT NULL);
 GO
 CREATE TABLE [Presupuesto] (
     [id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
