@@ -141,5 +141,19 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal("2.0", GlobalEntities.Modelo.Parametro.Where(p => p.nombre.ToLower() == "version").Select(p => p.valor).Single());
         }
+
+        /// <summary>Saving the settings (till's general settings, first receipt print) after a receipt leaves its counter where the receipt put it.</summary>
+        [Fact]
+        public void GuardarConfiguraciones_NoVuelveAtrasElContadorDeRecibos()
+        {
+            Cache.CargarConfiguraciones(true, false);
+            var recibos = new OrquestadorRecibos();
+            recibos.GuardarUltimoNroRecibo(recibos.ObtenerNroRecibo("B"), "B");
+            GlobalEntities.SaveChanges();
+
+            Cache.Configuraciones.reciboCopias = "1";
+            Assert.False(new OrquestadorParametros().GuardarConfiguraciones(Cache.Configuraciones).HuboError);
+            Assert.Equal("00000002", recibos.ObtenerNroRecibo("B"));
+        }
     }
 }

@@ -10,8 +10,8 @@ namespace ElleVex.Modelo
 
     /// <summary>
     /// The settings kept in the Parametro table, one row per name. Saving a ConfiguracionesVO
-    /// writes each of its text properties under the property's own name, which is how
-    /// Cache.CargarConfiguraciones reads them back.
+    /// writes each of its text properties (the document counters aside) under the property's own
+    /// name, which is how Cache.CargarConfiguraciones reads them back.
     /// </summary>
     public class OrquestadorParametros : OrquestadorBase
     {
@@ -101,7 +101,9 @@ namespace ElleVex.Modelo
 
         public ResultadoOperacion GuardarConfiguraciones(ConfiguracionesVO configuraciones)
         {
-            ResultadoOperacion resultado = GuardarPropiedades(configuraciones, n => n != "SucursalEnUso");
+            // The document counters advance in the table as documents are issued; only the numbers screen sets them.
+            ResultadoOperacion resultado = GuardarPropiedades(configuraciones, n => n != "SucursalEnUso" && !n.StartsWith("nroFactura") && !n.StartsWith("nroRecibo")
+                && n != "nroRemito" && n != "nroPresupuesto" && n != "nroPedido");
             // The e-mail flags set with the settings (the first-start wizard) go under their own names.
             if (!resultado.HuboError && configuraciones.emails != null)
                 resultado = GuardarConfiguracionEmails(configuraciones.emails);
