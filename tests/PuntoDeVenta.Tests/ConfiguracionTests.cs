@@ -155,5 +155,14 @@ namespace PuntoDeVenta.Tests
             Assert.False(new OrquestadorParametros().GuardarConfiguraciones(Cache.Configuraciones).HuboError);
             Assert.Equal("00000002", recibos.ObtenerNroRecibo("B"));
         }
+
+        /// <summary>The till's first-start settings (ControlConfiguracionesGeneral) tick the documents shown as a new database holds them.</summary>
+        [Fact]
+        public void ConfiguracionInicialDeCaja_LeeLosComprobantesVisiblesDeUnaBaseNueva()
+        {
+            Assert.True(Cache.CargarConfiguraciones(true, false));
+            Assert.Equal(new[] { "true", "true", "true" }, new[] { Cache.Configuraciones.verRemito, Cache.Configuraciones.verRecibo,
+                Cache.Configuraciones.verPresupuesto }.Select(v => v.ToLower()));
+        }
     }
 }

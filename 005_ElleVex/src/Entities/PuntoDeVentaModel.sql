@@ -755,7 +755,8 @@ GO
 
 -- The settings the first start reads: both programs begin with their first-start setup while both
 -- esPrimeraEjecucion* are "true"; quotes, delivery notes and the receipts of the invoice types
--- the till sells under (A, B, C) count on from their last number.
+-- the till sells under (A, B, C) count on from their last number; delivery notes, receipts and
+-- quotes are shown, as the first-start wizard offers them (the till's first-start settings read them).
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -769,4 +770,10 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboB', '00000000');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('nroReciboC', '00000000');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verRemito', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verRecibo', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verPresupuesto', 'true');
 GO
