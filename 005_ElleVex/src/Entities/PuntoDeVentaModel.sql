@@ -759,7 +759,8 @@ GO
 -- The settings the first start reads: both programs begin with their first-start setup while both
 -- esPrimeraEjecucion* are "true"; quotes, delivery notes and the receipts of the invoice types
 -- the till sells under (A, B, C) count on from their last number; delivery notes and receipts
--- print one copy (remitoCopias, reciboCopias: ImpresionHelper reads them as numbers).
+-- print one copy (remitoCopias, reciboCopias: ImpresionHelper reads them as numbers); delivery notes,
+-- receipts and quotes are shown, as the first-start wizard offers them (the till's first-start settings read them).
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -777,4 +778,10 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('remitoCopias', '1');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('reciboCopias', '1');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verRemito', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verRecibo', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verPresupuesto', 'true');
 GO
