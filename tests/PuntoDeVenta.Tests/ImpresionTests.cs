@@ -107,5 +107,42 @@ namespace PuntoDeVenta.Tests
                 Assert.Contains(linea, lineas);
             AssertPdf("Recibo 0001-00000005.pdf", "0001-00000005", "Cuatro Mil");
         }
+
+        /// <summary>As ControlFacturacion saves a type A quote and ControlPresupuestos reprints it.</summary>
+        [Fact]
+        public void PresupuestoAReimpreso_LlevaSuIva()
+        {
+            using (new BaseDeDatos())
+            {
+                Cache.Configuraciones = new ConfiguracionesVO { pais = "ARG", WinForms = true, presupuestoCopias = "1" };
+                Global.Usuario = new Usuario { id = 1 };
+                var producto = new Producto { codigo = "P1", descripcion = "Remera lisa", precio = 1210, iva = 21, activo = true };
+                GlobalEntities.Modelo.Producto.AddObject(producto);
+                GlobalEntities.SaveChanges();
+                var facturacion = new OrquestadorFacturacion();
+                FacturaVO presupuesto = facturacion.CrearFactura((int)TipoFacturaEnum.A);
+                facturacion.CrearFacturaDetalle(2, "Remera lisa", presupuesto, "P1", 1210, producto, false, "Remera lisa", null, 21);
+                presupuesto.Recalcular();
+                presupuesto.numero = "00000001";
+                var orquestador = new OrquestadorPresupuesto();
+                int id = orquestador.AgregarPresupuesto(presupuesto, 21, facturacion.ObtenerTipoFactura((int)TipoFacturaEnum.A).Valores, "1").Id;
+                Global.Usuario = null;
+
+                var lineas = Imprimir(() => ImpresionHelper.ImprimirPresupuestoTelerik(orquestador.ObtenerPresupuestoCompleto(id))).Lines;
+
+                Assert.Equal(420m.ToString("N2"), lineas[lineas.IndexOf("IVA 21%:") + 1]);
+            }
+        }
+
+        [Fact]
+        public void TicketF5DeLaVenta_VaALaComanderaDeF5()
+        {
+            Cache.Configuraciones = new ConfiguracionesVO { WinForms = true, f5Comandera = "true" };
+            var factura = Factura();
+            factura.ImpresionF5 = true;
+            factura.DescripcionTipoComprobante = "Ticket"; // as ControlFacturacion.ImprimirReporte prints an F5 sale
+
+            Assert.Equal("ReporteFacturaComandera", Imprimir(() => ImpresionHelper.ImprimirReporteTelerik(factura)).ReportName);
+        }
     }
 }

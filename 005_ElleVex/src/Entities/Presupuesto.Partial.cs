@@ -23,8 +23,8 @@ namespace ElleVex.Entities
                 idUsuarioVenta = facturaVo.idUsuarioVendedor,
               
                 Fecha = facturaVo.fecha,
-                importeIva = facturaVo.importeIVA.Where(v=> v==21).FirstOrDefault(),
-                importeIva105 = facturaVo.importeIVA.Where(v => v == 10.5M).FirstOrDefault(),
+                importeIva = facturaVo.ImporteIVA2,
+                importeIva105 = facturaVo.ImporteIVA1,
                 NroPresupuesto = facturaVo.numero
             };
 

@@ -956,7 +956,8 @@ namespace PuntoDeVenta
                 "NOTA DE CRÉDITO",
                 "DEVOLUCIÓN",
                 "RECIBO",
-                "PRESUPUESTO"
+                "PRESUPUESTO",
+                "Ticket"
             };
 
             // The comandera is used only for the listed document types. It is used either always,
@@ -975,7 +976,8 @@ namespace PuntoDeVenta
                 "NOTA DE CRÉDITO",
                 "DEVOLUCIÓN",
                 "RECIBO",
-                "PRESUPUESTO"
+                "PRESUPUESTO",
+                "Ticket"
             };
 
             // This follows the same rule as EsComandera, but for the text-only comandera, which
