@@ -12,6 +12,7 @@ using ElleVex.Entities;
 using ElleVex.Entities.ValueObjects;
 using ElleVex.Modelo;
 using ElleVex.Modelo.Colppy;
+using ElleVex.Modelo.Entities;
 using Xunit;
 
 namespace PuntoDeVenta.Tests
@@ -23,6 +24,13 @@ namespace PuntoDeVenta.Tests
     [Collection("BaseDeDatos")]
     public class IntegracionesTests
     {
+        readonly BaseDeDatos db;
+
+        public IntegracionesTests(BaseDeDatos db)
+        {
+            this.db = db;
+        }
+
         /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer.</summary>
         sealed class Servidor : IDisposable
         {
@@ -151,6 +159,51 @@ namespace PuntoDeVenta.Tests
         {
             EmailHelper.SendEmail(new Email { FriendlyFrom = "Tienda", AddressesTo = "cuentas@example.com",
                 HtmlMessage = "<p><h1><center>Retiro de dinero</center></b><p>Usuario Cajero <p><h4>Monto: 500,00</ br></ table></b>", Subject = EmailHelper.Subject("Retiro de dinero") });
+        }
+
+        /// <summary>MELIModify: the new price and quantity go to MercadoLibre and stay in the listing the grid reloads.</summary>
+        [Fact]
+        public void ModificarMELI_LaPublicacionGuardaElPrecioYLaCantidadNuevos()
+        {
+            db.Reiniciar();
+            OrquestadorMELI.HabilitarMELI();
+            OrquestadorDB.EjecutarScriptNoCatch("INSERT INTO MELIPUBLICACION (idMeli, titulo, cantidad, precio, estado) VALUES ('MLA9', 'Remera', 3, 1500, 1)", null);
+            using (var servidor = new Servidor(200, "{}"))
+            {
+                MercadoLibre.SDK.Meli.ApiUrl = servidor.Url.TrimEnd('/');
+                Cache.MELIToken = new MercadoLibre.SDK.AuthorizationToken { access_token = "TOKEN-1" };
+                MELIPublicacion publicacion = new OrquestadorMELI().ObtenerPublicaciones().Single();
+                publicacion.precio = 1600;
+                publicacion.cantidad = 5;
+
+                new OrquestadorMELI().Modificar(publicacion);
+
+                Assert.StartsWith("PUT /items/MLA9?access_token=TOKEN-1\n{\"price\":1600.0,\"available_quantity\":5}", servidor.Pedidos.First());
+            }
+            MELIPublicacion leida = new OrquestadorMELI().ObtenerPublicaciones().Single();
+            Assert.Equal(new decimal[] { 1600, 5 }, new[] { leida.precio, leida.cantidad });
+        }
+
+        /// <summary>The till's sale of two units (ControlFacturacion.EnviarAColppy): Colppy gets the line's quantity with its unit price.</summary>
+        [Fact]
+        public void FacturaColppy_LlevaLaCantidadDeCadaLinea()
+        {
+            db.Reiniciar();
+            using (var servidor = new Servidor(200, "{\"response\":{\"success\":true,\"data\":{\"claveSesion\":\"SESION-1\"}}}"))
+            {
+                Cache.ColppyToken = null;
+                Cache.Configuraciones = new ConfiguracionesVO { pais = "ARG", urlColppy = servidor.Url, usuarioColppy = "tienda@example.com",
+                    passwordColppy = "clave", passwordApiColppy = "api", idEmpresaColppy = "11", idClienteColppy = "22" };
+                var facturacion = new OrquestadorFacturacion();
+                FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
+                facturacion.CrearFacturaDetalle(2, "Remera", venta, "R-1", 121, null, false, "Remera", null, 21);
+                venta.Recalcular();
+                venta.numero = "0001-00000043";
+
+                ColppyAPI.GenerarComprobante(venta);
+
+                Assert.Contains("\"cantidad\":2,\"importe\":121,", servidor.Pedidos.Last());
+            }
         }
     }
 }

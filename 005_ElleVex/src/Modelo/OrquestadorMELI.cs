@@ -542,10 +542,13 @@ namespace ElleVex.Modelo
         {
             var response = Listing.Modify(Cache.MELIToken.access_token, publicacion.idMELI, publicacion.precio, (uint)publicacion.cantidad);
             // The description is sent only after the price and quantity change returns OK. Any
-            // other status skips it, and no error is raised.
+            // other status skips it, and no error is raised. The local row then takes the new
+            // price and quantity, as the other actions record theirs.
             if (response.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 Listing.ModifyDescription(Cache.MELIToken.access_token, publicacion.idMELI, publicacion.MELIHTMLDescription);
+                ActualizarCambios(new Listing { id = publicacion.idMELI, title = publicacion.titulo, category_id = publicacion.categoria, listing_type_id = publicacion.tipoPublicacion,
+                    price = publicacion.precio, available_quantity = (uint)publicacion.cantidad }, publicacion.estado);
             }
         }
 

@@ -73,15 +73,14 @@ namespace ElleVex.Modelo.Colppy
             List<dynamic> itemsDetalle = new List<dynamic>();
             foreach (FacturaDetalleVO det in fac.Detalles)
             {
-                // Each line goes out with quantity 1, so det.precio must already be the full line
-                // amount.
+                // Each line goes out with its quantity and its unit price (det.precio).
                 itemsDetalle.Add(new
                 {
                     descripcion = det.descripcion,
                     unidad = "u",
                     ind = "",
                     ccosto = "",
-                    cantidad = 1,
+                    cantidad = det.cantidad,
                     importe = det.precio,
                     bonifporcen = 0,
                     alicuota = det.iva.Value,
