@@ -580,5 +580,77 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(new[] { "ReporteRemito", "ReporteFacturaAlineada" }, Telerik.Reporting.Processing.ReportProcessor.PrintedReports.Skip(antes).Select(r => r.ReportName));
         }
+
+        private static Cliente NuevoCliente(decimal saldo)
+        {
+            var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1, saldoCtaCte = saldo };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            return cliente;
+        }
+
+        /// <summary>As ControlCaja undoes a sale on account chosen in its grid: the charge leaves the customer's account.</summary>
+        [Fact]
+        public void DeshacerUnaVentaACuentaCorrienteLaSacaDeLaCuenta()
+        {
+            AbrirCaja(0);
+            Cliente cliente = NuevoCliente(200);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("CC1", 1000), 1, Pago(TipoPagoEnum.CtaCte, 1000));
+            venta.idCliente = cliente.id;
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+
+            facturacion.AnularFacturaManual(facturacion.ObtenerFacturaParaAnulacion(id));
+
+            Assert.Equal(200, new OrquestadorCtaCte().ObtenerSaldo(cliente.id));
+        }
+
+        /// <summary>As ControlListaSenia cancels with a credit note a deposit taken by card: it goes back to the card, not out of the cash.</summary>
+        [Fact]
+        public void UnaSeniaConTarjetaAnuladaNoSacaEfectivoDeLaCaja()
+        {
+            AbrirCaja(500);
+            Producto producto = Producto("ST1", 100);
+            var seniaVO = new SeniaVO { idCliente = NuevoCliente(0).id, idTipoPago = (int)TipoPagoEnum.Credito, monto = 100, fecha = DateTime.Now, esVigente = true, Duracion = 30,
+                productos = new List<SeniaProductoVO> { new SeniaProductoVO { Producto = producto, Cantidad = 1 } } };
+            Senia senia = new OrquestadorSenia().CrearSenia(seniaVO).Valores;
+            FacturaVO facturaSenia = Comprobante(TipoFacturaEnum.B, producto, 1, Pago(TipoPagoEnum.Credito, 100));
+            int idFactura = facturacion.AgregarFacturaDesdeSenia(facturaSenia, 21, null, "1", senia, seniaVO).Id;
+            new OrquestadorPagos().RegistrarPagosDesdeFactura(facturaSenia, idFactura, null, true);
+
+            new OrquestadorSenia().EliminarSenia(senia.id, true);
+
+            CajaVO esperado = caja.ObtenerSaldoCierreCaja();
+            Assert.Equal(new decimal?[] { 0, 0 }, new[] { esperado.MontoEfectivo, esperado.MontoCredito });
+        }
+
+        /// <summary>
+        /// As ControlFacturacion saves a credit note with a line taken in exchange, in the
+        /// customer's favour, that gives the money back: the cash goes out, the account stays.
+        /// </summary>
+        [Fact]
+        public void UnaNotaDeCreditoAFavorQueDevuelveElDineroNoAcreditaLaCuenta()
+        {
+            AbrirCaja(1000);
+            Cliente cliente = NuevoCliente(0);
+            FacturaVO nc = Comprobante(TipoFacturaEnum.NCB, Producto("NF1", 500), 1, Pago(TipoPagoEnum.Efectivo, 200));
+            facturacion.CrearFacturaDetalle(-1, "NF2", nc, "NF2", 300, Producto("NF2", 300), false, "NF2", null, 21);
+            nc.Recalcular();
+            nc.idCliente = cliente.id;
+            nc.NCDevuelveDineroAnulaTarjetas = nc.EsNCAFavor = true;
+
+            facturacion.AgregarFactura(nc, null, "1");
+
+            Assert.Equal(new[] { 800m, 0m }, new[] { caja.ObtenerSaldo(), new OrquestadorCtaCte().ObtenerSaldo(cliente.id) });
+        }
+
+        /// <summary>ControlListaSenia's "Duración" column: a deposit taken for 30 days lists its 30 days.</summary>
+        [Fact]
+        public void LaListaDeSeniasMuestraSuDuracion()
+        {
+            new OrquestadorSenia().CrearSenia(new SeniaVO { idCliente = NuevoCliente(0).id, idTipoPago = (int)TipoPagoEnum.Efectivo, monto = 100, fecha = DateTime.Now,
+                esVigente = true, Duracion = 30, productos = new List<SeniaProductoVO>() });
+
+            Assert.Equal(30, new OrquestadorSenia().ObtenerSenias(new SeniaVO { fechaDesde = DateTime.MinValue }).Valores.Single().Duracion);
+        }
     }
 }

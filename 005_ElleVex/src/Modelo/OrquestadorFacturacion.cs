@@ -407,13 +407,16 @@ namespace ElleVex.Modelo
                 BaseUtil.LogException(resultado.Excepcion);
         }
 
-        /// <summary>What is paid on account becomes a charge (a credit for a credit note) on the customer's account.</summary>
+        /// <summary>
+        /// What is paid on account becomes a charge (a credit for a credit note) on the customer's
+        /// account; a note in the customer's favour that gives no money back credits its total.
+        /// </summary>
         private void MoverCuentaCorriente(FacturaVO fvo, Factura factura, bool notaCredito)
         {
             if (!fvo.idCliente.HasValue)
                 return;
             decimal importe = (fvo.Pagos ?? new List<PagoVO>()).Where(p => p.IdTipoPago == (int)TipoPagoEnum.CtaCte).Sum(p => p.Importe);
-            if (notaCredito && fvo.EsNCAFavor && importe == 0)
+            if (notaCredito && fvo.EsNCAFavor && !fvo.NCDevuelveDineroAnulaTarjetas && importe == 0)
                 importe = factura.total;
             if (importe == 0)
                 return;
@@ -439,8 +442,9 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
-        /// The credit note that gives back an invoice paid with a deposit: the same lines and
-        /// total, for the same customer.
+        /// The credit note that gives back an invoice paid with a deposit: the same lines, total
+        /// and payments (so a deposit taken by card goes back to the card, not out of the cash),
+        /// for the same customer.
         /// </summary>
         public FacturaVO ObtenerNCDesdeFacturaSenia(Factura facturaSenia)
         {
@@ -452,6 +456,7 @@ namespace ElleVex.Modelo
             nc.FacturaAnularNC = facturaSenia;
             nc.EsNCDevolucionSenia = true;
             nc.NCDevuelveDineroAnulaTarjetas = true;
+            nc.Pagos = facturaSenia.Pago.Select(p => new PagoVO { IdTipoPago = p.IdTipoPago, Importe = p.Importe }).ToList();
             foreach (FacturaDetalle detalle in facturaSenia.Detalles)
                 CrearFacturaDetalleFromDetalle(nc, detalle, facturaSenia);
             nc.subtotal = facturaSenia.subtotal;
@@ -516,13 +521,24 @@ namespace ElleVex.Modelo
             return string.Format("Se anuló la factura {0}.", factura.numero);
         }
 
-        /// <summary>Annuls the invoice whose till movement is being undone, and that movement with it.</summary>
+        /// <summary>
+        /// Annuls the invoice whose till movement is being undone, and that movement with it; what
+        /// the invoice put on the customer's account is taken off with a counter movement.
+        /// </summary>
         public void AnularFacturaManual(Factura factura)
         {
             Anular(factura);
             Caja movimiento = new OrquestadorCaja().ObtenerMovimientoFactura(factura.id);
             if (movimiento != null)
                 movimiento.anulado = true;
+            CtaCte cuenta = GlobalEntities.Modelo.CtaCte.Include("Cliente").Where(c => c.Factura.id == factura.id && c.idUsuarioAnula == null).OrderBy(c => c.id).FirstOrDefault();
+            if (cuenta != null)
+            {
+                var ctaCte = new OrquestadorCtaCte();
+                CtaCte contra = ctaCte.CrearMovimiento(true, cuenta.importe, "ANULACION " + cuenta.descripcion, cuenta.Cliente.id, factura);
+                contra.Cliente = cuenta.Cliente;
+                ctaCte.IngresarMovimiento(contra, false);
+            }
             GlobalEntities.SaveChanges();
         }
         #endregion

@@ -270,6 +270,7 @@ namespace ElleVex.Modelo
                 idTipoPago = tp.id,
                 fecha = senia.fecha,
                 monto = senia.monto,
+                Duracion = senia.duracion,
                 esVigente = senia.esVigente,
                 idFactura = senia.idFactura,
                 esVigenteFecha = senia.esVigente ? senia.fecha.AddDays(senia.duracion.Value) >= DateTime.Today : false,
