@@ -580,5 +580,39 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(new[] { "ReporteRemito", "ReporteFacturaAlineada" }, Telerik.Reporting.Processing.ReportProcessor.PrintedReports.Skip(antes).Select(r => r.ReportName));
         }
+
+        /// <summary>
+        /// As the back office's previous invoices (ControlFacturasAnteriores) duplicate an invoice
+        /// whose line has a discount of 100: the copy keeps that one discount, with its line.
+        /// </summary>
+        [Fact]
+        public void UnaFacturaDuplicadaConDescuentoDeLineaLoGuardaUnaVez()
+        {
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.C, Producto("DU1", 500), 2, Pago(TipoPagoEnum.Efectivo, 900));
+            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 100, venta.Detalles.Single(), Global.Usuario.id);
+            venta.Recalcular();
+            venta.ObtenerDetallesYDescuentosBC(); // the sale's grid
+            Factura original = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
+
+            facturacion.DuplicarFactura(original, "00000005");
+
+            Factura copia = facturacion.ObtenerFacturaConDetalles(facturacion.ObtenerFacturaPorNro(original.TipoFactura.id, "00000005", null).id);
+            Assert.Equal(100m, copia.Descuentos.Single().importe);
+            Assert.NotNull(copia.Descuentos.Single().FacturaDetalle);
+        }
+
+        /// <summary>
+        /// A quote or order turned into an invoice is saved by ControlFacturacion.GuardarSegunTipo,
+        /// which, once the invoice is stored, reads whether to offer the change ticket; on a new
+        /// database it is not offered (the screen then links the quote or order to its invoice).
+        /// </summary>
+        [Fact]
+        public void EnUnaBaseNuevaLaFacturaGuardadaNoOfreceElTicketDeCambio()
+        {
+            Cache.CargarConfiguraciones(true, false); // as MainWindow's start
+
+            Assert.False(Cache.Configuraciones.f5TicketCambio.ToLower() == "true" || Boolean.Parse(Cache.Configuraciones.manejarTicketCambio));
+        }
     }
 }

@@ -760,7 +760,9 @@ GO
 -- esPrimeraEjecucion* are "true"; quotes, delivery notes and the receipts of the invoice types
 -- the till sells under (A, B, C) count on from their last number; delivery notes and receipts
 -- print one copy (remitoCopias, reciboCopias: ImpresionHelper reads them as numbers); delivery notes,
--- receipts and quotes are shown, as the first-start wizard offers them (the till's first-start settings read them).
+-- receipts and quotes are shown, as the first-start wizard offers them (the till's first-start settings read them);
+-- no change ticket is offered after a sale (manejarTicketCambio, which only the back office's wizard writes, and
+-- f5TicketCambio, which nothing writes: the till's invoice save reads both once the invoice is stored).
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -784,4 +786,8 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verRecibo', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('verPresupuesto', 'true');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('manejarTicketCambio', 'false');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('f5TicketCambio', 'false');
 GO

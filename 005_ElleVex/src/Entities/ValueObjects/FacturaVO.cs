@@ -1384,6 +1384,7 @@ namespace ElleVex.Entities.ValueObjects
                             {
                                 descuento = d.descuento,
                                 idUsuario = d.idUsuario,
+                                idProducto = fd.Producto.id,
                                 Tipo = d.Tipo,
                                 valor = d.valor,
                                 importe = d.importe
