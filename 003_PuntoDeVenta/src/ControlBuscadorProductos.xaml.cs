@@ -1034,15 +1034,15 @@ namespace PuntoDeVenta
                             Font = new SpreadsheetLight.SLFont() { Bold = true }
                         });
 
-                        // Values start at row 2 under the bold headers. costoPromedio.Value or
-                        // precio.Value throws on a product without that value, and then SaveAs is
-                        // never reached, so no file is written.
+                        // Values start at row 2 under the bold headers. A product without a cost
+                        // or price (none bought yet) gets 0, which the import reads from an empty
+                        // cell too.
                         foreach (var p in productos)
                         {                            
                             document.SetCellValue(i, 1, p.codigo);
                             document.SetCellValue(i, 2, p.descripcion);                          
-                            document.SetCellValue(i, 3, p.costoPromedio.Value);
-                            document.SetCellValue(i, 4, p.precio.Value);
+                            document.SetCellValue(i, 3, p.costoPromedio ?? 0);
+                            document.SetCellValue(i, 4, p.precio ?? 0);
                             i++;
                         }
                         document.SaveAs(dlg.FileName);

@@ -482,7 +482,7 @@ namespace PuntoDeVenta {
 				});
 				}else{
 					dt.Rows.Add(new object[] {
-						string.Empty, producto.NombreCompleto,
+						string.Empty, producto.codigo, producto.descripcion,
 					producto.Proveedor == null ? "(SIN PROVEEDOR)" : string.IsNullOrEmpty(producto.Proveedor.razonSocial) ? producto.Proveedor.nombre : producto.Proveedor.razonSocial
 					,producto.Categoria==null?string.Empty : producto.Categoria.descripcion
 					,producto.stock.GetValueOrDefault(),producto.costoPromedio.GetValueOrDefault()

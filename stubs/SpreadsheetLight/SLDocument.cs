@@ -34,21 +34,30 @@ namespace SpreadsheetLight
             hoja = package.Workbook.Worksheets.Count > 0 ? package.Workbook.Worksheets[1] : package.Workbook.Worksheets.Add("Sheet1");
         }
 
-        public bool SetCellValue(string cellReference, string data) { return Set(hoja.Cells[cellReference], data); }
-        public bool SetCellValue(string cellReference, int data) { return Set(hoja.Cells[cellReference], data); }
-        public bool SetCellValue(string cellReference, decimal data) { return Set(hoja.Cells[cellReference], data); }
+        public bool SetCellValue(string cellReference, string data) { return Set(Celda(cellReference), data); }
+        public bool SetCellValue(string cellReference, int data) { return Set(Celda(cellReference), data); }
+        public bool SetCellValue(string cellReference, decimal data) { return Set(Celda(cellReference), data); }
         public bool SetCellValue(int rowIndex, int columnIndex, string data) { return Set(hoja.Cells[rowIndex, columnIndex], data); }
         public bool SetCellValue(int rowIndex, int columnIndex, int data) { return Set(hoja.Cells[rowIndex, columnIndex], data); }
         public bool SetCellValue(int rowIndex, int columnIndex, decimal data) { return Set(hoja.Cells[rowIndex, columnIndex], data); }
 
+        /// <summary>The cell named; null, as SpreadsheetLight takes it, for a reference that names no cell.</summary>
+        private ExcelRange Celda(string cellReference)
+        {
+            return ExcelCellBase.IsValidCellAddress(cellReference) ? hoja.Cells[cellReference] : null;
+        }
+
+        /// <summary>False, setting nothing, for no cell, as SpreadsheetLight does.</summary>
         private static bool Set(ExcelRange celda, object data)
         {
+            if (celda == null) return false;
             celda.Value = data;
             return true;
         }
 
         public bool SetCellStyle(string cellReference, SLStyle style)
         {
+            if (Celda(cellReference) == null) return false;
             if (style.Font != null)
             {
                 hoja.Cells[cellReference].Style.Font.Bold = style.Font.Bold;
@@ -56,10 +65,10 @@ namespace SpreadsheetLight
             return true;
         }
 
-        public string GetCellValueAsString(string cellReference) { return AsString(hoja.Cells[cellReference].Value); }
+        public string GetCellValueAsString(string cellReference) { return AsString(Celda(cellReference)?.Value); }
         public string GetCellValueAsString(int rowIndex, int columnIndex) { return AsString(hoja.Cells[rowIndex, columnIndex].Value); }
         public decimal GetCellValueAsDecimal(int rowIndex, int columnIndex) { return AsDecimal(hoja.Cells[rowIndex, columnIndex].Value); }
-        public int GetCellValueAsInt32(string cellReference) { return (int)AsDecimal(hoja.Cells[cellReference].Value); }
+        public int GetCellValueAsInt32(string cellReference) { return (int)AsDecimal(Celda(cellReference)?.Value); }
         public int GetCellValueAsInt32(int rowIndex, int columnIndex) { return (int)AsDecimal(hoja.Cells[rowIndex, columnIndex].Value); }
 
         private static string AsString(object value)

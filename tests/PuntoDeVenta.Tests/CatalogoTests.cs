@@ -125,5 +125,76 @@ namespace PuntoDeVenta.Tests
             Assert.Empty(talles.ObtenerTalles());
             Assert.Empty(colores.ObtenerColores());
         }
+
+        /// <summary>
+        /// The product finder's export to Excel (Acciones) with its combos on their "all" entries
+        /// lists every product.
+        /// </summary>
+        [Fact]
+        public void ExportarProductos_ConTodasLasCategoriasYProveedores_ListaTodos()
+        {
+            db.Reiniciar();
+            var orquestador = new OrquestadorProductos();
+            orquestador.GuardarProducto(new Producto { codigo = "A1", descripcion = "Abrigo", precio = 100, activo = true });
+            Categoria todas = new OrquestadorCategorias().ListarCategoriasCombo().Valores[0];
+            Proveedor todos = new OrquestadorProveedores().ListarProveedoresCombo().Valores[0];
+
+            Assert.Equal(new[] { "A1" }, orquestador.GetProductosExportar(todas.id, todos.id).Select(p => p.codigo));
+        }
+
+        /// <summary>The stock reports by category (ControlReportes) on the filter's "(Todas las categorías)" list every product.</summary>
+        [Fact]
+        public void StockPorCategoria_ConTodasLasCategorias_ListaTodos()
+        {
+            db.Reiniciar();
+            var orquestador = new OrquestadorProductos();
+            orquestador.GuardarProducto(new Producto { codigo = "S1", descripcion = "Saco", precio = 100, stock = 3, activo = true });
+
+            Categoria todas = new OrquestadorCategorias().ListarCategoriasCombo().Valores[0];
+            Assert.Equal(3m, orquestador.ListarStockPorProducto(todas).Valores.Single().stock);
+        }
+
+        /// <summary>The RFID stock report by category on "(Todas las categorías)" lists the tagged products.</summary>
+        [Fact]
+        public void StockRFID_ConTodasLasCategorias_ListaLosEtiquetados()
+        {
+            db.Reiniciar();
+            var remeras = new Categoria { descripcion = "Remeras" };
+            GlobalEntities.Modelo.AddToCategoria(remeras);
+            var orquestador = new OrquestadorProductos();
+            var producto = new Producto { codigo = "R1", descripcion = "Remera", precio = 100, stock = 2, activo = true, Categoria = remeras };
+            orquestador.GuardarProducto(producto);
+            GlobalEntities.Modelo.AddToRFID(new RFID { tag = "T1", idProducto = producto.id, codigo = "R1", fechaCreacion = DateTime.Now, idUsuario = 1 });
+            GlobalEntities.SaveChanges();
+
+            Categoria todas = new OrquestadorCategorias().ListarCategoriasCombo().Valores[0];
+            Assert.Equal(1, orquestador.ListarStockPorProductoRFID(todas).Single().CantidadTags);
+        }
+
+        /// <summary>The stock by supplier report on "(Todos los proveedores)" lists every product.</summary>
+        [Fact]
+        public void StockPorProveedor_ConTodosLosProveedores_ListaTodos()
+        {
+            db.Reiniciar();
+            var orquestador = new OrquestadorProductos();
+            orquestador.GuardarProducto(new Producto { codigo = "S1", descripcion = "Saco", precio = 100, stock = 3, activo = true });
+
+            Proveedor todos = new OrquestadorProveedores().ListarProveedoresComboOrderRazonSocial().Valores[0];
+            Assert.Equal(new[] { "S1" }, orquestador.ListarStockPorProveedor(todos.id).Valores.Select(p => p.codigo));
+        }
+
+        /// <summary>The price and stock lists (ControlReportes) on their default filters (list "Principal", every category and supplier) list every product.</summary>
+        [Fact]
+        public void ListaDePreciosPrincipal_ConTodosLosFiltros_ListaTodos()
+        {
+            db.Reiniciar();
+            var orquestador = new OrquestadorProductos();
+            orquestador.GuardarProducto(new Producto { codigo = "S1", descripcion = "Saco", precio = 100, activo = true });
+
+            ListaPrecios principal = new OrquestadorListaPrecios().ObtenerListasPreciosComboReportes().Valores[0];
+            Categoria todas = new OrquestadorCategorias().ListarCategoriasCombo().Valores[0];
+            Proveedor todos = new OrquestadorProveedores().ListarProveedoresComboOrderRazonSocial().Valores[0];
+            Assert.Equal(new[] { "S1" }, orquestador.ObtenerProductosConCategoria(principal, todas.id, todos.id).Select(p => p.codigo));
+        }
     }
 }

@@ -104,12 +104,13 @@ namespace ElleVex.Modelo
             }, "Los productos se han obtenido correctamente.", "No se han podido obtener los productos.");
         }
 
+        /// <summary>The price and stock list's products; the list "Principal" and the combos' "all" entries (id 0) filter nothing.</summary>
         public List<Producto> ObtenerProductosConCategoria(ListaPrecios lista, int? idCategoria, int? idProveedor)
         {
             return Vigentes().Where(p => !p.esProductoPadre &&
-                    (!idCategoria.HasValue || (p.Categoria != null && p.Categoria.id == idCategoria.Value)) &&
-                    (!idProveedor.HasValue || p.idProveedor == idProveedor.Value) &&
-                    (lista == null || Cache.GetPrecioLista(p.id, lista.id, true) != null))
+                    (!(idCategoria > 0) || (p.Categoria != null && p.Categoria.id == idCategoria.Value)) &&
+                    (!(idProveedor > 0) || p.idProveedor == idProveedor.Value) &&
+                    (lista == null || lista.id == 0 || Cache.GetPrecioLista(p.id, lista.id, true) != null))
                 .OrderBy(p => p.CategoriaDescripcion).ThenBy(p => p.descripcion).ToList();
         }
 
@@ -159,11 +160,12 @@ namespace ElleVex.Modelo
             }, "Los productos se han obtenido correctamente.", "No se han podido obtener los productos.");
         }
 
+        /// <summary>The products to export; a category or supplier id of 0 or less (the combos' "all" entries) takes them all.</summary>
         public List<ProductoVO> GetProductosExportar(int? idCategoria, int? idProveedor)
         {
             return Vigentes().Where(p => !p.esProductoPadre &&
-                    (!idCategoria.HasValue || (p.Categoria != null && p.Categoria.id == idCategoria.Value)) &&
-                    (!idProveedor.HasValue || p.idProveedor == idProveedor.Value))
+                    (!(idCategoria > 0) || (p.Categoria != null && p.Categoria.id == idCategoria.Value)) &&
+                    (!(idProveedor > 0) || p.idProveedor == idProveedor.Value))
                 .OrderBy(p => p.codigo).Select(Translate).ToList();
         }
 
@@ -178,17 +180,19 @@ namespace ElleVex.Modelo
             return Vigentes().Any(p => !p.esProductoPadre && p.stock.HasValue && (usarStockMinimo ? p.stock < (p.stockMinimo ?? 0) : p.stock <= 0));
         }
 
+        /// <summary>The stock reports' products of a category; none or the combo's "(Todas las categorías)" (id 0) takes them all.</summary>
         public ResultadoOperacionGenerica<List<Producto>> ListarStockPorProducto(Categoria categoria)
         {
-            return Resultado(() => Vigentes().Where(p => !p.esProductoPadre && (categoria == null || (p.Categoria != null && p.Categoria.id == categoria.id))).ToList(),
+            return Resultado(() => Vigentes().Where(p => !p.esProductoPadre && (categoria == null || categoria.id == 0 || (p.Categoria != null && p.Categoria.id == categoria.id))).ToList(),
                 "Los productos se han obtenido correctamente.", "No se han podido obtener los productos.");
         }
 
+        /// <summary>As ListarStockPorProducto, with each product's RFID tags counted.</summary>
         public IEnumerable<ProductoVO> ListarStockPorProductoRFID(Categoria categoria)
         {
             using (IDbConnection conn = GlobalEntities.Connection)
             {
-                return conn.Query<ProductoVO>(SQL.InformeStockRFID, new { IdCategoria = categoria != null ? (int?)categoria.id : null }).ToList();
+                return conn.Query<ProductoVO>(SQL.InformeStockRFID, new { IdCategoria = categoria != null && categoria.id != 0 ? (int?)categoria.id : null }).ToList();
             }
         }
 
@@ -204,9 +208,10 @@ namespace ElleVex.Modelo
             }
         }
 
+        /// <summary>The stock by supplier report's products; none or the combo's "(Todos los proveedores)" (id 0) takes them all.</summary>
         public ResultadoOperacionGenerica<List<Producto>> ListarStockPorProveedor(int? idProveedor)
         {
-            return Resultado(() => Vigentes().Where(p => !p.esProductoPadre && (!idProveedor.HasValue || p.idProveedor == idProveedor.Value)).OrderBy(p => p.descripcion).ToList(),
+            return Resultado(() => Vigentes().Where(p => !p.esProductoPadre && (!(idProveedor > 0) || p.idProveedor == idProveedor.Value)).OrderBy(p => p.descripcion).ToList(),
                 "Los productos se han obtenido correctamente.", "No se han podido obtener los productos.");
         }
 
