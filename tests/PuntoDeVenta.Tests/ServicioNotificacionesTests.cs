@@ -267,5 +267,23 @@ namespace PuntoDeVenta.Tests
                 Assert.Equal(new[] { (int)TipoCajaEnum.CajaGrande, (int)TipoCajaEnum.Ingreso }, conexion.Query<int>("SELECT idTipoCaja FROM Caja WHERE cajaGrande = 1 ORDER BY id"));
             Assert.Equal(200, new OrquestadorCaja().ObtenerSaldoCajaGrande());
         }
+
+        /// <summary>The reports' e-mail lists an A sale (its lines kept without VAT) per product with its VAT, as the sales total has it.</summary>
+        [Fact]
+        public void EmailVentasPorProducto_UnaFacturaALlevaSuIva()
+        {
+            Servicio("pais", "ARG", "condicionFiscal", "Monotributo");
+            Producto remera = GlobalEntities.Modelo.Producto.Single(p => p.id == 621);
+            var facturacion = new OrquestadorFacturacion();
+            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.A);
+            facturacion.CrearFacturaDetalle(1, remera.descripcion, venta, remera.codigo, 1210, remera, false, remera.descripcion, null, 21);
+            venta.Recalcular();
+            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 1210 } };
+            Assert.False(facturacion.AgregarFactura(venta, null, "1").HuboError);
+
+            string html = (string)typeof(ServicioNotificaciones).GetMethod("GetDetalleDeuda", Privado).Invoke(new ServicioNotificaciones(), new object[] { DateTime.Today, DateTime.Today });
+
+            Assert.Contains("<td>P621</td><td>Remera</td><td>1210", html);
+        }
 }
 }

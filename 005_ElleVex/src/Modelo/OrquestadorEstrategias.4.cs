@@ -41,8 +41,8 @@ namespace ElleVex.Modelo
 
                     ImporteProducto = (FacturaDetalle.Any(fd => Facturas.Contains(fd.Factura.TipoFactura.id)) ? FacturaDetalle.Where(fd => Facturas.Contains(fd.Factura.TipoFactura.id)).Sum(fd => fd.total) : 0m) -
                                       (FacturaDetalle.Any(fd => NCs.Contains(fd.Factura.TipoFactura.id)) ? FacturaDetalle.Where(fd => NCs.Contains(fd.Factura.TipoFactura.id)).Sum(fd => fd.total) : 0m),
-                    ImporteIVA = (FacturaDetalle.Any(fd => FacturasA.Contains(fd.Factura.TipoFactura.id)) ? FacturaDetalle.Where(fd => FacturasA.Contains(fd.Factura.TipoFactura.id)).Sum(fd => fd.importeIva ?? 0) : 0m) -
-                                 (FacturaDetalle.Any(fd => FacturasA.Contains(fd.Factura.TipoFactura.id)) ? FacturaDetalle.Where(fd => FacturasA.Contains(fd.Factura.TipoFactura.id)).Sum(fd => fd.importeIva ?? 0) : 0m),
+                    ImporteIVA = (FacturaDetalle.Any(fd => FacturasA.Contains(fd.Factura.TipoFactura.id) && Facturas.Contains(fd.Factura.TipoFactura.id)) ? FacturaDetalle.Where(fd => FacturasA.Contains(fd.Factura.TipoFactura.id) && Facturas.Contains(fd.Factura.TipoFactura.id)).Sum(fd => fd.importeIva ?? 0) : 0m) -
+                                 (FacturaDetalle.Any(fd => FacturasA.Contains(fd.Factura.TipoFactura.id) && NCs.Contains(fd.Factura.TipoFactura.id)) ? FacturaDetalle.Where(fd => FacturasA.Contains(fd.Factura.TipoFactura.id) && NCs.Contains(fd.Factura.TipoFactura.id)).Sum(fd => fd.importeIva ?? 0) : 0m),
 
                     Descuentos = (FacturaDetalle.Any(d => Facturas.Contains(d.Factura.TipoFactura.id)) ? FacturaDetalle.Where(d => Facturas.Contains(d.Factura.TipoFactura.id)).Sum(d => d.descuento) : 0m) -
                                  (FacturaDetalle.Any(d => NCs.Contains(d.Factura.TipoFactura.id)) ? FacturaDetalle.Where(d => NCs.Contains(d.Factura.TipoFactura.id)).Sum(d => d.descuento) : 0m),
