@@ -173,7 +173,9 @@ namespace PuntoDeVenta
                     Util.ShowInfo(S.Avisos.ATENCION, S.Avisos.TIENE_QUE_ESTAR_EN_SU_NEGOCIO(Environment.NewLine));
                 }
 
-                Util.CrearPopup("Caja Grande", Util.PopupMaxWidth, Util.PopupMaxHeight, new ControlCajaGrande(), false, false).ShowDialog();
+                ControlCajaGrande cajaGrande = new ControlCajaGrande();
+                cajaGrande.AddBalanceChanged((s, a) => cajaGrande.LoadMovements());
+                Util.CrearPopup("Caja Grande", Util.PopupMaxWidth, Util.PopupMaxHeight, cajaGrande, false, false).ShowDialog();
             }
             catch (Exception ex)
             {

@@ -1424,6 +1424,7 @@ namespace PuntoDeVenta
 					return;
 				}
 				ControlIngresoPagoCtaCte content = new ControlIngresoPagoCtaCte(clienteSeleccionado);
+				content.LimpiarCampos += (s, a) => CargarListaMovimientos();
 				Util.CrearPopup("Cuentas Corrientes", Util.PopupMaxWidth * 0.8, Util.PopupMaxHeight * 0.8, content).ShowDialog();
 			}
 			catch (Exception e2)
@@ -1496,6 +1497,7 @@ namespace PuntoDeVenta
 					return;
 				}
 				ControlIngresoPagoCtaCte content = new ControlIngresoPagoCtaCte(proveedorSeleccionado, esPago: true);
+				content.LimpiarCampos += (s, a) => CargarListaMovimientos();
 				Util.CrearPopup("Cuentas Corrientes", 900.0, 550.0, content).ShowDialog();
 			}
 			catch (Exception e2)
