@@ -84,10 +84,12 @@ namespace ElleVex.Modelo
         /// <summary>
         /// Purchased goods come in: the stock rises, the average cost takes the new price into
         /// account, and with actualizarPrecioVenta the sale price rises by the same proportion as
-        /// the cost (with actualizarListas the list prices too).
+        /// the cost (with actualizarListas the list prices too), once per product: a product on
+        /// several lines of the purchase takes the rise of its first line.
         /// </summary>
         public void IngresarStock(List<IngresoProductoVO> productos, DateTime? fecha, Proveedor proveedor, string origen, bool actualizarPrecioVenta, bool actualizarListas)
         {
+            var preciosActualizados = new HashSet<Producto>();
             foreach (IngresoProductoVO ip in productos)
             {
                 Producto producto = ip.Producto;
@@ -96,7 +98,7 @@ namespace ElleVex.Modelo
                 if (stock + ip.Cantidad > 0)
                     producto.costoPromedio = BaseUtil.Round((stock * costoAnterior + ip.Cantidad * ip.PrecioUnitario) / (stock + ip.Cantidad));
 
-                if (costoAnterior > 0 && ip.PrecioUnitario > 0)
+                if (costoAnterior > 0 && ip.PrecioUnitario > 0 && preciosActualizados.Add(producto))
                 {
                     decimal factor = ip.PrecioUnitario / costoAnterior;
                     if (actualizarPrecioVenta && producto.precio.HasValue)
