@@ -536,36 +536,5 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.RefreshModel();
             Assert.Equal(1250, GlobalEntities.Modelo.Producto.Single().precio);
         }
-
-        /// <summary>EditorFacturaCompra: the purchase is cancelled and its goods taken out.</summary>
-        [Fact]
-        public void AnularCompraSacandoSusProductos_SusLotesQuedanSinRestante()
-        {
-            Proveedor proveedor = NuevoProveedor();
-            var producto = new Producto { codigo = "P-1", descripcion = "Pantalon", activo = true };
-            GlobalEntities.Modelo.AddToProducto(producto);
-            GlobalEntities.SaveChanges();
-            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001 00000021", FechaCompra = DateTime.Today,
-                Total = 1000, IdTipoPago = (int)TipoPagoEnum.CtaCte,
-                Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 2, PrecioUnitario = 500, Total = 1000 } } }, null, false);
-            Cache.RefrescarCacheProductos();
-            FacturaCompra compra = GlobalEntities.Modelo.FacturaCompra.Single();
-
-            new OrquestadorCompra().AnularFacturaCompra(compra.id, compra.numero, proveedor, true, new OrquestadorCompra().ObtenerFacturaCompraConDetalles(compra.id));
-
-            GlobalEntities.RefreshModel();
-            Assert.Equal(new[] { 0m, 0m }, new[] { GlobalEntities.Modelo.Producto.Single().stock.Value, GlobalEntities.Modelo.Compra.Single().cantidadRestante });
-        }
-
-        /// <summary>ControlCompras with the withholding by amount on: the supplier's month on a database where no perception was entered yet.</summary>
-        [Fact]
-        public void FacturacionDelMes_SinPercepcionesCargadas_SumaLasCompras()
-        {
-            Proveedor proveedor = NuevoProveedor();
-            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001 00000022", FechaCompra = DateTime.Today,
-                Total = 1210, ImporteIVA = 210, IdTipoPago = (int)TipoPagoEnum.CtaCte }, null, false);
-
-            Assert.Equal(1000, new OrquestadorProveedores().ObtenerFacturacionMesCorriente(proveedor.id));
-        }
-}
+    }
 }

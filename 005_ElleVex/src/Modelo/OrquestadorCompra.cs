@@ -278,12 +278,6 @@ namespace ElleVex.Modelo
                     ip.Producto = Cache.GetProducto(ip.idProducto);
                 }
 
-                // The purchase's lots leave with its goods, so no sale is costed over them.
-                foreach (Compra compra in GlobalEntities.Modelo.Compra.Where(c => c.FacturaCompra.id == id).ToList())
-                {
-                    compra.cantidadRestante = decimal.Zero;
-                }
-
                 new OrquestadorStock().DescontarStock(compras.ToList(), null, null, "anulación", true, false);
             }
 

@@ -263,9 +263,7 @@ namespace ElleVex.Modelo
             // included.
             DateTime primerDia = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
 
-            // None while their table has not been created (the perceptions list creates it on first use).
-            IEnumerable<FacturaPercepcionVO> percepciones = OrquestadorDB.ExisteTabla("FACTURACOMPRA_PERCEPCIONES") ? new OrquestadorPercepciones().ObtenerPercepcionesFacturas(primerDia, DateTime.Now, idProveedor)
-                : Enumerable.Empty<FacturaPercepcionVO>();
+            IEnumerable<FacturaPercepcionVO> percepciones = new OrquestadorPercepciones().ObtenerPercepcionesFacturas(primerDia, DateTime.Now, idProveedor);
 
             decimal totalPercepciones = percepciones.Sum(p => p.monto);
 
