@@ -519,5 +519,22 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal("Ana Perez", new OrquestadorClientes().ObtenerClientesConListasyVendedores(0).Single().RazonSocial);
         }
-}
+
+        /// <summary>ControlCompras: a product scanned twice (two lines), the user accepts the price update.</summary>
+        [Fact]
+        public void Compra_UnProductoEnDosLineas_SubeSuPrecioUnaVez()
+        {
+            var producto = new Producto { codigo = "R-1", descripcion = "Remera", precio = 1000, costoPromedio = 400, stock = 2, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
+
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = NuevoProveedor(), NumeroFactura = "0001 00000020", FechaCompra = DateTime.Today,
+                Total = 1000, IdTipoPago = (int)TipoPagoEnum.CtaCte, Productos = new List<IngresoProductoVO> {
+                    new IngresoProductoVO { Producto = producto, Cantidad = 1, PrecioUnitario = 500, Total = 500 },
+                    new IngresoProductoVO { Producto = producto, Cantidad = 1, PrecioUnitario = 500, Total = 500 } } }, null, true);
+
+            GlobalEntities.RefreshModel();
+            Assert.Equal(1250, GlobalEntities.Modelo.Producto.Single().precio);
+        }
+    }
 }
