@@ -1918,7 +1918,7 @@ namespace PuntoDeVenta {
                         factura.Descuentos.RemoveAll(d => d.descuento.Contains("Seña"));
                     }
                     foreach (FacturaDetalleVO detalle in factura.Detalles) {
-                        if (factura.idTipoFactura == TipoFacturaEnum.A.GetHashCode()) {
+                        if (factura.EsFacturaResponsable()) {
                             detalle.SetPrecio(detalle.precio * (1 + detalle.iva.Value / 100), detalle.iva);
                         } else {
                             detalle.SetPrecio(detalle.precio, detalle.iva);

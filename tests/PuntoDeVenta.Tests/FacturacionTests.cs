@@ -686,5 +686,61 @@ namespace PuntoDeVenta.Tests
 
             Assert.False(Cache.Configuraciones.f5TicketCambio.ToLower() == "true" || Boolean.Parse(Cache.Configuraciones.manejarTicketCambio));
         }
+
+        /// <summary>
+        /// A B sale of products at 21% and 10.5% with a discount of 10 for the whole invoice
+        /// (ControlDescuentos): the total is 10 less, with the VAT of each rate lowered in step.
+        /// </summary>
+        [Fact]
+        public void UnDescuentoGeneralEnUnaVentaConDosAlicuotasRestaSuImporte()
+        {
+            Producto p105 = Producto("IV1", 110.5m);
+            p105.iva = 10.5m;
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("IV2", 121), 2);
+            facturacion.CrearFacturaDetalle(1, "IV1", venta, "IV1", 110.5m, p105, false, "IV1", null, 10.5m);
+            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 10, null, Global.Usuario.id);
+            venta.Recalcular();
+
+            Factura factura = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
+
+            Assert.Equal(342.5m, factura.total);
+        }
+
+        /// <summary>
+        /// As ControlFacturacion.CargarFacturaAAnular copies a sale whose line had a discount of 100
+        /// (ControlDescuentos) onto its credit note: the note gives back what the line was charged.
+        /// </summary>
+        [Fact]
+        public void LaNotaDeCreditoDeUnaLineaConDescuentoDevuelveLoCobrado()
+        {
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("ND1", 1000), 1);
+            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 100, venta.Detalles.Single(), Global.Usuario.id);
+            venta.Recalcular();
+            venta.ObtenerDetallesYDescuentosBC(); // the sale's grid
+            Factura facturaAAnular = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
+
+            FacturaVO nc = facturacion.CrearFactura((int)TipoFacturaEnum.NCB);
+            facturacion.CrearFacturaDetalleFromDetalle(nc, facturaAAnular.Detalles.Single(), facturaAAnular);
+            nc.Recalcular();
+
+            Assert.Equal(new[] { 900m, 900m }, new[] { facturaAAnular.total, nc.total });
+        }
+
+        /// <summary>
+        /// An A sale and its A credit note (CargarFacturaAAnular) keep their lines without VAT alike,
+        /// so the back office's sales by product (ObtenerVentasProductoSinSenia) nets them to nothing.
+        /// </summary>
+        [Fact]
+        public void UnaVentaAYSuNotaDeCreditoANoSumanEnLasVentasPorProducto()
+        {
+            int id = facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.A, Producto("NA1", 121), 1), null, "1").Id;
+            Factura factura = facturacion.ObtenerFacturaConDetalles(id);
+            FacturaVO nc = facturacion.CrearFactura((int)TipoFacturaEnum.NCA);
+            facturacion.CrearFacturaDetalleFromDetalle(nc, factura.Detalles.Single(), factura);
+            nc.Recalcular();
+            facturacion.AgregarFactura(nc, null, "1");
+
+            Assert.Equal(0m, new OrquestadorEstrategias().ObtenerVentasProductoSinSenia(DateTime.Today, DateTime.Today).Valores.Single().ImporteProducto);
+        }
     }
 }

@@ -208,7 +208,8 @@ namespace ElleVex.Modelo
         /// <summary>Copies a line of an issued invoice onto the document on screen (a credit note that annuls it).</summary>
         public FacturaDetalleVO CrearFacturaDetalleFromDetalle(FacturaVO factura, FacturaDetalle detalle, Factura facturaOrigen)
         {
-            decimal precio = detalle.cantidad != 0 ? (detalle.total + detalle.descuento) / detalle.cantidad : detalle.precio;
+            // The line's total already has its own discount taken off.
+            decimal precio = detalle.cantidad != 0 ? detalle.total / detalle.cantidad : detalle.precio;
             // An A invoice keeps its lines without VAT; the line takes the final price.
             if (facturaOrigen.TipoFactura.id == (int)TipoFacturaEnum.A)
                 precio *= 1 + (detalle.iva ?? 0) / 100;

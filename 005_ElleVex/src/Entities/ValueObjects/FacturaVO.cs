@@ -234,11 +234,12 @@ namespace ElleVex.Entities.ValueObjects
 
         /// <summary>
         /// GetHashCode on an enum returns its underlying value, so these compare idTipoFactura with
-        /// the enum's numeric ids.
+        /// the enum's numeric ids. The responsable documents (A/NDA in the notes here) are A and
+        /// its credit (NCA) and debit notes, priced without VAT as Factura.EsFacturaResponsable reads them.
         /// </summary>
         public bool EsFacturaResponsable()
         {
-            return idTipoFactura == TipoFacturaEnum.A.GetHashCode() || idTipoFactura == TipoFacturaEnum.NDA.GetHashCode();
+            return idTipoFactura == TipoFacturaEnum.A.GetHashCode() || idTipoFactura == TipoFacturaEnum.NCA.GetHashCode() || idTipoFactura == TipoFacturaEnum.NDA.GetHashCode();
         }
         public bool EsFacturaMonotributo()
         {
@@ -611,23 +612,17 @@ namespace ElleVex.Entities.ValueObjects
         }
 
         /// <summary>
-        /// Strips IVA from a gross amount by splitting it over the rate shares in porcBaseIVA; the
-        /// 0 % share stays as it is. With all of 121 in the 21 % share, 121 / 1.21 = 100, so 21 is
-        /// removed. With every share at 0 the amount comes back unchanged.
+        /// Strips IVA from a gross amount spread as the net bases in porcBaseIVA are: divided by one
+        /// plus the rates weighed by those shares, so that prorated over the bases with its IVA it
+        /// gives back the gross amount. With all of 121 in the 21 % share, 121 / 1.21 = 100, so 21
+        /// is removed. With every share at 0 the amount comes back unchanged.
         /// </summary>
         private decimal ObtenerValorSinIVA(decimal importeTotal)
         {
-            decimal val = importeTotal;
+            decimal tasa = 1;
             for (int i = 0; i < IVAs.Length; i++)
-            {
-                if (IVAs[i] > 0)
-                {
-                    decimal basePorcIva = importeTotal * porcBaseIVA[i];
-                    decimal vsi = basePorcIva / (1 + (IVAs[i] / 100));
-                    val -= basePorcIva - vsi;
-                }
-            }
-            return val;
+                tasa += porcBaseIVA[i] * IVAs[i] / 100;
+            return importeTotal / tasa;
         }
 
         /// <summary>
