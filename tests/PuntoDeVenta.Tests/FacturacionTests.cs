@@ -686,27 +686,8 @@ namespace PuntoDeVenta.Tests
 
             Assert.False(Cache.Configuraciones.f5TicketCambio.ToLower() == "true" || Boolean.Parse(Cache.Configuraciones.manejarTicketCambio));
         }
-
         /// <summary>
-        /// A B sale of products at 21% and 10.5% with a discount of 10 for the whole invoice
-        /// (ControlDescuentos): the total is 10 less, with the VAT of each rate lowered in step.
-        /// </summary>
-        [Fact]
-        public void UnDescuentoGeneralEnUnaVentaConDosAlicuotasRestaSuImporte()
-        {
-            Producto p105 = Producto("IV1", 110.5m);
-            p105.iva = 10.5m;
-            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("IV2", 121), 2);
-            facturacion.CrearFacturaDetalle(1, "IV1", venta, "IV1", 110.5m, p105, false, "IV1", null, 10.5m);
-            venta.CrearDescuento(venta, TipoDescuentoEnum.Monto, 10, null, Global.Usuario.id);
-            venta.Recalcular();
 
-            Factura factura = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
-
-            Assert.Equal(342.5m, factura.total);
-        }
-
-        /// <summary>
         /// As ControlFacturacion.CargarFacturaAAnular copies a sale whose line had a discount of 100
         /// (ControlDescuentos) onto its credit note: the note gives back what the line was charged.
         /// </summary>

@@ -612,17 +612,23 @@ namespace ElleVex.Entities.ValueObjects
         }
 
         /// <summary>
-        /// Strips IVA from a gross amount spread as the net bases in porcBaseIVA are: divided by one
-        /// plus the rates weighed by those shares, so that prorated over the bases with its IVA it
-        /// gives back the gross amount. With all of 121 in the 21 % share, 121 / 1.21 = 100, so 21
-        /// is removed. With every share at 0 the amount comes back unchanged.
+        /// Strips IVA from a gross amount by splitting it over the rate shares in porcBaseIVA; the
+        /// 0 % share stays as it is. With all of 121 in the 21 % share, 121 / 1.21 = 100, so 21 is
+        /// removed. With every share at 0 the amount comes back unchanged.
         /// </summary>
         private decimal ObtenerValorSinIVA(decimal importeTotal)
         {
-            decimal tasa = 1;
+            decimal val = importeTotal;
             for (int i = 0; i < IVAs.Length; i++)
-                tasa += porcBaseIVA[i] * IVAs[i] / 100;
-            return importeTotal / tasa;
+            {
+                if (IVAs[i] > 0)
+                {
+                    decimal basePorcIva = importeTotal * porcBaseIVA[i];
+                    decimal vsi = basePorcIva / (1 + (IVAs[i] / 100));
+                    val -= basePorcIva - vsi;
+                }
+            }
+            return val;
         }
 
         /// <summary>
