@@ -234,11 +234,12 @@ namespace ElleVex.Entities.ValueObjects
 
         /// <summary>
         /// GetHashCode on an enum returns its underlying value, so these compare idTipoFactura with
-        /// the enum's numeric ids.
+        /// the enum's numeric ids. The responsable documents (A/NDA in the notes here) are A and
+        /// its credit (NCA) and debit notes, priced without VAT as Factura.EsFacturaResponsable reads them.
         /// </summary>
         public bool EsFacturaResponsable()
         {
-            return idTipoFactura == TipoFacturaEnum.A.GetHashCode() || idTipoFactura == TipoFacturaEnum.NDA.GetHashCode();
+            return idTipoFactura == TipoFacturaEnum.A.GetHashCode() || idTipoFactura == TipoFacturaEnum.NCA.GetHashCode() || idTipoFactura == TipoFacturaEnum.NDA.GetHashCode();
         }
         public bool EsFacturaMonotributo()
         {
