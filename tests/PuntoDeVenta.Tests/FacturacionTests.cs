@@ -686,8 +686,8 @@ namespace PuntoDeVenta.Tests
 
             Assert.False(Cache.Configuraciones.f5TicketCambio.ToLower() == "true" || Boolean.Parse(Cache.Configuraciones.manejarTicketCambio));
         }
-        /// <summary>
 
+        /// <summary>
         /// As ControlFacturacion.CargarFacturaAAnular copies a sale whose line had a discount of 100
         /// (ControlDescuentos) onto its credit note: the note gives back what the line was charged.
         /// </summary>
