@@ -474,13 +474,13 @@ namespace PuntoDeVenta
 			GlobalEntities.Sucursales = false;
 			ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucEnUso);
 
-			// There is one row per distinct code, date and origin, ordered by code and then by
-			// date.
-			foreach (var venta in listaVentas.Select(s => new { s.Codigo, s.Fecha, s.Origen }).Distinct().OrderBy(o => o.Codigo).ThenBy(o => o.Fecha))
+			// There is one row per distinct code, document type, date and origin, ordered by code
+			// and then by date.
+			foreach (var venta in listaVentas.Select(s => new { s.Codigo, s.Descripcion, s.Fecha, s.Origen }).Distinct().OrderBy(o => o.Codigo).ThenBy(o => o.Fecha))
 			{
 				try
 				{
-					var lstProducto = listaVentas.Where(w => w.Codigo == venta.Codigo).ToList();
+					var lstProducto = listaVentas.Where(w => w.Codigo == venta.Codigo && w.Descripcion == venta.Descripcion && w.Fecha == venta.Fecha && w.Origen == venta.Origen).ToList();
 					if (lstProducto.Count > 0)
 					{
 						var drVenta = new List<object>();

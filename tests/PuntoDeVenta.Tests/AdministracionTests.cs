@@ -536,5 +536,31 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.RefreshModel();
             Assert.Equal(1250, GlobalEntities.Modelo.Producto.Single().precio);
         }
+
+        /// <summary>The documents stored so far, moved to the last day of the previous month, in the afternoon.</summary>
+        static void AlUltimoDiaDelMesAnterior()
+        {
+            OrquestadorDB.EjecutarScriptNoCatch("UPDATE Factura SET fecha = @fecha", new { fecha = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddDays(-1).AddHours(15) });
+        }
+
+        /// <summary>ControlNovedades' profit of the previous month: the credit note of that month subtracts.</summary>
+        [Fact]
+        public void GananciaDelMesAnterior_LaNotaDeCreditoResta()
+        {
+            VentaYNotaDeCredito();
+            AlUltimoDiaDelMesAnterior();
+
+            Assert.Equal(600, new OrquestadorEstrategias().ObtenerGananciaMesAnterior().Valor);
+        }
+
+        /// <summary>ControlNovedades' average sale of the previous month counts the sales of its last day.</summary>
+        [Fact]
+        public void VentaPromedioDelMesAnterior_CuentaSuUltimoDia()
+        {
+            VentaYNotaDeCredito();
+            AlUltimoDiaDelMesAnterior();
+
+            Assert.Equal(2000, new OrquestadorEstrategias().ObtenerVentaPromedioAnterior());
+        }
     }
 }

@@ -136,10 +136,10 @@ namespace ElleVex.Modelo
             IQueryable<decimal> facturasFiltradas;
 
             DateTime fechaInicio = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
-            // Despite the name, this is the first day of the previous month, and fechaHasta is its
-            // last day at midnight.
+            // Despite the name, this is the first day of the previous month, and fechaHasta is the
+            // whole of its last day.
             DateTime fechaFin = fechaInicio.AddMonths(-1);
-            DateTime fechaHasta = new DateTime(fechaFin.Year, fechaFin.Month, DateTime.DaysInMonth(fechaFin.Year, fechaFin.Month));
+            DateTime fechaHasta = BaseUtil.DiaCompleto(new DateTime(fechaFin.Year, fechaFin.Month, DateTime.DaysInMonth(fechaFin.Year, fechaFin.Month)));
 
             facturasFiltradas = GlobalEntities.Modelo.Factura
                 .Where(f => f.fecha >= fechaFin && f.fecha <= fechaHasta && f.fechaAnulacion == null && Facturas.Contains(f.TipoFactura.id))

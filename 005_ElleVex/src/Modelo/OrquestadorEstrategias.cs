@@ -162,7 +162,7 @@ namespace ElleVex.Modelo
         /// <summary>
         /// Takes profit from the monthly summary and keeps only the previous month's entry. Both
         /// month and year are matched so that January correctly picks December of the prior year.
-        /// The amount is subtotal minus discounts.
+        /// The amount is subtotal minus discounts, a credit note's subtracting.
         /// </summary>
         public ResultadoOperacion ObtenerGananciaMesAnterior()
         {
@@ -185,7 +185,7 @@ namespace ElleVex.Modelo
                 if (!ganancias.Any())
                     ganancia = decimal.Zero;
                 else
-                    ganancia = ganancias.Where(g => g.Mes == fechaInicio.Month && g.Anio == fechaInicio.Year).Sum(g => g.Subtotal - g.Descuentos);
+                    ganancia = ganancias.Where(g => g.Mes == fechaInicio.Month && g.Anio == fechaInicio.Year).Sum(g => g.Importe);
 
                 return new ResultadoOperacion("La proyección del mes anterior se ha calculado correctamente.", ganancia);
             }
