@@ -68,6 +68,8 @@ namespace PuntoDeVenta
             NombreTextBox.Text = _actual.Vendedor.nombre;
             CuilTextBox.Text = _actual.Vendedor.cuil;
             TelefonoTextBox.Text = _actual.Vendedor.telefono;
+            ComisionTextBox.Text = Convert.ToString(_actual.Vendedor.porcentajeComision);
+            ObjetivoTextBox.Text = _actual.Vendedor.objetivoVentas;
             UsuarioTextBox.Text = _actual.Usuario != null ? _actual.Usuario.nombreUsuario : string.Empty;
             ClavePasswordBox.Password = string.Empty;
             RolComboBox.SelectedItem = _actual.Usuario != null ? _actual.Usuario.Roles.Select(r => r.Rol).FirstOrDefault() : null;
@@ -94,6 +96,8 @@ namespace PuntoDeVenta
             _actual.Vendedor.nombre = NombreTextBox.Text.Trim();
             _actual.Vendedor.cuil = CuilTextBox.Text.Trim();
             _actual.Vendedor.telefono = TelefonoTextBox.Text.Trim();
+            _actual.Vendedor.porcentajeComision = Util.EsDecimal(ComisionTextBox.Text) ? Util.Parse(ComisionTextBox.Text) : (decimal?)null;
+            _actual.Vendedor.objetivoVentas = ObjetivoTextBox.Text.Trim();
             _actual.Usuario.nombreUsuario = UsuarioTextBox.Text.Trim();
             if (ClavePasswordBox.Password.Length > 0)
                 _actual.Usuario.password = ClavePasswordBox.Password;

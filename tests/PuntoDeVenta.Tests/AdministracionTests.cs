@@ -536,5 +536,48 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.RefreshModel();
             Assert.Equal(1250, GlobalEntities.Modelo.Producto.Single().precio);
         }
+
+        /// <summary>
+        /// ControlClientes on a new database: a responsable customer, whom the form does not save
+        /// without a province, takes one from the form's province list.
+        /// </summary>
+        [Fact]
+        public void ClienteResponsable_EnUnaBaseNuevaTomaSuProvinciaDeLaLista()
+        {
+            var cliente = new Cliente { razonSocial = "Textil Norte SA", cuit = "20-12345678-6", direccion = "Belgrano 10", localidad = "Salta",
+                CondicionFiscal = GlobalEntities.Modelo.CondicionFiscal.Single(c => c.id == (int)CondicionFiscalEnum.Responsable),
+                Provincia = new OrquestadorProvincias().GetProvincias(Cache.Configuraciones.pais).Single(p => p.descripcion == "Salta") };
+            Assert.False(new OrquestadorClientes().Guardar(cliente).HuboError);
+
+            GlobalEntities.RefreshModel();
+            Assert.Equal("Salta", new OrquestadorClientes().ObtenerCliente("20-12345678-6").Provincia.descripcion);
+        }
+
+        /// <summary>ControlReportes' customer account report with the filter's first item, "(Todos los clientes)" (ListarClientesCombo).</summary>
+        [Fact]
+        public void CtaCteDeClientes_ConTodosLosClientesListaLosMovimientos()
+        {
+            var orqCtaCte = new OrquestadorCtaCte();
+            Cliente cliente = NuevoCliente();
+            CtaCte movimiento = orqCtaCte.CrearMovimiento(true, 200, "Pago", cliente.id, null);
+            movimiento.Cliente = cliente;
+            Assert.False(orqCtaCte.IngresarMovimiento(movimiento, true).HuboError);
+            Cliente todos = new OrquestadorClientes().ListarClientesCombo().Valores.First();
+
+            Assert.Equal("Pago", orqCtaCte.ObtenerCtaCteClientes(DateTime.Today, DateTime.Today, todos.id).Valores.Single().descripcion);
+        }
+
+        /// <summary>ControlReportes' credit notes by customer and by user with the filters' first items, "(Todos los clientes)" and "(Todos los usuarios)".</summary>
+        [Fact]
+        public void NotasDeCreditoPorClienteYPorUsuario_ConTodosListanLaNota()
+        {
+            VentaYNotaDeCredito();
+            var facturacion = new OrquestadorFacturacion();
+            Cliente todos = new OrquestadorClientes().ListarClientesCombo().Valores.First();
+            Usuario todosLosUsuarios = new OrquestadorUsuarios().ListarUsuariosCombo().Valores.First();
+
+            Assert.Single(facturacion.ObtenerNotasCreditosByCliente(DateTime.Today, DateTime.Today, todos.id).Valores);
+            Assert.Single(facturacion.ObtenerNotasCreditosByUsuario(DateTime.Today, DateTime.Today, todosLosUsuarios.id).Valores);
+        }
     }
 }

@@ -748,6 +748,55 @@ INSERT INTO [Iva] ([id], [valor], [pais]) VALUES (2, 10.5, 'ARG');
 GO
 INSERT INTO [Iva] ([id], [valor], [pais]) VALUES (3, 0, 'ARG');
 GO
+-- The provinces the customer and supplier forms offer (a responsable customer needs one).
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Buenos Aires', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Catamarca', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Chaco', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Chubut', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Ciudad Autónoma de Buenos Aires', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Córdoba', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Corrientes', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Entre Ríos', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Formosa', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Jujuy', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('La Pampa', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('La Rioja', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Mendoza', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Misiones', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Neuquén', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Río Negro', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Salta', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('San Juan', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('San Luis', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Santa Cruz', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Santa Fe', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Santiago del Estero', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Tierra del Fuego', 'ARG');
+GO
+INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Tucumán', 'ARG');
+GO
 
 -- The two suppliers the programs find by id and by name: the owner (id 1, 'Propietario') and the
 -- one the purchase reports leave out ('Sin proveedor', OrquestadorProveedores.ObtenerSinProveedor).

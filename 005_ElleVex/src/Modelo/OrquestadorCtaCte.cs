@@ -535,8 +535,8 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
-        /// Unlike ListarMovimientos, this query keeps voided movements. A null idCliente returns
-        /// every customer.
+        /// Unlike ListarMovimientos, this query keeps voided movements. A null idCliente, or 0 (the
+        /// customer combo's "(Todos los clientes)"), returns every customer.
         /// </summary>
         public ResultadoOperacionGenerica<List<CtaCte>> ObtenerCtaCteClientes(DateTime? fechaDesde, DateTime? fechaHasta, int? idCliente)
         {
@@ -546,7 +546,7 @@ namespace ElleVex.Modelo
                     fechaHasta = BaseUtil.DiaCompleto(fechaHasta.Value);
 
                 var query = GlobalEntities.Modelo.CtaCte.Include("Cliente").Include("Factura").Where(f => (f.fecha >= fechaDesde || fechaDesde == null) && (f.fecha <= fechaHasta || fechaHasta == null));
-                if (idCliente.HasValue)
+                if (idCliente.HasValue && idCliente != 0)
                     query = query.Where(c => c.Cliente.id == idCliente);
 
                 return new ResultadoOperacionGenerica<List<CtaCte>>("La cta cte de clientes se ha obtenido correctamente",

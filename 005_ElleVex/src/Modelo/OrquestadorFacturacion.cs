@@ -631,13 +631,13 @@ namespace ElleVex.Modelo
 
         public ResultadoOperacionGenerica<List<Factura>> ObtenerNotasCreditosByCliente(DateTime desde, DateTime hasta, int? idCliente)
         {
-            return Resultado(() => NotasCreditoEntre(desde, hasta).Where(f => !idCliente.HasValue || f.idCliente == idCliente).ToList(),
+            return Resultado(() => NotasCreditoEntre(desde, hasta).Where(f => !idCliente.HasValue || idCliente == 0 || f.idCliente == idCliente).ToList(),
                 "Las notas de crédito se han obtenido correctamente.", "No se han podido obtener las notas de crédito.");
         }
 
         public ResultadoOperacionGenerica<List<Factura>> ObtenerNotasCreditosByUsuario(DateTime desde, DateTime hasta, int? idUsuario)
         {
-            return Resultado(() => NotasCreditoEntre(desde, hasta).Where(f => !idUsuario.HasValue || f.idUsuario == idUsuario).ToList(),
+            return Resultado(() => NotasCreditoEntre(desde, hasta).Where(f => !idUsuario.HasValue || idUsuario == 0 || f.idUsuario == idUsuario).ToList(),
                 "Las notas de crédito se han obtenido correctamente.", "No se han podido obtener las notas de crédito.");
         }
 
