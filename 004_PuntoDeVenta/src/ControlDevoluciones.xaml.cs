@@ -350,15 +350,14 @@ namespace PuntoDeVenta
 
         /// <summary>
         /// Selecting a product adds it immediately. An empty quantity, or an "Articulo Varios"
-        /// product, sets the quantity to "0,0000", which is written with a comma as the decimal
-        /// separator.
+        /// product, sets the quantity to 1, as the sale screen does.
         /// </summary>
         public void SetProductoCambio(Producto p)
         {
             _productoSeleccionadoCambio = p;
             if (txtCantidadCambio.Text.Length == 0 || _productoSeleccionadoCambio.descripcion == "Articulo Varios")
             {
-                txtCantidadCambio.Text = "0,0000";
+                txtCantidadCambio.Text = "1";
             }
             txtCodigoCambio.Text = p.codigo;
 
@@ -421,7 +420,7 @@ namespace PuntoDeVenta
             _productoSeleccionadoDevolucion = p;
             if (txtCantidadDevolucion.Text.Length == 0 || _productoSeleccionadoDevolucion.descripcion == "Articulo Varios")
             {
-                txtCantidadDevolucion.Text = "0,0000";
+                txtCantidadDevolucion.Text = "1";
             }
             txtCodigoDevolucion.Text = p.codigo;
 

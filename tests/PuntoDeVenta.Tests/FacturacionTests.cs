@@ -723,5 +723,37 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(0m, new OrquestadorEstrategias().ObtenerVentasProductoSinSenia(DateTime.Today, DateTime.Today).Valores.Single().ImporteProducto);
         }
+
+        /// <summary>
+        /// The change ticket of a sale (ImprimirTicketCambioTelerik) shows its invoice's number; the
+        /// credit-note window asks for it with its point of sale (0001-00000001) and finds the sale.
+        /// </summary>
+        [Fact]
+        public void ElNumeroDelTicketDeCambioConPuntoDeVentaEncuentraLaVenta()
+        {
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("TC1", 100), 1);
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+            Remito remito = new OrquestadorRemitos().GenerarRemitoDesdeFactura(venta, id, false).Valores;
+
+            Assert.Equal(id, facturacion.ObtenerFacturasConPagos("0001-" + remito.Factura.numero).Single().id);
+        }
+
+        /// <summary>
+        /// As ControlDevoluciones saves an exchange of 100 returned for 150 whose difference is paid
+        /// with 100 in cash (ControlDetallesPagoDevolucion records 50 kept and 50 of change): the
+        /// till takes the 50.
+        /// </summary>
+        [Fact]
+        public void UnCambioPagadoConVueltoLlevaALaCajaLoCobrado()
+        {
+            AbrirCaja(0);
+            var dtoPorNC = new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 100, EsDTOPorNC = true };
+            FacturaVO cambio = Comprobante(TipoFacturaEnum.C, Producto("VU1", 150), 1, dtoPorNC, new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 50, ImporteOriginal = 100 });
+            cambio.Vuelto = 50;
+
+            facturacion.AgregarFactura(cambio, null, "1");
+
+            Assert.Equal(50, caja.ObtenerSaldo());
+        }
     }
 }

@@ -390,9 +390,10 @@ namespace ElleVex.Modelo
             if (!caja.EstaCajaAbierta())
                 return;
             IList<PagoVO> pagos = fvo.Pagos ?? new List<PagoVO>();
-            // What an exchange's credit note pays (EsDTOPorNC) is no cash.
+            // What an exchange's credit note pays (EsDTOPorNC) is no cash; a cash payment is what
+            // stays once the change (vuelto) is given back.
             Func<TipoPagoEnum, decimal> suma = t => pagos.Where(p => p.IdTipoPago == (int)t && !p.EsSenia && !p.EsDTOPorNC).Sum(p => p.Importe);
-            decimal efectivo = pagos.Count == 0 ? factura.total - (factura.vuelto ?? 0) : suma(TipoPagoEnum.Efectivo) - (factura.vuelto ?? 0);
+            decimal efectivo = pagos.Count == 0 ? factura.total - (factura.vuelto ?? 0) : suma(TipoPagoEnum.Efectivo);
             if (notaCredito && !fvo.NCDevuelveDineroAnulaTarjetas)
                 efectivo = 0;
 
@@ -604,11 +605,15 @@ namespace ElleVex.Modelo
             }, "Las facturas se han obtenido correctamente.", "No se han podido obtener las facturas.");
         }
 
-        /// <summary>Invoices with that number, with their payments, to choose the one a credit note annuls.</summary>
+        /// <summary>
+        /// Invoices with that number, with their payments, to choose the one a credit note annuls;
+        /// a number typed with its point of sale (0001-00000001) also finds one stored without it.
+        /// </summary>
         public List<Factura> ObtenerFacturasConPagos(string numero)
         {
+            string sinPuntoDeVenta = numero.Split('-').Last();
             return GlobalEntities.Modelo.Factura.Include("TipoFactura").Include("Detalles.Producto").Include("Descuentos").Include("Pago")
-                .Where(f => f.numero.Contains(numero) && f.fechaAnulacion == null).ToList()
+                .Where(f => (f.numero.Contains(numero) || f.numero == sinPuntoDeVenta) && f.fechaAnulacion == null).ToList()
                 .Where(f => !EsNotaCredito(f.TipoFactura)).ToList();
         }
 
