@@ -605,5 +605,24 @@ namespace PuntoDeVenta.Tests
             Assert.Single(facturacion.ObtenerNotasCreditosByCliente(DateTime.Today, DateTime.Today, todos.id).Valores);
             Assert.Single(facturacion.ObtenerNotasCreditosByUsuario(DateTime.Today, DateTime.Today, todosLosUsuarios.id).Valores);
         }
+
+        /// <summary>
+        /// ControlCtaCte: a customer's account payment by cheque, drawn on a bank the payments window offers (it asks a
+        /// cheque for one), is listed by the collected-cheques report with its bank.
+        /// </summary>
+        [Fact]
+        public void ChequeRecibido_EnUnaBaseNuevaTomaSuBancoDeLaLista()
+        {
+            Cliente cliente = NuevoCliente();
+            Banco banco = new OrquestadorBancos().ObtenerBancos().First();
+            var pago = new PagoVO { IdTipoPago = (int)TipoPagoEnum.Cheque, Importe = 300, NumeroComprobante = "777", EmisorEndosante = "Ana",
+                FechaEmision = DateTime.Today, FechaVencimiento = DateTime.Today.AddDays(30), IdBanco = banco.id };
+            var factura = new FacturaVO { fecha = DateTime.Now, Cliente = cliente, idCliente = cliente.id, Pagos = new List<PagoVO> { pago } };
+            new OrquestadorPagos().RegistrarPagosDesdeFactura(factura, 0, null, false);
+            new OrquestadorCheques().RegistrarChequeRecibido(factura, null);
+            GlobalEntities.SaveChanges();
+
+            Assert.Equal(banco.nombre, new OrquestadorPagos().ObtenerCobranzasCheque(DateTime.Today, DateTime.Today).Single().banco);
+        }
     }
 }

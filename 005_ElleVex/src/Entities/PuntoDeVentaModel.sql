@@ -798,6 +798,42 @@ GO
 INSERT INTO [Provincia] ([descripcion], [pais]) VALUES ('Tucumán', 'ARG');
 GO
 
+-- The banks a cheque is drawn on, by their BCRA codes (the payments window asks a cheque for one).
+INSERT INTO [Banco] ([id], [nombre]) VALUES (7, 'Banco de Galicia y Buenos Aires');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (11, 'Banco de la Nación Argentina');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (14, 'Banco de la Provincia de Buenos Aires');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (15, 'Industrial and Commercial Bank of China');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (17, 'Banco BBVA Argentina');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (20, 'Banco de la Provincia de Córdoba');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (27, 'Banco Supervielle');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (29, 'Banco de la Ciudad de Buenos Aires');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (34, 'Banco Patagonia');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (44, 'Banco Hipotecario');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (72, 'Banco Santander Argentina');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (150, 'HSBC Bank Argentina');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (191, 'Banco Credicoop');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (285, 'Banco Macro');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (299, 'Banco Comafi');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (330, 'Nuevo Banco de Santa Fe');
+GO
+INSERT INTO [Banco] ([id], [nombre]) VALUES (386, 'Nuevo Banco de Entre Ríos');
+GO
+
 -- The two suppliers the programs find by id and by name: the owner (id 1, 'Propietario') and the
 -- one the purchase reports leave out ('Sin proveedor', OrquestadorProveedores.ObtenerSinProveedor).
 INSERT INTO [Proveedor] ([id], [nombre], [razonSocial], [idUsuario]) VALUES (1, 'Propietario', 'Propietario', 1);
