@@ -755,5 +755,18 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(50, caja.ObtenerSaldo());
         }
+
+        /// <summary>
+        /// The till's payment window (ControlDetallesPago) checks a card, cheque or account payment
+        /// against the number of them a sale accepts; a new database holds those numbers.
+        /// </summary>
+        [Fact]
+        public void EnUnaBaseNuevaLosPagosConTarjetaChequeYCuentaTienenSuLimite()
+        {
+            Cache.CargarConfiguraciones(true, false); // as MainWindow's start
+
+            Assert.Equal(new[] { 2, 2, 2, 1 }, new[] { Cache.Configuraciones.TotalTarjetasCreditoAceptadas, Cache.Configuraciones.TotalTarjetasDebitoAceptadas,
+                Cache.Configuraciones.TotalChequesAceptados, Cache.Configuraciones.TotalCtaCteAceptadas }.Select(int.Parse));
+        }
     }
 }

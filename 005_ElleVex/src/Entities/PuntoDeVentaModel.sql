@@ -840,3 +840,11 @@ INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('manejarTicketCambio', 'f
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('f5TicketCambio', 'false');
 GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('TotalTarjetasCreditoAceptadas', '2');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('TotalTarjetasDebitoAceptadas', '2');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('TotalChequesAceptados', '2');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('TotalCtaCteAceptadas', '1');
+GO
