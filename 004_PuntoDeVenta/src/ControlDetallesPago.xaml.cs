@@ -475,7 +475,7 @@ namespace PuntoDeVenta
                 TipoPago tipoPagoSelectedItem = this.cboTipoPagos.SelectedItem as TipoPago;
 
                 //Id del proximo pago .ASCENDING - order by
-                int idPago = this.factura.Pagos.Any() ? this.factura.Pagos.Max(p => p.ItemPagoNumero) + 1 : 1;
+                int idPago = this.factura.Pagos.Any() ? this.factura.Pagos.First().ItemPagoNumero + 1 : 0;
                 int tipoPago = tipoPagoSelectedItem.id;
                 decimal importe;
 
@@ -645,8 +645,8 @@ namespace PuntoDeVenta
             //Mientras el pago tenga recargo provocado por una cuota o debito, ELIMINAR EL RECARGO de AMBAS propiedades: PAGO Y DETALLE
             if (detallePagoVO.Recargo != null)
             {
-                IEnumerable<FacturaDetalleVO> lstPagosRecargos = this.factura.RecargosFacturaDetalle.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo && _f.ItemPagoNumero == detallePagoVO.ItemPagoNumero);
-                IEnumerable<FacturaDetalleVO> factDet = this.factura.Detalles.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo && _f.ItemPagoNumero == detallePagoVO.ItemPagoNumero);
+                IEnumerable<FacturaDetalleVO> lstPagosRecargos = this.factura.RecargosFacturaDetalle.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo);
+                IEnumerable<FacturaDetalleVO> factDet = this.factura.Detalles.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo);
 
                 if (lstPagosRecargos.Any())
                 {
@@ -1146,9 +1146,8 @@ namespace PuntoDeVenta
                     break;
             }
 
-            // The ceiling is the invoice total, which holds every surcharge line already added
-            // (Recalcular runs after each payment).
-            decimal totalConRecargos = this.factura.total;
+            // The ceiling includes every surcharge line already added to the invoice.
+            decimal totalConRecargos = this.factura.total + this.factura.RecargosFacturaDetalle.Sum(d => d.total);
 
             // The entered surcharge % is subtracted before comparing with the total rounded away
             // from zero. For example, with a total of 1000, payments of 600 and 500 entered, 1100
