@@ -1994,10 +1994,11 @@ namespace PuntoDeVenta
                 msj.Append("<tr>");
                 msj.Append(string.Format("<td>{0}</td>", vd.Codigo));
                 msj.Append(string.Format("<td>{0}</td>", vd.Producto));
-                msj.Append(string.Format("<td>{0}</td>", vd.Importe));
+                // A product row carries ImporteProducto and ImporteIVA; the deposits row (ObtenerSenias) carries Importe.
+                msj.Append(string.Format("<td>{0}</td>", vd.Importe + vd.ImporteProducto + vd.ImporteIVA));
                 msj.Append("</tr>");
 
-                importe += vd.Importe;
+                importe += vd.Importe + vd.ImporteProducto + vd.ImporteIVA;
             }
 
             msj.Append("<tr>");
