@@ -624,5 +624,27 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(banco.nombre, new OrquestadorPagos().ObtenerCobranzasCheque(DateTime.Today, DateTime.Today).Single().banco);
         }
+
+        /// <summary>ControlFacturasAnteriores cancels a sale made on the customer's account: the charge leaves the account.</summary>
+        [Fact]
+        public void AnularUnaVentaACuentaCorrienteLaSacaDeLaCuenta()
+        {
+            Cache.Configuraciones.condicionFiscal = "Monotributo";
+            Cliente cliente = NuevoCliente();
+            var facturacion = new OrquestadorFacturacion();
+            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
+            var producto = new Producto { codigo = "R-1", descripcion = "Remera", precio = 1000, costoPromedio = 400, stock = 2, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
+            facturacion.CrearFacturaDetalle(1, "Remera", venta, "R-1", 1000, producto, false, "Remera", null, 21);
+            venta.Recalcular();
+            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.CtaCte, Importe = 1000 } };
+            venta.idCliente = cliente.id;
+            int id = facturacion.AgregarFactura(venta, null, "1").Id;
+
+            facturacion.AnularFactura(id);
+
+            Assert.Equal(500, new OrquestadorCtaCte().ObtenerSaldo(cliente.id));
+        }
     }
 }

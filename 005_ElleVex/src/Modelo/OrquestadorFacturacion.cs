@@ -499,9 +499,20 @@ namespace ElleVex.Modelo
                 foreach (FacturaDetalle detalle in factura.Detalles.Where(d => d.Producto != null && !d.EsDescuento))
                     stock.DoIngresarStock(detalle.Producto, detalle.cantidad, notaCredito ? TipoStockEnum.Disminucion : TipoStockEnum.Ingreso, factura, detalle.Producto.costoPromedio, 0, "Anulación");
             }
+            CtaCte cuenta = GlobalEntities.Modelo.CtaCte.Include("Cliente").Where(c => c.Factura.id == factura.id && c.idUsuarioAnula == null).OrderBy(c => c.id).FirstOrDefault();
+            if (cuenta != null)
+            {
+                var ctaCte = new OrquestadorCtaCte();
+                CtaCte contra = ctaCte.CrearMovimiento(true, cuenta.importe, "ANULACION " + cuenta.descripcion, cuenta.Cliente.id, factura);
+                contra.Cliente = cuenta.Cliente;
+                ctaCte.IngresarMovimiento(contra, false);
+            }
         }
 
-        /// <summary>Annuls an invoice: it stays with the date and user of the annulment, and its goods go back to stock.</summary>
+        /// <summary>
+        /// Annuls an invoice: it stays with the date and user of the annulment, its goods go back to
+        /// stock, and what it put on the customer's account is taken off with a counter movement.
+        /// </summary>
         public void AnularFactura(int idFactura)
         {
             Factura factura = ObtenerFacturaConDetalles(idFactura);
@@ -533,14 +544,6 @@ namespace ElleVex.Modelo
             Caja movimiento = new OrquestadorCaja().ObtenerMovimientoFactura(factura.id);
             if (movimiento != null)
                 movimiento.anulado = true;
-            CtaCte cuenta = GlobalEntities.Modelo.CtaCte.Include("Cliente").Where(c => c.Factura.id == factura.id && c.idUsuarioAnula == null).OrderBy(c => c.id).FirstOrDefault();
-            if (cuenta != null)
-            {
-                var ctaCte = new OrquestadorCtaCte();
-                CtaCte contra = ctaCte.CrearMovimiento(true, cuenta.importe, "ANULACION " + cuenta.descripcion, cuenta.Cliente.id, factura);
-                contra.Cliente = cuenta.Cliente;
-                ctaCte.IngresarMovimiento(contra, false);
-            }
             GlobalEntities.SaveChanges();
         }
         #endregion
