@@ -285,5 +285,29 @@ namespace PuntoDeVenta.Tests
 
             Assert.Contains("<td>P621</td><td>Remera</td><td>1210", html);
         }
+
+        /// <summary>The same section's deposits row (ObtenerSenias) shows the deposits taken that day.</summary>
+        [Fact]
+        public void EmailVentasPorProducto_LaFilaDeSeniasLlevaSuImporte()
+        {
+            Servicio("pais", "ARG", "condicionFiscal", "Monotributo");
+            Producto remera = GlobalEntities.Modelo.Producto.Single(p => p.id == 621);
+            var cliente = new Cliente { razonSocial = "Cliente", nroCliente = 1, idUsuario = 1 };
+            GlobalEntities.Modelo.AddToCliente(cliente);
+            GlobalEntities.SaveChanges();
+            var seniaVO = new SeniaVO { idCliente = cliente.id, idTipoPago = (int)TipoPagoEnum.Efectivo, monto = 100, fecha = DateTime.Now, esVigente = true, Duracion = 30,
+                productos = new List<SeniaProductoVO> { new SeniaProductoVO { Producto = remera, Cantidad = 1 } } };
+            Senia senia = new OrquestadorSenia().CrearSenia(seniaVO).Valores;
+            var facturacion = new OrquestadorFacturacion();
+            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
+            facturacion.CrearFacturaDetalle(1, remera.descripcion, venta, remera.codigo, 100, remera, false, remera.descripcion, null, 21);
+            venta.Recalcular();
+            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 100 } };
+            Assert.False(facturacion.AgregarFacturaDesdeSenia(venta, 21, null, "1", senia, seniaVO).HuboError);
+
+            string html = (string)typeof(ServicioNotificaciones).GetMethod("GetDetalleDeuda", Privado).Invoke(new ServicioNotificaciones(), new object[] { DateTime.Today, DateTime.Today });
+
+            Assert.Contains("<td>Señas</td><td>100", html);
+        }
 }
 }

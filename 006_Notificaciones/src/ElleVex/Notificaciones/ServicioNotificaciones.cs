@@ -2138,10 +2138,10 @@ namespace ElleVex.Notificaciones
                 sb.Append("<tr>");
                 sb.Append(String.Format("<td>{0}</td>", venta.Codigo));
                 sb.Append(String.Format("<td>{0}</td>", venta.Producto));
-                // The amount shown and totalled per product includes IVA.
-                sb.Append(String.Format("<td>{0}</td>", (venta.ImporteProducto + venta.ImporteIVA)));
+                // The amount shown and totalled per product includes IVA; the deposits row (ObtenerSenias) carries Importe.
+                sb.Append(String.Format("<td>{0}</td>", (venta.Importe + venta.ImporteProducto + venta.ImporteIVA)));
                 sb.Append("</tr>");
-                total += venta.ImporteProducto + venta.ImporteIVA;
+                total += venta.Importe + venta.ImporteProducto + venta.ImporteIVA;
             }
             sb.Append("<tr>");
             sb.Append("<td align='left'>TOTAL:</td>");
