@@ -1146,8 +1146,9 @@ namespace PuntoDeVenta
                     break;
             }
 
-            // The ceiling includes every surcharge line already added to the invoice.
-            decimal totalConRecargos = this.factura.total + this.factura.RecargosFacturaDetalle.Sum(d => d.total);
+            // The ceiling is the invoice total, which holds every surcharge line already added
+            // (Recalcular runs after each payment).
+            decimal totalConRecargos = this.factura.total;
 
             // The entered surcharge % is subtracted before comparing with the total rounded away
             // from zero. For example, with a total of 1000, payments of 600 and 500 entered, 1100
