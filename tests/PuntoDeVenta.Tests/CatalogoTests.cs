@@ -98,35 +98,6 @@ namespace PuntoDeVenta.Tests
         }
 
         /// <summary>
-        /// ControlEditorCategorias and ControlTallesColoresMateriales: a category, size or colour
-        /// deleted (marked void) leaves the editor's list once the screen reads the cache again.
-        /// </summary>
-        [Fact]
-        public void CategoriaTalleYColorEliminados_SalenDeSusListas()
-        {
-            db.Reiniciar();
-            Global.Usuario = new Usuario { id = 1 };
-            Cache.Configuraciones = new ElleVex.Entities.ValueObjects.ConfiguracionesVO();
-            Cache.RefrescarItemsCache(false);
-            var categorias = new OrquestadorCategorias();
-            var talles = new OrquestadorTalles();
-            var colores = new OrquestadorColores();
-            categorias.GuardarCategoria(categorias.CrearCategoria("Camperas"));
-            talles.CrearTalle(talles.CrearTalle("XL"));
-            colores.CrearColor(new Color { id = "AZ1", descripcion = "Azul" });
-            Cache.RefrescarItemsCache();
-
-            categorias.EliminarCategoria(Cache.GetCategorias().Single());
-            talles.BorrarTalle(Cache.GetTalles().Single().id);
-            colores.EliminarColor("AZ1");
-            Cache.RefrescarItemsCache();
-
-            Assert.Empty(categorias.ListarCategorias().Valores);
-            Assert.Empty(talles.ObtenerTalles());
-            Assert.Empty(colores.ObtenerColores());
-        }
-
-        /// <summary>
         /// The product finder's export to Excel (Acciones) with its combos on their "all" entries
         /// lists every product.
         /// </summary>

@@ -17,10 +17,10 @@ namespace ElleVex.Modelo
 {
     /// <summary>
     /// What the programs keep in memory: the settings read from the Parametro table, the
-    /// e-mail and security settings, and the lists of products, categories, colours, sizes
-    /// (those not deleted), suppliers, price lists and prices. Each list is read from the model
-    /// on first use and again after its RefrescarCacheX; desdeBase = true makes the read
-    /// overwrite the values the model holds with those in the database.
+    /// e-mail and security settings, and the lists of products, categories, colours, sizes,
+    /// suppliers, price lists and prices. Each list is read from the model on first use and again
+    /// after its RefrescarCacheX; desdeBase = true makes the read overwrite the values the model
+    /// holds with those in the database.
     /// </summary>
     public static class Cache
     {
@@ -267,17 +267,17 @@ namespace ElleVex.Modelo
 
         public static void RefrescarCacheCategorias(bool desdeBase = true)
         {
-            categorias = Leer(GlobalEntities.Modelo.Categoria, desdeBase).Where(c => !c.fechaAnulacion.HasValue).ToList();
+            categorias = Leer(GlobalEntities.Modelo.Categoria, desdeBase);
         }
 
         public static void RefrescarCacheColores(bool desdeBase = true)
         {
-            colores = Leer(GlobalEntities.Modelo.Color, desdeBase).Where(c => !c.idUsuarioAnula.HasValue).ToList();
+            colores = Leer(GlobalEntities.Modelo.Color, desdeBase);
         }
 
         public static void RefrescarCacheTalles(bool desdeBase = true)
         {
-            talles = Leer(GlobalEntities.Modelo.Talle, desdeBase).Where(t => !t.idUsuarioAnula.HasValue).ToList();
+            talles = Leer(GlobalEntities.Modelo.Talle, desdeBase);
         }
 
         public static void RefrescarCacheProveedores(bool desdeBase = true)
