@@ -330,10 +330,11 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
 
                 MessageBox.Show("Las configuraciones han sido guardadas");
 
-                // The watcher is created only once. A folder changed in a later save is not
-                // watched until the next start.
+                // The watcher is created only once; a later save points it at the folder chosen.
                 if (watcher == null)
                     StartWatcher(config);
+                else
+                    watcher.Path = config.CarpetaDescargas;
             }
             catch (Exception ex)
             {

@@ -232,5 +232,22 @@ namespace PuntoDeVenta.Tests
             Assert.Contains("^FD$1.500,00^FS", comandos);
             Assert.Contains("^FD7791234567890^FS", comandos);
         }
+
+        [Fact]
+        public void GuardarConOtraCarpeta_VigilaLaCarpetaNueva()
+        {
+            Directory.CreateDirectory(Etiquetas);
+            var form = Abrir();
+            Campo<TextBox>(form, "txtCarpeta").Text = Etiquetas;
+            Campo<ComboBox>(form, "cmbMarca").SelectedValue = "Zebra";
+            Guardar(form);
+            Campo<TextBox>(form, "txtCarpeta").Text = carpeta;
+            Guardar(form);
+            Com.SharpZebra.Printing.ZebraPrinter.ClearSentJobs();
+
+            SoltarCsv();
+
+            Assert.Contains("^FDRemera lisa^FS", string.Concat(Com.SharpZebra.Printing.ZebraPrinter.SentJobs.Select(j => j.Commands)));
+        }
     }
 }
