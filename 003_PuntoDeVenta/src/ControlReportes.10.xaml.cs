@@ -93,8 +93,8 @@ namespace PuntoDeVenta
 
             Proveedor prov = GetSelectedItem(null) as Proveedor;
             // This query filters by supplier business name rather than by id. A supplier with no
-            // razonSocial gives null, the same as no selection.
-            string razonSocial = prov == null ? null : prov.razonSocial;
+            // razonSocial gives null, the same as no selection, as does "(Todos los proveedores)" (id 0).
+            string razonSocial = prov == null || prov.id == 0 ? null : prov.razonSocial;
 
             foreach (var item in new OrquestadorStock().ObtenerRemitosDevolucionesProveedor(GetFechaDesde(), GetFechaHasta(), razonSocial))
             {

@@ -646,5 +646,49 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(500, new OrquestadorCtaCte().ObtenerSaldo(cliente.id));
         }
+
+        /// <summary>
+        /// ControlReportes' supplier, category, user and price-list filters as the screen opens them, on their first
+        /// entry ("(Todos los proveedores)", "(Todas las categorías)", "(Todos los usuarios)", the list "Principal", id 0).
+        /// </summary>
+        [Fact]
+        public void Reportes_ConLaPrimeraEntradaDeSuFiltro_ListanComoSinFiltro()
+        {
+            Proveedor proveedor = NuevoProveedor();
+            var categoria = new Categoria { descripcion = "Remeras" };
+            var producto = new Producto { codigo = "P-1", descripcion = "Pantalon", activo = true, anio = 2026, temporada = 1, Categoria = categoria, idProveedor = proveedor.id };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            foreach (var tipo in new[] { TipoFacturaEnum.A, TipoFacturaEnum.NCA })
+                new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = "0001-0000002" + (int)tipo, FechaCompra = DateTime.Today,
+                    Total = 800, IdTipoPago = (int)TipoPagoEnum.CtaCte, TipoFactura = GlobalEntities.Modelo.TipoFactura.Single(t => t.id == (int)tipo),
+                    Productos = new List<IngresoProductoVO> { new IngresoProductoVO { Producto = producto, Cantidad = 1, PrecioUnitario = 800, Total = 800 } } }, null, false);
+            VentaYNotaDeCredito();
+            GlobalEntities.Modelo.FacturaDetalle.First().Producto.Categoria = categoria;
+            var caja = new OrquestadorCaja();
+            caja.IngresarMovimiento(caja.CrearMovimiento(false, 100, "Apertura", TipoCajaEnum.Apertura));
+            caja.IngresarMovimiento(caja.CrearMovimiento(false, -50, "Diferencia", TipoCajaEnum.Diferencia));
+            GlobalEntities.SaveChanges();
+            Cache.RefrescarCacheProductos(false);
+            Proveedor todos = new OrquestadorProveedores().ListarProveedoresComboOrderRazonSocial().Valores.First();
+            Categoria todas = new OrquestadorCategorias().ListarCategoriasCombo().Valores.First();
+            Usuario todosLosUsuarios = new OrquestadorUsuarios().ListarUsuariosCombo().Valores.First();
+            ListaPrecios principal = new OrquestadorListaPrecios().ObtenerListasPreciosComboReportes().Valores.First();
+            DateTime hoy = DateTime.Today;
+
+            Func<Proveedor, int[]> porProveedor = p => { int? id = p?.id; return new[] { new OrquestadorCtaCte().ObtenerCtaCteProveedores(hoy, hoy, id).Valores.Count,
+                new OrquestadorCompra().ObtenerFacturasComprasTotalizadas(hoy, hoy, id).Valores.Count, new OrquestadorCompra().ObtenerComprasProveedores(hoy, hoy, id).Count,
+                new OrquestadorCompra().ObtenerNCsProveedores(hoy, hoy, id).Count(), Cache.GetProductos().Count(x => x.AplicaFiltro(p)) }; };
+            Func<Categoria, int[]> porCategoria = c => new[] { new OrquestadorProductos().ObtenerProductosConCategoriaAnioTemporada(c?.id).Valores.Count,
+                new OrquestadorFacturacion().ObtenerGananciaProductosCompleta(hoy, hoy, c).Count };
+            Func<int?, int[]> porUsuario = id => new[] { new OrquestadorCaja().ObtenerMovimientosCajaPorUsuario(hoy, hoy, id).Count(),
+                new OrquestadorCaja().ObtenerDiferenciaCajaPorUsuario(hoy, hoy, id).Valores.Count };
+            Func<int?, int[]> porLista = id => new[] { new OrquestadorEstrategias().ObtenerVentasProducto(hoy, hoy, false, id).Valores.Count };
+
+            Assert.DoesNotContain(0, porProveedor(null).Concat(porCategoria(null)).Concat(porUsuario(null)).Concat(porLista(null)));
+            Assert.Equal(porProveedor(null), porProveedor(todos));
+            Assert.Equal(porCategoria(null), porCategoria(todas));
+            Assert.Equal(porUsuario(null), porUsuario(todosLosUsuarios.id));
+            Assert.Equal(porLista(null), porLista(principal.id));
+        }
     }
 }

@@ -505,6 +505,23 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { 0m, 0m, 0m, 0m }, new[] { ganancia.Cantidad, ganancia.Total, costo.Cantidad, costo.Costo });
         }
 
+        /// <summary>
+        /// ControlReportes' cost of sales (BuildSalesCostTable) sums each line's own cost: 2 sold at 400 each, 1 returned,
+        /// by a responsable shop, whose lines store the profit on the net.
+        /// </summary>
+        [Fact]
+        public void ElCostoDeVentaSumaElCostoDeCadaLinea()
+        {
+            Cache.Configuraciones.condicionFiscal = "Responsable";
+            var producto = new Producto { codigo = "C1", descripcion = "C1", precio = 1000, costoPromedio = 400, iva = 21, stock = 10, activo = true };
+            GlobalEntities.Modelo.AddToProducto(producto);
+            GlobalEntities.SaveChanges();
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.B, producto, 2), null, "1");
+            facturacion.AgregarFactura(Comprobante(TipoFacturaEnum.NCB, producto, 1), null, "1");
+
+            Assert.Equal(400, facturacion.ObtenerCostosVenta(DateTime.Today, DateTime.Today, null).Valores.Single().Costo);
+        }
+
         /// <summary>ControlReportes' monthly sales (BuildMonthlySalesReport): 2000 + 500 sold, the 2000 returned.</summary>
         [Fact]
         public void LasVentasMensualesRestanLasNotasDeCredito()

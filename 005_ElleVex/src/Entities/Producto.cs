@@ -79,11 +79,11 @@ namespace ElleVex.Entities
         }
 
         /// <summary>
-        /// True for a product with a supplier, when no supplier is chosen or it is the chosen one.
+        /// True for a product with a supplier, when no supplier is chosen (or "(Todos los proveedores)", id 0) or it is the chosen one.
         /// </summary>
         public bool AplicaFiltro(Proveedor proveedor)
         {
-            return this.Proveedor != null && (proveedor == null || this.Proveedor.id == proveedor.id);
+            return this.Proveedor != null && (proveedor == null || proveedor.id == 0 || this.Proveedor.id == proveedor.id);
         }
     }
 

@@ -545,7 +545,7 @@ namespace ElleVex.Modelo
         {
             return MovimientosEntre(false, fechaDesde, fechaHasta,
                 c => (c.idTipoCaja == (int)TipoCajaEnum.DiferenciaAFavor || c.idTipoCaja == (int)TipoCajaEnum.DiferenciaEnContra || c.idTipoCaja == (int)TipoCajaEnum.Diferencia)
-                    && (!idUsuario.HasValue || c.idUsuario == idUsuario.Value),
+                    && (!idUsuario.HasValue || idUsuario == 0 || c.idUsuario == idUsuario.Value),
                 "Las diferencias de caja se han obtenido correctamente.");
         }
 
@@ -600,7 +600,7 @@ namespace ElleVex.Modelo
             using (IDbConnection conn = GlobalEntities.Connection)
             {
                 return conn.Query<CajaVO>(SQL.InformeMovimientosCajaPorUsuario,
-                    new { FechaDesde = fechaDesde, FechaHasta = fechaHasta.HasValue ? BaseUtil.DiaCompleto(fechaHasta.Value) : fechaHasta, IdUsuario = idUsuario }).ToList();
+                    new { FechaDesde = fechaDesde, FechaHasta = fechaHasta.HasValue ? BaseUtil.DiaCompleto(fechaHasta.Value) : fechaHasta, IdUsuario = idUsuario == 0 ? null : idUsuario }).ToList();
             }
         }
 

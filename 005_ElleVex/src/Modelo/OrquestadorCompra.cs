@@ -659,7 +659,7 @@ namespace ElleVex.Modelo
                           where c.FacturaCompra.fecha >= fechaDesde && c.FacturaCompra.fecha <= fechaHasta && c.Proveedor.id != sinProveedor
                           select c;
 
-            if (idProveedor != null)
+            if (idProveedor != null && idProveedor != 0)
             {
                 compras = compras.Where(c => c.Proveedor.id == idProveedor);
             }
@@ -739,7 +739,7 @@ namespace ElleVex.Modelo
             {
                 List<FacturaCompraVO> facturas = new List<FacturaCompraVO>();
                 List<FacturaCompra> facturaCompras = ObtenerFacturasCompraProveedores(fechaDesde, fechaHasta);
-                if (idProveedor != null)
+                if (idProveedor != null && idProveedor != 0)
                 {
                     facturaCompras = facturaCompras.Where(p => p.Proveedor.id == idProveedor.Value).ToList();
                 }
@@ -818,7 +818,7 @@ namespace ElleVex.Modelo
                                                       inner join proveedor p on p.id = f.idproveedor
                                                       where idtipofactura in (7,8,9)
                                                       and (@idProveedor is null or idProveedor = @idProveedor) and fecha between @fechaDesde and @fechaHasta",
-                                                      new { idProveedor = idProveedor, fechaDesde = fechaDesde, fechaHasta = fechaHasta });
+                                                      new { idProveedor = idProveedor == 0 ? null : idProveedor, fechaDesde = fechaDesde, fechaHasta = fechaHasta });
                 cn.Close();
             }
             return ncs;

@@ -571,7 +571,7 @@ namespace ElleVex.Modelo
 
                 var query = GlobalEntities.Modelo.CtaCteProveedor.Include("Proveedor").Include("FacturaCompra")
                     .Where(f => (f.fecha >= fechaDesde || fechaDesde == null) && (f.fecha <= fechaHasta || fechaHasta == null));
-                if (idProveedor.HasValue)
+                if (idProveedor.HasValue && idProveedor != 0)
                     query = query.Where(cc => cc.Proveedor.id == idProveedor);
 
                 return new ResultadoOperacionGenerica<List<CtaCteProveedor>>("La cta cte de proveedores se ha obtenido correctamente",

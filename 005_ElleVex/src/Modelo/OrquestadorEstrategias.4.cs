@@ -132,7 +132,7 @@ namespace ElleVex.Modelo
                     and (@idListaPrecio IS NULL OR idListaPrecio = @idListaPrecio) and fd.idusuarioanulacion is null
                     group by codigo, p.descripcion, temporada, fd.idtipofactura, idListaprecio, f.importeIva) a
                     left join listaprecios lp on lp.id = idlistaprecio
-                    group by codigo, descripcion, temporada, idListaprecio, lp.nombre", new { FechaDesde = fechaDesde, FechaHasta = fechaHasta, idListaPrecio = idListaPrecio }).ToList();
+                    group by codigo, descripcion, temporada, idListaprecio, lp.nombre", new { FechaDesde = fechaDesde, FechaHasta = fechaHasta, idListaPrecio = idListaPrecio == 0 ? null : idListaPrecio }).ToList();
 
                     conn.Close();
                 }

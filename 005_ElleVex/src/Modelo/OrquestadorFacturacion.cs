@@ -938,7 +938,7 @@ namespace ElleVex.Modelo
             return GlobalEntities.Modelo.FacturaDetalle.Include("Producto.Categoria").Include("Producto.Proveedor")
                 .Where(d => d.Producto != null && d.Factura.fecha >= inicio && d.Factura.fecha <= fin && d.Factura.fechaAnulacion == null)
                 .ToList()
-                .Where(d => categoria == null || (d.Producto.Categoria != null && d.Producto.Categoria.id == categoria.id))
+                .Where(d => categoria == null || categoria.id == 0 || (d.Producto.Categoria != null && d.Producto.Categoria.id == categoria.id))
                 .GroupBy(d => d.Producto)
                 .Select(g => new GananciaVO
                 {
@@ -950,15 +950,16 @@ namespace ElleVex.Modelo
                     Cantidad = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * d.cantidad),
                     Total = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * d.total),
                     Ganancia = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * (d.ganancia ?? 0)),
+                    Costos = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * (d.costo ?? 0)),
                     Ganancia2 = g.Sum(d => (NotasCredito.Contains(d.idTipoFactura ?? 0) ? -1 : 1) * (d.ganancia ?? 0))
                 }).OrderBy(v => v.Categoria).ThenBy(v => v.Producto).ToList();
         }
 
-        /// <summary>Cost of the goods sold in the period, per product.</summary>
+        /// <summary>Cost of the goods sold in the period, per product: the lines' own cost, a credit note's subtracting.</summary>
         public ResultadoOperacionGenerica<List<CostoVentaVO>> ObtenerCostosVenta(DateTime? desde, DateTime? hasta, Categoria categoria)
         {
             return Resultado(() => ObtenerGananciaProductosCompleta(desde, hasta, categoria)
-                .Select(g => new CostoVentaVO { Categoria = g.Categoria, NombreProducto = g.Producto, Cantidad = g.Cantidad, Costo = g.Total - g.Ganancia }).ToList(),
+                .Select(g => new CostoVentaVO { Categoria = g.Categoria, NombreProducto = g.Producto, Cantidad = g.Cantidad, Costo = g.Costos }).ToList(),
                 "Los costos se han obtenido correctamente.", "No se han podido obtener los costos.");
         }
 

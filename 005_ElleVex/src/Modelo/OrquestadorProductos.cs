@@ -122,11 +122,11 @@ namespace ElleVex.Modelo
             return resultado;
         }
 
-        /// <summary>Products of a category (all when null) that have both a year and a season.</summary>
+        /// <summary>Products of a category (all when null or 0, the combo's "(Todas las categorías)") that have both a year and a season.</summary>
         public ResultadoOperacionGenerica<List<Producto>> ObtenerProductosConCategoriaAnioTemporada(int? idCategoria)
         {
             return Resultado(() => Vigentes().Where(p => p.anio.HasValue && p.temporada.HasValue &&
-                    (!idCategoria.HasValue || (p.Categoria != null && p.Categoria.id == idCategoria.Value)))
+                    (!(idCategoria > 0) || (p.Categoria != null && p.Categoria.id == idCategoria.Value)))
                 .OrderBy(p => p.anio).ThenBy(p => p.temporada).ThenBy(p => p.descripcion).ToList(),
                 "Los productos se han obtenido correctamente.", "No se han podido obtener los productos.");
         }

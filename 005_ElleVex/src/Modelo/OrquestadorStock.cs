@@ -263,7 +263,7 @@ namespace ElleVex.Modelo
             return GlobalEntities.Modelo.Compra.Include("FacturaCompra.Proveedor").Include("Producto")
                 .Where(c => c.FacturaCompra.TipoFactura.codigo.StartsWith("NC") &&
                     (!fechaDesde.HasValue || c.FacturaCompra.fecha >= fechaDesde.Value) && (!fechaHasta.HasValue || c.FacturaCompra.fecha <= fechaHasta.Value) &&
-                    (!idProveedor.HasValue || c.FacturaCompra.Proveedor.id == idProveedor.Value))
+                    (!idProveedor.HasValue || idProveedor == 0 || c.FacturaCompra.Proveedor.id == idProveedor.Value))
                 .ToList()
                 .Select(c => new Venta
                 {
