@@ -175,11 +175,10 @@ namespace PuntoDeVenta
                 if (movimiento.IdFactura > 0)
                 {
                     int num4 = 0;
-                    // Product lines are matched on the movement Id, while the subtotal sum further
-                    // down matches on IdFactura. The two keys must stay consistent with what the
-                    // detail query returns.
+                    // Product lines and discounts are matched on the movement's IdFactura, as the
+                    // subtotal sum further down is (the detail query fills no Id).
                     foreach (Venta item3 in from n in movimientosCajaChicaDetalles
-                                            where n.Id == movimiento.Id
+                                            where n.IdFactura == movimiento.IdFactura
                                             select n)
                     {
                         // Only the first product line of a movement carries date, code, type and
@@ -189,7 +188,7 @@ namespace PuntoDeVenta
                         num4++;
                     }
                     foreach (Venta item4 in from n in descuentosGeneralesFacturas
-                                            where n.Id == movimiento.Id
+                                            where n.IdFactura == movimiento.IdFactura
                                             select n)
                     {
                         item.Rows.Add(string.Empty, string.Empty, item4.Nombre, BaseUtil.Round2(item4.ImporteProducto), string.Empty, string.Empty, string.Empty, string.Empty);
@@ -284,7 +283,7 @@ namespace PuntoDeVenta
                     array[11] = BaseUtil.Round2(movimiento.Saldo);
                     item.Rows.Add(array);
                     using (IEnumerator<Venta> enumerator2 = (from n in movimientosCajaChicaDetalles
-                                                             where n.Id == movimiento.Id
+                                                             where n.IdFactura == movimiento.IdFactura
                                                              select n).GetEnumerator())
                     {
                         while (enumerator2.MoveNext())
@@ -305,7 +304,7 @@ namespace PuntoDeVenta
                         }
                     }
                     using (IEnumerator<Venta> enumerator3 = (from n in descuentosGeneralesFacturas
-                                                             where n.Id == movimiento.Id
+                                                             where n.IdFactura == movimiento.IdFactura
                                                              select n).GetEnumerator())
                     {
                         while (enumerator3.MoveNext())
