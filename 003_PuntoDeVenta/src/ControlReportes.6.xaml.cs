@@ -212,8 +212,10 @@ namespace PuntoDeVenta
             var proveedor = GetSelectedItem(ProveedorComboBox) as Proveedor;
             var color = GetSelectedItem(ColorComboBox) as ColorVO;
 
-            var fIdCat = categoria != null ? (int?)categoria.id : null;
-            var fIdProv = proveedor != null ? (int?)proveedor.id : null;
+            // The combos' first entries ("(Todas las categorías)", "(Todos los proveedores)", id 0)
+            // filter nothing.
+            var fIdCat = categoria != null && categoria.id != 0 ? (int?)categoria.id : null;
+            var fIdProv = proveedor != null && proveedor.id != 0 ? (int?)proveedor.id : null;
             // IdColor is already a string, so an unselected color leaves the filter null and every
             // color is kept.
             var fIdColor = color != null ? color.IdColor : null;
