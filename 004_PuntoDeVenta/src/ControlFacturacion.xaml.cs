@@ -1914,8 +1914,8 @@ namespace PuntoDeVenta {
                 if (factura.Detalles != null && ListaUtil.TieneElementos<FacturaDetalleVO>(factura.Detalles)) {
                     factura.idsSenias = new List<int>();
                     if (factura.Descuentos != null) {
-                        // Discounts are matched by the text "Seña".
-                        factura.Descuentos.RemoveAll(d => d.descuento.Contains("Seña"));
+                        // Discounts are matched by the text "SEÑA", as SetearDtoSenia writes it.
+                        factura.Descuentos.RemoveAll(d => d.descuento.Contains("SEÑA"));
                     }
                     foreach (FacturaDetalleVO detalle in factura.Detalles) {
                         if (factura.EsFacturaResponsable()) {
