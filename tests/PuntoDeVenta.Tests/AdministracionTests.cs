@@ -59,6 +59,19 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(1500, GlobalEntities.Modelo.CtaCteProveedor.Single(m => m.Proveedor.id == proveedor.id).saldo);
         }
 
+        /// <summary>ControlCompras: a purchase entered with the type "No Especificado" (id -1) is stored with no type.</summary>
+        [Fact]
+        public void Compra_SinTipoDeComprobante_SeGuardaSinTipo()
+        {
+            Proveedor proveedor = NuevoProveedor();
+            TipoFactura sinTipo = new OrquestadorFacturacion().ObtenerTiposFacturaCompra(true).Valores.Single(t => t.id == -1);
+
+            new OrquestadorCompra().IngresarFacturaCompra(new FacturaCompraVO { Proveedor = proveedor, NumeroFactura = " ", FechaCompra = DateTime.Today, Total = 0,
+                IdTipoPago = (int)TipoPagoEnum.CtaCte, TipoFactura = sinTipo, Productos = new List<IngresoProductoVO>() }, null, false);
+
+            Assert.Null(GlobalEntities.Modelo.FacturaCompra.Include("TipoFactura").Single().TipoFactura);
+        }
+
         /// <summary>EditorFacturaCompra: the purchase is cancelled, its stock left as it is.</summary>
         [Fact]
         public void AnularCompra_MarcaSuNumeroYSuMovimientoComoAnulados()

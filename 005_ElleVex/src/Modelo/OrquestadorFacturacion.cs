@@ -74,12 +74,17 @@ namespace ElleVex.Modelo
                 "Los tipos de factura se han obtenido correctamente.", "No se han podido obtener los tipos de factura.");
         }
 
-        /// <summary>Purchase documents: invoices A, B and C, with their credit notes when conNotasCredito.</summary>
+        /// <summary>
+        /// Purchase documents: the country's list (OrquestadorRegionalizacion, with "No Especificado", id -1, which
+        /// the purchase screens read as no type), with the credit notes when conNotasCredito.
+        /// </summary>
         public ResultadoOperacionGenerica<List<TipoFactura>> ObtenerTiposFacturaCompra(bool conNotasCredito)
         {
-            var ids = Facturas.Concat(conNotasCredito ? NotasCredito : new int[0]).ToArray();
-            return Resultado(() => GlobalEntities.Modelo.TipoFactura.Where(t => ids.Contains(t.id)).OrderBy(t => t.id).ToList(),
-                "Los tipos de factura se han obtenido correctamente.", "No se han podido obtener los tipos de factura.");
+            var tipos = OrquestadorRegionalizacion.ObtenerTiposFacturaNegroByPais();
+            var ids = NotasCredito;
+            if (conNotasCredito && !tipos.HuboError)
+                tipos.Valores.AddRange(GlobalEntities.Modelo.TipoFactura.Where(t => ids.Contains(t.id)).OrderBy(t => t.id));
+            return tipos;
         }
 
         public ResultadoOperacionGenerica<List<TipoPago>> ObtenerTiposPago()
