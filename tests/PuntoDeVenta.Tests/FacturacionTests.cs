@@ -785,5 +785,18 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { 2, 2, 2, 1 }, new[] { Cache.Configuraciones.TotalTarjetasCreditoAceptadas, Cache.Configuraciones.TotalTarjetasDebitoAceptadas,
                 Cache.Configuraciones.TotalChequesAceptados, Cache.Configuraciones.TotalCtaCteAceptadas }.Select(int.Parse));
         }
+
+        /// <summary>
+        /// As the returns window (ControlDevoluciones) opens and the deposit window (ControlSenia)
+        /// invoices a deposit on a new database: no fiscal printer (ImpresoraFiscal, which no screen
+        /// writes, read there with Boolean.Parse and ToLower).
+        /// </summary>
+        [Fact]
+        public void EnUnaBaseNuevaLasDevolucionesYLaSeniaNoUsanImpresoraFiscal()
+        {
+            Cache.CargarConfiguraciones(true, false); // as MainWindow's start
+
+            Assert.False(Boolean.Parse(Cache.Configuraciones.ImpresoraFiscal) || Cache.Configuraciones.ImpresoraFiscal.ToLower() == "true");
+        }
     }
 }

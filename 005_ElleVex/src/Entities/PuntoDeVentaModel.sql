@@ -847,7 +847,9 @@ GO
 -- print one copy (remitoCopias, reciboCopias: ImpresionHelper reads them as numbers); delivery notes,
 -- receipts and quotes are shown, as the first-start wizard offers them (the till's first-start settings read them);
 -- no change ticket is offered after a sale (manejarTicketCambio, which only the back office's wizard writes, and
--- f5TicketCambio, which nothing writes: the till's invoice save reads both once the invoice is stored).
+-- f5TicketCambio, which nothing writes: the till's invoice save reads both once the invoice is stored);
+-- no fiscal printer (ImpresoraFiscal, which nothing writes: the till's returns window reads it with
+-- Boolean.Parse as it opens, and its invoiced deposit with ToLower).
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -875,6 +877,8 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('manejarTicketCambio', 'false');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('f5TicketCambio', 'false');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('ImpresoraFiscal', 'false');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('TotalTarjetasCreditoAceptadas', '2');
 GO
