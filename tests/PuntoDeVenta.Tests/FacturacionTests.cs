@@ -798,5 +798,17 @@ namespace PuntoDeVenta.Tests
 
             Assert.False(Boolean.Parse(Cache.Configuraciones.ImpresoraFiscal) || Cache.Configuraciones.ImpresoraFiscal.ToLower() == "true");
         }
+
+        /// <summary>
+        /// As the orders window (ControlPedidos) lists the deleted orders on a new database, before
+        /// any other order list has created the order tables.
+        /// </summary>
+        [Fact]
+        public void EnUnaBaseNuevaLaListaDePedidosBorradosEstaVacia()
+        {
+            var filtro = new ElleVex.Modelo.Entities.ValueObjects.PedidoVO { fechaDesde = DateTime.MinValue, fechaHasta = DateTime.MaxValue, numero = string.Empty };
+
+            Assert.Empty(new OrquestadorPedidos().ObtenerPedidosBorradosByFiltros(filtro));
+        }
     }
 }

@@ -109,9 +109,7 @@ namespace ElleVex.Modelo
 
         public IEnumerable<Pedido> ObtenerPedidosBorradosByFiltros(PedidoVO filtro)
         {
-            // Unlike the other filtered queries, a missing table is not created here and the
-            // DbException propagates.
-            var borrados = GetPedidos().Where(p => p.borrado).AsQueryable();
+            var borrados = ObtenerPedidos().Where(p => p.borrado).AsQueryable();
             if (!borrados.Any())
             {
                 return new List<Pedido>().AsQueryable();
