@@ -775,7 +775,9 @@ namespace PuntoDeVenta.Tests
 
         /// <summary>
         /// The till's payment window (ControlDetallesPago) checks a card, cheque or account payment
-        /// against the number of them a sale accepts; a new database holds those numbers.
+        /// against the number of them a sale accepts; a new database holds those numbers, and no
+        /// fiscal printer (ImpresoraFiscal, which the returns window (ControlDevoluciones) reads with
+        /// Boolean.Parse as it opens).
         /// </summary>
         [Fact]
         public void EnUnaBaseNuevaLosPagosConTarjetaChequeYCuentaTienenSuLimite()
@@ -784,6 +786,19 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(new[] { 2, 2, 2, 1 }, new[] { Cache.Configuraciones.TotalTarjetasCreditoAceptadas, Cache.Configuraciones.TotalTarjetasDebitoAceptadas,
                 Cache.Configuraciones.TotalChequesAceptados, Cache.Configuraciones.TotalCtaCteAceptadas }.Select(int.Parse));
+            Assert.False(Boolean.Parse(Cache.Configuraciones.ImpresoraFiscal));
+        }
+
+        /// <summary>
+        /// As the orders window (ControlPedidos) lists the deleted orders on a new database, before
+        /// any other order list has created the order tables.
+        /// </summary>
+        [Fact]
+        public void EnUnaBaseNuevaLaListaDePedidosBorradosEstaVacia()
+        {
+            var filtro = new ElleVex.Modelo.Entities.ValueObjects.PedidoVO { fechaDesde = DateTime.MinValue, fechaHasta = DateTime.MaxValue, numero = string.Empty };
+
+            Assert.Empty(new OrquestadorPedidos().ObtenerPedidosBorradosByFiltros(filtro));
         }
     }
 }

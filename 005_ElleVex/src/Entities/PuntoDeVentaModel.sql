@@ -849,7 +849,9 @@ GO
 -- no change ticket is offered after a sale (manejarTicketCambio, which only the back office's wizard writes, and
 -- f5TicketCambio, which nothing writes: the till's invoice save reads both once the invoice is stored);
 -- no electronic invoicing (FacturaElectronica, which nothing writes: the back office's last-invoices screen
--- compares it with "null" as it opens, the other readers with "true" or the AFIP controller).
+-- compares it with "null" as it opens, the other readers with "true" or the AFIP controller);
+-- no fiscal printer (ImpresoraFiscal, which nothing writes: the till's returns window reads it with
+-- Boolean.Parse as it opens, and its invoiced deposit with ToLower).
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionAdministracion', 'true');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('esPrimeraEjecucionFacturacion', 'true');
@@ -879,6 +881,8 @@ GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('f5TicketCambio', 'false');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('FacturaElectronica', 'null');
+GO
+INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('ImpresoraFiscal', 'false');
 GO
 INSERT INTO [Parametro] ([parametro], [valor]) VALUES ('TotalTarjetasCreditoAceptadas', '2');
 GO
