@@ -147,6 +147,30 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(lista.id, linea.idListaPrecio);
         }
 
+        /// <summary>
+        /// As ControlFacturacion's "Precio sin IVA" (offered by a shop that is not clothing) sells
+        /// a B line of 121 at 21%: the line and the sale go at its 100 without VAT.
+        /// </summary>
+        [Fact]
+        public void PrecioSinIvaVendeLaLineaASuNeto()
+        {
+            Cache.Configuraciones.condicionFiscal = "Responsable";
+            AbrirCaja(0);
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("SI1", 121), 1);
+            FacturaDetalleVO detalle = venta.Detalles.Single();
+            // mnuPrecioSinIVA_Click, on a line sold from the default list (no id).
+            detalle.iva = decimal.Zero;
+            detalle.Producto.IVACustom = decimal.Zero;
+            detalle.SetPrecio(Convert.ToDecimal(detalle.precioSinIva), decimal.Zero);
+            detalle.PrecioCustom = true;
+            facturacion.ActualizarPrecioIVA(detalle, null, venta.idTipoFactura);
+            venta.Recalcular();
+
+            Factura factura = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
+
+            Assert.Equal(new[] { 100m, 100m }, new[] { factura.Detalles.Single().total, factura.total });
+        }
+
         [Fact]
         public void UnaNotaDeCreditoDevuelveEfectivoSoloSiLoDevuelve()
         {

@@ -113,12 +113,13 @@ namespace ElleVex.Entities.ValueObjects
         public string Vendedor { get; set; }
 
         /// <summary>
-        /// Keeps the gross and net price in step; assigning precio directly leaves precioSinIva
-        /// unchanged.
+        /// Keeps the gross and net price in step, and keeps the price set (precioSet, which a
+        /// custom price is repriced from); assigning precio directly leaves precioSinIva unchanged.
         /// </summary>
         public void SetPrecio(decimal precio, decimal? iva = null)
         {
             _precio = precio;
+            precioSet = precio;
             precioSinIva = Convert.ToDouble(ObtenerPrecioNeto(_precio, iva));
         }
 
