@@ -648,9 +648,11 @@ namespace PuntoDeVenta {
                     GlobalEntities.SaveChanges();
                 }
 
-                // For scale barcodes, the weight from the product overrides the typed quantity.
+                // For scale barcodes, the weight from the product overrides the typed quantity, and
+                // the price per kilo becomes the price per gram (as purchases and the fiscal ticket take it).
                 if (Cache.Configuraciones.PesoBalanzaCodigoBarras && productoSeleccionado.gramos > 0) {
                     tbxCantidad.Text = productoSeleccionado.gramos.ToString();
+                    precio = precio / 1000;
                 }
 
                 if (Cache.Configuraciones.SolicitarCantidadFacturacion) {
