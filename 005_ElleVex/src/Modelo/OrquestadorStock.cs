@@ -7,6 +7,7 @@ namespace ElleVex.Modelo
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Data.Objects;
     using System.Linq;
 
     /// <summary>
@@ -186,6 +187,7 @@ namespace ElleVex.Modelo
         /// </summary>
         public void ContrapartidaStock()
         {
+            var ids = new List<int>();
             using (IDbConnection conn = GlobalEntities.Connection)
             {
                 conn.Open();
@@ -196,8 +198,11 @@ namespace ElleVex.Modelo
                     decimal stockActual = stock - total;
                     conn.Execute(SQL.StockContrapartidaInsert, new { fecha = DateTime.Now, idproducto = (int)fila.idproducto, cantidad = stockActual, cantidadAnterior = stock, stockactual = stockActual });
                     conn.Execute(SQL.StockUpdateProducto, new { StockActual = stockActual, Id = (int)fila.idproducto });
+                    ids.Add((int)fila.idproducto);
                 }
             }
+            // The products the model holds take the stock written here.
+            GlobalEntities.Modelo.Refresh(RefreshMode.StoreWins, GlobalEntities.Modelo.Producto.Where(p => ids.Contains(p.id)).ToList());
         }
 
         /// <summary>
