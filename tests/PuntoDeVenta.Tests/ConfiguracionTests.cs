@@ -180,5 +180,26 @@ namespace PuntoDeVenta.Tests
 
             Assert.Equal(15m, Cache.GetProductos().Single(p => p.codigo == "P1").stock);
         }
+
+        /// <summary>The general settings' Agregar.Lp.Precios.Post.Ingreso puts each product missing from the price lists in each list once, a variant with its parent too.</summary>
+        [Fact]
+        public void ProductosALasListas_CadaVarianteUnaVezPorLista()
+        {
+            Global.Usuario = new Usuario { id = 1, nombreUsuario = "admin" };
+            Cache.CargarConfiguraciones(true, false);
+            var padre = new Producto { codigo = "R", descripcion = "Remera", precio = 100, iva = 21, activo = true, esProductoPadre = true };
+            GlobalEntities.Modelo.Producto.AddObject(padre);
+            GlobalEntities.SaveChanges();
+            foreach (string talle in new[] { "S", "M" })
+                GlobalEntities.Modelo.Producto.AddObject(new Producto { codigo = "R" + talle, descripcion = "Remera", precio = 100, iva = 21, activo = true, idProductoPadre = padre.id });
+            GlobalEntities.Modelo.ListaPrecios.AddObject(new ListaPrecios { nombre = "Revendedores" });
+            GlobalEntities.SaveChanges();
+            Cache.RefrescarItemsCache(false);
+
+            OrquestadorDB.AgregarProductosLP();
+            Global.Usuario = null;
+
+            Assert.Equal(new[] { "R", "RM", "RS" }, GlobalEntities.Modelo.Precios_ListaPrecios.Select(p => p.Producto.codigo).OrderBy(c => c).ToArray());
+        }
     }
 }

@@ -397,6 +397,15 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
+        /// A price just added to the model joins the loaded prices, so the next look-up finds it before a refresh.
+        /// </summary>
+        public static void AgregarPrecioLista(int idProducto, Precios_ListaPrecios precio)
+        {
+            if (preciosListas != null)
+                preciosListas.Add(new CachePrecioListaVO { idLista = precio.ListaPrecios.id, idProducto = idProducto, precio = precio });
+        }
+
+        /// <summary>
         /// The price of a product in a list; soloVigentes leaves out prices that were annulled.
         /// </summary>
         public static Precios_ListaPrecios GetPrecioLista(int idProducto, int idLista, bool soloVigentes)

@@ -490,6 +490,7 @@ namespace ElleVex.Modelo
                 {
                     precioListaNuevo.ProductoReference.EntityKey = new EntityKey("PuntoDeVentaEntities.Producto", "id", prod.id);
                     GlobalEntities.Modelo.AddToPrecios_ListaPrecios(precioListaNuevo);
+                    Cache.AgregarPrecioLista(prod.id, precioListaNuevo);
                 }
 
                 return precioListaNuevo;
