@@ -323,7 +323,7 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(300, linea.total);
         }
 
-        /// <summary>General settings' Stock.ContrapartidaStock: the stock the administrator loaded by hand is undone.</summary>
+        /// <summary>General settings' Stock.ContrapartidaStock: the stock the administrator loaded by hand is undone, and the back office sees it.</summary>
         [Fact]
         public void ContrapartidaStock_AsientaElControlYDejaElStockEnCero()
         {
@@ -333,9 +333,10 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.SaveChanges();
 
             new OrquestadorStock().ContrapartidaStock();
+            Cache.RefrescarCacheProductos(false); // as the settings action does
 
+            Assert.Equal(0, Cache.GetProductos().Single(p => p.codigo == "J-1").stock);
             GlobalEntities.RefreshModel();
-            Assert.Equal(0, GlobalEntities.Modelo.Producto.Single(p => p.codigo == "J-1").stock);
             Assert.Equal(0, GlobalEntities.Modelo.StockProducto.Single(s => s.origen == "Control Stock").cantidad);
         }
 

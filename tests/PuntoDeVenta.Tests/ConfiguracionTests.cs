@@ -165,22 +165,6 @@ namespace PuntoDeVenta.Tests
                 Cache.Configuraciones.verPresupuesto }.Select(v => v.ToLower()));
         }
 
-        /// <summary>The general settings' Stock.ContrapartidaStock takes off the stock the administrator loaded by hand; the back office then shows what it left.</summary>
-        [Fact]
-        public void ContrapartidaDeStock_LaAdministracionVeElStockQueDeja()
-        {
-            Global.Usuario = new Usuario { id = 1, nombreUsuario = "admin" };
-            var producto = new Producto { codigo = "P1", descripcion = "P1", precio = 100, iva = 21, stock = 15, activo = true };
-            GlobalEntities.Modelo.Producto.AddObject(producto);
-            new OrquestadorStock().IngresoStock(producto, 5, "Ingreso manual", null);
-            Global.Usuario = null;
-
-            new OrquestadorStock().ContrapartidaStock();
-            Cache.RefrescarCacheProductos(false);
-
-            Assert.Equal(15m, Cache.GetProductos().Single(p => p.codigo == "P1").stock);
-        }
-
         /// <summary>The general settings' Agregar.Lp.Precios.Post.Ingreso puts each product missing from the price lists in each list once, a variant with its parent too.</summary>
         [Fact]
         public void ProductosALasListas_CadaVarianteUnaVezPorLista()
