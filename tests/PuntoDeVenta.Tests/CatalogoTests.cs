@@ -67,17 +67,22 @@ namespace PuntoDeVenta.Tests
         }
 
         [Fact]
-        public void ActualizacionMasiva_CambiaSoloLaCategoriaElegida()
+        public void ActualizacionMasiva_CambiaSoloLaCategoriaYLaTemporadaElegidas()
         {
             db.Reiniciar();
             var remeras = new Categoria { descripcion = "Remeras" };
             GlobalEntities.Modelo.AddToCategoria(remeras);
             var orquestador = new OrquestadorProductos();
             orquestador.GuardarProducto(new Producto { codigo = "R1", descripcion = "Remera", precio = 100, activo = true, Categoria = remeras });
-            orquestador.GuardarProducto(new Producto { codigo = "P1", descripcion = "Pantalón", precio = 100, activo = true });
+            orquestador.GuardarProducto(new Producto { codigo = "P1", descripcion = "Pantalón", precio = 100, activo = true, temporada = 1 });
 
             Assert.Equal(1, orquestador.ActualizarMasivamente("Precio", 10, remeras.id, 0, null, 2)); // the screen's default choice
             Assert.Equal(110, orquestador.ObtenerProducto("R1").Valores.precio);
+            Assert.Equal(100, orquestador.ObtenerProducto("P1").Valores.precio);
+
+            // the seasons combo's "Sin temporada definida" (id 0): only the product without a season
+            Assert.Equal(1, orquestador.ActualizarMasivamente("Precio", 10, 0, 0, 0, 2));
+            Assert.Equal(121, orquestador.ObtenerProducto("R1").Valores.precio);
             Assert.Equal(100, orquestador.ObtenerProducto("P1").Valores.precio);
         }
 

@@ -300,7 +300,8 @@ namespace ElleVex.Modelo
 
         /// <summary>
         /// Raises by valor percent the cost (when atributo names the cost) or the price of the
-        /// products of a category, supplier and season (0 or null: any). listaUtilidad is the
+        /// products of a category and supplier (0: any) and season (null: any; 0, the combo's "Sin
+        /// temporada definida": the products without one). listaUtilidad is the
         /// screen's 0-2 choice (2 by default), no price list id. Returns how many products changed.
         /// </summary>
         public int ActualizarMasivamente(string atributo, decimal valor, int idCategoria, int idProveedor, int? idTemporada, int listaUtilidad)
@@ -309,7 +310,7 @@ namespace ElleVex.Modelo
             decimal factor = 1 + valor / 100;
             int cambios = 0;
             foreach (Producto p in Vigentes().Where(p => (idCategoria <= 0 || (p.Categoria != null && p.Categoria.id == idCategoria)) &&
-                (idProveedor <= 0 || p.idProveedor == idProveedor) && (!idTemporada.HasValue || idTemporada.Value <= 0 || p.temporada == idTemporada.Value)).ToList())
+                (idProveedor <= 0 || p.idProveedor == idProveedor) && (!idTemporada.HasValue || (p.temporada ?? 0) == idTemporada.Value)).ToList())
             {
                 if (esCosto)
                 {
