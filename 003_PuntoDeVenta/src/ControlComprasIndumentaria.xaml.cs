@@ -28,7 +28,7 @@ namespace PuntoDeVenta
             InitializeComponent();
             try
             {
-                ProveedorComboBox.ItemsSource = new OrquestadorProveedores().ListarProveedoresComboOrderRazonSocial().Valores;
+                ProveedorComboBox.ItemsSource = new OrquestadorProveedores().ListarProveedoresComboOrderRazonSocial().Valores.Where(p => p.id != 0).ToList();
                 FechaDatePicker.SelectedDate = DateTime.Today;
                 ItemsGrid.ItemsSource = _items;
                 ActualizarTotal();
