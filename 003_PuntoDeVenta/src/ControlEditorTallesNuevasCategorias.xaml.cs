@@ -224,7 +224,7 @@ namespace PuntoDeVenta
                         // Uses the checkbox name format. For example, i = 1 and j = 2 give "C2T3".
                         clave = string.Format("C{0}T{1}", ((i + 1).ToString()), ((j + 1).ToString()));
 
-                        respuesta = _listaActualesMarcadas.Where(g => g.Key.Contains(clave) == true).Select(g => g.Value).FirstOrDefault();
+                        respuesta = _listaActualesMarcadas.Where(g => g.Key == clave).Select(g => g.Value).FirstOrDefault();
 
                         if (!string.IsNullOrEmpty(respuesta))
                             resultado.Add(int.Parse(respuesta) - 1);
