@@ -848,8 +848,9 @@ namespace PuntoDeVenta
 					break;
 			}
 
-			// The real total includes the surcharges already registered on the invoice.
-			var totalReal = factura.total + factura.RecargosFacturaDetalle.Sum(x => x.total);
+			// The real total is the invoice total, which holds the surcharges already registered
+			// (Recalcular runs after each payment).
+			var totalReal = factura.total;
 			var pagoMasPagos = factura.TotalPagos + Util.Parse(txtPago.Text) - Util.Parse(txtInteres.Text);
 			// Overpaying is an error for every type except cash and credit account.
 			if (pagoMasPagos > Math.Round(totalReal, 2, MidpointRounding.AwayFromZero) && 
