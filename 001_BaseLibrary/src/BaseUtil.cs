@@ -498,7 +498,7 @@ namespace BaseLibrary
             if (string.IsNullOrEmpty(number)) return decimal.Zero;
 
             // Formatear los decimal numbers: si parsea un numero de la forma 1,234.56 o en formato 1.234,56, lo entiende.
-            var numberProcess = number.Replace("Bs.", string.Empty).Replace(" ", string.Empty);
+            var numberProcess = number.Replace("Bs.", string.Empty).Replace("$", string.Empty).Replace(" ", string.Empty);
             // With both separators present, whichever comes first is the thousands separator and
             // is dropped. "1,234.56" and "1.234,56" both become 1234.56.
             if (numberProcess.Contains(".") && numberProcess.Contains(","))

@@ -264,6 +264,35 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(200, caja.ObtenerSaldoCajaGrande());
         }
 
+        /// <summary>
+        /// As ControlCaja.CargarListaMovimientos totals the grid's income and expense columns
+        /// (currency text, "$ 1.300,00" under the till's culture) with ParseIntelligent.
+        /// </summary>
+        [Fact]
+        public void LosTotalesDeIngresosYEgresosDeLaCajaSumanSusMovimientos()
+        {
+            var cultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                var ci = new System.Globalization.CultureInfo("es-AR");
+                ci.NumberFormat.NumberDecimalSeparator = ".";
+                System.Threading.Thread.CurrentThread.CurrentCulture = ci;
+                AbrirCaja(100);
+                caja.IngresarMovimiento(caja.CrearMovimiento(false, 1300, "Ingreso", TipoCajaEnum.Ingreso));
+                caja.IngresarMovimiento(caja.CrearMovimiento(false, 50.5m, "Gasto", TipoCajaEnum.Egreso));
+
+                List<CajaVO> movimientos = caja.ListarMovimientos().Valores;
+                decimal ingresos = movimientos.Where(c => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != 3).Sum(c => Wpf.Library.Util.ParseIntelligent(c.ingreso));
+                decimal egresos = movimientos.Where(c => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != 3).Sum(c => Wpf.Library.Util.ParseIntelligent(c.egreso));
+
+                Assert.Equal(new[] { 1300m, 50.5m }, new[] { ingresos, egresos });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = cultura;
+            }
+        }
+
         /// <summary>As ControlSenia bills a deposit and ControlListaSenia cancels it with a credit note.</summary>
         [Fact]
         public void UnaSeniaFacturadaAnuladaDejaUnaNotaDeCreditoDeSuFacturaYDevuelveLaSenia()
