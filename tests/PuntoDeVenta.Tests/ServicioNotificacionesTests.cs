@@ -42,6 +42,16 @@ namespace PuntoDeVenta.Tests
             Directory.Delete(dropbox, true);
         }
 
+        /// <summary>A sale of the product on screen, paid in cash.</summary>
+        static FacturaVO VentaEnEfectivo(OrquestadorFacturacion facturacion, TipoFacturaEnum tipo, Producto producto, decimal cantidad, decimal precio)
+        {
+            FacturaVO venta = facturacion.CrearFactura((int)tipo);
+            facturacion.CrearFacturaDetalle(cantidad, producto.descripcion, venta, producto.codigo, precio, producto, false, producto.descripcion, null, 21);
+            venta.Recalcular();
+            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = cantidad * precio } };
+            return venta;
+        }
+
         /// <summary>
         /// On a database made from the schema, in the file the service names beside its folder,
         /// with a branch's settings and no products file yet, the start passes and starts its timers.
@@ -204,10 +214,7 @@ namespace PuntoDeVenta.Tests
             remera.precio = 1000;
             remera.costoPromedio = 400;
             var facturacion = new OrquestadorFacturacion();
-            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
-            facturacion.CrearFacturaDetalle(2, remera.descripcion, venta, remera.codigo, 1000, remera, false, remera.descripcion, null, 21);
-            venta.Recalcular();
-            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 2000 } };
+            FacturaVO venta = VentaEnEfectivo(facturacion, TipoFacturaEnum.B, remera, 2, 1000);
             Assert.False(facturacion.AgregarFactura(venta, null, "1").HuboError);
             GlobalEntities.Close();
             string dir = Path.GetDirectoryName(typeof(ServicioNotificaciones).Assembly.Location), correo = Path.Combine(dir, "Correo");
@@ -275,10 +282,7 @@ namespace PuntoDeVenta.Tests
             Servicio("pais", "ARG", "condicionFiscal", "Monotributo");
             Producto remera = GlobalEntities.Modelo.Producto.Single(p => p.id == 621);
             var facturacion = new OrquestadorFacturacion();
-            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.A);
-            facturacion.CrearFacturaDetalle(1, remera.descripcion, venta, remera.codigo, 1210, remera, false, remera.descripcion, null, 21);
-            venta.Recalcular();
-            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 1210 } };
+            FacturaVO venta = VentaEnEfectivo(facturacion, TipoFacturaEnum.A, remera, 1, 1210);
             Assert.False(facturacion.AgregarFactura(venta, null, "1").HuboError);
 
             string html = (string)typeof(ServicioNotificaciones).GetMethod("GetDetalleDeuda", Privado).Invoke(new ServicioNotificaciones(), new object[] { DateTime.Today, DateTime.Today });
@@ -299,10 +303,7 @@ namespace PuntoDeVenta.Tests
                 productos = new List<SeniaProductoVO> { new SeniaProductoVO { Producto = remera, Cantidad = 1 } } };
             Senia senia = new OrquestadorSenia().CrearSenia(seniaVO).Valores;
             var facturacion = new OrquestadorFacturacion();
-            FacturaVO venta = facturacion.CrearFactura((int)TipoFacturaEnum.B);
-            facturacion.CrearFacturaDetalle(1, remera.descripcion, venta, remera.codigo, 100, remera, false, remera.descripcion, null, 21);
-            venta.Recalcular();
-            venta.Pagos = new List<PagoVO> { new PagoVO { IdTipoPago = (int)TipoPagoEnum.Efectivo, Importe = 100 } };
+            FacturaVO venta = VentaEnEfectivo(facturacion, TipoFacturaEnum.B, remera, 1, 100);
             Assert.False(facturacion.AgregarFacturaDesdeSenia(venta, 21, null, "1", senia, seniaVO).HuboError);
 
             string html = (string)typeof(ServicioNotificaciones).GetMethod("GetDetalleDeuda", Privado).Invoke(new ServicioNotificaciones(), new object[] { DateTime.Today, DateTime.Today });
