@@ -267,8 +267,8 @@ namespace BaseLibrary.MELI
 
         /// <summary>
         /// Recursive depth-first walk; each node costs one request, so a large tree means many
-        /// sequential calls. The parent id and name stamped here are the values passed in, which
-        /// for each node are its own id and name as listed by its parent, not those of the parent.
+        /// sequential calls. The parent id and name stamped here come from the next-to-last entry
+        /// of path_from_root, and are null for a top-level category.
         /// </summary>
         public static List<Category> GetCategoryTree(string parentId, string parentName)
         {
@@ -281,8 +281,9 @@ namespace BaseLibrary.MELI
                 return null;
             }
             Category category = JsonConvert.DeserializeObject<Category>(restResponse.Content);
-            category.parent_id = parentId;
-            category.parent_name = parentName;
+            Category parentCategory = (category.path_from_root != null && category.path_from_root.Count > 1 ? category.path_from_root[category.path_from_root.Count - 2] : null);
+            category.parent_id = (parentCategory != null ? parentCategory.id : null);
+            category.parent_name = (parentCategory != null ? parentCategory.name : null);
             categories.Add(category);
             if (category.children_categories != null && category.children_categories.Count > 0)
             {
