@@ -16,7 +16,7 @@ namespace BaseLibrary
             string decimales = string.Empty;
 
             Int64 entero = Convert.ToInt64(Math.Truncate(nro));
-            Int32 Decimal = Convert.ToInt32(Math.Round((nro - entero) * 100, 2));
+            Int32 Decimal = Convert.ToInt32(Math.Round(Math.Abs(nro - entero) * 100, 2));
 
             if (Decimal > 0)
                 decimales = " con " + Decimal.ToString() + "/100";
@@ -32,7 +32,9 @@ namespace BaseLibrary
             string retorno = string.Empty;
             nro = Math.Truncate(nro);
 
-            if (nro == 0)
+            if (nro < 0)
+                retorno = "Menos " + Convertir(-nro);
+            else if (nro == 0)
                 retorno = "Cero";
             else if (nro == 1)
                 retorno = "Uno";
