@@ -246,7 +246,7 @@ namespace BaseLibrary
         /// Payments with no TARJETADetalle or BANCODetalle row are dropped by the inner joins.
         /// </summary>
         public static string InformeVentasTarjeta { get { return @"SELECT F.IDtipoFACTURA, F.FECHA, F.NUMERO, V.NOMBRE Vendedor,
-                            CASE WHEN F.IDTIPOFACTURA IN (1,2,3) THEN SUM(P.IMPORTE)+SUM(P.RECARGO) ELSE SUM(P.IMPORTE)+SUM(P.RECARGO) * (-1) END TotalTipoPago,
+                            CASE WHEN F.IDTIPOFACTURA IN (1,2,3) THEN SUM(P.IMPORTE)+SUM(P.RECARGO) ELSE (SUM(P.IMPORTE)+SUM(P.RECARGO)) * (-1) END TotalTipoPago,
                             NROTARJETA, TARJETAD.DESCRIPCION TIPOTARJETA, BANCOD.DESCRIPCION BANCO,
                             CASE WHEN F.IDTIPOFACTURA IN (1,2,3) THEN SUM(P.RECARGO) ELSE SUM(P.RECARGO) * (-1) END RECARGO,
                             CASE WHEN F.IDTIPOFACTURA IN (1,2,3) THEN F.TOTAL ELSE F.TOTAL * (-1) END Total
@@ -322,7 +322,7 @@ namespace BaseLibrary
                             LEFT JOIN PAGO P ON P.IDFACTURA = F.ID
                             INNER JOIN VENDEDOR V ON V.IDUSUARIO = F.IDUSUARIOVENTA WHERE (@FechaDesde IS NULL OR f.fecha >= @FechaDesde) 
                                                                  AND (@FechaHasta IS NULL OR f.fecha <= @FechaHasta)
-                                                                 AND f.idusuarioanulacion IS NULL AND F.IDTIPOFACTURA IN (1,2,3,7,8,9) AND P.IMPORTE > 0 
+                                                                 AND f.idusuarioanulacion IS NULL AND F.IDTIPOFACTURA IN (1,2,3,7,8,9) AND (P.IMPORTE IS NULL OR P.IMPORTE > 0) 
                             AND Fd.TOTAL > 0 AND (P.IDTIPOPAGO IS NULL OR P.IDTIPOPAGO = 1) 
                             ORDER BY F.FECHA";
 
@@ -477,7 +477,7 @@ namespace BaseLibrary
                         inner join producto p on p.id = fd.idproducto
                         left join proveedor prov on prov.id = p.idproveedor
                         where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
-                        and (@IdProveedor IS NULL OR prov.id = @IdProveedor) 
+                        and (@IdProveedor IS NULL OR prov.id = @IdProveedor) and fd.idusuarioanulacion is null
                         group by codigo, p.descripcion, temporada, fd.idtipofactura, prov.nombre, costoPromedio, p.stock, f.importeIva) a
                         group by codigo, descripcion, temporada, nombre, costo, stock";
 
