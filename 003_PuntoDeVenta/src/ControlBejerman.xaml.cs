@@ -145,11 +145,11 @@ namespace PuntoDeVenta
 
             
             // A single empty id means one combined file set with all branches; the per-branch
-            // answer replaces it with the selected ids, so no combined set is written then.
+            // answer adds the selected ids after it, so the combined set is still written first.
             List<String> tiendas = new List<string>() { String.Empty };
             if (Util.ShowQuestion("Bejerman", "¿Desea generar archivos además por tienda?"))
             {
-                tiendas = ids;
+                tiendas.AddRange(ids);
             }
             
             //Backup archivos
