@@ -237,7 +237,7 @@ namespace PuntoDeVenta
         void btn_buscar_Click(object sender, RoutedEventArgs e)
         {
             this.ReloadCategories();
-            if (CategoriesGrid.ItemsSource != null && (CategoriesGrid.ItemsSource as ListCollectionView).Count > 0)
+            if (CategoriesGrid.ItemsSource != null && CategoriesGrid.Items.Count > 0)
             {
                 this.UpdateLayout();
                 CategoriesGrid.SelectedIndex = 0;
