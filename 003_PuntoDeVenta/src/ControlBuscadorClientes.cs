@@ -192,6 +192,10 @@ namespace PuntoDeVenta
         /// </summary>
         private void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
         {
+            if (this.clientesGrid.Items.Count == 0)
+            {
+                return;
+            }
             Microsoft.Windows.Controls.DataGridRow item = (Microsoft.Windows.Controls.DataGridRow) this.clientesGrid.ItemContainerGenerator.ContainerFromItem(this.clientesGrid.Items[0]);
             if (item != null)
             {
