@@ -188,7 +188,7 @@ namespace PuntoDeVenta
                 this.amountBox.IsEnabled = true;
                 this.setBalanceButton.IsEnabled = false;
                 this.closeBoxButton.IsEnabled = true;
-                this.movementCombo.ItemsSource = this.CargarComboBox(false);
+                this.movementCombo.ItemsSource = this.CargarComboBox(this.incomeRadio.IsChecked.Value);
                 this.movementCombo.IsEnabled = true;
                 this.movementCombo.SelectedIndex = 0;
             }
@@ -222,6 +222,14 @@ namespace PuntoDeVenta
             else if (item.Valor == StringTable.Lookup(-210816502) && string.IsNullOrEmpty(this.supplierNameBox.Text))
             {
                 throw new ApplicationException("Ingrese el código de operación para generar el movimiento.");
+            }
+            else if (item.Valor == StringTable.Lookup(-210816313) && this.proveedor == null)
+            {
+                throw new ApplicationException("Seleccione un proveedor para generar el movimiento.");
+            }
+            else if (item.Valor == StringTable.Lookup(-210816340) && this.cliente == null)
+            {
+                throw new ApplicationException("Seleccione un cliente para generar el movimiento.");
             }
             else if (string.IsNullOrEmpty(this.detailBox.Text))
             {
@@ -694,7 +702,9 @@ namespace PuntoDeVenta
                 Directory.CreateDirectory(imgDir);
             }
 
-            return Path.Combine(imgDir, String.Format("msg_{0}_{1}.txt", DateTime.Now.ToString("dd_MM_yyyy_hh-mm"), msg));
+            string nombreSeguro = String.Join("_", msg.Split(Path.GetInvalidFileNameChars()));
+
+            return Path.Combine(imgDir, String.Format("msg_{0}_{1}.txt", DateTime.Now.ToString("dd_MM_yyyy_hh-mm"), nombreSeguro));
         }
 
         /// <summary>
