@@ -149,9 +149,8 @@ namespace PuntoDeVenta
                 }
             }
 
-            // Grid, count and total are built from every uncollected cheque, while the pending
-            // amount below leaves out the ids passed in.
-            List<ChequeVO> chequesVO = this.MapearChequeToVO(cheques);
+            // Grid, count, total and pending amount all leave out the ids passed in.
+            List<ChequeVO> chequesVO = this.MapearChequeToVO(chequesNoSeleccionados);
 
             this.chequesGrid.ItemsSource = chequesVO;
             this.countText.Text = chequesVO.Count.ToString();
@@ -264,11 +263,12 @@ namespace PuntoDeVenta
 
                 // Each cheque is marked collected and then booked into the main cash box before
                 // the next one starts. An exception partway through leaves the earlier cheques
-                // marked and booked, and they stay in the list.
-                foreach (var cheque in this._chequesSeleccionados)
+                // marked and booked, and they are dropped from the list.
+                foreach (var cheque in this._chequesSeleccionados.ToList())
                 {
                     this._orquestadorCheques.MarcarChequeCobrado(cheque.id);
                     this.RegistrarEnCaja(cheque);
+                    this._chequesSeleccionados.Remove(cheque);
                 }
 
                 Util.ShowInfo("Cheques", "Saldado");
@@ -316,6 +316,8 @@ namespace PuntoDeVenta
 
             List<ChequeVO> cheques = this.MapearChequeToVO(this._orquestadorCheques.ObtenerChequesRecibidosByFiltros(filtros));
 
+            this._chequesSeleccionados = new List<ChequeVO>();
+
             this.chequesGrid.ItemsSource = cheques;
             this.countText.Text = cheques.Count.ToString();
             this.totalAmountText.Text = cheques.Count == 0 ? "0.00" : cheques.Sum(c => c.importe).ToString("C2");
@@ -323,8 +325,8 @@ namespace PuntoDeVenta
 
         private void chkSeleccionar_Checked(object sender, RoutedEventArgs e)
         {
-            // Takes the cheque from the grid's current row, not from the checkbox's own binding.
-            ChequeVO cheque = this.chequesGrid.CurrentItem as ChequeVO;
+            // Takes the cheque from the checkbox's own binding, not from the grid's current row.
+            ChequeVO cheque = (sender as FrameworkElement).DataContext as ChequeVO;
 
             if (cheque == null)
             {
@@ -338,7 +340,7 @@ namespace PuntoDeVenta
 
         private void chkSeleccionar_Unchecked(object sender, RoutedEventArgs e)
         {
-            ChequeVO cheque = this.chequesGrid.CurrentItem as ChequeVO;
+            ChequeVO cheque = (sender as FrameworkElement).DataContext as ChequeVO;
 
             if (cheque == null)
             {
