@@ -127,8 +127,8 @@ namespace PuntoDeVenta
                 else
                 {
                     // The row container for the first item may not exist yet. The focus move is
-                    // retried on each generator status change, and the handler is detached only
-                    // once the row is found.
+                    // retried on each generator status change, and the handler is detached once
+                    // the row is found or the grid has no items.
                     this.productsDataGrid.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
                 }
             }
@@ -136,6 +136,11 @@ namespace PuntoDeVenta
 
         void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
         {
+            if (this.productsDataGrid.Items.Count == 0)
+            {
+                this.productsDataGrid.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
+                return;
+            }
             var row = this.productsDataGrid.ItemContainerGenerator.ContainerFromItem(this.productsDataGrid.Items[0]) as Microsoft.Windows.Controls.DataGridRow;
             if (row != null)
             {
