@@ -331,7 +331,7 @@ namespace PuntoDeVenta
             if ((sender as Hyperlink).CommandParameter == null) return;
             var numeroLote = (sender as Hyperlink).CommandParameter.ToString();
 
-            var nombreTarjeta = (ReceiptsGrid.SelectedItem as PagoVO).NombreTarjeta;
+            var nombreTarjeta = ((sender as Hyperlink).DataContext as PagoVO).NombreTarjeta;
             var control = new ControlRecaudoTarjetaByLotes(numeroLote, nombreTarjeta, false);
             control.DebeCerrar += new EventHandler<GenericEventArgs<bool>>(RecaudoTarjeta_DebeCerrar);
 
