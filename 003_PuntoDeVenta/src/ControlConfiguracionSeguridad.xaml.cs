@@ -110,6 +110,7 @@ namespace PuntoDeVenta
             // A fresh list is assigned each time, so every functionality starts unchecked and
             // earlier ticks are not carried over.
             this.FunctionsGrid.ItemsSource = lstGenerica;
+            this.lst_permisos_nuevos = new List<string>();
         }
 
         /// <summary>
@@ -330,9 +331,8 @@ namespace PuntoDeVenta
             try
             {
                 CheckBox chkBoxSender = sender as CheckBox;
-                // The key comes from the grid's selected row, so the click is expected to have
-                // selected the row that holds this checkbox.
-                string claveElemento = (this.FunctionsGrid.SelectedItem as GenericItemVO).Clave;
+                // The key comes from the row that holds this checkbox.
+                string claveElemento = (chkBoxSender.DataContext as GenericItemVO).Clave;
 
                 // Only an explicit false removes the key; a null IsChecked falls through and adds
                 // it like a check. Remove drops just the first matching key.
