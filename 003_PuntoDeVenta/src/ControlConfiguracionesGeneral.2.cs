@@ -5,6 +5,7 @@ using ElleVex.Modelo.Colppy;
 using Wpf.Library;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Management;
@@ -203,7 +204,7 @@ namespace PuntoDeVenta
                         // existing rows.
                         if (!OrquestadorDB.ExisteTabla("facErrorSolution"))
                         {
-                            OrquestadorDB.EjecutarScriptNoCatch("CREATE TABLE facErrorSolution (ID  INT PRIMARY KEY, statuscode INT, errornumber INT, description TEXT, solution TEXT, link TEXT default = null)", null, true);
+                            OrquestadorDB.EjecutarScriptNoCatch("CREATE TABLE facErrorSolution (ID  INT PRIMARY KEY, statuscode INT, errornumber INT, description TEXT, solution TEXT, link TEXT default null)", null, true);
                         }
                         // Instant validation is a separate opt-in. Declining leaves
                         // facturacion.tra.instante unchanged.
@@ -772,13 +773,13 @@ namespace PuntoDeVenta
                                     {
                                         // "##0.00" has no grouping separator, so any comma removed
                                         // here could only be a culture decimal separator.
-                                        OrquestadorParametros.GuardarConfiguracion("retencion.por.monto.monto", monto.ToString("##0.00").Replace(",", string.Empty));
-                                        OrquestadorParametros.GuardarConfiguracion("retencion.por.monto.porcentaje", porcentaje.ToString("##0.00").Replace(",", string.Empty));
+                                        OrquestadorParametros.GuardarConfiguracion("retencion.por.monto.monto", monto.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty));
+                                        OrquestadorParametros.GuardarConfiguracion("retencion.por.monto.porcentaje", porcentaje.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty));
                                         OrquestadorParametros.GuardarConfiguracion("retencion.por.monto", "si");
 
                                         Cache.Configuraciones.retencionMayorPorMonto = "si";
-                                        Cache.Configuraciones.retencionMayorPorMontoMonto = monto.ToString("##0.00").Replace(",", string.Empty);
-                                        Cache.Configuraciones.retencionMayorPorMontoPorcentaje = porcentaje.ToString("##0.00").Replace(",", string.Empty);
+                                        Cache.Configuraciones.retencionMayorPorMontoMonto = monto.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty);
+                                        Cache.Configuraciones.retencionMayorPorMontoPorcentaje = porcentaje.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty);
 
                                         // This break leaves the switch. The warnings after it run
                                         // only on the failure paths.
@@ -867,7 +868,7 @@ namespace PuntoDeVenta
                             // stored with two decimals and no comma.
                             if (poner > 0 && poner < 100)
                             {
-                                OrquestadorParametros.GuardarConfiguracion("porcentaje.utilidad.reporte.facturas", poner.ToString("##0.00").Replace(",", string.Empty));
+                                OrquestadorParametros.GuardarConfiguracion("porcentaje.utilidad.reporte.facturas", poner.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty));
                                 OrquestadorParametros.GuardarConfiguracion("Activa.Porcentaje.Utilidad.Reporte.Facturas", "si");
                             }
                             else
