@@ -77,7 +77,7 @@ namespace PuntoDeVenta
 VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
     item.nombre.RC(), item.razonSocial.RC(), item.cuit.RC(), item.direccion.RC(), item.telefono.RC(), 19,
     item.localidad.RC(), item.idProvincia.NUL(), item.codigoPostal.RC(), item.email.RC(), item.web.RC(), item.contacto.RC(), item.idCondicionFiscal.NUL(),
-    item.idTipoPago.NUL(), item.provSucId, item.id).Replace(StringTable.Lookup(-210781161), StringTable.Lookup(-210781148)));
+    item.idTipoPago.NUL(), item.observaciones.RC(), item.provSucId.RC()).Replace(StringTable.Lookup(-210781161), StringTable.Lookup(-210781148)));
                     }
 
                     outputFile.WriteLine(StringTable.Lookup(-210781137));
