@@ -224,6 +224,11 @@ namespace PuntoDeVenta
 			bool resultado = Wpf.Library.Util.ShowQuestionTopMost("Atención", String.Format("Confirme que se va a enviar el mail a: {0} ", email), null);
 			if (resultado)
 			{
+                if (this.facturaVO == null)
+                {
+                    this.facturaVO = OrquestadorFacturacion.ObtenerFacturaElectronicaExistente(factura.id);
+                }
+
                 //Cargar de nuevo en factura los datos del comercio desde archivo
                 this.ActualizarTextoAdicionalNombreComercio();
 
