@@ -411,6 +411,7 @@ namespace PuntoDeVenta
             try
             {
                 // limpia los campos y habilita la edicion
+                categoriaSeleccionadaParaEditar = null;
                 NameTextBox.Clear();
                 EditarCategoria(false);
                 // Applies the enabled state just set before moving focus into the name box.
