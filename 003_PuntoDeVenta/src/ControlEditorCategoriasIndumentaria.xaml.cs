@@ -201,8 +201,8 @@ namespace PuntoDeVenta
             // que pertenecen a la categoría
             IEnumerable<GenericItemVO> _GenericoResult = OBtenerTallesBaseGenerico();
 
-            // The two id lists are refreshed only here, when the category has links. Cancelar is
-            // what empties them.
+            // The two id lists are refreshed here on every call, and emptied when the category
+            // has no links.
             if (categoria.CategoriaTalle.Any())
             {
                 List<CategoriaTalle> listaCat= categoria.CategoriaTalle.ToList<CategoriaTalle>();
@@ -221,6 +221,11 @@ namespace PuntoDeVenta
                         }
                     }
                 }
+            }
+            else
+            {
+                Talleactuales = new List<int>();
+                Talleoriginales = new List<int>();
             }
 
             talleGrid.ItemsSource = _GenericoResult;
@@ -351,10 +356,6 @@ namespace PuntoDeVenta
                 }
                 else
                 {
-                    // In edit mode, all existing size links are deleted first.
-                    // GuardarTalleCategoria then re-adds every id in Talleactuales. The returned
-                    // XML records the deletions for the branches.
-                    xmlEliminacionCategoriaTalle=ReconstruirTallesCategoria();
                     guardarTalles = false; 
                 }
                 _categoria.descripcion = nameTextBox.Text;
@@ -364,15 +365,22 @@ namespace PuntoDeVenta
                 // The category cache is refreshed before the sizes are linked, and again after
                 // success.
                 ElleVex.Modelo.Cache.RefrescarCacheCategorias();
-                // Sizes are linked under the id returned by the save, before that result is
-                // evaluated.
-                string xml=GuardarTalleCategoria(xmlResultado.Id, guardarTalles);
+                string xml=string.Empty;
                 // Recorded before the result is checked. Unloaded reports the last name stored
                 // here.
                 this.Cambiocategoria = nameTextBox.Text;
                 //Informar si hubo error
                 if (Util.EvaluarResultadoOperacion(xmlResultado, "Editor de Categorías"))
                 {
+                    if (!guardarTalles)
+                    {
+                        // In edit mode, once the save succeeds, all existing size links are deleted.
+                        // GuardarTalleCategoria then re-adds every id in Talleactuales. The returned
+                        // XML records the deletions for the branches.
+                        xmlEliminacionCategoriaTalle=ReconstruirTallesCategoria();
+                    }
+                    // Sizes are linked under the id returned by the successful save.
+                    xml=GuardarTalleCategoria(xmlResultado.Id, guardarTalles);
                     ElleVex.Modelo.Cache.RefrescarCacheCategorias();
                     ElleVex.Modelo.Cache.RefrescarCacheTalles();
                     Cancelar();
@@ -581,8 +589,7 @@ namespace PuntoDeVenta
 
         /// <summary>
         /// Unchecking runs the server checks and changes at click time, not at save. Checking only
-        /// adds the id to Talleactuales. The id comes from the grid's selected row, not from the
-        /// checkbox's own binding.
+        /// adds the id to Talleactuales. The id comes from the checkbox's own row item.
         /// </summary>
         private void check_Click(object sender, RoutedEventArgs e)
         {
@@ -590,7 +597,7 @@ namespace PuntoDeVenta
             {
                 CheckBox chkSelected = sender as CheckBox;
 
-                int idSeleccionado = Int32.Parse((talleGrid.SelectedItem as GenericItemVO).Clave);
+                int idSeleccionado = Int32.Parse((chkSelected.DataContext as GenericItemVO).Clave);
 
                 // A null IsChecked falls through to the add branch.
                 if (chkSelected.IsChecked != null && !chkSelected.IsChecked.Value)
