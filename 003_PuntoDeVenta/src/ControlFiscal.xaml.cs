@@ -509,6 +509,7 @@ namespace PuntoDeVenta
 					var descripcion = new StringBuilder();
 					Impresora.ConsultarDescripcionDeError(result, descripcion, 500);
 					Util.ShowInfo(global::StringTable.Lookup(-210770752) + result.ToString(), descripcion.ToString());
+					Impresora.Desconectar();
 					return;
 				}
 
@@ -529,6 +530,7 @@ namespace PuntoDeVenta
 					var descripcion = new StringBuilder();
 					Impresora.ConsultarDescripcionDeError(result, descripcion, 500);
 					Util.ShowInfo(global::StringTable.Lookup(-210770752) + result.ToString(), descripcion.ToString());
+					Impresora.Desconectar();
 					return;
 				}
 			}
@@ -919,12 +921,25 @@ namespace PuntoDeVenta
 			Impresora.ConfigurarVelocidad((int.Parse((BaudRateCombo.SelectedValue as ComboBoxItem).Content.ToString())));
 			Impresora.ConfigurarPuerto(puertoValido);
 
-			Impresora.Conectar();
-			// The Z close result is ignored, so the message below shows whenever no exception
-			// occurs.
-			Impresora.ImprimirCierreZ();
+			var result = Impresora.Conectar();
+			if (result > 0)
+			{
+				var descripcion = new StringBuilder();
+				Impresora.ConsultarDescripcionDeError(result, descripcion, 500);
+				Util.ShowInfo(global::StringTable.Lookup(-210770752) + result.ToString(), descripcion.ToString());
+				return;
+			}
+			// A failed Z close shows its error description instead of the message below.
+			result = Impresora.ImprimirCierreZ();
 
 			Impresora.Desconectar();
+			if (result > 0)
+			{
+				var descripcion = new StringBuilder();
+				Impresora.ConsultarDescripcionDeError(result, descripcion, 500);
+				Util.ShowInfo(global::StringTable.Lookup(-210770752) + result.ToString(), descripcion.ToString());
+				return;
+			}
 
 			Util.ShowInfo("Epson 1G", "Impresion de cierre z Epson 1G correcta");
 		}
