@@ -273,8 +273,11 @@ namespace PuntoDeVenta
 
                     if (row == 0)
                     {
-                        Util.StopWait();
-                        Util.ShowWarning("Producto No encontrado", "El algunos productos seleccionados no se encuentran en la base de datos del sistema, por favor revisar que exista por lo menos columnas a las cuales apuntan las letras");
+                        this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                        {
+                            Util.StopWait();
+                            Util.ShowWarning("Producto No encontrado", "El algunos productos seleccionados no se encuentran en la base de datos del sistema, por favor revisar que exista por lo menos columnas a las cuales apuntan las letras");
+                        }));
                         return;
                     }
 
