@@ -338,6 +338,12 @@ namespace PuntoDeVenta
                     return;
                 }
 
+                if (!this.listaPreciosSeleccionada.idTipoLista.HasValue)
+                {
+                    Util.ShowWarning(Idioma.General_msgValidarTituloBuscar, Idioma.ControlListasPrecios_msgCrearErrorValidarTipoListaVacio);
+                    return;
+                }
+
                 // Passing the id selects the popup constructor meant for an existing list.
                 cambiarPrecios(this.listaPreciosSeleccionada.idTipoLista.Value, idListaPrecio);
             }
