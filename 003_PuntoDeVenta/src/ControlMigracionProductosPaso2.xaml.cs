@@ -455,6 +455,12 @@ namespace PuntoDeVenta
                 dataSource.Add(new GenericItemVO() { Clave = StringTable.Lookup(-210777534), Valor = StringTable.Lookup(-210777525) });
             }
 
+            // Farmacias también ofrece la opción del talle que exige la validación de la primera migración.
+            if (this.tipoNegocio == MigrationStep.Farmacias)
+            {
+                dataSource.Add(new GenericItemVO() { Clave = dataSource.Count.ToString(), Valor = this.representacionTalle() });
+            }
+
             int i_index = -1;
             // The first fragment found in the lowercased header wins, so the order of these tests
             // decides headers that contain more than one fragment. Matching is by Clave, so the
