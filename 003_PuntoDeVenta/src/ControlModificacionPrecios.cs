@@ -53,7 +53,7 @@ namespace PuntoDeVenta {
                 // Zero and negative values are refused before the confirmation question is shown.
                 if(Util.Parse(PriceTextBox.Text) <= 0) {
                     Util.ShowWarning("Modificación de precios", "El valor ingresado es incorrecto.");
-                } else if(AmountRadio.IsChecked.Value && Util.Parse(PriceTextBox.Text) >= 100) {
+                } else if(PercentRadio.IsChecked.Value && Util.Parse(PriceTextBox.Text) > 100) {
                     Util.ShowWarning("Modificación de precios", "El valor ingresado es incorrecto.");
                 } else if(Util.ShowQuestion("Modificar precios", "¿Esta seguro que desea modificar los precios?", null)) {
                     this.LlamarOrquestador();
