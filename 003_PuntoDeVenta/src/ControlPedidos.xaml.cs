@@ -187,12 +187,8 @@ namespace PuntoDeVenta {
                             indice++;
                         }
 
-                        // The workbook is first saved under the suggested name, relative to the
-                        // current working directory. Its bytes are then copied to the path the
-                        // user picked.
-                        sl.SaveAs(filename);
-                        byte[] bytes = File.ReadAllBytes(filename);
-                        File.WriteAllBytes(dialog.FileName, bytes);
+                        // The workbook is saved directly to the path the user picked.
+                        sl.SaveAs(dialog.FileName);
                         Util.ShowInfo("Pedidos", "Los datos se exportaron correctamente");
                     }
                 }
