@@ -29,10 +29,17 @@ namespace PuntoDeVenta
             {
                 // A DbException on the first load is taken to mean the promotion tables are
                 // missing, so they are created and the query is retried once. If the retry fails
-                // too, that exception leaves the constructor unhandled.
-                o.CrearTablas();
+                // too, that exception is handled like any other.
+                try
+                {
+                    o.CrearTablas();
 
-                PromotionsGrid.ItemsSource = o.ObtenerPromociones(null, null, false);
+                    PromotionsGrid.ItemsSource = o.ObtenerPromociones(null, null, false);
+                }
+                catch (Exception retryEx)
+                {
+                    Util.HandleException(retryEx);
+                }
             }
             catch (Exception ex)
             {
