@@ -19,7 +19,7 @@ namespace PuntoDeVenta
     {
         /// <summary>
         /// Zero with the parameterless constructor. Replaced by the entered amount each time
-        /// AmountTextBox loses focus.
+        /// AmountTextBox loses focus, unless a fixed total was given.
         /// </summary>
         private decimal montoAPagarConTarjeta;
         private bool esMontoTotalAPagarConTarjeta;
@@ -177,7 +177,7 @@ namespace PuntoDeVenta
                 if (Util.Enter(e))
                 {
                     // Moving focus raises AmountTextBox LostFocus, which updates
-                    // montoAPagarConTarjeta before the button is used.
+                    // montoAPagarConTarjeta (when no fixed total was given) before the button is used.
                     this.UpdateLayout();
                     ConfirmButton.Focus();
                 }
@@ -219,9 +219,11 @@ namespace PuntoDeVenta
                 return;
             }
             
-            // From here on, the overpayment and commission checks compare against this entered
-            // value.
-            montoAPagarConTarjeta = Util.Parse(AmountTextBox.Text);
+            // Without a fixed total, the commission check compares against this entered value.
+            if (!esMontoTotalAPagarConTarjeta)
+            {
+                montoAPagarConTarjeta = Util.Parse(AmountTextBox.Text);
+            }
           
         }
 
