@@ -208,9 +208,8 @@ namespace PuntoDeVenta
         private void OnImporteCheckedChanged(object sender, RoutedEventArgs e)
         {
             (sender as CheckBox).IsEnabled = true;
-            // CurrentItem is the grid's current row, not the checkbox's own row. The amount
-            // changes by that row's Importe.
-            PagoVO pagoVO = PaymentsGrid.CurrentItem as PagoVO;
+            // The row is the checkbox's own data item. The amount changes by that row's Importe.
+            PagoVO pagoVO = (sender as CheckBox).DataContext as PagoVO;
             if(pagoVO == null)
                 return;
             _idPagoSeleccionados.Add(pagoVO.IdPago);
@@ -220,7 +219,7 @@ namespace PuntoDeVenta
         private void OnImporteUnCheckedChanged(object sender, RoutedEventArgs e)
         {
             (sender as CheckBox).IsEnabled = true;
-            PagoVO pagoVO = PaymentsGrid.CurrentItem as PagoVO;
+            PagoVO pagoVO = (sender as CheckBox).DataContext as PagoVO;
             if (pagoVO == null)
                 return;
             _idPagoSeleccionados.Remove(pagoVO.IdPago);
