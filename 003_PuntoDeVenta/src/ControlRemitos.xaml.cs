@@ -139,6 +139,7 @@ namespace PuntoDeVenta
                 OrquestadorRemitos orquestador = new OrquestadorRemitos();
                 orquestador.EliminarRemitoSubirStock(selectedRemito);
                 Util.ShowInfo("Eliminar Remito", "Remito eliminado y Productos subidos al stock.");
+                this.ConsultarRemitos();
             }
             catch (Exception ex)
             {
