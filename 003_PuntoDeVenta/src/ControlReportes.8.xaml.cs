@@ -87,13 +87,13 @@ namespace PuntoDeVenta
             // queries threw, because those exceptions are caught inside the loop.
             ElleVex.Modelo.Sucursales.SeleccionarSucursal(vSucursal);
 
-            // Each distinct value in slot 0 produces one output row.
-            foreach (var idPuntoVenta in varios.Select((x) => x[0])
+            // Each distinct value in slot 2 produces one output row.
+            foreach (var idPuntoVenta in varios.Select((x) => x[2])
                                     .Distinct())
             {
                 try
                 {
-                    List<object[]> varaiosProd = varios.Where((arr1) => arr1[0].Equals(idPuntoVenta)).ToList();
+                    List<object[]> varaiosProd = varios.Where((arr1) => arr1[2].Equals(idPuntoVenta)).ToList();
                     if (varaiosProd.Count > 0)
                     {
                         List<object> filaDatos = new List<object>();
@@ -101,7 +101,7 @@ namespace PuntoDeVenta
                         filaDatos.Add(varaiosProd.FirstOrDefault()[3]);
                         foreach (Sucursal sucursal in sucursalesList)
                         {
-                            var valores = varaiosProd.Where((arr1) => arr1[1].Equals(sucursal.Id)).FirstOrDefault();
+                            var valores = varaiosProd.Where((arr1) => arr1[0].Equals(sucursal.Id)).FirstOrDefault();
                             // A branch with no matching entry gets 0 in its column. This keeps
                             // each row the same width as the column set.
                             filaDatos.Add(valores?[4] ?? 0);
@@ -170,12 +170,12 @@ namespace PuntoDeVenta
             // Sorting by the DateTime before Distinct makes rows come out in date order of first
             // appearance.
             foreach (var idPuntoVenta in varios.OrderBy(v => (DateTime)v[4])
-                                    .Select(x => x[0])
+                                    .Select(x => x[2])
                                     .Distinct())
             {
                 try
                 {
-                    List<object[]> varaiosProd = varios.Where((arr1) => arr1[0].Equals(idPuntoVenta)).ToList();
+                    List<object[]> varaiosProd = varios.Where((arr1) => arr1[2].Equals(idPuntoVenta)).ToList();
                     if (varaiosProd.Count > 0)
                     {
                         List<object> filaDatos = new List<object>();
@@ -183,7 +183,7 @@ namespace PuntoDeVenta
                         filaDatos.Add(varaiosProd.FirstOrDefault()[2]);
                         foreach (Sucursal sucursal in sucursales)
                         {
-                            var valores = varaiosProd.Where((arr1) => arr1[1].Equals(sucursal.Id)).FirstOrDefault();
+                            var valores = varaiosProd.Where((arr1) => arr1[0].Equals(sucursal.Id)).FirstOrDefault();
                             filaDatos.Add(valores?[3] ?? 0);
                         }
                         dt.Rows.Add(filaDatos.ToArray());
