@@ -224,6 +224,10 @@ namespace PuntoDeVenta
                 num2 = movimiento.Saldo;
                 num3 = movimiento.IdFactura;
             }
+            if (flag)
+            {
+                item.Rows.Add(string.Empty, string.Empty, "{F8B8BF27-8473-4548-8C85-A5CB49FBFA99}" + ((empty.ToLower().Contains("{FBF7075B-7922-43AC-A8D3-AAD8680D98B1}")) ? "{527B9BF7-B677-4B17-A78D-3801AADF666A}" : string.Empty), BaseUtil.Round2(num), string.Empty, string.Empty, string.Empty, num2.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
+            }
             return item;
         }
 
