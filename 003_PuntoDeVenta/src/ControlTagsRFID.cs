@@ -184,6 +184,7 @@ namespace PuntoDeVenta
             lock(this.syncRoot)
             {
                 if (e.Text.Contains("\n") ||
+                    e.Text.Contains("\r") ||
                     e.Text.Contains(Environment.NewLine))
                 {
                     this.HandleTag(this.buffer);
@@ -266,22 +267,27 @@ namespace PuntoDeVenta
             }
             #endregion
 
-            if (this.Tags == null)
-                this.Tags = new List<TagRFID>();
+            try
+            {
+                if (this.Tags == null)
+                    this.Tags = new List<TagRFID>();
 
-            TagRFID item = this.Tags.Where(t => t.Tag == tag).FirstOrDefault();
+                TagRFID item = this.Tags.Where(t => t.Tag == tag).FirstOrDefault();
 
-            // A focused search box routes scans to CheckTag even outside checkMode, so a scan can
-            // be used to look a tag up instead of adding it.
-            if (this.checkMode || this.SearchBox.IsFocused)
-                CheckTag(tag, item);
-            else
-                AddTag(tag, item, null);
-
-            #region 424
-            lock (this.syncRoot)
-                this.processing = false;
-            #endregion
+                // A focused search box routes scans to CheckTag even outside checkMode, so a scan can
+                // be used to look a tag up instead of adding it.
+                if (this.checkMode || this.SearchBox.IsFocused)
+                    CheckTag(tag, item);
+                else
+                    AddTag(tag, item, null);
+            }
+            finally
+            {
+                #region 424
+                lock (this.syncRoot)
+                    this.processing = false;
+                #endregion
+            }
         }
         private void CheckTag(string tag, TagRFID item)
         {
@@ -302,7 +308,7 @@ namespace PuntoDeVenta
                 {
                     /// El tag está registrado en DB.
                     /// Y el tag está en la lista.
-                    if (registered.idProducto == productId && item.Estado != "OK")
+                    if (registered.idProducto == productId && item.Stock != 1)
                     {
                         item.Estado = "OK";
                         item.Stock = 1;
