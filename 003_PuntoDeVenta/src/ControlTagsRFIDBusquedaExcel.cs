@@ -129,7 +129,7 @@ namespace PuntoDeVenta
                 if (this.excelTags.Where(IsSearchedTag).FirstOrDefault() != null)
                     Util.ShowInfo("OK", "El tag ya fue agregado en algún excel correspondiente.");
                 else
-                    Util.ShowInfo("OK", "El tag ya fue agregado.");
+                    Util.ShowInfo("OK", "El tag no fue encontrado en ningún excel.");
             }
             catch (Exception ex)
             {
