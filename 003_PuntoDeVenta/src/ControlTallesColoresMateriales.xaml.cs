@@ -799,7 +799,7 @@ namespace PuntoDeVenta
                 // SourceCollection is that list, edits included. Any failure shows an info message
                 // and skips the reload.
                 _orquestadorTalles.GuardarCambiosTalles(
-                    TallesGrid.Items.SourceCollection as List<TalleVO>);
+                    (TallesGrid.ItemsSource as ListCollectionView).SourceCollection as List<TalleVO>);
 
                 Util.ShowInfo(KeyMsgs, Messages.TallesColoresMaterialesCambiosGuardadosCorrectamente);
 
