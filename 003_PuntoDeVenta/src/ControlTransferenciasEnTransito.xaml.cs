@@ -256,8 +256,8 @@ namespace PuntoDeVenta
                     string text = File.ReadAllText(file);
 
                     // The TO and FROM values in the content are swapped to match the swapped name.
-                    text = text.Replace("TO=" + connum[2], "TO=" + connum[3])
-                               .Replace("FROM=" + connum[3], "FROM=" + connum[2]);
+                    text = text.Replace("TO=" + connum[3], "TO=" + connum[2])
+                               .Replace("FROM=" + connum[2], "FROM=" + connum[3]);
 
                     // The returned file is written into the original sender's branch folder.
                     string NewfilePath = System.IO.Path.Combine(Path, connum[2], nombre);
