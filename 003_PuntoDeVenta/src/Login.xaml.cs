@@ -153,7 +153,8 @@ namespace PuntoDeVenta
                 OrquestadorUsuarios orq = new OrquestadorUsuarios();
 
 
-                if (usr.nombreUsuario == "admin" && usr.password == "admin")
+                var resAdmin = usr.nombreUsuario == "admin" ? orq.ObtenerUsuarioAutenticado(usr) : null;
+                if (resAdmin != null && !resAdmin.HuboError && resAdmin.Valores != null)
                 {
                     Global.Usuario = orq.ObtenerAdmin();
                     _usuario = Global.Usuario;
