@@ -137,15 +137,16 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// All five navigation buttons become visible here regardless of role.
+        /// The control panel and administration buttons become visible here (the administration panel
+        /// hides its own buttons by role); the other navigation buttons follow the current user's role.
         /// </summary>
         private void ControlVendedores_UsuarioSeCambio(object sender, GenericEventArgs<string> e)
         {
-            SettingsButton.Visibility = Visibility.Visible;
-            BranchesButton.Visibility = Visibility.Visible;
+            SettingsButton.Visibility = this.EsDuenioOGerente ? Visibility.Visible : Visibility.Collapsed;
+            BranchesButton.Visibility = this.EsDuenioOGerenteSucursales ? Visibility.Visible : Visibility.Collapsed;
             ControlPanelButton.Visibility = Visibility.Visible;
             AdminButton.Visibility = Visibility.Visible;
-            SyncButton.Visibility = Visibility.Visible;
+            SyncButton.Visibility = this.EsDuenioOGerente ? Visibility.Visible : Visibility.Collapsed;
         }
         #endregion
 
