@@ -226,7 +226,7 @@ namespace PuntoDeVenta.AFIP.wsfe1
             set { extensionDataField = value; }
         }
 
-        [DataMember(EmitDefaultValue = false)]
+        [DataMember(EmitDefaultValue = false, Order = 3)]
         public Err[] Errors
         {
             get { return ErrorsField; }
