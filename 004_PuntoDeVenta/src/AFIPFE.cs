@@ -606,7 +606,7 @@ namespace PuntoDeVenta
             if (fac.Cliente == null || string.IsNullOrEmpty(fac.Cliente.cuit))
                 return 0;
 
-            return long.Parse(fac.Cliente.cuit.Replace("-", string.Empty));
+            return long.Parse(fac.Cliente.cuit.Replace(".", string.Empty).Replace("-", string.Empty));
         }
 
         private int ObtenerDocTipo(FacturaVO fac)
