@@ -95,6 +95,11 @@ namespace PuntoDeVenta
      
     void ItemContainerGenerator_StatusChanged(object sender, System.EventArgs e)
     {
+        if (apDataGrid.Items.Count == 0)
+        {
+            apDataGrid.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
+            return;
+        }
         Microsoft.Windows.Controls.DataGridRow row = (Microsoft.Windows.Controls.DataGridRow)apDataGrid.ItemContainerGenerator.ContainerFromItem(apDataGrid.Items[0]);
         if (row != null)
         {
