@@ -51,6 +51,10 @@ namespace PuntoDeVenta
             catch (Exception exception)
             {
                 Wpf.Library.Util.HandleException(exception);
+                if (this._CajaVO == null)
+                {
+                    this.btnCerrarCaja.IsEnabled = false;
+                }
             }
         }
 
