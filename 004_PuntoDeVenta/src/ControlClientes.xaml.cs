@@ -478,9 +478,14 @@ namespace PuntoDeVenta
                 // Deletion acts on the customer open in the panel, not the grid selection.
                 if (Util.ShowQuestion(Labels.CLIENTES, Labels.ELIMINAR_CLIENTE, null))
                 {
-                    Util.EvaluarResultadoOperacion(oc.EliminarCliente(panelCliente.DataContext as Cliente), Labels.VENDEDORES);
+                    if (!Util.EvaluarResultadoOperacion(oc.EliminarCliente(panelCliente.DataContext as Cliente), Labels.CLIENTE))
+                    {
+                        return;
+                    }
 
                     LimpiarControles();
+
+                    cargarClientes();
 
                     habilitarPanelPersonnal(false);
                     
@@ -566,6 +571,7 @@ namespace PuntoDeVenta
 
         private void btnCancelar_Click(object sender, RoutedEventArgs e)
         {
+            cancelar();
             LimpiarControles();
         }
 
