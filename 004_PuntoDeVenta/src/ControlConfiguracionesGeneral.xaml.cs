@@ -55,12 +55,15 @@ namespace PuntoDeVenta
                     Util.ShowWarning("Configuraciones", "No existe la configuracion general, por favor recargue la pantalla.");
                     return;
                 }
-                var countMoneda = (from el in (this.cmbCondicionFiscal.ItemsSource as List<ItemConfiguracionVO>)
+                var countMoneda = (from el in (this.cmbMoneda.ItemsSource as List<ItemConfiguracionVO>)
                                     where el.Key == conf.moneda
                                     select el);
                 
                 var menda = !countMoneda.Any() ? null : countMoneda.FirstOrDefault();
-                this.cmbCondicionFiscal.SelectedItem = menda;
+                if (menda != null)
+                {
+                    this.cmbMoneda.SelectedItem = menda;
+                }
                 // The loader reads the "si" saved below as "true".
                 this.chVerRemito.IsChecked = conf.verRemito.ToLower() == "true";
                 this.chVerRecibo.IsChecked = conf.verRecibo.ToLower() == "true";
