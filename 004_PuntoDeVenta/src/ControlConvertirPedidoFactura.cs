@@ -157,6 +157,8 @@ namespace PuntoDeVenta
                 }
             }
 
+            if (!_productosPedido.Any()) return;
+
             // Order and customer ids are taken from the first line, on the assumption that every
             // line belongs to the same order.
             _pedidoPrefactura.IdPedido = _productosPedido.FirstOrDefault().idPedido;
