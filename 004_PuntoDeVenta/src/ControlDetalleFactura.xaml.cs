@@ -37,9 +37,10 @@ namespace PuntoDeVenta {
                 this.InitializeComponent();
                 this.txtNumero.Text = "Factura N°:" + factura.numero;
                 this.DataGridProductos.ItemsSource = factura.ObtenerDetallesYDescuentos();
-                // importeIva is read with .Value, so a sales invoice without VAT fails here and
-                // the catch leaves the rest of the screen unfilled.
-                this.txtIVA21.Text = factura.importeIva.Value.ToString("N2");
+                // importeIva is only shown when it has a value, like importeIva105 below.
+                if (factura.importeIva.HasValue) {
+                    this.txtIVA21.Text = factura.importeIva.Value.ToString("N2");
+                }
                 if (factura.importeIva105.HasValue) {
                     this.txtIVA105.Text = factura.importeIva105.Value.ToString("N2");
                 }
