@@ -225,7 +225,9 @@ namespace PuntoDeVenta
             this.txtNumeroComprobante.MaxLength = 24;
             this.txtNumeroLote.Text = string.Empty;
             this.txtImporte.Text = string.Empty;
+            this.txtRecargo.Text = string.Empty;
             this.txtTotalConRecargo.Text = string.Empty;
+            this._recargoPagoFacturaDetalle = default(decimal);
             this.GridDebitAndCredit(0);
             this.GridAgregarControl(0);
             this.cboTarjeta.ItemsSource = null;
