@@ -330,9 +330,10 @@ namespace PuntoDeVenta
 					return;
 				}
 
-				// The new item number is the first payment's number plus one, or 0 when there are
-				// no payments. Surcharge rows are linked to payments by this number.
-				var itemPagoNumero = factura.Pagos.Any() ? factura.Pagos.First().ItemPagoNumero + 1 : 0;
+				// The new item number is the highest payment number plus one, or 1 when there are
+				// no payments (0 is left to surcharge rows not tied to a payment, as ControlDescuentos
+				// adds). Surcharge rows are linked to payments by this number.
+				var itemPagoNumero = factura.Pagos.Any() ? factura.Pagos.Max(p => p.ItemPagoNumero) + 1 : 1;
 
 				var tipoPagoSeleccionado = cmbTiposPago.SelectedItem as TipoPago;
 
@@ -485,12 +486,11 @@ namespace PuntoDeVenta
 			{
 				// A payment with a surcharge also has a surcharge row and an invoice detail keyed
 				// by its item number. Both are removed so totals stop including the interest.
-				var factRecargoDetalle = factura.RecargosFacturaDetalle.Where(rec => rec.recargoNumero == selectedPayment.ItemPagoNumero);
-				var factDetalle = factura.Detalles.Where(det => det.articuloNumero == selectedPayment.ItemPagoNumero);
-				if (factRecargoDetalle.Any())
+				var factRecargoDetalle = factura.RecargosFacturaDetalle.Where(rec => rec.ItemPagoNumero == selectedPayment.ItemPagoNumero).SingleOrDefault();
+				if (factRecargoDetalle != null)
 				{
-					factura.RecargosFacturaDetalle.Remove(factRecargoDetalle.SingleOrDefault());
-					factura.Detalles.Remove(factDetalle.SingleOrDefault());
+					factura.RecargosFacturaDetalle.Remove(factRecargoDetalle);
+					factura.Detalles.Remove(factRecargoDetalle);
 				}
 			}
 			factura.EliminarDetallePago(selectedPayment);
