@@ -483,6 +483,9 @@ namespace PuntoDeVenta
                 {
                     return false;
                 }
+                // Printing follows the save, so a printed credit note always has its number and CAE
+                // assigned first.
+                this.Imprimir(imprimir, false);
 
                 // The exchange save writes the same field, so after a full operation it holds the
                 // exchange invoice id.
@@ -519,6 +522,7 @@ namespace PuntoDeVenta
                 }
                 _idUltimaFacturaDevolucion = resultado.Id;
                 Notify.ShowInfo("Factura de Cambio", resultado.Mensaje);
+                this.Imprimir(imprimir, true);
             }
             catch (Exception ex)
             {
@@ -618,9 +622,6 @@ namespace PuntoDeVenta
             {
                 AltaFacturaElectronica.GuardarCAE(_facturaDevolucion);
             }
-            // Printing follows the save, so a printed credit note always has its number and CAE
-            // assigned first.
-            this.Imprimir(imprimir, false);
             return resultado;
         }
 
@@ -674,7 +675,6 @@ namespace PuntoDeVenta
             // they must follow AgregarFactura.
             recibo = AgregarPago(resultado, imprimir, _facturaCambio.TipoFactura);
             RegistrarPagosDesdeFactura(resultado, recibo);
-            this.Imprimir(imprimir, true);
 
             return resultado;
         }
@@ -1549,7 +1549,7 @@ namespace PuntoDeVenta
         /// payment types, save the credit note, save the new invoice, offer the exchange ticket,
         /// settle the difference, then reset both sides. The credit note is saved before the
         /// exchange invoice, so when the exchange invoice fails the credit note stays saved and
-        /// only the exchange side is reset. imprimirDevolucion is true for F4 and Devolver, and
+        /// both sides are reset. imprimirDevolucion is true for F4 and Devolver, and
         /// false for F5 and Cambio.
         /// </summary>
         private void Devolver(bool imprimirDevolucion)
@@ -1613,6 +1613,11 @@ namespace PuntoDeVenta
             {
                 Util.ShowInfo("Alta devolución", "No se pudo guardar la operación por un error inesperado, intentelo nuevamente");
                 ReiniciarFacturaDevolucion();
+                if (_cliente != null)
+                {
+                    _facturaDevolucion.Cliente = _cliente;
+                    _facturaDevolucion.idCliente = _cliente.id;
+                }
                 return;
             }
 
@@ -1621,6 +1626,7 @@ namespace PuntoDeVenta
             if (resultado == null || resultado.HuboError)
             {
                 Util.ShowInfo("Alta devolución", "No se pudo guardar la operación por un error inesperado, intentelo nuevamente");
+                ReiniciarFacturaDevolucion();
                 ReiniciarFacturaCambio();
                 return;
             }
