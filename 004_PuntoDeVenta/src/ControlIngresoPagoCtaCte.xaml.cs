@@ -659,9 +659,9 @@ namespace PuntoDeVenta
             var control = new ControlDetallesPago(factura, monto);
             var window = Util.CrearPopup(App.CommonStrings.VentasPuntoDeVenta.DetallePago, 800d, 640d, control, false, false);
             window.ShowDialog();
-            // After the dialog, the amount box shows the invoice total formatted as currency. The
+            // After the dialog, the amount box shows the invoice total as a plain number. The
             // dialog may have changed that total.
-            txtMonto.Text = factura.total.ToString("C2");
+            txtMonto.Text = factura.total.ToString();
             UpdateLayout();
         }
         #endregion
