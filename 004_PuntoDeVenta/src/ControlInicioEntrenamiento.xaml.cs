@@ -87,7 +87,11 @@ namespace PuntoDeVenta
                 if (DebeCerrar != null)
                     DebeCerrar(this, new GenericEventArgs<bool>(true));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                buttonCancelarModoEntrenamiento_Click(sender, e);
+            }
         }
 
         private void buttonCancelarModoEntrenamiento_Click(object sender, RoutedEventArgs e)
@@ -118,7 +122,10 @@ namespace PuntoDeVenta
                 if (DebeCerrar != null)
                     DebeCerrar(this, new GenericEventArgs<bool>(true));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
         #endregion
     }
