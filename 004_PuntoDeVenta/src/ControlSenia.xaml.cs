@@ -145,7 +145,14 @@ namespace PuntoDeVenta
                 {
                     // Each line's decimal quantity is cast to int, so a fractional quantity loses
                     // its fraction here.
-                    this.AgregarProductoSenia(vo, detalle.Producto, (int)detalle.cantidad);
+                    try
+                    {
+                        this.AgregarProductoSenia(vo, detalle.Producto, (int)detalle.cantidad);
+                    }
+                    catch (Exception ex)
+                    {
+                        Util.HandleException(ex);
+                    }
                 }
             }
             catch (Exception ex)
@@ -182,8 +189,14 @@ namespace PuntoDeVenta
                 if (this.productosSenia == null || !this.productosSenia.Any()) return;
 
                 this.productosSenia.Remove(selectedItem);
+                foreach (var detalle in this.factura.Detalles.Where(d => d.Producto == selectedItem.Producto).ToList())
+                {
+                    this.factura.Detalles.Remove(detalle);
+                }
                 this.dgProductos.ItemsSource = null;
                 this.dgProductos.ItemsSource = this.productosSenia;
+                this.Recalcular();
+                this.MostrarTotales();
             }
             catch (Exception ex)
             {
@@ -239,8 +252,8 @@ namespace PuntoDeVenta
                     return;
                 }
 
-                // A quantity of zero or less throws. The catch at the end of this method shows the
-                // message, and the grid is left without an ItemsSource.
+                // A quantity of zero or less throws. The catch at the end of this method restores
+                // the grid and passes the error on to the caller.
                 if (cantidad <= 0)
                 {
                     throw new ApplicationException(p.hu(1172082483));
@@ -258,6 +271,7 @@ namespace PuntoDeVenta
                 if (existingItem != null)
                 {
                     existingItem.Cantidad += cantidad;
+                    existingItem.PrecioTotal = existingItem.Cantidad * existingItem.PrecioUnitario;
                 }
                 else
                 {
@@ -284,9 +298,10 @@ namespace PuntoDeVenta
 
                 this.dgProductos.ItemsSource = this.productosSenia;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Util.HandleException(ex);
+                this.dgProductos.ItemsSource = this.productosSenia;
+                throw;
             }
         }
 
@@ -636,9 +651,14 @@ namespace PuntoDeVenta
                     Duracion = (int)Util.Parse(this.txtDuracion.Text)
                 };
                 var resultadoOperacionConSenia = this.orquestadorSenia.CrearSenia(senia);
+                if (resultadoOperacionConSenia.HuboError)
+                {
+                    Util.EvaluarResultadoOperacion(resultadoOperacionConSenia, p.hu(1172110470));
+                    return null;
+                }
                 var idFactura = AgregarFacturaAVenta(resultadoOperacionConSenia.Valores, senia, strNroFact);
                 this.AsociarFacturaASenia(resultadoOperacionConSenia.Valores.id, idFactura);
-                // The result is evaluated only after the invoice and link steps have already run.
+                // A successful result is evaluated after the invoice and link steps have run.
                 Util.EvaluarResultadoOperacion(resultadoOperacionConSenia, p.hu(1172110470));
                 // Only the invoice-opened mode tells its host that an amount was entered.
                 if (this.desdeFactura && this.MontoIngresado != null)
@@ -948,15 +968,17 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// Resets the form for the next deposit. The new invoice is created without the country
-        /// default type or SetearIVAs, which the constructor applies.
+        /// Resets the form for the next deposit. The new invoice gets the country default type and
+        /// SetearIVAs, as the standalone constructor applies.
         /// </summary>
         private void Limpiar()
         {
             this.clienteSeleccionado = null;
             this.productosSenia = null;
-            this.factura = new ElleVex.Entities.ValueObjects.FacturaVO();
+            string pais = OrquestadorRegionalizacion.ObtenerFacturaDefaultByPais();
+            this.factura = this.orquestadorFacturacion.CrearFactura((int)Enum.Parse(typeof(ElleVex.Entities.TipoFacturaEnum), pais));
             this.factura.Detalles = new List<ElleVex.Entities.ValueObjects.FacturaDetalleVO>();
+            this.factura.SetearIVAs();
             txtCliente.Text = string.Empty;
             txtMonto.Text = string.Empty;
             txtProducto.Text = string.Empty;
