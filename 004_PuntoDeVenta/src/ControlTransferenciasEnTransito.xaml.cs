@@ -269,12 +269,12 @@ namespace PuntoDeVenta
                     //Cambio sucursal destino a mi numero para que aparezca la transferencia
                     bytes = bytes.Replace(p.hu(1172103053) + info[2] + p.hu(1172103092), p.hu(1172103053) + info[3] + p.hu(1172103092)).Replace(p.hu(1172103084) + info[3] + p.hu(1172103092), p.hu(1172103084) + info[2] + p.hu(1172103092));
                     // The returned file is written into the original origin branch's subfolder,
-                    // and a copy is placed in the shared parent folder. File.Copy throws if that
-                    // copy already exists.
+                    // and a copy is placed in the shared parent folder. An existing copy there is
+                    // overwritten.
                     var nuevoOriginal = Path.Combine(carpetaTrans, info[2], nombreArchivo);
                     var nuevaCopiaEnTrans = Path.Combine(carpetaTrans, Path.GetFileName(Path.ChangeExtension(nuevoOriginal, p.hu(1172099865))));
                     File.WriteAllText(nuevoOriginal, bytes);
-                    File.Copy(nuevoOriginal, nuevaCopiaEnTrans);
+                    File.Copy(nuevoOriginal, nuevaCopiaEnTrans, true);
                     var txFileOriginal = Path.Combine(carpetaTrans, Path.GetFileName(Path.ChangeExtension(((Hyperlink)sender).CommandParameter.ToString(), p.hu(1172099865))));
                     var dirBackupRechazadas = Path.Combine(Configuraciones.dropbox, p.hu(1172100085), p.hu(1172102996), Configuraciones.nroSucursal);
                     // The rejected file is moved out of this branch's folder into a
@@ -282,7 +282,8 @@ namespace PuntoDeVenta
                     File.Move(((Hyperlink)sender).CommandParameter.ToString(), Path.Combine(dirBackupRechazadas, Path.GetFileName(Path.ChangeExtension(((Hyperlink)sender).CommandParameter.ToString(), p.hu(1172102991)))));
                     // The shared copy of the rejected transfer is renamed with the rejecting
                     // seller's id inserted.
-                    File.Move(txFileOriginal, txFileOriginal.Replace(p.hu(1172102876), p.hu(1172102977) + idVendedorRecibe.ToString() + p.hu(1172102876)));
+                    if (File.Exists(txFileOriginal))
+                        File.Move(txFileOriginal, txFileOriginal.Replace(p.hu(1172102876), p.hu(1172102977) + idVendedorRecibe.ToString() + p.hu(1172102876)));
                     Util.ShowInfo(p.hu(1172103029), p.hu(1172103009));
                     var carpetaTransBorrar = Path.Combine(Configuraciones.dropbox, p.hu(1172100085), Configuraciones.nroSucursal);
                     ObtenerTransferencias(carpetaTransBorrar);
