@@ -174,9 +174,11 @@ namespace PuntoDeVenta
                     password = pwbPassword.Password.Trim(),
                 };
                 var orquestadorUsuario = new OrquestadorUsuarios();
-                // This exact name and password pair skips ObtenerUsuarioAutenticado and loads the
+                ResultadoOperacionGenerica<Usuario> resultado =
+                    orquestadorUsuario.ObtenerUsuarioAutenticado(usuario);
+                // The admin name, once authenticated by ObtenerUsuarioAutenticado, loads the
                 // admin user directly. A null admin is treated as an invalid system state.
-                if (usuario.nombreUsuario == "ADMIN_USER_PLACEHOLDER" && usuario.password == "ADMIN_PASSWORD_PLACEHOLDER")
+                if (usuario.nombreUsuario == Cache.NombreUsuarioAdmin && !resultado.HuboError && resultado.Valores != null)
                 {
                     Global.Usuario = orquestadorUsuario.ObtenerAdmin(null);
                     login = Global.Usuario;
@@ -191,8 +193,6 @@ namespace PuntoDeVenta
                 }
                 else
                 {
-                    ResultadoOperacionGenerica<Usuario> resultado =
-                        orquestadorUsuario.ObtenerUsuarioAutenticado(usuario);
                     // Either an error flag or a null user counts as failure. The exception takes
                     // precedence over the message when both exist.
                     if (resultado.HuboError || resultado.Valores == null)
