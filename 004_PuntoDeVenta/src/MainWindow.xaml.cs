@@ -80,7 +80,7 @@ namespace PuntoDeVenta
 
                     ActualizarConnectionStrings(actualizarTraceFlagSql, actualizarTraceFlagSql);
 
-                    if (!OrquestadorDB.ConectaOK() || !Util.ShowQuestion("Ocurrio un error al apuntar al servidor SQL. ¿Desea seguir de igual modo?", "Error sql"))
+                    if (!OrquestadorDB.ConectaOK() && !Util.ShowQuestion("Ocurrio un error al apuntar al servidor SQL. ¿Desea seguir de igual modo?", "Error sql"))
                     {
                         BaseUtil.SQLServer = null;
                         _hacerBackup = true;
