@@ -119,7 +119,7 @@ namespace ElleVex.Entities {
                 foreach (var desc in d.Descuentos) {
                     // The product id is passed so that ObtenerDto adds at most one "DTO." row per
                     // product.
-                    ObtenerDto(detalles, desc, d.Producto.id);
+                    ObtenerDto(detalles, desc, d.Producto == null ? 0 : d.Producto.id);
                 }
             }
 
