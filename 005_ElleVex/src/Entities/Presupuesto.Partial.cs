@@ -80,7 +80,6 @@ namespace ElleVex.Entities
                         fueSugerido = d.fueSugerido,
                         nombreProducto = d.nombreProducto,
                         precio = d.precio,
-                        Producto = d.Producto, 
                         total = d.total,
                         iva = d.Producto == null ? 0 : d.Producto.iva, 
                         importeIva = d.importeIva 
