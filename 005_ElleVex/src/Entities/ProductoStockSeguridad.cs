@@ -183,7 +183,7 @@ namespace ElleVex.Entities
             // Stock at or below zero returns the period requirement unchanged, and does so before
             // the division. cantDias is therefore divided by only when stockActual is positive,
             // and a zero cantDias on that path throws DivideByZeroException.
-            if ( stockActual <= 0 )
+            if ( stockActual.GetValueOrDefault() <= 0 )
                 return necesario;
 
             var total = necesario - stockActual.Value / cantDias;
