@@ -86,9 +86,9 @@ namespace ElleVex.Entities.ValueObjects
             foreach (char c in numerosImpares)
             {
                 if (i % 2 == 0)
-                    sumaNumerosPares += Convert.ToInt32(c);
+                    sumaNumerosPares += c - '0';
                 else
-                    sumaNumerosImpares += Convert.ToInt32(c);
+                    sumaNumerosImpares += c - '0';
 
                 i++;
             }
@@ -928,9 +928,9 @@ namespace ElleVex.Entities.ValueObjects
                         // written here is what lists and TotalDescuentos read later, also after a
                         // preview pass.
                         if (EsFacturaResponsable() && !Cache.Configuraciones.DtoAFinal)
-                            d.importe = BaseUtil.Round(subtotal * d.valor / 100);
+                            d.importe = BaseUtil.Round((temporal ? tsubtotal : subtotal) * d.valor / 100);
                         else
-                            d.importe = BaseUtil.Round(total * d.valor / 100);
+                            d.importe = BaseUtil.Round((temporal ? ttotal : total) * d.valor / 100);
                     }
                 }
             }
@@ -1010,7 +1010,7 @@ namespace ElleVex.Entities.ValueObjects
 
         public decimal GetTotalConIVA()
         {
-            decimal t = total;
+            decimal t = total - importeIVA.Sum();
             for (int i = 0; i < IVAs.Length; i++)
                 t += importeIVA[i];
             return BaseUtil.Round(t);
@@ -1394,7 +1394,7 @@ namespace ElleVex.Entities.ValueObjects
                             resultado.Descuentos.Add(nd);
                         }
                     }
-                    fd.descuento = resultado.Descuentos.Sum(d => d.importe);
+                    fd.descuento = fd.Descuentos.Sum(d => d.importe);
                 }
                 resultado.Detalles.Add(fd);
             }
