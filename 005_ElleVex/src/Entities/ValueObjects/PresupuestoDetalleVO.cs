@@ -86,8 +86,8 @@ namespace ElleVex.Entities.ValueObjects
 
         private decimal ObtenerPrecioNeto(decimal precio, decimal? iva)
         {
-            // Missing or zero VAT gives a net of zero, not the gross price.
-            if (iva == null || iva == 0 || precio == 0)
+            // Missing VAT gives a net of zero; zero VAT leaves the gross price as the net.
+            if (iva == null || precio == 0)
                 return 0;
             // Removes VAT from the gross price, e.g. 121 with iva 21 gives 121 / 1.21 = 100.
             return precio / (1 + iva.Value / 100);
