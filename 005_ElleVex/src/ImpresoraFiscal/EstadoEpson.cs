@@ -35,15 +35,15 @@ namespace ElleVex.ImpresoraFiscal
         {
             var sb = new StringBuilder();
 
-            // Space padding keeps 16 characters with the most significant bit first, so array
-            // index i reads bit 15 - i. Example: 0x8000 sets bin[0], which selects entry 0.
+            // Space padding keeps 16 characters with the most significant bit first, so bit i
+            // is read at bin[15 - i]. Example: 0x8000 sets bin[0], which selects entry 15.
             string bin = Convert.ToString(PrintError, 2).PadLeft(16);
 
             for (int i = 0; i < 16; i++)
             {
                 // Empty entries contribute nothing, and matched messages are concatenated without
                 // separators.
-                if (bin[i] == '1') sb.Append(_estadosMecanismoImpresor[i]);
+                if (bin[15 - i] == '1') sb.Append(_estadosMecanismoImpresor[i]);
             }
 
             if (sb.ToString().Length > 0) return "IMPRESOR: " + sb.ToString();
@@ -59,14 +59,14 @@ namespace ElleVex.ImpresoraFiscal
 
             for (int i = 0; i < 16; i++)
             {
-                if (bin[i] == '1') sb.Append(_estadosControladorFiscal[i]);
+                if (bin[15 - i] == '1') sb.Append(_estadosControladorFiscal[i]);
             }
 
             // This runs after the loop, so the lock text always follows the per-bit messages.
-            // bin[10] is bit 5 and bin[9] is bit 6. The text is added when array entry 10
-            // ("Fiscalizado") is set and entry 9 ("Certificado") is not. Example: 0x0020 adds it,
-            // while 0x0060 does not.
-            if ((bin[10] == '1') && (bin[9] == '0'))
+            // bin[5] is bit 10 and bin[6] is bit 9. The text is added when array entry 10
+            // ("Fiscalizado") is set and entry 9 ("Certificado") is not. Example: 0x0400 adds it,
+            // while 0x0600 does not.
+            if ((bin[5] == '1') && (bin[6] == '0'))
                 sb.Append("BLOQUEO SFTW - NO SE PERMITE IMPRESION DE DOCUMENTOS FISCALES O NO FISCALES");
 
             // Because the lock text is non-empty, it alone is enough to produce the "FISCAL: "
