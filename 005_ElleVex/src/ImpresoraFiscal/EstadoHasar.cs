@@ -37,15 +37,15 @@ namespace ElleVex.ImpresoraFiscal
             var sb = new StringBuilder();
 
             // PadLeft pads with spaces, so bin always has 16 characters, most significant bit
-            // first. Array index i therefore reads bit 15 - i. Example: PrintError 0x0008 (bit 3)
-            // sets bin[12], which selects array entry 12.
+            // first. bin[15 - i] therefore holds bit i, which selects array entry i. Example:
+            // PrintError 0x0008 (bit 3) sets bin[12], which selects array entry 3.
             string bin = Convert.ToString(PrintError, 2).PadLeft(16);
 
             for (int i = 0; i < 16; i++)
             {
                 // Entries that are empty strings add nothing, so a set bit without a message
                 // leaves the text unchanged.
-                if (bin[i] == '1') sb.Append(_estadosMecanismoImpresor[i]);
+                if (bin[15 - i] == '1') sb.Append(_estadosMecanismoImpresor[i]);
             }
 
             // The "IMPRESOR: " label is added only when at least one non-empty message matched.
@@ -58,13 +58,13 @@ namespace ElleVex.ImpresoraFiscal
         {
             var sb = new StringBuilder();
 
-            // Same mapping as the printer word: array index i is bit 15 - i. Example: FiscalError
-            // 0x0001 sets bin[15], which selects entry 15, an empty string.
+            // Same mapping as the printer word: array index i is bit i. Example: FiscalError
+            // 0x0001 sets bin[15], which selects entry 0.
             string bin = Convert.ToString(FiscalError, 2).PadLeft(16);
 
             for (int i = 0; i < 16; i++)
             {
-                if (bin[i] == '1') sb.Append(_estadosControladorFiscal[i]);
+                if (bin[15 - i] == '1') sb.Append(_estadosControladorFiscal[i]);
             }
 
             // The "FISCAL: " label is added only when some non-empty message matched.
