@@ -715,6 +715,8 @@ namespace ElleVex.ImpresoraFiscal
         static void ImprimirCierreNFEpson(ConexionImpresora conexionImpresora, CajaVO cajaCierre)
         {
             EpsonTicket epson = GetEpson(conexionImpresora);
+            try
+            {
             epson.NOFISABRE();
             epson.NOFISITEM("------------------------------");
             epson.NOFISITEM("CIERRE CAJA CHICA");
@@ -739,11 +741,18 @@ namespace ElleVex.ImpresoraFiscal
             epson.NOFISITEM(string.Format("Saldo: {0}", cajaCierre.GetTotal(false).ToString("C2")));
             epson.NOFISITEM(string.Format("Diferencia: {0}", cajaCierre.Diferencia.ToString("C2")));
             epson.NOFISITEM("------------------------------");
-
-            epson.NOFISCIERRA("T");
-
-
-            epson.IF_CLOSE();
+            }
+            finally
+            {
+                try
+                {
+                    epson.NOFISCIERRA("T");
+                }
+                finally
+                {
+                    epson.IF_CLOSE();
+                }
+            }
         }
 
         static void ImprimirCierreNFEpson2G(ConexionImpresora conexionImpresora, CajaVO cajaCierre)
@@ -1164,7 +1173,7 @@ namespace ElleVex.ImpresoraFiscal
                 if (retorno > 0)
                 {
                     //error al cargar datos del cliente.
-                    StringBuilder resDesc = new StringBuilder();
+                    StringBuilder resDesc = new StringBuilder(500);
 
                     ConsultarDescripcionDeError(retorno, resDesc, 500);
                     BaseUtil.LogText("Error EPSON fiscal: " + resDesc.ToString(), true);
@@ -1185,11 +1194,11 @@ namespace ElleVex.ImpresoraFiscal
                 {
                     //error al abrir comprobante
                     //verifico si es dia fiscal cerrado, si es asi hago el Cierre Z
-                    StringBuilder resDesc = new StringBuilder();
+                    StringBuilder resDesc = new StringBuilder(500);
                     ConsultarDescripcionDeError(retorno, resDesc, 500);
                     // The error text is searched for "cierre z", in lower case, to detect that the
                     // fiscal day has expired. Only then is a Z closure run and the opening retried
-                    // once. Any other opening error falls through, and printing continues.
+                    // once. Any other opening error is logged, and the method returns null.
                     if (resDesc.ToString().ToLower().Contains("cierre z"))//Se vencio al dia fiscal (24Hs)
                     {
                         BaseUtil.LogText("Error EPSON fiscal: " + resDesc.ToString(), true);
@@ -1202,13 +1211,19 @@ namespace ElleVex.ImpresoraFiscal
                         if (retorno > 0)
                         {
                             //No pude
-                            resDesc = new StringBuilder();
+                            resDesc = new StringBuilder(500);
 
                             ConsultarDescripcionDeError(retorno, resDesc, 500);
                             BaseUtil.LogText("Error EPSON fiscal: " + resDesc.ToString(), true);
                             return null;
                         }
 
+                    }
+                    else
+                    {
+                        BaseUtil.LogText("Error EPSON fiscal: " + resDesc.ToString(), true);
+                        Desconectar();
+                        return null;
                     }
                 }
 
@@ -1479,7 +1494,7 @@ namespace ElleVex.ImpresoraFiscal
                 fechaHasta.ToString("ddMMyy")));
             if (retorno > 0)
             {
-                StringBuilder resDesc = new StringBuilder();
+                StringBuilder resDesc = new StringBuilder(500);
                 ConsultarDescripcionDeError(retorno, resDesc, 500);
                 throw new ApplicationException("No se pudo descargar el archivo: " + resDesc.ToString());
             }
@@ -2231,7 +2246,7 @@ namespace ElleVex.ImpresoraFiscal
         /// </summary>
         public static string GetNroComprobanteAsociado(string tipoDocFiscal2G)
         {
-            StringBuilder resNro = new StringBuilder();
+            StringBuilder resNro = new StringBuilder(20);
             StringBuilder resPos = new StringBuilder();
             ConsultarNumeroPuntoDeVenta(resPos, 10);
             ConsultarNumeroComprobanteUltimo(tipoDocFiscal2G, resNro, 20);
@@ -2272,7 +2287,7 @@ namespace ElleVex.ImpresoraFiscal
             if (retorno > 0)
             {
                 //error al cargar datos del cliente.
-                StringBuilder resDesc = new StringBuilder();
+                StringBuilder resDesc = new StringBuilder(500);
 
                 ConsultarDescripcionDeError(retorno, resDesc, 500);
                 DetenerLog();
@@ -2287,7 +2302,7 @@ namespace ElleVex.ImpresoraFiscal
                 retorno = AbrirComprobante(tipoDoc);
             if (retorno > 0)
             {
-                StringBuilder resDesc = new StringBuilder();
+                StringBuilder resDesc = new StringBuilder(500);
 
                 ConsultarDescripcionDeError(retorno, resDesc, 500);
                 DetenerLog();
@@ -2301,7 +2316,7 @@ namespace ElleVex.ImpresoraFiscal
                     "001", "", 7);
             if (retorno > 0)
             {
-                StringBuilder resDesc = new StringBuilder();
+                StringBuilder resDesc = new StringBuilder(500);
 
                 ConsultarDescripcionDeError(retorno, resDesc, 500);
                 DetenerLog();
@@ -2311,7 +2326,7 @@ namespace ElleVex.ImpresoraFiscal
             retorno= ImprimirSubtotal();
             if(retorno>0)
             {
-                StringBuilder resDesc = new StringBuilder();
+                StringBuilder resDesc = new StringBuilder(500);
 
                 ConsultarDescripcionDeError(retorno, resDesc, 500);
                 DetenerLog();
@@ -2324,7 +2339,7 @@ namespace ElleVex.ImpresoraFiscal
                       string.Empty, string.Empty);
             if(retorno>0)
             {
-                StringBuilder resDesc = new StringBuilder();
+                StringBuilder resDesc = new StringBuilder(500);
 
                 ConsultarDescripcionDeError(retorno, resDesc, 500);
                 DetenerLog();
