@@ -83,7 +83,7 @@ namespace ElleVex.Modelo.Colppy
             if (cliente != null)
             {
                 //Buscar cliente por CUIT
-                string idCliente = BuscarCliente(usuario, sesion, idEmpresa, "CUIT", FormatCUIT(cliente.cuit));
+                string idCliente = BuscarCliente(usuario, sesion, idEmpresa, "CUIT", FormatCUIT(cliente.cuit ?? String.Empty));
 
                 //Si no existe, dar de alta el cliente
                 if (String.IsNullOrEmpty(idCliente))
