@@ -21,7 +21,7 @@ namespace ElleVex.Modelo.Colppy
             service.parameters = new
             {
                 idEmpresa = idEmpresa,
-                filter = new { usuario = usuario, sesion = sesion },
+                sesion = new { usuario = usuario, claveSesion = sesion },
                 start = 0,
                 limit = 1,
                 countTotal = 1,
