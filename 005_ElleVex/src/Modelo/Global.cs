@@ -109,8 +109,8 @@ namespace ElleVex.Modelo
         }
 
         /// <summary>
-        /// hh is the 12-hour clock and the pattern has no AM/PM marker, so 14:30 is shown as 02:30.
+        /// HH is the 24-hour clock, so 14:30 is shown as 14:30.
         /// </summary>
-        public static string FormatoFecha = "dd/MM/yyyy hh:mm";
+        public static string FormatoFecha = "dd/MM/yyyy HH:mm";
 	}
 }
