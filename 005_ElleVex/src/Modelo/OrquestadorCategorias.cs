@@ -151,7 +151,7 @@ namespace ElleVex.Modelo
         {
             try
             {
-                List<Categoria> listaCategorias = Cache.GetCategorias().OrderBy(c => c.descripcion).ToList();
+                List<Categoria> listaCategorias = Cache.GetCategorias().Where(c => !c.fechaAnulacion.HasValue).OrderBy(c => c.descripcion).ToList();
                 return new ResultadoOperacionGenerica<List<Categoria>>("Las categorías se han obtenido correctamente.", listaCategorias);
             }
             catch (Exception ex)
@@ -164,7 +164,7 @@ namespace ElleVex.Modelo
         {
             try
             {
-                List<Categoria> listaCategorias = Cache.GetCategorias().OrderBy(c => c.descripcion).ToList();
+                List<Categoria> listaCategorias = Cache.GetCategorias().Where(c => !c.fechaAnulacion.HasValue).OrderBy(c => c.descripcion).ToList();
                 // The placeholder has id 0 and stands for "no filter" in combo boxes. It is added
                 // only to this list, never saved.
                 listaCategorias.Insert(0, new Categoria { descripcion = "(Todas las categorías)" });
@@ -443,6 +443,7 @@ namespace ElleVex.Modelo
                 }
 
                 Cache.RefrescarCacheCategorias(false);
+                Cache.RefrescarCacheProductos(true);
             }
         }
 
