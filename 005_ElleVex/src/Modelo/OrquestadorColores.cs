@@ -95,10 +95,10 @@ namespace ElleVex.Modelo
             }
             else
             {
-                // Drops the first character and parses the rest as an integer. With parent "A" and
+                // Drops the parent code and parses the rest as an integer. With parent "A" and
                 // children "A0", "A3" and "A12", the maximum is 12, so the result is "A13". Any
                 // child code whose remainder is not numeric makes int.Parse throw.
-                var total = coloresSecundarios.Where(c => c.idColorPadre == idColorPadre).Select(c => c.id.Substring(1)).ToList().Select(i=> int.Parse(i)).Max();
+                var total = coloresSecundarios.Where(c => c.idColorPadre == idColorPadre).Select(c => c.id.Substring(idColorPadre.Length)).ToList().Select(i=> int.Parse(i)).Max();
                 resultado = string.Format("{0}{1}", idColorPadre, (total + 1));
             }
             return resultado;
