@@ -484,7 +484,7 @@ namespace ElleVex.Modelo
                     }
                     else
                     {
-                        cantidad = producto.StockReal.Value;
+                        cantidad -= item.cantidadRestante;
                         item.cantidadRestante = decimal.Zero;
                     }
                 }
@@ -633,7 +633,7 @@ namespace ElleVex.Modelo
         public Compra ObtenerUltimaCompra(int idProducto)
         {
             var compras = GlobalEntities.Modelo.Compra.Where(c => c.Producto.id == idProducto);
-            return compras.OrderByDescending(c => new { fecha = c.FacturaCompra.fecha, orden = c.orden }).FirstOrDefault();
+            return compras.OrderByDescending(c => c.FacturaCompra.fecha).ThenByDescending(c => c.orden).FirstOrDefault();
         }
 
         public decimal ObtenerPrecioUltimaCompra(int idProducto)
@@ -786,6 +786,7 @@ namespace ElleVex.Modelo
         public IEnumerable<FacturaCompraVO> ObtenerFacturasCompraTipo(DateTime fechaDesde, DateTime fechaHasta)
         {
             IEnumerable<FacturaCompraVO> d = null;
+            fechaHasta = BaseUtil.DiaCompleto(fechaHasta);
             using (var cn = GlobalEntities.Connection)
             {
                 cn.Open();
@@ -858,6 +859,7 @@ namespace ElleVex.Modelo
                 {
                     BaseUtil.LogException(ex);
                     tx.Rollback();
+                    throw;
                 }
 
 
