@@ -183,7 +183,7 @@ namespace ElleVex.Modelo
                     // The second attempt runs only when PuntoDeVentaTemp existed before this call.
                     // It drops the database and restores again, always into the configured backup
                     // folder. Any error here is logged and rethrown to the caller. An error from
-                    // the first attempt when no temporary database existed is only logged.
+                    // the first attempt when no temporary database existed is logged and rethrown.
                     try
                     {
                         BaseUtil.LogException(ex);
@@ -197,6 +197,10 @@ namespace ElleVex.Modelo
                         }
                     }
                     catch (Exception ex1) { BaseUtil.LogException(ex1); throw; }
+                    if (existeTempCount.Count == 0)
+                    {
+                        throw;
+                    }
                 }
                 
             }
