@@ -262,6 +262,7 @@ namespace ElleVex.Modelo
                                                     inner join factura f on f.id = fd.idfactura
                                                     where f.fecha between @FechaDesde and @FechaHasta 
                                                     and idfacturadetalle is null
+                                                    and f.idusuarioanulacion is null
                                                     group by idtipofactura", new { FechaDesde = fechaDesde, FechaHasta = fechaHasta }).ToList();
 
                     var dtosVentas = descuentos.Where(d => Facturas.Contains(d.idTipoFactura)).Sum(d => d.descuentos);
