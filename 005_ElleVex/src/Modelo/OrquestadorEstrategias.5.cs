@@ -23,8 +23,7 @@ namespace ElleVex.Modelo
                 var recargos = GetRecargos(fechaDesde, fechaHasta);
 
                 // Only the database-side filters run in SQL. The " - SEÑA" exclusion runs in
-                // memory after ToList, is case-sensitive, and throws on a null descripcion. That
-                // exception ends in the catch and makes the whole call fail.
+                // memory after ToList, is case-sensitive, and keeps lines with a null descripcion.
                 var facturasDetalles = GlobalEntities.Modelo.FacturaDetalle.Include("Producto").Include("Producto.Talle")
                    .Include("Producto.Color").Include("Producto.Categoria").Include("Producto.Proveedor")
                    .Where(fd => fd.idUsuarioAnulacion == null
@@ -32,7 +31,7 @@ namespace ElleVex.Modelo
                                 && FacturasYNCs.Contains(fd.idTipoFactura.Value)
                                 && fd.fecha >= fechaDesde && fd.fecha <= fechaHasta && fd.Producto != null)
                     .ToList()
-                    .Where(fd => !fd.descripcion.Contains(" - SEÑA"))
+                    .Where(fd => fd.descripcion == null || !fd.descripcion.Contains(" - SEÑA"))
                     .GroupBy(fd => new { fd.Producto, Fecha = fd.fecha.Value.Date, fd.origen })
                     .Select(g =>
                     {
