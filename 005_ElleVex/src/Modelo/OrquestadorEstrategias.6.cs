@@ -41,8 +41,8 @@ namespace ElleVex.Modelo
                 //La idea es obtener todos los FacturaDetalle entre dos fechas para luego armar la lista de ventas.
                 IQueryable<FacturaDetalle> detalles = ElleVex.Entities.GlobalEntities.Modelo.FacturaDetalle.Include("Producto").Include("Producto.Categoria").Where(fd => fd.idUsuarioAnulacion == null &&
                                                                                                             FacturasYNCs.Contains(fd.idTipoFactura.Value) &&
-                                                                                                            fd.fecha >= fechaDesde &&
-                                                                                                            fd.fecha <= fechaHasta &&
+                                                                                                            (fechaDesde == null || fd.fecha >= fechaDesde) &&
+                                                                                                            (fechaHasta == null || fd.fecha <= fechaHasta) &&
                                                                                                             fd.Producto != null && //esto sigue poniéndose porque siempre agregaban a la suma 0 y el producto era null, así que siempre quedaban como productos (sin nombre)
                                                                                                             (fd.Factura.idCliente == null || !idClientesDescarte.Contains(fd.Factura.idCliente.Value))); //esto es para que no tenga en cuenta las operaciones de habilitación ni de inventario inicial o cualquier otra ficticia que se haya creado.
                 // The filter matches any product name that contains the text, not only an exact
