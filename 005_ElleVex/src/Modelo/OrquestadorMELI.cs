@@ -867,7 +867,8 @@ namespace ElleVex.Modelo
                         {
                             InsertarOrder(order, p);
                             //Descontamos la cantidad vendida de la publicación
-                            this.ActualizarCantidadPublicacion(p.idMELI, (int)p.cantidad - order.order_items[0].quantity);
+                            p.cantidad -= order.order_items[0].quantity;
+                            this.ActualizarCantidadPublicacion(p.idMELI, (int)p.cantidad);
                         }
                     }
                 }
