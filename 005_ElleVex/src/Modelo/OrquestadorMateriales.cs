@@ -33,9 +33,11 @@ namespace ElleVex.Modelo
             try
             {
                 // The duplicate check runs before everything else and ignores case. It also
-                // applies when saving an existing material (id not 0), even one whose description
-                // is unchanged.
-                if (ExisteMaterial(material.descripcion))
+                // applies when saving an existing material (id not 0), but the material itself is
+                // not counted.
+                var idMaterial = material.id;
+                var descripcion = material.descripcion.ToLower();
+                if (GlobalEntities.Modelo.Material.Where(t => t.id != idMaterial && t.descripcion.ToLower() == descripcion).Any())
                 {
                     throw new ApplicationException("El Material ya existe.");
                 }
