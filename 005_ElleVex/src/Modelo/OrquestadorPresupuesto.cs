@@ -368,7 +368,7 @@ namespace ElleVex.Modelo
                                                                 EsDescuento = false,
                                                                 fueSugerido = false,
                                                                 idProducto = currentProductoDetalle.id,
-                                                                importeIva = currentProductoDetalle.iva.Value * currentProductoDetalle.precio.Value,
+                                                                importeIva = currentProductoDetalle.iva.Value * currentProductoDetalle.precio.Value / 100,
                                                                 nombreProducto = currentProductoDetalle.NombreCompleto,
                                                                 Presupuesto = currentPresupuesto,
                                                                 Producto = currentProductoDetalle,
