@@ -134,17 +134,17 @@ namespace ElleVex.Modelo
                 }
 
                 // Child rows are replaced, not merged: everything under this id is deleted and
-                // then inserted again from Condiciones and Acciones. None of these statements
-                // share a transaction, so a failure partway through leaves the promotion with some
-                // or none of its children.
-                db.Execute("DELETE FROM PROMOCIONESCATEGORIAS WHERE idPromocion = @id", promo);
-                db.Execute("DELETE FROM PROMOCIONESPROVEEDORES WHERE idPromocion = @id", promo);
-                db.Execute("DELETE FROM PROMOCIONESPRODUCTOS WHERE idPromocion = @id", promo);
+                // then inserted again from Condiciones and Acciones. These statements share one
+                // transaction, so a failure partway through leaves the previous children in place.
+                var tx = db.BeginTransaction();
+                db.Execute("DELETE FROM PROMOCIONESCATEGORIAS WHERE idPromocion = @id", promo, tx);
+                db.Execute("DELETE FROM PROMOCIONESPROVEEDORES WHERE idPromocion = @id", promo, tx);
+                db.Execute("DELETE FROM PROMOCIONESPRODUCTOS WHERE idPromocion = @id", promo, tx);
 
-                db.Execute("DELETE FROM PROMOCIONESLISTAPRECIOS WHERE idPromocion = @id", promo);
-                db.Execute("DELETE FROM PROMOCIONESDESCUENTOS WHERE idPromocion = @id", promo);
+                db.Execute("DELETE FROM PROMOCIONESLISTAPRECIOS WHERE idPromocion = @id", promo, tx);
+                db.Execute("DELETE FROM PROMOCIONESDESCUENTOS WHERE idPromocion = @id", promo, tx);
 
-                // A null Condiciones or Acciones throws here after the deletes have already run. A
+                // A null Condiciones or Acciones throws here and the deletes are not committed. A
                 // condition of any type other than the three handled is skipped without being
                 // saved.
                 foreach (var condicion in promo.Condiciones)
@@ -155,15 +155,15 @@ namespace ElleVex.Modelo
 
                     if (condicion is PromocionCategoriaVO)
                     {
-                        db.Execute(@"INSERT INTO PROMOCIONESCATEGORIAS (idPromocion, cantidadMinima, cantidadMaxima, montoMinimo, montoMaximo, idCategoria) VALUES (@idPromocion, @cantidadMinima, @cantidadMaxima, @montoMinimo, @montoMaximo, @idCategoria)", condicion);
+                        db.Execute(@"INSERT INTO PROMOCIONESCATEGORIAS (idPromocion, cantidadMinima, cantidadMaxima, montoMinimo, montoMaximo, idCategoria) VALUES (@idPromocion, @cantidadMinima, @cantidadMaxima, @montoMinimo, @montoMaximo, @idCategoria)", condicion, tx);
                     }
                     else if (condicion is PromocionProveedorVO)
                     {
-                        db.Execute(@"INSERT INTO PROMOCIONESPROVEEDORES (idPromocion, cantidadMinima, cantidadMaxima, montoMinimo, montoMaximo, idProveedor) VALUES (@idPromocion, @cantidadMinima, @cantidadMaxima, @montoMinimo, @montoMaximo, @idProveedor)", condicion);
+                        db.Execute(@"INSERT INTO PROMOCIONESPROVEEDORES (idPromocion, cantidadMinima, cantidadMaxima, montoMinimo, montoMaximo, idProveedor) VALUES (@idPromocion, @cantidadMinima, @cantidadMaxima, @montoMinimo, @montoMaximo, @idProveedor)", condicion, tx);
                     }
                     else if (condicion is PromocionProductoVO)
                     {
-                        db.Execute(@"INSERT INTO PROMOCIONESPRODUCTOS (idPromocion, cantidadMinima, cantidadMaxima, montoMinimo, montoMaximo, idProducto) VALUES (@idPromocion, @cantidadMinima, @cantidadMaxima, @montoMinimo, @montoMaximo, @idProducto)", condicion);
+                        db.Execute(@"INSERT INTO PROMOCIONESPRODUCTOS (idPromocion, cantidadMinima, cantidadMaxima, montoMinimo, montoMaximo, idProducto) VALUES (@idPromocion, @cantidadMinima, @cantidadMaxima, @montoMinimo, @montoMaximo, @idProducto)", condicion, tx);
                     }
                 }
 
@@ -173,14 +173,15 @@ namespace ElleVex.Modelo
 
                     if (accion is PromocionListaPreciosVO)
                     {
-                        db.Execute(@"INSERT INTO PROMOCIONESLISTAPRECIOS (idPromocion, montoMinimo, montoMaximo, idListaPrecios) VALUES (@idPromocion, @montoMinimo, @montoMaximo, @idListaPrecios)", accion);
+                        db.Execute(@"INSERT INTO PROMOCIONESLISTAPRECIOS (idPromocion, montoMinimo, montoMaximo, idListaPrecios) VALUES (@idPromocion, @montoMinimo, @montoMaximo, @idListaPrecios)", accion, tx);
                     }
                     else if (accion is PromocionDescuentoVO)
                     {
-                        db.Execute(@"INSERT INTO PROMOCIONESDESCUENTOS (idPromocion, montoMinimo, montoMaximo, idProducto, cantidad, porcDtoProducto, dtoProducto, porcDtoGeneral, dtoGeneral) VALUES (@idPromocion, @montoMinimo, @montoMaximo, @idProducto, @cantidad, @porcDtoProducto, @dtoProducto, @porcDtoGeneral, @dtoGeneral)", accion);
+                        db.Execute(@"INSERT INTO PROMOCIONESDESCUENTOS (idPromocion, montoMinimo, montoMaximo, idProducto, cantidad, porcDtoProducto, dtoProducto, porcDtoGeneral, dtoGeneral) VALUES (@idPromocion, @montoMinimo, @montoMaximo, @idProducto, @cantidad, @porcDtoProducto, @dtoProducto, @porcDtoGeneral, @dtoGeneral)", accion, tx);
                     }
                 }
                 
+                tx.Commit();
                 db.Close();
             }
         }
