@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using ElleVex.Entities;
 using BaseLibrary;
@@ -45,9 +46,11 @@ namespace ElleVex.Modelo
         /// <returns>Resultado con el recibo generado</returns>
         public ResultadoOperacionGenerica<Recibo> GenerarReciboDesdeFactura(FacturaVO factura, int? idFacturaARelacionar)
         {
+            Recibo recibo = null;
+            string codigoContador = null;
             try
             {
-                Recibo recibo = new Recibo()
+                recibo = new Recibo()
                 {
                     Cliente = factura.Cliente,
                     Fecha = factura.fecha
@@ -71,6 +74,7 @@ namespace ElleVex.Modelo
                 // counter value are saved in the same call. An earlier exception leaves both
                 // unsaved.
                 GlobalEntities.Modelo.AddToRecibo(recibo);
+                codigoContador = idFacturaARelacionar != null ? factura.TipoFactura.codigo : string.Empty;
 
                 if (idFacturaARelacionar != null)
                 {
@@ -86,6 +90,20 @@ namespace ElleVex.Modelo
             }
             catch (Exception ex)
             {
+                ObjectStateEntry entrada;
+                if (recibo != null && GlobalEntities.Modelo.ObjectStateManager.TryGetObjectStateEntry(recibo, out entrada))
+                {
+                    GlobalEntities.Modelo.Detach(recibo);
+                }
+                if (codigoContador != null)
+                {
+                    ResultadoOperacionGenerica<Parametro> contador = new OrquestadorParametros().GetValor("nroRecibo" + codigoContador);
+                    if (!contador.HuboError && GlobalEntities.Modelo.ObjectStateManager.TryGetObjectStateEntry(contador.Valores, out entrada) && entrada.State == EntityState.Modified)
+                    {
+                        contador.Valores.valor = (string)entrada.OriginalValues["valor"];
+                        entrada.AcceptChanges();
+                    }
+                }
                 return new ResultadoOperacionGenerica<Recibo>(true, "No se ha podido guardar el recibo.", ex);
             }
         }
