@@ -470,10 +470,10 @@ namespace ElleVex.Modelo
                             // while a whole 10 becomes "10.0000 %".
                             var interes = listaCuotasTarjeta.SingleOrDefault().interes == null ? string.Empty : Math.Round((decimal)listaCuotasTarjeta.SingleOrDefault().interes, 4).ToString();
 
-                            // The check for "." depends on the current culture's decimal
-                            // separator; under a culture that uses a comma, every value takes the
-                            // ".0000" branch.
-                            if (interes.Contains(".")) { t.InteresesCuotas[i] = string.Format("{0} %", interes); } else { t.InteresesCuotas[i] = string.Format("{0}.0000 %", interes); }
+                            // The separator test and the suffix follow the current culture, the
+                            // same one OrquestadorTarjeta.ActualizarInteresCuota parses with.
+                            var separador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                            if (interes.Contains(separador)) { t.InteresesCuotas[i] = string.Format("{0} %", interes); } else { t.InteresesCuotas[i] = string.Format("{0}{1}0000 %", interes, separador); }
                         }
                     }
                 }
