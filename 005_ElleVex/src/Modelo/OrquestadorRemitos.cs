@@ -79,9 +79,10 @@ namespace ElleVex.Modelo
         {
             try
             {
-                // This only attaches the remito; nothing is saved here. The id read right after is
-                // still the unsaved value.
+                // The remito is attached and saved here, so the id read right after is the
+                // assigned value.
                 GlobalEntities.Modelo.AddToRemito(remito);
+                GlobalEntities.SaveChanges();
                 return new ResultadoOperacion("El remito se ha guardado correctamente.", remito.id);
             }
             catch (Exception e)
@@ -182,7 +183,7 @@ namespace ElleVex.Modelo
             catch (Exception e)
             {
                 BaseUtil.LogException(e);
-                return new ResultadoOperacionGenerica<Remito>("ok", null);
+                return new ResultadoOperacionGenerica<Remito>(true, "No se ha podido guardar el remito.", e);
             }
         }
 
