@@ -26,7 +26,7 @@ namespace ElleVex.Modelo
             {
                 // The duplicate check ignores case, so "XL" and "xl" count as the same size; it
                 // runs before any save, so a duplicate is never persisted.
-                if (this.ExisteTalle(Talle.descripcion))
+                if (this.ExisteTalle(Talle.id, Talle.descripcion))
                     throw new ApplicationException(this.GetTalleNombre() + " ya existe.");
 
                 var nuevo = false;
