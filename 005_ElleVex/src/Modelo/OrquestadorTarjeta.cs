@@ -6,6 +6,7 @@ namespace ElleVex.Modelo {
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection.Emit;
@@ -167,13 +168,14 @@ namespace ElleVex.Modelo {
                     if(query.Any()) {
                         if(query.SingleOrDefault().interes.HasValue) {
                             string tmp = (query.SingleOrDefault().interes == null) ? string.Empty : Math.Round(query.SingleOrDefault().interes.Value, 4).ToString();
-                            // The "." test depends on the culture the number is formatted in;
-                            // where the separator is a comma, "2,5" also takes the ".00" suffix.
-                            if(tmp.Contains(".")) {
+                            // The separator test and the suffix follow the current culture, the
+                            // same one ActualizarInteresCuota parses with.
+                            string sep = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                            if(tmp.Contains(sep)) {
                                 TarjVO.InteresesCuotas[i] = string.Format("{0} %", tmp);
                             }
                             else {
-                                TarjVO.InteresesCuotas[i] = string.Format("{0}.00 %", tmp);
+                                TarjVO.InteresesCuotas[i] = string.Format("{0}{1}00 %", tmp, sep);
                             }
                         }
                     }
@@ -185,9 +187,9 @@ namespace ElleVex.Modelo {
 
 
         public Tarjeta ObtenerTarjetaByLote(string numeroLote) {
-            // Takes the first payment with that batch number; no match throws a
-            // NullReferenceException when reading .Tarjeta.
-            return (GlobalEntities.Modelo.Pago.Where(p => p.numeroLote == numeroLote).FirstOrDefault()).Tarjeta;
+            // Takes the first payment with that batch number; no match returns null.
+            var pago = GlobalEntities.Modelo.Pago.Where(p => p.numeroLote == numeroLote).FirstOrDefault();
+            return pago == null ? null : pago.Tarjeta;
         }
 
         /// <summary>
