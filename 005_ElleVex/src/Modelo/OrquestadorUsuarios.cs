@@ -193,7 +193,7 @@ namespace ElleVex.Modelo
 
                 if (usuario == null)
                     return new ResultadoOperacionGenerica<Usuario>(true, "Usuario no válido: " + user.nombreUsuario, null);
-                else if (usuario.password.ToLower() != user.password.ToLower())
+                else if (usuario.password != user.password)
                     return new ResultadoOperacionGenerica<Usuario>(true, "Password no válido - Usuario: " + user.nombreUsuario, null);
                 else
                 {
