@@ -34,8 +34,8 @@ namespace ElleVex.Modelo
 		    if ((xIndexOf < 0 && yIndexOf < 0) || (xcIndexOf<0 && ycIndexOf < 0)) return 0;
 		    if ((xIndexOf < 0 && yIndexOf >= 0) || (xcIndexOf<0 && ycIndexOf>=0)) return 1;
             if ((yIndexOf < 0 && xIndexOf >= 0) || (ycIndexOf < 0 && xcIndexOf >= 0)) return -1;
-		    if (xIndexOf <= yIndexOf || xcIndexOf <= ycIndexOf) return -1;
-		    if (yIndexOf < xIndexOf || ycIndexOf < xcIndexOf) return 1;
+		    if (xIndexOf < yIndexOf || (xIndexOf == yIndexOf && xcIndexOf < ycIndexOf)) return -1;
+		    if (yIndexOf < xIndexOf || (yIndexOf == xIndexOf && ycIndexOf < xcIndexOf)) return 1;
 		    return 0;
 		}
 	}
