@@ -16,6 +16,7 @@ namespace ElleVex.Modelo {
         private const string _api = "https://api.commerce-sync.example/";
         private const string _carpeta = "sincronizacion";
         public const string SUCCESS = "SUCCESS";
+        private static readonly object _lockArchivos = new object();
 
         private string _token;
         private UsuarioWeb _usuario;
@@ -225,33 +226,35 @@ namespace ElleVex.Modelo {
         /// the rest are still tried.
         /// </summary>
         private void CheckFiles() {
-            string[] files = Directory.GetFiles(BaseUtil.ArchivoCarpetaCC(_carpeta));
+            lock (_lockArchivos) {
+                string[] files = Directory.GetFiles(BaseUtil.ArchivoCarpetaCC(_carpeta));
 
-            foreach (string file in files) {
-                try {
-                    if (Path.GetExtension(file) != ".ejson")
-                        continue;
+                foreach (string file in files) {
+                    try {
+                        if (Path.GetExtension(file) != ".ejson")
+                            continue;
 
-                    // Stock backlog files are the ones GuardarArchivo names with a leading
-                    // "stock". Any other .ejson file is read back as an invoice.
-                    if (file.Contains("stock")) {
-                        dynamic st = BaseUtil.GetJSONDecryptedValueFromFile<dynamic>(file);
+                        // Stock backlog files are the ones GuardarArchivo names with a leading
+                        // "stock". Any other .ejson file is read back as an invoice.
+                        if (file.Contains("stock")) {
+                            dynamic st = BaseUtil.GetJSONDecryptedValueFromFile<dynamic>(file);
 
-                        // The file is deleted before the retry starts because a retry that fails
-                        // again is saved under a new timestamped name by the upload thread.
-                        // Deleting first keeps one file per pending item.
-                        File.Delete(file);
-                        UploadStock(st.codigo, st.stock);
+                            // The file is deleted before the retry starts because a retry that fails
+                            // again is saved under a new timestamped name by the upload thread.
+                            // Deleting first keeps one file per pending item.
+                            File.Delete(file);
+                            UploadStock(st.codigo, st.stock);
+                        }
+                        else {
+                            FacturaVO fac = BaseUtil.GetJSONDecryptedValueFromFile<FacturaVO>(file);
+
+                            File.Delete(file);
+                            UploadFactura(fac);
+                        }
                     }
-                    else {
-                        FacturaVO fac = BaseUtil.GetJSONDecryptedValueFromFile<FacturaVO>(file);
-
-                        File.Delete(file);
-                        UploadFactura(fac);
+                    catch (Exception ex) {
+                        BaseUtil.LogException(ex);
                     }
-                }
-                catch (Exception ex) {
-                    BaseUtil.LogException(ex);
                 }
             }
         }
