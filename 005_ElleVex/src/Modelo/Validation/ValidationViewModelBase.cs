@@ -13,7 +13,7 @@ namespace ElleVex.Modelo.Validation
 
 
         /// <summary>
-        /// IDataErrorInfo per-property error. The ErrorMessage of each failing attribute is joined
+        /// IDataErrorInfo per-property error. The error message of each failing attribute is joined
         /// by newlines. The result is empty when all pass or the property has no validation
         /// attributes.
         /// </summary>
@@ -27,7 +27,7 @@ namespace ElleVex.Modelo.Validation
 
                     string[] errors =
                         validators[propertyName].Where(v => !v.IsValid(propertyValue))
-                            .Select(v => v.ErrorMessage)
+                            .Select(v => v.FormatErrorMessage(propertyName))
                             .ToArray();
 
                     return String.Join(Environment.NewLine, errors);
