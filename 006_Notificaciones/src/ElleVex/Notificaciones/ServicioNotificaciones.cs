@@ -59,6 +59,10 @@ namespace ElleVex.Notificaciones
         /// lockObject.
         /// </summary>
         private int processingFiles = 0;
+        /// <summary>
+        /// Lines read from the reader by ReadLineAndProcess for an Ingreso block.
+        /// </summary>
+        private int lineasLeidasIngreso = 0;
 
         public ServicioNotificaciones()
         {
@@ -848,10 +852,12 @@ namespace ElleVex.Notificaciones
                                         if (line.Trim().Length > 0)
                                         {
                                             // ReadLineAndProcess may read more lines from sr
-                                            // itself (an Ingreso block). Those lines are not
-                                            // counted in processedLines, which counts only the
-                                            // reads made by this loop.
+                                            // itself (an Ingreso block). Those lines are added
+                                            // to processedLines after the call.
+                                            lineasLeidasIngreso = 0;
                                             ReadLineAndProcess(line, sr);
+                                            processedLines += lineasLeidasIngreso;
+                                            lineasLeidasIngreso = 0;
                                             // Progress is saved in the database and in myline
                                             // after every applied line. A crash then resumes after
                                             // the last line that succeeded, not at the start of
@@ -866,6 +872,8 @@ namespace ElleVex.Notificaciones
                                 // A failing line is recorded with its error message and then
                                 // skipped. The loop goes on with the next line instead of
                                 // abandoning the file.
+                                processedLines += lineasLeidasIngreso;
+                                lineasLeidasIngreso = 0;
                                 Sucursales.ActualizarTransaccionSucursales(guidString, processedLines, false, ex.Message);
                                 BaseUtil.LogException(ex);
                                 BaseUtil.LogText(line, true);
@@ -1146,6 +1154,7 @@ namespace ElleVex.Notificaciones
                     factura.Percepciones = new List<FacturaPercepcionVO>();
 
                     line = sr.ReadLine();
+                    if (line != null) lineasLeidasIngreso++;
 
                     // An Ingreso header owns the following lines up to "FinDefinicion" or the end
                     // of the file. Lines containing "Percepcion" anywhere are read as perceptions,
@@ -1165,6 +1174,7 @@ namespace ElleVex.Notificaciones
                         }
 
                         line = sr.ReadLine();
+                        if (line != null) lineasLeidasIngreso++;
                     }
                     // line here is either "FinDefinicion" or null when the file ended before the
                     // terminator, and bp receives that value.
