@@ -1401,7 +1401,7 @@ namespace PuntoDeVenta
 				factura.importeIVA[1] = recibo.Factura.importeIva105.Value;
 				factura.importeIVA[2] = recibo.Factura.importeIva.Value;
 
-				int copias = int.Parse(Configuraciones.reciboCopias);
+				int copias = string.IsNullOrEmpty(Configuraciones.reciboCopias) ? 1 : int.Parse(Configuraciones.reciboCopias);
 
 				if (File.Exists(BaseUtil.ArchivoCarpetaCC("info_factura.txt")))
 				{
