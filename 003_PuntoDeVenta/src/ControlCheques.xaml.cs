@@ -156,16 +156,16 @@ namespace PuntoDeVenta
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            // The ticked row is taken from the grid's current item; if there is none, nothing is
+            // The ticked row is taken from the checkbox's own binding; if there is none, nothing is
             // recorded.
-            var currentItem = chequesGrid.CurrentItem as ChequeVO;
+            var currentItem = (sender as FrameworkElement).DataContext as ChequeVO;
             if (currentItem == null) return;
             cobradosList.Add(currentItem);
         }
 
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            var currentItem = chequesGrid.CurrentItem as ChequeVO;
+            var currentItem = (sender as FrameworkElement).DataContext as ChequeVO;
             if (currentItem == null) return;
             cobradosList.Remove(currentItem);
         }
