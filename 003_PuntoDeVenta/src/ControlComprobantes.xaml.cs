@@ -199,9 +199,9 @@ namespace PuntoDeVenta
                 return;
             }
 
-            // CurrentItem is the row of the clicked cell. Without a row, nothing is added or
+            // The row is the checkbox's own binding. Without a row, nothing is added or
             // summed.
-            var pago = ReceiptsGrid.CurrentItem as PagoVO;
+            var pago = (sender as FrameworkElement).DataContext as PagoVO;
             if (pago == null) return;
 
             _lotesSeleccionados.Add(pago.NumeroLote);
@@ -215,7 +215,7 @@ namespace PuntoDeVenta
                 return;
             }
 
-            var pago = ReceiptsGrid.CurrentItem as PagoVO;
+            var pago = (sender as FrameworkElement).DataContext as PagoVO;
             if (pago == null) return;
 
             _lotesSeleccionados.Remove(pago.NumeroLote);
