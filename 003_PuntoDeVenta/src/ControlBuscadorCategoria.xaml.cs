@@ -147,6 +147,10 @@ namespace PuntoDeVenta
 
         void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
         {            
+            if (CategoriesGrid.Items.Count == 0)
+            {
+                return;
+            }
             Microsoft.Windows.Controls.DataGridRow dgrow = (Microsoft.Windows.Controls.DataGridRow)CategoriesGrid.ItemContainerGenerator.ContainerFromItem(CategoriesGrid.Items[0]);
             if (dgrow != null)
             {
