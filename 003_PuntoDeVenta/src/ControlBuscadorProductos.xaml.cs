@@ -417,6 +417,10 @@ namespace PuntoDeVenta
             // Rows may not be generated yet when the first result is focused. This handler retries
             // on each generator status change and unsubscribes once row 0 exists. The -= with a
             // new delegate works because delegates compare equal by target and method.
+            if (ProductosDataGrid.Items.Count == 0)
+            {
+                return;
+            }
             DataGridRow row = (DataGridRow)ProductosDataGrid.ItemContainerGenerator.ContainerFromItem(ProductosDataGrid.Items[0]);
             if (row != null)
             {
