@@ -109,6 +109,10 @@ namespace PuntoDeVenta
 
         void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
         {
+            if (dataGridResults.Items.Count == 0)
+            {
+                return;
+            }
             Microsoft.Windows.Controls.DataGridRow row1 = (Microsoft.Windows.Controls.DataGridRow)dataGridResults.ItemContainerGenerator.ContainerFromItem(dataGridResults.Items[0]);
             if (row1 != null)
             {
