@@ -166,9 +166,8 @@ namespace PuntoDeVenta
 				// below.
 				new OrquestadorRemitos().EliminarRemitoSubirStock(remito);
 
-				// The grid is not requeried after deletion, so the deleted row stays visible until
-				// the next filter.
 				Util.ShowInfo("El Remito fue eliminado exitosamente", "Entradas del Sistema");
+				this.ConsultarRecibos();
 
 			}
 			catch (Exception ex)
