@@ -245,6 +245,10 @@ namespace PuntoDeVenta
         {
             // This may fire several times before the row exists. The handler detaches itself only
             // after focus has been moved.
+            if (this.dg.Items.Count == 0)
+            {
+                return;
+            }
             var row = dg.ItemContainerGenerator.ContainerFromItem(this.dg.Items[0]) as Microsoft.Windows.Controls.DataGridRow;
 
             if (row != null)
