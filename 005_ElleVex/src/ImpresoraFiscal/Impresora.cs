@@ -835,6 +835,8 @@ namespace ElleVex.ImpresoraFiscal
         static void ImprimirCierreNFHasar(ConexionImpresora conexionImpresora, CajaVO cajaCierre)
         {
             HasarTicket hasar = GetHasar(conexionImpresora);
+            try
+            {
             // The sync runs only when the setting is the text "true", in any case.
             if (!string.IsNullOrEmpty(Cache.Configuraciones.fiscalSINCRO) && Cache.Configuraciones.fiscalSINCRO.ToLower() == "true")
                 hasar.Sincro();
@@ -859,8 +861,18 @@ namespace ElleVex.ImpresoraFiscal
             hasar.PrintNonFiscalText(string.Format("Saldo: {0}", cajaCierre.GetTotal(false).ToString("C2")), "0");
             hasar.PrintNonFiscalText(string.Format("Diferencia: {0}", cajaCierre.Diferencia.ToString("C2")), "0");
             hasar.PrintNonFiscalText("------------------------------", "0");
-            hasar.CloseNonFiscalReceipt();
-            hasar.IF_CLOSE();
+            }
+            finally
+            {
+                try
+                {
+                    hasar.CloseNonFiscalReceipt();
+                }
+                finally
+                {
+                    hasar.IF_CLOSE();
+                }
+            }
         }
 
         static void ImprimirDocumentoNFHasar(ConexionImpresora conexionImpresora, Entities.Remito remito)
