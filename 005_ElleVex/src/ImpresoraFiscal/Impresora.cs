@@ -720,8 +720,7 @@ namespace ElleVex.ImpresoraFiscal
             epson.NOFISABRE();
             epson.NOFISITEM("------------------------------");
             epson.NOFISITEM("CIERRE CAJA CHICA");
-            // "hh" is the 12-hour clock, so morning and evening times print alike.
-            epson.NOFISITEM(DateTime.Now.ToString("dd/MM/yyyy hh:mm"));
+            epson.NOFISITEM(DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
             if (Sucursales.Habilitado)
             {
                 epson.NOFISITEM(string.Format("Sucursal {0}", Sucursales.ObtenerSucursalActualNombre()));
@@ -769,7 +768,7 @@ namespace ElleVex.ImpresoraFiscal
             AbrirComprobante(21);
             ImprimirTextoLibre("------------------------------");
             ImprimirTextoLibre("CIERRE CAJA CHICA");
-            ImprimirTextoLibre(DateTime.Now.ToString("dd/MM/yyyy hh:mm"));
+            ImprimirTextoLibre(DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
             if (Sucursales.Habilitado)
             {
                 ImprimirTextoLibre(string.Format("Sucursal {0}", Sucursales.ObtenerSucursalActualNombre()));
@@ -810,7 +809,7 @@ namespace ElleVex.ImpresoraFiscal
 
             dh_rg3561.ImprimirTextoGenerico(attss, "------------------------------");
             dh_rg3561.ImprimirTextoGenerico(attss, "CIERRE CAJA CHICA");
-            dh_rg3561.ImprimirTextoGenerico(attss, DateTime.Now.ToString("dd/MM/yyyy hh:mm"));
+            dh_rg3561.ImprimirTextoGenerico(attss, DateTime.Now.ToString("dd/MM/yyyy HH:mm"));
             if (Sucursales.Habilitado)
             {
                 dh_rg3561.ImprimirTextoGenerico(attss, string.Format("Sucursal {0}", Sucursales.ObtenerSucursalActualNombre()));
@@ -843,7 +842,7 @@ namespace ElleVex.ImpresoraFiscal
             hasar.OpenNonFiscalReceipt();
             hasar.PrintNonFiscalText("------------------------------", "0");
             hasar.PrintNonFiscalText("CIERRE CAJA CHICA", "0");
-            hasar.PrintNonFiscalText(DateTime.Now.ToString("dd/MM/yyyy hh:mm"), "0");
+            hasar.PrintNonFiscalText(DateTime.Now.ToString("dd/MM/yyyy HH:mm"), "0");
             if (Sucursales.Habilitado)
             {
                 hasar.PrintNonFiscalText(string.Format("Sucursal {0}", Sucursales.ObtenerSucursalActualNombre()), "0");
