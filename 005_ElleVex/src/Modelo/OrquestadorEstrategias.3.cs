@@ -36,7 +36,7 @@ namespace ElleVex.Modelo
                 // Lines whose description contains " - SEÑA" are excluded, so deposits never
                 // appear inside a category total. Credit-note totals and discounts are subtracted
                 // from invoice ones per category; the Any() checks turn an empty side into 0.
-                List<Venta> ventas = GlobalEntities.Modelo.FacturaDetalle.Include("Producto.Categoria").Include("Factura").Include("Factura.TipoFactura").Where(fd => fd.Factura.fecha >= fechaDesde && fd.Factura.fecha <= fechaHasta && fd.Factura.fechaAnulacion == null && FacturasYNCs.Contains(fd.Factura.TipoFactura.id) && fd.Producto.Categoria != null && fd.Producto != null && fd.descripcion.Contains(" - SEÑA") == false).ToList()
+                List<Venta> ventas = GlobalEntities.Modelo.FacturaDetalle.Include("Producto.Categoria").Include("Factura").Include("Factura.TipoFactura").Where(fd => (fechaDesde == null || fd.Factura.fecha >= fechaDesde) && (fechaHasta == null || fd.Factura.fecha <= fechaHasta) && fd.Factura.fechaAnulacion == null && FacturasYNCs.Contains(fd.Factura.TipoFactura.id) && fd.Producto.Categoria != null && fd.Producto != null && fd.descripcion.Contains(" - SEÑA") == false).ToList()
                     .GroupBy(fd => new {
                         fd.Producto.Categoria.descripcion
                     }).Select(g => new Venta
@@ -110,7 +110,7 @@ namespace ElleVex.Modelo
                         inner join factura f on f.id = fd.idFactura
                         inner join producto p on p.id = fd.idproducto
                         inner join categoria c on c.id = p.idcategoria
-                        where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
+                        where (@FechaDesde IS NULL OR fd.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR fd.fecha <= @FechaHasta) and fd.descripcion not like '% - seña%'
                         and fd.idusuarioanulacion is null
                         group by c.descripcion, p.descripcion, fd.idtipofactura, idfactura,f.importeIva) a
                         group by categoria, descripcion
@@ -260,7 +260,7 @@ namespace ElleVex.Modelo
                     var descuentos = dbConn.Query<VentasVO>(@"select idtipofactura, coalesce(sum(importe),0) descuentos
                                                     from facturadescuento fd
                                                     inner join factura f on f.id = fd.idfactura
-                                                    where f.fecha between @FechaDesde and @FechaHasta 
+                                                    where (@FechaDesde IS NULL OR f.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR f.fecha <= @FechaHasta) 
                                                     and idfacturadetalle is null
                                                     and f.idusuarioanulacion is null
                                                     group by idtipofactura", new { FechaDesde = fechaDesde, FechaHasta = fechaHasta }).ToList();
