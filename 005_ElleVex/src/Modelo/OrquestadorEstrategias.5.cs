@@ -29,7 +29,7 @@ namespace ElleVex.Modelo
                    .Where(fd => fd.idUsuarioAnulacion == null
                                 && fd.idTipoFactura != null && fd.fecha != null && fd.origen != null
                                 && FacturasYNCs.Contains(fd.idTipoFactura.Value)
-                                && fd.fecha >= fechaDesde && fd.fecha <= fechaHasta && fd.Producto != null)
+                                && (fechaDesde == null || fd.fecha >= fechaDesde) && (fechaHasta == null || fd.fecha <= fechaHasta) && fd.Producto != null)
                     .ToList()
                     .Where(fd => fd.descripcion == null || !fd.descripcion.Contains(" - SEÑA"))
                     .GroupBy(fd => new { fd.Producto, Fecha = fd.fecha.Value.Date, fd.origen })
@@ -145,7 +145,7 @@ namespace ElleVex.Modelo
                         inner join factura f on f.id = fd.idFactura
                         inner join producto p on p.id = fd.idproducto
                         inner join categoria c on c.id = p.idcategoria
-                        where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
+                        where (@FechaDesde IS NULL OR fd.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR fd.fecha <= @FechaHasta) and fd.descripcion not like '% - seña%'
                         and fd.idusuarioanulacion is null
                         group by c.descripcion, fd.idtipofactura, f.importeIva) a
                         group by categoria
