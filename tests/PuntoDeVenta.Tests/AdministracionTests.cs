@@ -471,6 +471,8 @@ namespace PuntoDeVenta.Tests
 
             Assert.False(ventas.HuboError, ventas.Mensaje);
             Assert.Equal("Otoño - Invierno", ventas.Valores.Single().Temporada);
+            // With no start date the range is open: the sale is still listed.
+            Assert.Single(new OrquestadorEstrategias().ObtenerVentasProductoUnidades(null, DateTime.Today, false).Valores);
         }
 
         /// <summary>Two R-1 sold to Ana Perez (B, cost 400 each) and one returned on a credit note (NCB), as the till stores them.</summary>

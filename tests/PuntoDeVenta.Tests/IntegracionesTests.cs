@@ -106,6 +106,13 @@ namespace PuntoDeVenta.Tests
                 Assert.Contains("alta_facturaventa", pedidos[1]);
                 Assert.Contains("SESION-1", pedidos[1]);
                 Assert.Contains("\"numeroventa\":\"00000042\"", pedidos[1]);
+
+                // A customer's invoice: the customer is looked up on the same session.
+                ColppyAPI.GenerarComprobante(new FacturaVO { numero = "0001-00000043", fecha = DateTime.Today, total = 121,
+                    TipoFactura = new TipoFactura { codigo = "B" }, Cliente = new Cliente { razonSocial = "Gomez SA", cuit = "30712345678" },
+                    Detalles = new List<FacturaDetalleVO> { new FacturaDetalleVO { descripcion = "Remera", precio = 121, iva = 21 } } });
+                Assert.Contains("\"sesion\":{\"usuario\":\"tienda@example.com\",\"claveSesion\":\"SESION-1\"}",
+                    servidor.Pedidos.First(p => p.Contains("listar_cliente")));
             }
         }
 
