@@ -201,6 +201,7 @@ namespace PuntoDeVenta.Tests
             GlobalEntities.RefreshModel();
             var ingreso = new OrquestadorUsuarios().ObtenerUsuarioAutenticado(new Usuario { nombreUsuario = "juan", password = "clave" });
             Assert.False(ingreso.HuboError);
+            Assert.True(new OrquestadorUsuarios().ObtenerUsuarioAutenticado(new Usuario { nombreUsuario = "juan", password = "CLAVE" }).HuboError);
             Assert.True(Global.EsUsuarioRolOMayor(ingreso.Valores, RolesEnum.Supervisor));
             Assert.Equal("luis", GlobalEntities.Modelo.Usuario.Single(u => u.id == luis.idUsuario).nombreUsuario);
         }
