@@ -48,7 +48,7 @@ namespace ElleVex.Modelo
                 case when f.idtipofactura in (7,8,9) then max(f.total) * (-1) else max(f.total) end importe
                 from factura f 
                 inner join facturadetalle fd on fd.idfactura = f.id
-                where f.fecha between @FechaDesde and @FechaHasta
+                where (@FechaDesde IS NULL OR f.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR f.fecha <= @FechaHasta)
                 and f.idusuarioanulacion is null and f.idtipofactura in (1,2,3,7,8,9) and fd.idproducto > 0
                 group by f.fecha, f.numero, f.fechaSinHora, f.idtipofactura) a
                 group by fechaSinHora", new
@@ -81,11 +81,10 @@ namespace ElleVex.Modelo
                     fechaHasta = ((DateTime)fechaHasta).DiaCompleto();
 
                 // ToList brings every matching invoice into memory before grouping. A null
-                // fechaDesde or fechaHasta makes its comparison false, so that call returns an
-                // empty list.
+                // fechaDesde or fechaHasta leaves that side of the range open.
                 var fs = GlobalEntities.Modelo.Factura
                     .Include("TipoFactura").Where(f => f.fechaAnulacion == null && this.FacturasYNCs.Contains(f.TipoFactura.id)
-                        && f.fecha >= fechaDesde && f.fecha <= fechaHasta).ToList();
+                        && (fechaDesde == null || f.fecha >= fechaDesde) && (fechaHasta == null || f.fecha <= fechaHasta)).ToList();
                 decimal sub = fs.Count();
                 List<Venta> ventas = fs.GroupBy(f => new { f.fechaSinHora })
                    .Select(g =>
@@ -133,7 +132,7 @@ namespace ElleVex.Modelo
                            (fd, u) => new { fd, u })
                            .Where(x => x.fd.fechaAnulacion == null
                               && this.FacturasYNCs.Contains(x.fd.TipoFactura.id)
-                            && x.fd.fecha >= fechaDesde && x.fd.fecha <= fechaHasta)
+                            && (fechaDesde == null || x.fd.fecha >= fechaDesde) && (fechaHasta == null || x.fd.fecha <= fechaHasta))
                             .GroupBy(dia => new { dia.u }, (dia) => dia.fd)
                         .Select(g =>
                             new Venta
@@ -171,7 +170,7 @@ namespace ElleVex.Modelo
                     .Join(GlobalEntities.Modelo.Usuario, fd => fd.Factura.idUsuarioVenta, u => u.id, (fd, u) => new { fd, u })
                     .Where(x => x.fd.Factura.fechaAnulacion == null
                         && this.FacturasYNCs.Contains(x.fd.Factura.TipoFactura.id)
-                        && x.fd.Factura.fecha >= fechaDesde && x.fd.Factura.fecha <= fechaHasta
+                        && (fechaDesde == null || x.fd.Factura.fecha >= fechaDesde) && (fechaHasta == null || x.fd.Factura.fecha <= fechaHasta)
                         && x.fd.Producto != null)
                     .Select(x => new
                     {
@@ -225,7 +224,7 @@ namespace ElleVex.Modelo
                     .Join(GlobalEntities.Modelo.Usuario, f => f.idUsuarioVenta, u => u.id, (f, u) => new { f, u })
                     .Where(x => x.f.fechaAnulacion == null
                         && this.FacturasYNCs.Contains(x.f.TipoFactura.id)
-                        && x.f.fecha >= fechaDesde && x.f.fecha <= fechaHasta)
+                        && (fechaDesde == null || x.f.fecha >= fechaDesde) && (fechaHasta == null || x.f.fecha <= fechaHasta))
                     .Select(x => new { x.f.fecha, x.u.nombre, idTipoFactura = x.f.TipoFactura.id, x.f.total })
                     .ToList()
                     .GroupBy(x => new { x.fecha.Date, x.nombre })
