@@ -128,7 +128,7 @@ namespace ElleVex.Modelo
                     from facturadetalle fd
                     inner join factura f on f.id = fd.idFactura
                     inner join producto p on p.id = fd.idproducto
-                    where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
+                    where (@FechaDesde IS NULL OR fd.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR fd.fecha <= @FechaHasta) and fd.descripcion not like '% - seña%'
                     and (@idListaPrecio IS NULL OR idListaPrecio = @idListaPrecio) and fd.idusuarioanulacion is null
                     group by codigo, p.descripcion, temporada, fd.idtipofactura, idListaprecio, f.importeIva) a
                     left join listaprecios lp on lp.id = idlistaprecio
@@ -225,7 +225,7 @@ namespace ElleVex.Modelo
                         inner join factura f on f.id = fd.idfactura 
                         inner join producto p on p.id = fd.idproducto
                         left join proveedor prov on prov.id = p.idproveedor
-                        where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
+                        where (@FechaDesde IS NULL OR fd.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR fd.fecha <= @FechaHasta) and fd.descripcion not like '% - seña%'
                         and (@IdProveedor IS NULL OR prov.id = @IdProveedor) and fd.idusuarioanulacion is null 
                         group by codigo, p.descripcion, temporada, fd.idtipofactura, prov.nombre, fechasinhora, p.stock, f.importeIva) a
                         group by codigo, descripcion, temporada, nombre, fechasinhora, costo, stock";
@@ -243,7 +243,7 @@ namespace ElleVex.Modelo
                         inner join factura f on f.id = fd.idFactura
                         inner join producto p on p.id = fd.idproducto
                         left join proveedor prov on prov.id = p.idproveedor
-                        where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
+                        where (@FechaDesde IS NULL OR fd.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR fd.fecha <= @FechaHasta) and fd.descripcion not like '% - seña%'
                         and (@IdProveedor IS NULL OR prov.id = @IdProveedor) and fd.idusuarioanulacion is null
                         group by codigo, p.descripcion, temporada, fd.idtipofactura, prov.nombre,p.stock, f.importeIva) a
                         group by codigo, descripcion, temporada, nombre, costo, stock";
@@ -264,7 +264,7 @@ namespace ElleVex.Modelo
                         inner join factura f on f.id = fd.idFactura
                         inner join producto p on p.id = fd.idproducto
                         left join proveedor prov on prov.id = p.idproveedor
-                        where fd.fecha between @FechaDesde and @FechaHasta and fd.descripcion not like '% - seña%'
+                        where (@FechaDesde IS NULL OR fd.fecha >= @FechaDesde) and (@FechaHasta IS NULL OR fd.fecha <= @FechaHasta) and fd.descripcion not like '% - seña%'
                         and (@IdProveedor IS NULL OR prov.id = @IdProveedor) 
                         group by codigo, p.descripcion, temporada, fd.idtipofactura, prov.nombre, costoPromedio, p.stock, f.importeIva) a
                         group by codigo, descripcion, temporada, nombre, costo, stock";
