@@ -485,7 +485,7 @@ namespace ElleVex.Modelo
                 var facturas = GlobalEntities.Modelo.Factura
                     .Include("TipoFactura")
                     .Where(f => f.fechaAnulacion == null && FacturasYNCs.Contains(f.TipoFactura.id)
-                           && f.fecha >= fechaDesde && f.fecha <= fechaHasta).ToList();
+                           && (fechaDesde == null || f.fecha >= fechaDesde) && (fechaHasta == null || f.fecha <= fechaHasta)).ToList();
 
                 var cantidadFacturas = facturas.Count();
 
