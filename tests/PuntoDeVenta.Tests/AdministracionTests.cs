@@ -706,6 +706,8 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(porCategoria(null), porCategoria(todas));
             Assert.Equal(porUsuario(null), porUsuario(todosLosUsuarios.id));
             Assert.Equal(porLista(null), porLista(principal.id));
+            // With no start date the range is open: the same sales are listed.
+            Assert.Equal(porLista(null), new[] { new OrquestadorEstrategias().ObtenerVentasProducto(null, hoy, false, null).Valores.Count });
         }
     }
 }
