@@ -608,6 +608,21 @@ namespace PuntoDeVenta.Tests
         }
 
         /// <summary>
+        /// As ControlDetallesPago previews a card surcharge of 50 on a sale of 1000 with a general
+        /// discount of 10 %: the preview takes off the whole 100, and the discount stays at 100.
+        /// </summary>
+        [Fact]
+        public void ElTotalConRecargoDeUnaVentaConDescuentoGeneralRestaSuDescuento()
+        {
+            FacturaVO venta = Comprobante(TipoFacturaEnum.B, Producto("RG1", 1000), 1);
+            DescuentoVO descuento = venta.CrearDescuento(venta, TipoDescuentoEnum.Porcentaje, 10, null, Global.Usuario.id);
+            venta.Recalcular();
+
+            Assert.Equal(950m, Math.Round(venta.ObtenerTotalConPotencialRecargo(50), 2));
+            Assert.Equal(100m, descuento.importe);
+        }
+
+        /// <summary>
         /// As ControlDetalleFactura reprints a stored sale with a discount of 100 on one line: the
         /// line shows its amount before the discount and the discount below it, as the sale printed.
         /// </summary>
