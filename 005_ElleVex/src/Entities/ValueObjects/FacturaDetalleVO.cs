@@ -125,7 +125,7 @@ namespace ElleVex.Entities.ValueObjects
 
         private decimal ObtenerPrecioNeto(decimal precio, decimal? iva)
         {
-            if (iva == null || iva == 0 || precio == 0)
+            if (iva == null || precio == 0)
                 return 0;
             return precio / (1 + iva.Value / 100);
         }
