@@ -171,6 +171,19 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new[] { 100m, 100m }, new[] { factura.Detalles.Single().total, factura.total });
         }
 
+        /// <summary>An A sale of a product without VAT (0 %) keeps the line's price.</summary>
+        [Fact]
+        public void UnaVentaADeUnProductoSinIvaGuardaSuPrecio()
+        {
+            Producto producto = Producto("EX1", 100);
+            producto.iva = 0;
+            FacturaVO venta = Comprobante(TipoFacturaEnum.A, producto, 1);
+
+            Factura factura = facturacion.ObtenerFacturaConDetalles(facturacion.AgregarFactura(venta, null, "1").Id);
+
+            Assert.Equal(new[] { 100m, 100m }, new[] { factura.Detalles.Single().precio, factura.total });
+        }
+
         [Fact]
         public void UnaNotaDeCreditoDevuelveEfectivoSoloSiLoDevuelve()
         {
