@@ -11,6 +11,7 @@ namespace PuntoDeVenta.Tests
         {
             Assert.Equal("Cero", NumeroATexto.EnLetras(0));
             Assert.Equal("Mil Doscientos Treinta y Cuatro con 50/100", NumeroATexto.EnLetras(1234.5));
+            Assert.Equal("Menos Doce con 50/100", NumeroATexto.EnLetras(-12.5));
         }
 
         [Fact]
