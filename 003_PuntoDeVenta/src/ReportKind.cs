@@ -2,7 +2,7 @@ namespace PuntoDeVenta
 {
     /// <summary>
     /// The area (module) whose reports ControlReportes lists, or the report a ControlInformes
-    /// button opens. ControlReportes.2.cs calls the same type Modulos.
+    /// button opens. ControlReportes.ReportList.cs calls the same type Modulos.
     /// </summary>
     public enum ReportKind
     {
