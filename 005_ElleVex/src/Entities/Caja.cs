@@ -10,7 +10,7 @@ namespace ElleVex.Entities
         {
             get
             {
-                if (idTipoCaja == 1 || idTipoCaja == 5 || idTipoCaja == 7 || idTipoCaja == 3)
+                if (idTipoCaja == (int)TipoCajaEnum.Ingreso || idTipoCaja == (int)TipoCajaEnum.DiferenciaAFavor || idTipoCaja == (int)TipoCajaEnum.CierreEmpleado || idTipoCaja == (int)TipoCajaEnum.Cierre)
                     return monto.ToString("C2");
                 return string.Empty;
             }
@@ -20,7 +20,7 @@ namespace ElleVex.Entities
         {
             get
             {
-                if (idTipoCaja == 2 || idTipoCaja == 6 || idTipoCaja == 8)
+                if (idTipoCaja == (int)TipoCajaEnum.Egreso || idTipoCaja == (int)TipoCajaEnum.DiferenciaEnContra || idTipoCaja == (int)TipoCajaEnum.Diferencia)
                     return monto.ToString("C2");
                 return string.Empty;
             }

@@ -104,7 +104,7 @@ namespace ElleVex.Modelo
             {
                 var res = new List<DiferenciaCajaVO>();
                 var us = new OrquestadorUsuarios();
-                var movimientos = GlobalEntities.Modelo.Caja.Where(c => c.TipoCaja.id == 8 && c.monto != 0).OrderByDescending(c => c.fecha).ToList();
+                var movimientos = GlobalEntities.Modelo.Caja.Where(c => c.TipoCaja.id == (int)TipoCajaEnum.Diferencia && c.monto != 0).OrderByDescending(c => c.fecha).ToList();
 
                 foreach (var mov in movimientos)
                     res.Add(new DiferenciaCajaVO

@@ -78,7 +78,7 @@ namespace ElleVex.Entities.ValueObjects
             {
                 // Only these type ids show Monto as income. The egreso ids are a separate set, and
                 // an id in neither set shows in neither column.
-                if (IdTipoCaja == 1 || IdTipoCaja == 5 || IdTipoCaja == 7 || IdTipoCaja == 3)
+                if (IdTipoCaja == (int)TipoCajaEnum.Ingreso || IdTipoCaja == (int)TipoCajaEnum.DiferenciaAFavor || IdTipoCaja == (int)TipoCajaEnum.CierreEmpleado || IdTipoCaja == (int)TipoCajaEnum.Cierre)
                     return Monto.ToString("C2");
                 else
                     return string.Empty;
@@ -88,7 +88,7 @@ namespace ElleVex.Entities.ValueObjects
         {
             get
             {
-                if (IdTipoCaja == 2 || IdTipoCaja == 6 || IdTipoCaja == 8)
+                if (IdTipoCaja == (int)TipoCajaEnum.Egreso || IdTipoCaja == (int)TipoCajaEnum.DiferenciaEnContra || IdTipoCaja == (int)TipoCajaEnum.Diferencia)
                     return Monto.ToString("C2");
                 else
                     return string.Empty;
