@@ -139,7 +139,7 @@ namespace ElleVex.Modelo
             if (id != null)
                 return GlobalEntities.Modelo.Usuario.Include("Roles").Include("Roles.Rol").Where(u => u.id == id).FirstOrDefault();
             else
-                return GlobalEntities.Modelo.Usuario.Include("Roles").Include("Roles.Rol").Where(u => u.Roles.Any(r => r.Rol.id == 5) && u.fechaAnulado == null).FirstOrDefault();
+                return GlobalEntities.Modelo.Usuario.Include("Roles").Include("Roles.Rol").Where(u => u.Roles.Any(r => r.Rol.id == (int)RolesEnum.Duenio) && u.fechaAnulado == null).FirstOrDefault();
         }
 
 
