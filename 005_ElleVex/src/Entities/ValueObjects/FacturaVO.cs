@@ -315,7 +315,7 @@ namespace ElleVex.Entities.ValueObjects
                     importe = desc.importe,
                     idProducto = prod != null ? prod.id : 0,
                     iva = prod != null ? prod.GetIVA() : Cache.IvaDefault,
-                    Tipo = (TipoDescuentoEnum)(desc.TipoDescuento.id == 1 ? 1 : 2)
+                    Tipo = desc.TipoDescuento.id == (int)TipoDescuentoEnum.Porcentaje ? TipoDescuentoEnum.Porcentaje : TipoDescuentoEnum.Monto
                 };
             if (factura != null)
             {
@@ -919,9 +919,9 @@ namespace ElleVex.Entities.ValueObjects
 
             if (Descuentos != null)
             {
-                if (Descuentos.Any(d => d.idTipoDescuento == 1 && d.idProducto == 0))
+                if (Descuentos.Any(d => d.idTipoDescuento == (int)TipoDescuentoEnum.Porcentaje && d.idProducto == 0))
                 {
-                    foreach (var d in Descuentos.Where(d => d.idTipoDescuento == 1 && d.idProducto == 0))
+                    foreach (var d in Descuentos.Where(d => d.idTipoDescuento == (int)TipoDescuentoEnum.Porcentaje && d.idProducto == 0))
                     {
                         // On A/NDA without DtoAFinal the percentage applies to the net subtotal,
                         // otherwise to the gross total; 10 % of 1000 gives 100. The importe
