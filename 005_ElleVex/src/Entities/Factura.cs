@@ -46,7 +46,7 @@ namespace ElleVex.Entities {
         /// false, and Traducir's tax split then treats the invoice as the non-1/7 case.
         /// </summary>
         public bool EsFacturaResponsable() {
-            return this.TipoFactura != null && (this.TipoFactura.id == 1 || this.TipoFactura.id == 7);
+            return this.TipoFactura != null && (this.TipoFactura.id == (int)TipoFacturaEnum.A || this.TipoFactura.id == (int)TipoFacturaEnum.NCA);
         }
 
         /// <summary>
