@@ -396,7 +396,7 @@ namespace ElleVex.Modelo
             try
             {
                 // si esta vacio y cond fiscal es consumidor final no verifico
-                if (string.IsNullOrEmpty(cliente.cuit) && cliente.CondicionFiscal.id == 4)
+                if (string.IsNullOrEmpty(cliente.cuit) && cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.ConsumidorFinal)
                     return new ResultadoOperacionGenerica<bool>("La evaluación de CUIT cliente se han obtenido correctamente", false);
 
                 // The client itself and voided clients are not counted as duplicates.

@@ -482,7 +482,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
                     // Condition 3 prints the two "Responsable Monotributo" lines in the address
                     // slots on second-generation printers and in the variable text lines on older
                     // ones.
-                    if (fvo.Cliente.CondicionFiscal != null && fvo.Cliente.CondicionFiscal.id == 3)
+                    if (fvo.Cliente.CondicionFiscal != null && fvo.Cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Monotributista)
                     {//segun segunda genracion
                         
                         
