@@ -366,18 +366,18 @@ namespace BaseLibrary.MELI
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null)
                         }));
                 }
-                if (WebCallSites.invokeMemberSite == null)
+                if (WebCallSites.deserializeObjectSite == null)
                 {
-                    WebCallSites.invokeMemberSite = CallSite<Func<CallSite, Type, object, object>>.Create(
+                    WebCallSites.deserializeObjectSite = CallSite<Func<CallSite, Type, object, object>>.Create(
                         Binder.InvokeMember(CSharpBinderFlags.None, EmbeddedStringTable.GetString(958746889), new Type[] { typeof(Category) }, typeof(Category), new CSharpArgumentInfo[]
                         {
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.UseCompileTimeType | CSharpArgumentInfoFlags.IsStaticType, null),
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null)
                         }));
                 }
-                if (WebCallSites.deserializeSite == null)
+                if (WebCallSites.toStringSite == null)
                 {
-                    WebCallSites.deserializeSite = CallSite<Func<CallSite, object, object>>.Create(
+                    WebCallSites.toStringSite = CallSite<Func<CallSite, object, object>>.Create(
                         Binder.InvokeMember(CSharpBinderFlags.None, EmbeddedStringTable.GetString(958746977), null, typeof(Category), new CSharpArgumentInfo[]
                         {
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null)
@@ -394,8 +394,8 @@ namespace BaseLibrary.MELI
                 // Per item: read a member, turn it into text, deserialize that text as a Category,
                 // then add it to the list.
                 object member = WebCallSites.getMemberSite.Target(WebCallSites.getMemberSite, item);
-                object text = WebCallSites.deserializeSite.Target(WebCallSites.deserializeSite, member);
-                object category = WebCallSites.invokeMemberSite.Target(WebCallSites.invokeMemberSite, typeof(JsonConvert), text);
+                object text = WebCallSites.toStringSite.Target(WebCallSites.toStringSite, member);
+                object category = WebCallSites.deserializeObjectSite.Target(WebCallSites.deserializeObjectSite, typeof(JsonConvert), text);
                 WebCallSites.addItemSite.Target(WebCallSites.addItemSite, categories, category);
             }
             return categories;
@@ -449,18 +449,18 @@ namespace BaseLibrary.MELI
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null)
                         }));
                 }
-                if (FileCallSites.invokeMemberSite == null)
+                if (FileCallSites.deserializeObjectSite == null)
                 {
-                    FileCallSites.invokeMemberSite = CallSite<Func<CallSite, Type, object, object>>.Create(
+                    FileCallSites.deserializeObjectSite = CallSite<Func<CallSite, Type, object, object>>.Create(
                         Binder.InvokeMember(CSharpBinderFlags.None, EmbeddedStringTable.GetString(958746889), new Type[] { typeof(Category) }, typeof(Category), new CSharpArgumentInfo[]
                         {
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.UseCompileTimeType | CSharpArgumentInfoFlags.IsStaticType, null),
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null)
                         }));
                 }
-                if (FileCallSites.deserializeSite == null)
+                if (FileCallSites.toStringSite == null)
                 {
-                    FileCallSites.deserializeSite = CallSite<Func<CallSite, object, object>>.Create(
+                    FileCallSites.toStringSite = CallSite<Func<CallSite, object, object>>.Create(
                         Binder.InvokeMember(CSharpBinderFlags.None, EmbeddedStringTable.GetString(958746977), null, typeof(Category), new CSharpArgumentInfo[]
                         {
                             CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null)
@@ -475,8 +475,8 @@ namespace BaseLibrary.MELI
                         }));
                 }
                 object member = FileCallSites.getMemberSite.Target(FileCallSites.getMemberSite, item);
-                object text = FileCallSites.deserializeSite.Target(FileCallSites.deserializeSite, member);
-                object category = FileCallSites.invokeMemberSite.Target(FileCallSites.invokeMemberSite, typeof(JsonConvert), text);
+                object text = FileCallSites.toStringSite.Target(FileCallSites.toStringSite, member);
+                object category = FileCallSites.deserializeObjectSite.Target(FileCallSites.deserializeObjectSite, typeof(JsonConvert), text);
                 FileCallSites.addItemSite.Target(FileCallSites.addItemSite, categories, category);
             }
             return categories;
@@ -490,9 +490,9 @@ namespace BaseLibrary.MELI
         {
             public static CallSite<Func<CallSite, object, object>> getMemberSite;
 
-            public static CallSite<Func<CallSite, object, object>> deserializeSite;
+            public static CallSite<Func<CallSite, object, object>> toStringSite;
 
-            public static CallSite<Func<CallSite, Type, object, object>> invokeMemberSite;
+            public static CallSite<Func<CallSite, Type, object, object>> deserializeObjectSite;
 
             public static CallSite<Action<CallSite, List<Category>, object>> addItemSite;
 
@@ -503,9 +503,9 @@ namespace BaseLibrary.MELI
         {
             public static CallSite<Func<CallSite, object, object>> getMemberSite;
 
-            public static CallSite<Func<CallSite, object, object>> deserializeSite;
+            public static CallSite<Func<CallSite, object, object>> toStringSite;
 
-            public static CallSite<Func<CallSite, Type, object, object>> invokeMemberSite;
+            public static CallSite<Func<CallSite, Type, object, object>> deserializeObjectSite;
 
             public static CallSite<Action<CallSite, List<Category>, object>> addItemSite;
 
