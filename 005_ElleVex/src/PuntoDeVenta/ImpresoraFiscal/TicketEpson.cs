@@ -428,12 +428,12 @@ namespace PuntoDeVenta.ImpresoraFiscal
 
                         
                         // For letters B and C the price goes out as the line amount unchanged.
-                        double montoSinIvaItemDefault = (double)(double)detalle.precio;
+                        double montoSinIvaItemDefault = (double)detalle.precio;
 
                         //El precio de la seña es precio entero, no es precio sin IVA
                         if (detalle.precioSenia > 0)
                         {
-                            montoSinIvaItemDefault = (double)(double)detalle.precioSenia;
+                            montoSinIvaItemDefault = (double)detalle.precioSenia;
                         }
 
                         //Tema articulo que se venden por kg
@@ -452,7 +452,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
 
                         ticket.Items.Add(new ItemTicket()
                         {
-                            Cantidad = (double)(double)detalle.cantidad,
+                            Cantidad = (double)detalle.cantidad,
                             Descripcion20 = detalle.descripcion,
                             Iva = ivaItemDefault,
                             Monto = montoSinIvaItemDefault,
@@ -524,7 +524,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
 
 
 
-                        double montoSinIvaItemDefault = (double)(double)detalle.precio;
+                        double montoSinIvaItemDefault = (double)detalle.precio;
 
                         //El precio de la seña es precio entero, no es precio sin IVA
                         if (detalle.precioSenia > 0)
@@ -534,7 +534,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
                                 // For letter A a deposit price includes VAT, so the VAT is taken
                                 // out. Example: 121 at 21% gives 121 / 1.21 = 100.0000. Without a
                                 // rate the plain price is kept.
-                                montoSinIvaItemDefault = (double)(double)Math.Round(detalle.precioSenia / (1 + detalle.iva.Value / 100), 4);
+                                montoSinIvaItemDefault = (double)Math.Round(detalle.precioSenia / (1 + detalle.iva.Value / 100), 4);
                             }
                         }
 
@@ -543,7 +543,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
 
                         ticket.Items.Add(new ItemTicket()
                         {
-                            Cantidad = (double)(double)detalle.cantidad,
+                            Cantidad = (double)detalle.cantidad,
                             Descripcion20 = detalle.descripcion,
                             Iva = ivaItemDefault,
                             Monto = montoSinIvaItemDefault,
@@ -576,10 +576,10 @@ namespace PuntoDeVenta.ImpresoraFiscal
 
                     ticket.Items.Add(new ItemTicket()
                     {
-                        Cantidad = (double)(double)detalle.cantidad,
+                        Cantidad = (double)detalle.cantidad,
                         Descripcion20 = detalle.descripcion,
                         Iva = ivaItemDefault,
-                        Monto = (double)(double)detalle.precio,
+                        Monto = (double)detalle.precio,
                         NroBultos = 1,
                         Operacion = detalle.EsDescuento ? OperacionItem.M : OperacionItem.X, //Descuento : Item
                         ImpuestosInternos = detalle.conceptoNoGravado,
@@ -632,7 +632,7 @@ namespace PuntoDeVenta.ImpresoraFiscal
                             Cantidad = 1,
                             Descripcion20 = recargo.descripcion,
                             Iva = 0,
-                            Monto = (double)(double)recargo.total,
+                            Monto = (double)recargo.total,
                             NroBultos = 1,
                             Operacion = OperacionItem.M
                         });
