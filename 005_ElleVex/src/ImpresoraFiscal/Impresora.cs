@@ -223,14 +223,14 @@ namespace ElleVex.ImpresoraFiscal
         /// This lock object serializes printing of invoices and non-fiscal slips, because each
         /// printer handles one document at a time.
         /// </summary>
-        private static object obj = new object();
+        private static object printLock = new object();
 
         public static string ImprimirFactura(ConexionImpresora conexionImpresora, FacturaVO fvo)
         {
             try
             {
 
-                lock (obj)
+                lock (printLock)
                 {
 
                     // The brand is compared in upper case. Models "TM-T900FA" and "SMH/PT-…" use
@@ -393,7 +393,7 @@ namespace ElleVex.ImpresoraFiscal
         {
             try
             {
-                lock (obj)
+                lock (printLock)
                 {
                     switch (conexionImpresora.Marca.ToUpper())
                     {
@@ -426,7 +426,7 @@ namespace ElleVex.ImpresoraFiscal
         {
             try
             {
-                lock (obj)
+                lock (printLock)
                 {
                     switch (conexionImpresora.Marca.ToUpper())
                     {
@@ -459,7 +459,7 @@ namespace ElleVex.ImpresoraFiscal
         {
             try
             {
-                lock (obj)
+                lock (printLock)
                 {
                     switch (conexionImpresora.Marca.ToUpper())
                     {
