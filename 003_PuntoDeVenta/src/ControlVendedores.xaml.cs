@@ -38,7 +38,7 @@ namespace PuntoDeVenta
         /// Subscribes to the change of the logged user; the handler gets the user name. The login
         /// comes before the panels subscribe, so a user already logged in is announced at once.
         /// </summary>
-        public static void ejt(EventHandler<GenericEventArgs<string>> handler)
+        public static void SuscribirCambioUsuario(EventHandler<GenericEventArgs<string>> handler)
         {
             UsuarioSeCambio += handler;
             if (Global.Usuario != null)

@@ -66,7 +66,7 @@ namespace PuntoDeVenta
                 // icon.
                 Notify.NotifyIcon = TrayIcon;
                 Notify.ShowInfo(titulo, mensaje);
-                ControlVendedores.ejt(new EventHandler<GenericEventArgs<string>>(ControlVendedores_UsuarioSeCambio));
+                ControlVendedores.SuscribirCambioUsuario(new EventHandler<GenericEventArgs<string>>(ControlVendedores_UsuarioSeCambio));
 
                 // This only hides the button. Nothing in this control shows it again.
                 if (Cache.Configuraciones.OcultarContacto)

@@ -86,7 +86,7 @@ namespace PuntoDeVenta
 			            Windows.Application.Current.Shutdown();
                         return;
 			        }
-                    ControlVendedores.ejt(OnLoad);
+                    ControlVendedores.SuscribirCambioUsuario(OnLoad);
 			        IniciarMainControl();
                 }
 			    else
