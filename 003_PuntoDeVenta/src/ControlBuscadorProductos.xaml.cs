@@ -352,7 +352,7 @@ namespace PuntoDeVenta
             _orquestador = new OrquestadorProductos();
 
 
-            TituloTextBlock.Text = PrintResources.jg();
+            TituloTextBlock.Text = PrintResources.TituloBuscadorProductos();
             this.UpdateLayout();
             BuscarTextBox.Focus();
         }

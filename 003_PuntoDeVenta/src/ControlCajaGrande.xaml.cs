@@ -51,7 +51,7 @@ namespace PuntoDeVenta
                 // If any step throws, the rest of the constructor is skipped and the XAML defaults
                 // remain for the controls that follow.
                 this.LoadMovements();
-                this.titleText.Text = ReportResources.ezm();
+                this.titleText.Text = ReportResources.TituloCajaGrande();
                 ActualizarInterfaz();
             }
             catch (Exception ex)

@@ -62,7 +62,7 @@ namespace PuntoDeVenta
 			this.CargarParametrosIniciales();
 			this.CargarInformacion();
 			this.CargarGrilla();
-			this.TitleTextBlock.Text = global::ReportResources.kb();
+			this.TitleTextBlock.Text = global::ReportResources.TituloClientes();
 		}
 
 		private void CargarParametrosIniciales()

@@ -52,7 +52,7 @@ namespace PuntoDeVenta
                 LoadControl();
                 AgregarColumnaSiNoExiste();
 
-                headerLabel.Text = global::ReportResources.ke();
+                headerLabel.Text = global::ReportResources.TituloCompras();
 
                 // Scale products carry price over 1000 as their unit price, which needs four
                 // decimals. For example, 1234.56 becomes 1.23456, shown as $1.2346.

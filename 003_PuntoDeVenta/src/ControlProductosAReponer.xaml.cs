@@ -57,7 +57,7 @@ namespace PuntoDeVenta
             this.productosGrid.ItemsSource = _lista;
             // ItemsSource is set before the category combo is filled. Setting SelectedIndex then
             // fires cat_SelectionChanged, which refreshes the view against the first category.
-            this.tituloTextBlock.Text = PrintResources.ii();
+            this.tituloTextBlock.Text = PrintResources.TituloProductosAReponer();
             this.categoriaComboBox.ItemsSource = new OrquestadorCategorias().ListarCategoriasCombo().Valores;
             this.categoriaComboBox.SelectedIndex = 0;
             this.UpdateLayout();

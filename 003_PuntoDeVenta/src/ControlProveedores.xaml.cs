@@ -57,7 +57,7 @@ namespace PuntoDeVenta
             this.Load();
             this.CargarProveedores();
 
-            this.titleBlock.Text = ReportResources.kx();
+            this.titleBlock.Text = ReportResources.TituloProveedores();
         }
 
         public ControlProveedores(bool aparteTools)

@@ -38,7 +38,7 @@ namespace PuntoDeVenta {
 				InitializeComponent();
 				BuildReportItems(modulo);
 				reportDirectory = System.IO.Path.GetTempPath();
-				FechaDesdeParaMostrar.Text = PrintResources.jd();
+				FechaDesdeParaMostrar.Text = PrintResources.FechaDesde();
 				if (!String.IsNullOrWhiteSpace(BaseUtil.SQLServerLocal)) {
 					string nombreDemonio = @"MSSQL$";
 					// The instance name gets a trailing "." only when the configured server name

@@ -48,7 +48,7 @@ namespace PuntoDeVenta
                 Thread.CurrentThread.CurrentUICulture = cultura;
 
                 string titulo = Cache.Titulo;
-                string mensaje = string.Format(global::PrintResources.ie(), titulo);
+                string mensaje = string.Format(global::PrintResources.MensajeBienvenida(), titulo);
                 TrayIcon.ToolTipText = Cache.Titulo;
 
                 if (Cache.EsModoEntrenamiento)

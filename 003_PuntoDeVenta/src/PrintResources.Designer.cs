@@ -16,20 +16,20 @@ internal sealed class PrintResources {
         return resourceMan;
     }
     
-    internal static string ie() {
-        return GetResourceManager().GetString("ie", resourceCulture);
+    internal static string MensajeBienvenida() {
+        return GetResourceManager().GetString("MensajeBienvenida", resourceCulture);
     }
     
-    internal static string ii() {
-        return GetResourceManager().GetString("ii", resourceCulture);
+    internal static string TituloProductosAReponer() {
+        return GetResourceManager().GetString("TituloProductosAReponer", resourceCulture);
     }
     
-    internal static string jg() {
-        return GetResourceManager().GetString("jg", resourceCulture);
+    internal static string TituloBuscadorProductos() {
+        return GetResourceManager().GetString("TituloBuscadorProductos", resourceCulture);
     }
     
-    internal static string jd() {
-        return GetResourceManager().GetString("jd", resourceCulture);
+    internal static string FechaDesde() {
+        return GetResourceManager().GetString("FechaDesde", resourceCulture);
     }
     
     internal static string GetNombreSucursal() {

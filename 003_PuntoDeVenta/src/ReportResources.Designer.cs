@@ -82,19 +82,19 @@ public sealed class ReportResources {
         return GetResourceManager().GetString("bienVenida", resourceCulture);
     }
     
-    internal static string ezm() {
-        return GetResourceManager().GetString("ezm", resourceCulture);
+    internal static string TituloCajaGrande() {
+        return GetResourceManager().GetString("TituloCajaGrande", resourceCulture);
     }
     
-    internal static string kb() {
-        return GetResourceManager().GetString("kb", resourceCulture);
+    internal static string TituloClientes() {
+        return GetResourceManager().GetString("TituloClientes", resourceCulture);
     }
     
-    internal static string ke() {
-        return GetResourceManager().GetString("ke", resourceCulture);
+    internal static string TituloCompras() {
+        return GetResourceManager().GetString("TituloCompras", resourceCulture);
     }
     
-    internal static string kx() {
-        return GetResourceManager().GetString("kx", resourceCulture);
+    internal static string TituloProveedores() {
+        return GetResourceManager().GetString("TituloProveedores", resourceCulture);
     }
 }
