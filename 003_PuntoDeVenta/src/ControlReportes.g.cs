@@ -228,7 +228,7 @@ namespace PuntoDeVenta {
             }
             internal ElleVex.Entities.ProductoVO ColorGroupToVo(System.Linq.IGrouping<global::ColorGroupKey<ElleVex.Entities.Color>, ElleVex.Entities.Producto> @as) {
                 return new ElleVex.Entities.ProductoVO {
-                    Color = @as.Key.ok(),
+                    Color = @as.Key.GetColor(),
                     idTalles = @as.Select(TalleIdForColorSelector ?? (TalleIdForColorSelector = Instance.TalleIdForColor)).ToArray(),
                     stockTalles = @as.Select(StockValueForColorSelector ?? (StockValueForColorSelector = Instance.StockValueForColor)).ToArray()
                 };
@@ -340,7 +340,7 @@ namespace PuntoDeVenta {
                 decimal subTotal = @as.Sum(IvaSubTotalSelector ?? (IvaSubTotalSelector = Instance.IvaSubTotal));
                 decimal total = @as.Sum(IvaGrandTotalSelector ?? (IvaGrandTotalSelector = Instance.IvaGrandTotal));
                 decimal perceptions = @as.Sum(IvaPerceptionsSelector ?? (IvaPerceptionsSelector = Instance.IvaPerceptions));
-                return new global::SalesGroupRow<string, string, string, string, decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal>(@as.Key.Fecha, @as.Key.os(), firstInvoice, lastInvoice, total21, iva21, total105, iva105, total0, subTotal, total, perceptions);
+                return new global::SalesGroupRow<string, string, string, string, decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal>(@as.Key.Fecha, @as.Key.GetTipoFactura(), firstInvoice, lastInvoice, total21, iva21, total105, iva105, total0, subTotal, total, perceptions);
             }
             internal string IvaInvoiceName(ElleVex.Entities.ValueObjects.IVAVenta @as) {
                 return @as.Factura;

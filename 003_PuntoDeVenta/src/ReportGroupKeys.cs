@@ -56,7 +56,7 @@ internal sealed class ColorGroupKey<T>
         this.color = color;
     }
 
-    public T ok()
+    public T GetColor()
     {
         return color;
     }
@@ -86,7 +86,7 @@ internal sealed class GroupKey2<TFecha, TTipo>
 
     public TFecha Fecha { get { return fecha; } }
 
-    public TTipo os()
+    public TTipo GetTipoFactura()
     {
         return tipoFactura;
     }
