@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-// Grouping keys and rows of the LINQ queries in ControlReportes (ControlReportes.g.cs). They
+// Grouping keys and rows of the LINQ queries in ControlReportes (ControlReportes.DelegateCache.cs). They
 // compare by value, so GroupBy and Distinct put equal keys together.
 
 internal sealed class ReportGroupKey<T>
