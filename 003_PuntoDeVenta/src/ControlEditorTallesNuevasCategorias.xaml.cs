@@ -255,14 +255,14 @@ namespace PuntoDeVenta
 
         /// <summary>
         /// Both Omitir and Cancelar use this handler. Nothing is saved; the popup is asked to
-        /// close, then the migration step's cmd runs.
+        /// close, then the migration step's EscribirPlantilla runs.
         /// </summary>
         private void CancelarClic(object sender, RoutedEventArgs e)
         {
             if (DebeCerrar != null)
                 DebeCerrar(this, new GenericEventArgs<bool>(true));
 
-            _vp3.cmd();
+            _vp3.EscribirPlantilla();
         }
         #endregion
 

@@ -80,7 +80,7 @@ namespace PuntoDeVenta
                 if (Cache.EsIndumentaria && nuevas.Count > 0)
                 {
                     // The editor saves the categories with their sizes and then calls
-                    // AMigracionLimpiarTablaTalles, or cmd when they are skipped.
+                    // AMigracionLimpiarTablaTalles, or EscribirPlantilla when they are skipped.
                     var editor = new ControlEditorTallesNuevasCategorias(nuevas, this);
                     Util.CrearPopup(ReportResources.EditorTalles, Util.PopupMaxWidth, Util.PopupMaxHeight, editor, false, false).ShowDialog();
                     return;
@@ -93,7 +93,7 @@ namespace PuntoDeVenta
                 }
                 Cache.RefrescarCacheCategorias(false);
 
-                this.cmd();
+                this.EscribirPlantilla();
             }
             catch (Exception ex)
             {
@@ -110,14 +110,14 @@ namespace PuntoDeVenta
         {
             Cache.RefrescarCacheTalles();
             this.Informar("Categorías y talles guardados.");
-            this.cmd();
+            this.EscribirPlantilla();
         }
 
         /// <summary>
         /// Writes the template to import, with one row per row of the sheet and one column per
         /// mapped option, and ends the step.
         /// </summary>
-        public void cmd()
+        public void EscribirPlantilla()
         {
             try
             {
