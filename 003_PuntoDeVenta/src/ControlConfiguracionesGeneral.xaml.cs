@@ -82,13 +82,13 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
 
                     outputFile.WriteLine(StringTable.Lookup(-210781137));
                     outputFile.WriteLine(StringTable.Lookup(-210781096));
-                    foreach (var item in Cache.GetTalles().Where(settings.Includes).OrderBy(PredicateCache.Instance.SelectTalleId))
+                    foreach (var item in Cache.GetTalles().Where(settings.Includes).OrderBy(t => t.id))
                     {
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210781060), item.id, item.descripcion, item.talleSucId));
                     }
 
                     outputFile.WriteLine(StringTable.Lookup(-210780980));
-                    foreach (var item in Cache.GetColores().Where(settings.Includes).OrderBy(PredicateCache.Instance.SelectColorId))
+                    foreach (var item in Cache.GetColores().Where(settings.Includes).OrderBy(c => c.id))
                     {
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210780943), item.id, item.descripcion, item.idColorPadre.RC(), item.colSucId)
                             .Replace(StringTable.Lookup(-210781161), StringTable.Lookup(-210781148)));
@@ -103,14 +103,14 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                         // The category row is written before its talle link rows so the links
                         // follow the category they belong to.
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210780803), item.id, item.descripcion, item.catSucId));
-                        foreach (var subitem in item.CategoriaTalle.Where(PredicateCache.Instance.IsActiveCategoriaTalle).OrderBy(PredicateCache.Instance.SelectCategoriaTalleId))
+                        foreach (var subitem in item.CategoriaTalle.Where(ct => ct.Talle != null).OrderBy(ct => ct.Talle.id))
                         {
                             outputFile.WriteLine(string.Format(StringTable.Lookup(-210780721), item.id, subitem.Talle.id));
                         }
                     }
 
                     outputFile.WriteLine(StringTable.Lookup(-210780647));
-                    foreach (var item in Cache.GetProductos().Where(PredicateCache.Instance.IsHighIdProducto).OrderBy(PredicateCache.Instance.SelectProductoId))
+                    foreach (var item in Cache.GetProductos().Where(p => p.id > 9).OrderBy(p => p.id))
                     {
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210780606),
     item.codigo.RC(), item.descripcion.RC(), item.precio.NUL(), item.precioNeto.NUL(), item.iva.NUL(), item.costoPromedio.NUL(),
@@ -141,7 +141,7 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
 
                     // Each supplier becomes a block keyed by provSucId and closed by the same two
                     // lines that close every later block. Only ids above 9 are exported.
-                    foreach (var item in GlobalEntities.Modelo.Proveedor.Where(p => p.id > 9).ToList().OrderBy(PredicateCache.Instance.SelectProveedorKey))
+                    foreach (var item in GlobalEntities.Modelo.Proveedor.Where(p => p.id > 9).ToList().OrderBy(p => p.provSucId))
                     {
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210780232), item.provSucId));
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210782203),
@@ -152,7 +152,7 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                         outputFile.WriteLine(StringTable.Lookup(-210780241));
                     }
 
-                    foreach (var item in Cache.GetTalles().Where(filter.Includes).OrderBy(PredicateCache.Instance.SelectTalleKey))
+                    foreach (var item in Cache.GetTalles().Where(filter.Includes).OrderBy(t => t.talleSucId))
                     {
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210781907), item.talleSucId));
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210781833), item.descripcion, item.talleSucId));
@@ -160,7 +160,7 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                         outputFile.WriteLine(StringTable.Lookup(-210780241));
                     }
 
-                    foreach (var item in Cache.GetColores().Where(filter.Includes).OrderBy(PredicateCache.Instance.SelectColorKey))
+                    foreach (var item in Cache.GetColores().Where(filter.Includes).OrderBy(c => c.id))
                     {
                         // Colour blocks are keyed by id, unlike the other blocks, which use their
                         // SucId.
@@ -172,13 +172,13 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
                     }
 
                     outputFile.WriteLine(StringTable.Lookup(-210781597));
-                    foreach (var item in GlobalEntities.Modelo.Categoria.ToList().OrderBy(PredicateCache.Instance.SelectCategoriaKey))
+                    foreach (var item in GlobalEntities.Modelo.Categoria.ToList().OrderBy(c => c.catSucId))
                     {
                         if (!item.CategoriaTalle.IsLoaded) item.CategoriaTalle.Load();
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210781572), item.catSucId));
                         outputFile.WriteLine(string.Format(StringTable.Lookup(-210781496), item.descripcion, item.catSucId));
                         outputFile.WriteLine(StringTable.Lookup(-210781422));
-                        foreach (var subitem in item.CategoriaTalle.Where(PredicateCache.Instance.IsActiveCategoriaTalleKey).OrderBy(PredicateCache.Instance.SelectCategoriaTalleKey))
+                        foreach (var subitem in item.CategoriaTalle.Where(ct => ct.Talle != null).OrderBy(ct => ct.Talle.id))
                         {
                             outputFile.WriteLine(string.Format(StringTable.Lookup(-210781377), subitem.Talle.id));
                         }
@@ -188,7 +188,7 @@ VALUES({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15})",
 
                     // This is a deferred query: Count() below and the foreach each run the filter
                     // and the sort, so the source is enumerated twice.
-                    var productosAInsertar = Cache.GetProductos().Where(PredicateCache.Instance.IsHighIdProductoAlt).OrderBy(PredicateCache.Instance.SelectProductoKey);
+                    var productosAInsertar = Cache.GetProductos().Where(p => p.id > 9).OrderBy(p => p.prodSucId);
 
                     // Writes a marker row into the receiving database's SQLSCRIPT_DBVersion with
                     // the number of products that follow.

@@ -1,36 +1,9 @@
-using System;
 using System.Globalization;
 using System.Linq;
 using ElleVex.Entities;
 
 namespace PuntoDeVenta
 {
-    /// <summary>
-    /// The selectors the settings screen's SQL exports (ExportFullBackup, ExportIncrementalBackup)
-    /// filter and sort by: ids for the full export, the branch-sync ids (SucId) for the
-    /// incremental one, whose blocks are keyed by them.
-    /// </summary>
-    internal sealed class PredicateCache
-    {
-        public static readonly PredicateCache Instance = new PredicateCache();
-
-        public readonly Func<Talle, int> SelectTalleId = t => t.id;
-        public readonly Func<Color, string> SelectColorId = c => c.id;
-        public readonly Func<CategoriaTalle, bool> IsActiveCategoriaTalle = ct => ct.Talle != null;
-        public readonly Func<CategoriaTalle, int> SelectCategoriaTalleId = ct => ct.Talle.id;
-        public readonly Func<Producto, bool> IsHighIdProducto = p => p.id > 9;
-        public readonly Func<Producto, int> SelectProductoId = p => p.id;
-
-        public readonly Func<Proveedor, string> SelectProveedorKey = p => p.provSucId;
-        public readonly Func<Talle, string> SelectTalleKey = t => t.talleSucId;
-        public readonly Func<Color, string> SelectColorKey = c => c.id;
-        public readonly Func<Categoria, string> SelectCategoriaKey = c => c.catSucId;
-        public readonly Func<CategoriaTalle, bool> IsActiveCategoriaTalleKey = ct => ct.Talle != null;
-        public readonly Func<CategoriaTalle, int> SelectCategoriaTalleKey = ct => ct.Talle.id;
-        public readonly Func<Producto, bool> IsHighIdProductoAlt = p => p.id > 9;
-        public readonly Func<Producto, string> SelectProductoKey = p => p.prodSucId;
-    }
-
     /// <summary>
     /// The sizes and colours, by description, that the full SQL export writes.
     /// </summary>
