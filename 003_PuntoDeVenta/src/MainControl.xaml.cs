@@ -48,7 +48,7 @@ namespace PuntoDeVenta
                 Thread.CurrentThread.CurrentUICulture = cultura;
 
                 string titulo = Cache.Titulo;
-                string mensaje = string.Format(global::PrintResources.ie(), titulo);
+                string mensaje = string.Format(global::PrintResources.MensajeBienvenida(), titulo);
                 TrayIcon.ToolTipText = Cache.Titulo;
 
                 if (Cache.EsModoEntrenamiento)
@@ -66,7 +66,7 @@ namespace PuntoDeVenta
                 // icon.
                 Notify.NotifyIcon = TrayIcon;
                 Notify.ShowInfo(titulo, mensaje);
-                ControlVendedores.ejt(new EventHandler<GenericEventArgs<string>>(ControlVendedores_UsuarioSeCambio));
+                ControlVendedores.SuscribirCambioUsuario(new EventHandler<GenericEventArgs<string>>(ControlVendedores_UsuarioSeCambio));
 
                 // This only hides the button. Nothing in this control shows it again.
                 if (Cache.Configuraciones.OcultarContacto)

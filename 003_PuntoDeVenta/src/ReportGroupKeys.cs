@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-// Grouping keys and rows of the LINQ queries in ControlReportes (ControlReportes.g.cs). They
+// Grouping keys and rows of the LINQ queries in ControlReportes (ControlReportes.DelegateCache.cs). They
 // compare by value, so GroupBy and Distinct put equal keys together.
 
 internal sealed class ReportGroupKey<T>
@@ -56,7 +56,7 @@ internal sealed class ColorGroupKey<T>
         this.color = color;
     }
 
-    public T ok()
+    public T GetColor()
     {
         return color;
     }
@@ -86,7 +86,7 @@ internal sealed class GroupKey2<TFecha, TTipo>
 
     public TFecha Fecha { get { return fecha; } }
 
-    public TTipo os()
+    public TTipo GetTipoFactura()
     {
         return tipoFactura;
     }
