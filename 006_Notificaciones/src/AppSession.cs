@@ -12,37 +12,37 @@ using ElleVex.Notificaciones;
 /// </summary>
 public sealed partial class AppSession
 {
-  public void bp(Categoria categoria, int accion, string prodSuc)
+  public void Procesar(Categoria categoria, int accion, string prodSuc)
   {
     new Orquestadores().ProcCategoria(categoria, accion, prodSuc);
   }
 
-  public void bp(Producto producto, int accion, string prodSuc, StatusSucursalesProductos status)
+  public void Procesar(Producto producto, int accion, string prodSuc, StatusSucursalesProductos status)
   {
     new Orquestadores().ProcProducto(producto, accion, prodSuc, status);
   }
 
-  public void bp(Talle talle, int accion)
+  public void Procesar(Talle talle, int accion)
   {
     new Orquestadores().ProcTalle(talle, accion);
   }
 
-  public void bp(Color color, int accion)
+  public void Procesar(Color color, int accion)
   {
     new Orquestadores().ProcColor(color, accion);
   }
 
-  public void bp(Material material, int accion)
+  public void Procesar(Material material, int accion)
   {
     new Orquestadores().ProcMaterial(material, accion);
   }
 
-  public void bp(Proveedor proveedor, int accion)
+  public void Procesar(Proveedor proveedor, int accion)
   {
     new Orquestadores().ProcProveedor(proveedor, accion);
   }
 
-  public void bp(Cliente cliente, int accion)
+  public void Procesar(Cliente cliente, int accion)
   {
     new Orquestadores().ProcCliente(cliente, accion);
   }
@@ -51,7 +51,7 @@ public sealed partial class AppSession
   /// An invoice whose block ended with the file instead of "FinDefinicion" may have lost
   /// products, so it is logged and not applied.
   /// </summary>
-  public void bp(FacturaCompraVO factura, int accion, string fin)
+  public void Procesar(FacturaCompraVO factura, int accion, string fin)
   {
     if (fin != "FinDefinicion")
     {
@@ -61,28 +61,28 @@ public sealed partial class AppSession
     new Orquestadores().ProcFacturaCompra(factura, accion);
   }
 
-  public void bp(TransferenciaProdVO transferencia, string carpetaSucursal, string etiquetaLog)
+  public void Procesar(TransferenciaProdVO transferencia, string carpetaSucursal, string etiquetaLog)
   {
     new Orquestadores().ProcTransferenciaStock(transferencia, carpetaSucursal, etiquetaLog);
   }
 
-  public void bq(TransferenciaProdVO transferencia, string carpetaSucursal, string etiquetaLog)
+  public void ProcesarCoordinada(TransferenciaProdVO transferencia, string carpetaSucursal, string etiquetaLog)
   {
     new Orquestadores().ProcTransferenciaStockCoordinada(transferencia, carpetaSucursal, etiquetaLog);
   }
 
-  public void bp(Precios_ListaPrecios lista)
+  public void Procesar(Precios_ListaPrecios lista)
   {
     new Orquestadores().ProcListaDePrecios(lista);
   }
 
-  public void bp(Caja caja)
+  public void Procesar(Caja caja)
   {
     new Orquestadores().ProcCajaGrande(caja);
   }
 
   /// <summary>A branch's invoice goes on to the web shop when web synchronisation is on.</summary>
-  public void bp(FacturaVO factura)
+  public void Procesar(FacturaVO factura)
   {
     if (Cache.Configuraciones.SincronizacionWeb)
       new SincronizadorWeb().UploadFactura(factura);

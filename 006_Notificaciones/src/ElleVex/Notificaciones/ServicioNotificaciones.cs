@@ -1102,7 +1102,7 @@ namespace ElleVex.Notificaciones
 
                 case "Categoria":
                     var categoria = BaseUtil.MapProperties<Categoria>(nombreEntidad, line);
-                    pro.bp(categoria, nroLinea, pathBase);
+                    pro.Procesar(categoria, nroLinea, pathBase);
                     break;
 
                 case "Producto":
@@ -1118,31 +1118,31 @@ namespace ElleVex.Notificaciones
                         Linea = line,
                         Estado = ""
                     };
-                    // The status row is added to the shared log before bp runs, so the log also
-                    // lists products whose processing then throws. bp receives the same object and
+                    // The status row is added to the shared log before Procesar runs, so the log also
+                    // lists products whose processing then throws. Procesar receives the same object and
                     // can fill in Estado.
                     Cache.LogSucursales.Add(estadoProducto);
-                    pro.bp(product, nroLinea, this.etiquetaLog, estadoProducto);
+                    pro.Procesar(product, nroLinea, this.etiquetaLog, estadoProducto);
                     break;
 
                 case "Talle":
                     var talle = BaseUtil.MapProperties<Talle>(nombreEntidad, line);
-                    pro.bp(talle, nroLinea);
+                    pro.Procesar(talle, nroLinea);
                     break;
 
                 case "Color":
                     var color = BaseUtil.MapProperties<Color>(nombreEntidad, line);
-                    pro.bp(color, nroLinea);
+                    pro.Procesar(color, nroLinea);
                     break;
 
                 case "Material":
                     var material = BaseUtil.MapProperties<Material>(nombreEntidad, line);
-                    pro.bp(material, nroLinea);
+                    pro.Procesar(material, nroLinea);
                     break;
 
                 case "Proveedor":
                     var proveedor = BaseUtil.MapProperties<Proveedor>(nombreEntidad, line);
-                    pro.bp(proveedor, nroLinea);
+                    pro.Procesar(proveedor, nroLinea);
                     break;
 
                 case "Ingreso":
@@ -1177,8 +1177,8 @@ namespace ElleVex.Notificaciones
                         if (line != null) lineasLeidasIngreso++;
                     }
                     // line here is either "FinDefinicion" or null when the file ended before the
-                    // terminator, and bp receives that value.
-                    pro.bp(factura, nroLinea, line);
+                    // terminator, and Procesar receives that value.
+                    pro.Procesar(factura, nroLinea, line);
                     break;
 
                 case "Transferencia":
@@ -1196,17 +1196,17 @@ namespace ElleVex.Notificaciones
                         };
                     }
 
-                    // The sending branch uses bp and the receiving branch uses bq. A transfer
+                    // The sending branch uses Procesar and the receiving branch uses ProcesarCoordinada. A transfer
                     // naming neither side as the current branch is only logged.
                     if (transferencia.sucursalOrigen == Cache.Configuraciones.nroSucursal)
                     {
-                        pro.bp(transferencia, pathBase, this.etiquetaLog);
+                        pro.Procesar(transferencia, pathBase, this.etiquetaLog);
                     }
                     else
                     {
                         if (transferencia.sucursalDestino == Cache.Configuraciones.nroSucursal)
                         {
-                            pro.bq(transferencia, pathBase, this.etiquetaLog);
+                            pro.ProcesarCoordinada(transferencia, pathBase, this.etiquetaLog);
                         }
                         else
                         {
@@ -1232,7 +1232,7 @@ namespace ElleVex.Notificaciones
 
                 case "Cliente":
                     var cliente = BaseUtil.MapProperties<Cliente>(nombreEntidad, line);
-                    pro.bp(cliente, nroLinea);
+                    pro.Procesar(cliente, nroLinea);
                     break;
 
                 case "PrecioPorLista":
@@ -1249,17 +1249,17 @@ namespace ElleVex.Notificaciones
                         Estado = ""
                     };
                     Cache.LogSucursales.Add(estadoListas);
-                    pro.bp(lista);
+                    pro.Procesar(lista);
                     break;
 
                 case "Caja":
                     var caja = BaseUtil.MapProperties<Caja>(nombreEntidad, line);
-                    pro.bp(caja);
+                    pro.Procesar(caja);
                     break;
 
                 case "Factura":
                     var fac = BaseUtil.MapProperties<FacturaVO>(nombreEntidad, line);
-                    pro.bp(fac);
+                    pro.Procesar(fac);
                     break;
                     #endregion
             }
