@@ -90,9 +90,9 @@ public sealed partial class PriceRow
   }
 }
 
-public sealed partial class AppSession
+public sealed partial class ProcesadorSucursales
 {
-  public AppSession()
+  public ProcesadorSucursales()
   {
     // Only installs the default user when no session exists, so an existing Global.Usuario is
     // never replaced.

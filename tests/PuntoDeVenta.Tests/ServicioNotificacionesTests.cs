@@ -181,7 +181,7 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new FileInfo(Path.Combine(dropbox, "Datos_v2.sdf")).Length, copia.Length);
         }
 
-        /// <summary>A branch file's change (action 1) to this branch's own product 621, as AppSession hands it on.</summary>
+        /// <summary>A branch file's change (action 1) to this branch's own product 621, as ProcesadorSucursales hands it on.</summary>
         [Fact]
         public void ProcProducto_ChangesTheOwnProductAndAddsNone()
         {
@@ -256,7 +256,7 @@ namespace PuntoDeVenta.Tests
                 conexion.Execute("INSERT INTO Producto (id, codigo, descripcion, precio, esProductoPadre, estampado, activo) VALUES (@id, 'DUP', @descripcion, 100, 0, 0, 1)",
                     new[] { new { id = 630, descripcion = "Buzo azul" }, new { id = 631, descripcion = "Buzo rojo" } });
 
-            new AppSession().Procesar(new Producto { prodSucId = "2-9", codigo = "DUP", descripcion = "Buzo rojo", precio = 900, sucursalOrigen = "2" }, 1, "1", new ElleVex.Modelo.Entities.ValueObjects.StatusSucursalesProductos());
+            new ProcesadorSucursales().Procesar(new Producto { prodSucId = "2-9", codigo = "DUP", descripcion = "Buzo rojo", precio = 900, sucursalOrigen = "2" }, 1, "1", new ElleVex.Modelo.Entities.ValueObjects.StatusSucursalesProductos());
 
             using (var conexion = GlobalEntities.Connection)
                 Assert.Equal(new decimal[] { 100, 900 }, conexion.Query<decimal>("SELECT precio FROM Producto WHERE codigo = 'DUP' ORDER BY id"));

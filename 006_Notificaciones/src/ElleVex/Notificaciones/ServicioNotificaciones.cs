@@ -1084,7 +1084,7 @@ namespace ElleVex.Notificaciones
             string linea = properties[1].Split(new Char[] { '=' })[1].Replace("Linea:", string.Empty);
 
             int nroLinea;
-            var pro = new AppSession();
+            var pro = new ProcesadorSucursales();
 
             var canConvert = Int32.TryParse(linea, out nroLinea);
 

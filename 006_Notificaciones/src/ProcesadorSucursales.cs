@@ -10,7 +10,7 @@ using ElleVex.Notificaciones;
 /// line carries is the branch action (AccionSucursales: 0 add, 1 modify, 2 delete, 3 add if
 /// missing, 4 unlink).
 /// </summary>
-public sealed partial class AppSession
+public sealed partial class ProcesadorSucursales
 {
   public void Procesar(Categoria categoria, int accion, string prodSuc)
   {
