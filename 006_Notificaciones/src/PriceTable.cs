@@ -20,22 +20,22 @@ public static partial class PriceTable
 
 public sealed partial class PriceRow
 {
-  public void bn(RowKind kind)
+  public void SetKind(RowKind kind)
   {
     this.kind = kind;
   }
 
-  public void bn(int quantity)
+  public void SetQuantity(int quantity)
   {
     this.quantity = quantity;
   }
 
-  public void bn(string code)
+  public void SetCode(string code)
   {
     this.code = code;
   }
 
-  public void bo(string description)
+  public void SetDescription(string description)
   {
     this.description = description;
   }
