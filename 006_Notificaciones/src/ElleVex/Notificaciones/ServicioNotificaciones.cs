@@ -1445,9 +1445,8 @@ namespace ElleVex.Notificaciones
                 {
                     BaseUtil.LogText("Ultimo horario permitido: " + Cache.ConfiguracionEmails.emailUltimoHorario, true);
                     DoDailyEmail();
-                    // The stored day is converted to text and parsed as a DayOfWeek, so it can be
-                    // a name such as "Friday" or a number with Sunday = 0.
-                    if (time.DayOfWeek == (DayOfWeek)Enum.Parse(typeof(DayOfWeek), Cache.ConfiguracionEmails.emailUltimoDiaSemana.ToString()))
+                    // The weekly email goes out on the configured day of the week.
+                    if (time.DayOfWeek == Cache.ConfiguracionEmails.emailUltimoDiaSemana)
                     {
                         DoWeeklyEmail();
                     }
