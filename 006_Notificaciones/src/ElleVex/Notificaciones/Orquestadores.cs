@@ -1132,13 +1132,13 @@ namespace ElleVex.Notificaciones {
                 caja.identificador = o.ObtenerIdentificadorGrande(u.id);
             }
 
-            // Type 1 adds to the current balance and type 2 subtracts. For example, balance 1000
+            // Ingreso adds to the current balance and Egreso subtracts. For example, balance 1000
             // and monto 200 give 1200 or 800. Any other type keeps the incoming saldo.
             switch (caja.idTipoCaja) {
-                case 1:
+                case (int)TipoCajaEnum.Ingreso:
                     caja.saldo = o.ObtenerSaldoCajaGrande() + caja.monto;
                     break;
-                case 2:
+                case (int)TipoCajaEnum.Egreso:
                     caja.saldo = o.ObtenerSaldoCajaGrande() - caja.monto;
                     break;
             }
