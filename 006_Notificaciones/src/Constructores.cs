@@ -25,55 +25,55 @@ public static partial class PriceTable
   {
     PriceTable.lastUpdate = new DateTime?();
     List<PriceRow> list = new List<PriceRow>();
-    PriceRow obj1 = new PriceRow();
-    obj1.bn(RowKind.BOTON);
-    obj1.bn(7);
-    obj1.bn(StringResources.cg(-1435012769));
-    obj1.bo(StringResources.cg(-1435012697));
-    list.Add(obj1);
-    PriceRow obj2 = new PriceRow();
-    obj2.bn(RowKind.ELASTICO);
-    obj2.bn(10);
-    obj2.bn(StringResources.cg(-1435012734));
-    obj2.bo(StringResources.cg(-1435012630));
-    list.Add(obj2);
-    PriceRow obj3 = new PriceRow();
-    obj3.bn(RowKind.APLIQUE);
-    obj3.bn(20);
-    obj3.bn(StringResources.cg(-1435013067));
-    obj3.bo(StringResources.cg(-1435013091));
-    list.Add(obj3);
-    PriceRow obj4 = new PriceRow();
-    obj4.bn(RowKind.ENTRETELA);
-    obj4.bn(15);
-    obj4.bn(StringResources.cg(-1435013000));
-    obj4.bo(StringResources.cg(-1435013049));
-    list.Add(obj4);
-    PriceRow obj5 = new PriceRow();
-    obj5.bn(RowKind.HILO);
-    obj5.bn(20);
-    obj5.bn(StringResources.cg(-1435012959));
-    obj5.bo(StringResources.cg(-1435012984));
-    list.Add(obj5);
+    PriceRow boton = new PriceRow();
+    boton.SetKind(RowKind.BOTON);
+    boton.SetQuantity(7);
+    boton.SetCode(StringResources.cg(-1435012769));
+    boton.SetDescription(StringResources.cg(-1435012697));
+    list.Add(boton);
+    PriceRow elastico = new PriceRow();
+    elastico.SetKind(RowKind.ELASTICO);
+    elastico.SetQuantity(10);
+    elastico.SetCode(StringResources.cg(-1435012734));
+    elastico.SetDescription(StringResources.cg(-1435012630));
+    list.Add(elastico);
+    PriceRow aplique = new PriceRow();
+    aplique.SetKind(RowKind.APLIQUE);
+    aplique.SetQuantity(20);
+    aplique.SetCode(StringResources.cg(-1435013067));
+    aplique.SetDescription(StringResources.cg(-1435013091));
+    list.Add(aplique);
+    PriceRow entretela = new PriceRow();
+    entretela.SetKind(RowKind.ENTRETELA);
+    entretela.SetQuantity(15);
+    entretela.SetCode(StringResources.cg(-1435013000));
+    entretela.SetDescription(StringResources.cg(-1435013049));
+    list.Add(entretela);
+    PriceRow hilo20 = new PriceRow();
+    hilo20.SetKind(RowKind.HILO);
+    hilo20.SetQuantity(20);
+    hilo20.SetCode(StringResources.cg(-1435012959));
+    hilo20.SetDescription(StringResources.cg(-1435012984));
+    list.Add(hilo20);
     // HILO appears twice, with quantities 20 and 30 and the same second text, so lookups by
     // RowKind alone are not unique.
-    PriceRow obj6 = new PriceRow();
-    obj6.bn(RowKind.HILO);
-    obj6.bn(30);
-    obj6.bn(StringResources.cg(-1435012886));
-    obj6.bo(StringResources.cg(-1435012984));
-    list.Add(obj6);
-    // SOPORTE and PEGOTINA rows never receive a description through bo, unlike the first six rows.
-    PriceRow obj7 = new PriceRow();
-    obj7.bn(RowKind.SOPORTE);
-    obj7.bn(30);
-    obj7.bn(StringResources.cg(-1435012302));
-    list.Add(obj7);
-    PriceRow obj8 = new PriceRow();
-    obj8.bn(RowKind.PEGOTINA);
-    obj8.bn(30);
-    obj8.bn(StringResources.cg(-1435012312));
-    list.Add(obj8);
+    PriceRow hilo30 = new PriceRow();
+    hilo30.SetKind(RowKind.HILO);
+    hilo30.SetQuantity(30);
+    hilo30.SetCode(StringResources.cg(-1435012886));
+    hilo30.SetDescription(StringResources.cg(-1435012984));
+    list.Add(hilo30);
+    // SOPORTE and PEGOTINA rows never receive a description through SetDescription, unlike the first six rows.
+    PriceRow soporte = new PriceRow();
+    soporte.SetKind(RowKind.SOPORTE);
+    soporte.SetQuantity(30);
+    soporte.SetCode(StringResources.cg(-1435012302));
+    list.Add(soporte);
+    PriceRow pegotina = new PriceRow();
+    pegotina.SetKind(RowKind.PEGOTINA);
+    pegotina.SetQuantity(30);
+    pegotina.SetCode(StringResources.cg(-1435012312));
+    list.Add(pegotina);
     PriceTable.rows = list;
   }
 }
@@ -90,9 +90,9 @@ public sealed partial class PriceRow
   }
 }
 
-public sealed partial class AppSession
+public sealed partial class ProcesadorSucursales
 {
-  public AppSession()
+  public ProcesadorSucursales()
   {
     // Only installs the default user when no session exists, so an existing Global.Usuario is
     // never replaced.
