@@ -21,7 +21,7 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
         /// Key is what gets saved and later matched by substring, and Value is only displayed.
         /// Renaming a key breaks saved configs and brand dispatch.
         /// </summary>
-        List<ItemConfiguracionVO> marcasImpresoraFiscal = new List<ItemConfiguracionVO>()
+        List<ItemConfiguracionVO> marcasEtiquetadora = new List<ItemConfiguracionVO>()
         {
             new ItemConfiguracionVO { Key = "BrotherQL", Value = "Etiquetadora Brother QL- (todas las versiones)" },
             new ItemConfiguracionVO { Key = "BrotherTD4000", Value = "Etiquetadora Brother TD-4000" },
@@ -77,7 +77,7 @@ namespace QualaTix.ConfiguracionEtiquetasWeb
 
                 cmbOrientacion.DataSource = orientaciones;
                 cmbOrientacion.SelectedIndex = 0;
-                cmbMarca.DataSource = marcasImpresoraFiscal;
+                cmbMarca.DataSource = marcasEtiquetadora;
                 // Selecting a brand runs cmbMarca_SelectedIndexChanged, which binds cmbTamanio.
                 // The size lookups below depend on that list.
                 cmbMarca.SelectedIndex = 0;
