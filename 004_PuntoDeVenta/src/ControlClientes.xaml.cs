@@ -166,8 +166,8 @@ namespace PuntoDeVenta
             // again each time, because the grid receives this new instance.
             lcvClientes = new ListCollectionView(listaClientes);
             lcvClientes.Filter = clienteFilter;
-            // Rows are sorted ascending by the property named by NameConstant.USUARIOTERMINAL.
-            lcvClientes.SortDescriptions.Add(new SortDescription(NameConstant.USUARIOTERMINAL, ListSortDirection.Ascending));
+            // Rows are sorted ascending by the property named by NameConstant.RAZON_SOCIAL.
+            lcvClientes.SortDescriptions.Add(new SortDescription(NameConstant.RAZON_SOCIAL, ListSortDirection.Ascending));
         }
 
         private void btnGuardar_Click(object sender, RoutedEventArgs e)
@@ -223,7 +223,7 @@ namespace PuntoDeVenta
 
                     if (ElleVex.Modelo.OrquestadorRegionalizacion.RequiereValidarCuitClienteByPais() && !Util.EsCUITValido(txtCUIT.Text))
                     {
-                        Util.ShowWarning(Labels.CLIENTES, Labels.QUIERE_USAR_IGUALMENTE);
+                        Util.ShowWarning(Labels.CLIENTES, Labels.CUIT_NO_VALIDO);
                         return;
                     }
                 }
@@ -255,7 +255,7 @@ namespace PuntoDeVenta
                 if (cliente.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable && String.IsNullOrEmpty(cliente.direccion))
                 {
                     txtDireccion.Focus();
-                    Util.ShowWarning(Labels.CLIENTES, Labels.CON_CONDICION_FISCAL_TAL);
+                    Util.ShowWarning(Labels.CLIENTES, Labels.DEBE_COMPLETAR_DIRECCION);
                     return;
                 }
 
@@ -350,7 +350,7 @@ namespace PuntoDeVenta
             if(oc.ExisteRazonSocialCliente(cliente).Valores)
             {
                 txtRazonSocial.Focus();
-                Util.ShowWarning(Labels.ADVERTENCIA, Labels.ELGROLUAN);
+                Util.ShowWarning(Labels.ADVERTENCIA, Labels.RAZON_SOCIAL_YA_EXISTE);
                 return false;
             }
 

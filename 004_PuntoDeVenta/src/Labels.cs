@@ -10,10 +10,10 @@ namespace PuntoDeVenta
         public const string CLIENTES = "Clientes";
         public const string CLIENTE_CUIT_NO_VALIDO = "El CUIT del cliente no es válido. ¿Desea corregirlo?";
         public const string COMPRAXCOMPRA = "La versión de demostración admite hasta 5 clientes.";
-        public const string CON_CONDICION_FISCAL_TAL = "Un cliente responsable inscripto debe tener dirección.";
+        public const string DEBE_COMPLETAR_DIRECCION = "Un cliente responsable inscripto debe tener dirección.";
         public const string DEBE_COMPLETAR_CUIT = "Debe completar el CUIT.";
         public const string DEBE_COMPLETAR_RAZON = "Debe completar la razón social.";
-        public const string ELGROLUAN = "Ya existe un cliente con esa razón social.";
+        public const string RAZON_SOCIAL_YA_EXISTE = "Ya existe un cliente con esa razón social.";
         public const string ELIJA_LA_OPCION = "Seleccione un cliente.";
         public const string ELIMINAR_CLIENTE = "¿Desea eliminar el cliente?";
         public const string EL_CUIT_DEBE_SER_NUMERICO = "El CUIT debe ser numérico.";
@@ -22,7 +22,7 @@ namespace PuntoDeVenta
         public const string FORMATO_EMAIL_INCORRECTO = "El formato del email es incorrecto.";
         public const string INGRESAR_PAGO = "Ingresar pago";
         public const string NINGUNA_LIST_PRECIOS = "(Ninguna)";
-        public const string QUIERE_USAR_IGUALMENTE = "El CUIT no es válido.";
+        public const string CUIT_NO_VALIDO = "El CUIT no es válido.";
         public const string SELECCIONE_TIPO_CLIENTE = "Seleccione el tipo de cliente.";
         public const string TOTAL_CLIENTES = "Total de clientes";
         public const string VENDEDOR = "Vendedor";

@@ -5,6 +5,6 @@ namespace PuntoDeVenta
         /// <summary>
         /// Property the customer list is sorted by.
         /// </summary>
-        public const string USUARIOTERMINAL = "razonSocial";
+        public const string RAZON_SOCIAL = "razonSocial";
     }
 }
