@@ -156,33 +156,34 @@ namespace PuntoDeVenta
 			apDataGrid1.ItemsSource = resultadoOperacionGenerica.Valores;
 			try
 			{
-				// Rows with IdTipoCaja 3 are left out of every total below. Ingreso and egreso are
+				// Cierre rows are left out of every total below. Ingreso and egreso are
 				// stored as text, so they are parsed before summing, and empty strings are
 				// skipped.
-				lbTotalIngresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.ingreso)).ToString(BaseUtil.FormatoImporte);
-				lbTotalEgresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.egreso)).ToString(BaseUtil.FormatoImporte);
-				IEnumerable<CajaVO> conCredito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCredito.HasValue && c.IdTipoCaja != 3);
-				IEnumerable<CajaVO> conDebito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoDebito.HasValue && c.IdTipoCaja != 3);
-				IEnumerable<CajaVO> conCheque = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCheque.HasValue && c.IdTipoCaja != 3);
-				// Card and cheque totals add types 1 and 4 and subtract type 2. For example,
-				// credit of 500 on a type 1 row, 200 on a type 4 row and 100 on a type 2 row shows
-				// 600.
-				lbVentaCredito.Text = (conCredito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCredito.Value) - conCredito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCredito.Value)).ToString(BaseUtil.FormatoImporte);
-				lbVentaDebito.Text = (conDebito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoDebito.Value) - conDebito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoDebito.Value)).ToString(BaseUtil.FormatoImporte);
-				lbVentaCheque.Text = (conCheque.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCheque.Value) - conCheque.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCheque.Value)).ToString(BaseUtil.FormatoImporte);
+				lbTotalIngresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != (int)TipoCajaEnum.Cierre).Sum((CajaVO c) => Util.ParseIntelligent(c.ingreso)).ToString(BaseUtil.FormatoImporte);
+				lbTotalEgresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != (int)TipoCajaEnum.Cierre).Sum((CajaVO c) => Util.ParseIntelligent(c.egreso)).ToString(BaseUtil.FormatoImporte);
+				IEnumerable<CajaVO> conCredito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCredito.HasValue && c.IdTipoCaja != (int)TipoCajaEnum.Cierre);
+				IEnumerable<CajaVO> conDebito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoDebito.HasValue && c.IdTipoCaja != (int)TipoCajaEnum.Cierre);
+				IEnumerable<CajaVO> conCheque = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCheque.HasValue && c.IdTipoCaja != (int)TipoCajaEnum.Cierre);
+				// Card and cheque totals add Ingreso and Apertura rows and subtract Egreso rows. For
+				// example, credit of 500 on an Ingreso row, 200 on an Apertura row and 100 on an Egreso
+				// row shows 600.
+				lbVentaCredito.Text = (conCredito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO c) => c.MontoCredito.Value) - conCredito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO c) => c.MontoCredito.Value)).ToString(BaseUtil.FormatoImporte);
+				lbVentaDebito.Text = (conDebito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO c) => c.MontoDebito.Value) - conDebito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO c) => c.MontoDebito.Value)).ToString(BaseUtil.FormatoImporte);
+				lbVentaCheque.Text = (conCheque.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO c) => c.MontoCheque.Value) - conCheque.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO c) => c.MontoCheque.Value)).ToString(BaseUtil.FormatoImporte);
 				// Sales only count rows tied to an invoice. The row value is Monto plus cheque,
 				// credit and debit, with missing amounts taken as 0.
-				decimal val4 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == 1).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
-				decimal num = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == 2).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
-				// Cash total is types 1, 4 and 5 minus types 2 and 8. The outflows use Math.Abs,
-				// so they subtract the same whether they are stored as positive or negative. For
+				decimal ventasFacturadas = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
+				decimal egresosFacturados = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
+				// Cash total is Ingreso, Apertura and DiferenciaAFavor rows minus Egreso and Diferencia
+				// rows. The outflows use Math.Abs, so they subtract the same whether they are stored as
+				// positive or negative. For
 				// example, 1000 + 300 − |−200| − 50 gives 1050.
-				decimal val5 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == 1 || c.IdTipoCaja == 4 || c.IdTipoCaja == 5).Sum((CajaVO c) => c.Monto);
-				decimal num2 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == 2 || c.IdTipoCaja == 8).Sum((CajaVO c) => Math.Abs(c.Monto));
-				// Sales are invoiced type 1 minus invoiced type 2. For example, 1500 − 200 gives
-				// 1300.
-				lbTotalVentas.Text = (val4 - num).ToString(BaseUtil.FormatoImporte);
-				lbTotalCaja.Text = (val5 - num2).ToString(BaseUtil.FormatoImporte);
+				decimal ingresosCaja = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Ingreso || c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.DiferenciaAFavor).Sum((CajaVO c) => c.Monto);
+				decimal egresosCaja = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso || c.IdTipoCaja == (int)TipoCajaEnum.Diferencia).Sum((CajaVO c) => Math.Abs(c.Monto));
+				// Sales are invoiced Ingreso rows minus invoiced Egreso rows. For example, 1500 − 200
+				// gives 1300.
+				lbTotalVentas.Text = (ventasFacturadas - egresosFacturados).ToString(BaseUtil.FormatoImporte);
+				lbTotalCaja.Text = (ingresosCaja - egresosCaja).ToString(BaseUtil.FormatoImporte);
 			}
 			catch (Exception ex)
 			{
@@ -1296,7 +1297,7 @@ namespace PuntoDeVenta
 				// Details and discounts are loaded before the window opens so it can show them.
 				factura.Detalles.Load();
 				factura.Descuentos.Load();
-				Util.CrearPopup(string.Format("Detalle de {0}", (cajaVO.IdTipoCaja == 1) ? "Venta" : "Factura"), 800.0, 350.0, new ControlDetalleFactura(factura)).ShowDialog();
+				Util.CrearPopup(string.Format("Detalle de {0}", (cajaVO.IdTipoCaja == (int)TipoCajaEnum.Ingreso) ? "Venta" : "Factura"), 800.0, 350.0, new ControlDetalleFactura(factura)).ShowDialog();
 			}
 			catch (Exception ex)
 			{
