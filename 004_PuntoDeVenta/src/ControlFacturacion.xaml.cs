@@ -1583,9 +1583,9 @@ namespace PuntoDeVenta {
             }
 
             decimal saldoCaja = new OrquestadorCaja().ObtenerSaldo();
-            // Cash must cover the refund when there are no payments or any cash payment (type 1).
+            // Cash must cover the refund when there are no payments or any cash payment.
             // Example: total 800 with drawer 500 is refused.
-            if ((factura.Pagos == null || factura.Pagos.Count == 0 || factura.Pagos.Where(p => p.IdTipoPago == 1).FirstOrDefault() != null) && factura.total > saldoCaja) {
+            if ((factura.Pagos == null || factura.Pagos.Count == 0 || factura.Pagos.Where(p => p.IdTipoPago == (int)TipoPagoEnum.Efectivo).FirstOrDefault() != null) && factura.total > saldoCaja) {
                 Util.ShowWarning("Caja", String.Format("El saldo de la caja ({0}) no alcanza para devolver el dinero.", saldoCaja.ToString("C")));
                 return false;
             }
