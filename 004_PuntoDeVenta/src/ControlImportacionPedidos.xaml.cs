@@ -162,18 +162,17 @@ namespace PuntoDeVenta
         {
             try
             {
-                string str = string.Empty;
-                string str2 = string.Empty;
-                int num = 0;
-                int num2 = 0;
-                decimal num4;
-                num4 = 0M;
+                string nombre = string.Empty;
+                string codigo = string.Empty;
+                int cantidad = 0;
+                int filasLeidas = 0;
+                decimal precio = 0M;
                 List<PedidoDetalle> source = new List<PedidoDetalle>();
                 // Columns are fixed: A holds the product code, B the name and C the quantity. The
                 // "0" checks only skip a column if its letter is set to '0'.
-                char columna = 'a';
-                char ch2 = 'b';
-                char ch3 = 'c';
+                char columnaCodigo = 'a';
+                char columnaNombre = 'b';
+                char columnaCantidad = 'c';
                 using (FileStream stream = File.Open(ruta, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     SLDocument document = new SLDocument(stream);
@@ -181,38 +180,38 @@ namespace PuntoDeVenta
                     // Row 1 is treated as a header, and reading runs through the last used row.
                     for (int i = 2; numberOfRows >= i; i++)
                     {
-                        if (columna.ToString() != "0")
+                        if (columnaCodigo.ToString() != "0")
                         {
-                            str2 = document.GetCellValueAsString(columna.ToString().ToUpper() + i.ToString());
+                            codigo = document.GetCellValueAsString(columnaCodigo.ToString().ToUpper() + i.ToString());
                         }
-                        if (ch2.ToString() != "0")
+                        if (columnaNombre.ToString() != "0")
                         {
-                            str = document.GetCellValueAsString(ch2.ToString().ToUpper() + i.ToString());
+                            nombre = document.GetCellValueAsString(columnaNombre.ToString().ToUpper() + i.ToString());
                         }
                         // Lookup by code comes first, with the name as fallback. If both fail, the
                         // line is still added with idProducto 0, the name from the sheet and price
                         // 0.
-                        Producto producto = this.orquestadorProductos.ObtenerProductoCompletoByCodigo(str2).Valores ?? this.orquestadorProductos.ObtenerProductoPorNombre(str).Valores;
-                        if (ch3.ToString() != "0")
+                        Producto producto = this.orquestadorProductos.ObtenerProductoCompletoByCodigo(codigo).Valores ?? this.orquestadorProductos.ObtenerProductoPorNombre(nombre).Valores;
+                        if (columnaCantidad.ToString() != "0")
                         {
-                            // If column C is empty in a row, num keeps the previous row's quantity
+                            // If column C is empty in a row, cantidad keeps the previous row's quantity
                             // because it is not reset.
-                            num = document.GetCellValueAsInt32(ch3.ToString().ToUpper() + i.ToString());
+                            cantidad = document.GetCellValueAsInt32(columnaCantidad.ToString().ToUpper() + i.ToString());
                         }
-                        num4 = (producto == null) ? 0M : (producto.precio.HasValue ? producto.precio.Value : 0M);
+                        precio = (producto == null) ? 0M : (producto.precio.HasValue ? producto.precio.Value : 0M);
                         source.Add(new PedidoDetalle
                         {
-                            cantidad = num,
+                            cantidad = cantidad,
                             idProducto = (producto == null) ? 0 : producto.id,
-                            nombreProducto = (producto == null) ? str : producto.descripcion,
-                            precio = num4,
-                            total = Math.Round(((decimal) num) * num4, 2)
+                            nombreProducto = (producto == null) ? nombre : producto.descripcion,
+                            precio = precio,
+                            total = Math.Round(cantidad * precio, 2)
                         });
-                        num2++;
+                        filasLeidas++;
                     }
-                    // num2 counts every row read, including blank ones, so this is zero only when
+                    // filasLeidas counts every row read, including blank ones, so this is zero only when
                     // the sheet has no rows after the header.
-                    if (num2 == 0)
+                    if (filasLeidas == 0)
                     {
                         // This runs on the worker thread, unlike the other wait and message calls,
                         // which are marshalled through the Dispatcher.
