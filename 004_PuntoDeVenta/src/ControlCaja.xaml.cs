@@ -773,67 +773,67 @@ namespace PuntoDeVenta
 		{
 			StringBuilder stringBuilder = new StringBuilder("<table style='font-size:10px;text-align:center;' width = '100%' border = '1'><tr style='background-color: #e5e5e5'><th> Fecha            </th><th>Tipo Caja                 </th><th>Codigo                           </th><th>Cliente/Cuenta         </th><th>Importe</th><th> SubTotal</th></tr>");
 			OrquestadorEstrategias orquestadorEstrategias = new OrquestadorEstrategias();
-			List<Venta> list = orquestadorEstrategias.ObtenerMovimientosCajaChica(identificadorCierreCaja);
+			List<Venta> movimientos = orquestadorEstrategias.ObtenerMovimientosCajaChica(identificadorCierreCaja);
 			// A null or empty list returns a red notice instead of a table.
-			if (list == null || list.Count == 0)
+			if (movimientos == null || movimientos.Count == 0)
 			{
 				return "<p><span style='color: red'>No se generaron movimientos de caja</span>";
 			}
-			List<int> codigos = list.Select((Venta s) => s.IdFactura).Distinct().ToList();
-			List<Venta> list2 = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(codigos);
-			List<Venta> list3 = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(codigos);
-			bool flag = false;
-			int num = 0;
-			decimal num2 = default(decimal);
-			decimal num3 = default(decimal);
-			foreach (Venta r in list)
+			List<int> codigos = movimientos.Select((Venta s) => s.IdFactura).Distinct().ToList();
+			List<Venta> detalles = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(codigos);
+			List<Venta> descuentos = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(codigos);
+			bool anteriorEsFactura = false;
+			int idFacturaAnterior = 0;
+			decimal subtotal = default(decimal);
+			decimal saldo = default(decimal);
+			foreach (Venta r in movimientos)
 			{
 				// A subtotal row is written when the invoice id changes after an invoice row. Rows
 				// of one invoice are grouped only while they are consecutive in the list.
-				if (flag && num != r.IdFactura)
+				if (anteriorEsFactura && idFacturaAnterior != r.IdFactura)
 				{
 					stringBuilder.Append("<tr>");
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "Sub Total"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", num2.ToString(BaseUtil.FormatoImporte)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", subtotal.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", num3.ToString(BaseUtil.FormatoImporte)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", saldo.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append("</tr>");
 				}
 				if (r.IdFactura > 0)
 				{
-					int num4 = 0;
-					foreach (Venta r2 in from l in list2
+					int detallesEscritos = 0;
+					foreach (Venta detalle in from l in detalles
 						where l.IdFactura == r.IdFactura && l.Subtotal > decimal.Zero
 						select l)
 					{
-						string text2 = "<span style='color: #616161'> Cuenta Corriente </span>";
+						string formasPago = "<span style='color: #616161'> Cuenta Corriente </span>";
 						if (r.montoCredito > decimal.Zero)
 						{
-							text2 += "&nbsp;&nbsp;&nbsp;<span style='color:blue'> Crédito </span>";
+							formasPago += "&nbsp;&nbsp;&nbsp;<span style='color:blue'> Crédito </span>";
 						}
 						if (r.montoDebito > decimal.Zero)
 						{
-							text2 += "&nbsp;&nbsp;&nbsp;<span style='color:#4CAF50'> Débito </span>";
+							formasPago += "&nbsp;&nbsp;&nbsp;<span style='color:#4CAF50'> Débito </span>";
 						}
 						stringBuilder.Append("<tr>");
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Codigo : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 != 0) ? "---" : (r.Codigo.Contains("Factura") ? "Factura" : ((r.montoCredito > decimal.Zero || r.montoDebito > decimal.Zero) ? text2 : "Contado"))));
-						stringBuilder.Append(string.Format("<td>{0}</td>", r2.ObtenerTotal().ToString(BaseUtil.FormatoImporte)));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Nombre : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Vendedor : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", r2.Unidades));
-						stringBuilder.Append(string.Format("<td>{0} {1}</td>", r2.Producto, (r2.descuento > decimal.Zero) ? ("&nbsp; <span style='color:red'>Descuento:  " + r2.descuentoString + " u.</span>") : string.Empty));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.Codigo : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos != 0) ? "---" : (r.Codigo.Contains("Factura") ? "Factura" : ((r.montoCredito > decimal.Zero || r.montoDebito > decimal.Zero) ? formasPago : "Contado"))));
+						stringBuilder.Append(string.Format("<td>{0}</td>", detalle.ObtenerTotal().ToString(BaseUtil.FormatoImporte)));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.Nombre : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.Vendedor : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", detalle.Unidades));
+						stringBuilder.Append(string.Format("<td>{0} {1}</td>", detalle.Producto, (detalle.descuento > decimal.Zero) ? ("&nbsp; <span style='color:red'>Descuento:  " + detalle.descuentoString + " u.</span>") : string.Empty));
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 						stringBuilder.Append("</tr>");
-						num4++;
+						detallesEscritos++;
 					}
-					foreach (Venta item in from l in list3
+					foreach (Venta item in from l in descuentos
 						where l.IdFactura == r.IdFactura
 						select l)
 					{
@@ -866,19 +866,19 @@ namespace PuntoDeVenta
 					stringBuilder.Append(string.Format("<td>{0}</td>", r.Saldo.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append("</tr>");
 				}
-				num = r.IdFactura;
-				flag = r.IdFactura > 0;
+				idFacturaAnterior = r.IdFactura;
+				anteriorEsFactura = r.IdFactura > 0;
 				// For remote invoices, the subtotal is the sum of product amounts from the
 				// details. Other rows use their own amount.
-				if (flag && r.Descripcion.ToLower().Contains("remoto"))
+				if (anteriorEsFactura && r.Descripcion.ToLower().Contains("remoto"))
 				{
-					num2 = list2.Where((Venta tv) => tv.IdFactura == r.IdFactura).Sum((Venta t) => t.ImporteProducto);
+					subtotal = detalles.Where((Venta tv) => tv.IdFactura == r.IdFactura).Sum((Venta t) => t.ImporteProducto);
 				}
 				else
 				{
-					num2 = r.Importe;
+					subtotal = r.Importe;
 				}
-				num3 = r.Saldo;
+				saldo = r.Saldo;
 			}
 			stringBuilder.Append("</ table>");
 			return stringBuilder.ToString();
@@ -888,9 +888,9 @@ namespace PuntoDeVenta
 		{
 			switch (idTipoCaja)
 			{
-			case 1:
+			case (int)TipoCajaEnum.Ingreso:
 				return "Ingreso";
-			case 2:
+			case (int)TipoCajaEnum.Egreso:
 				return "Egreso";
 			default:
 				return string.Empty;
