@@ -585,9 +585,9 @@ namespace PuntoDeVenta
 						stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", cierre.GetTotal(conSaldoInicial: false).ToString(BaseUtil.FormatoImporte));
 						stringBuilder.AppendFormat("<p>Diferencia: {0}", cierre.Diferencia.ToString(BaseUtil.FormatoImporte));
 						stringBuilder.Append("</ table></b>");
-						string text2 = PathCarpetaHTML("Cierre de Caja" + text);
-						File.WriteAllText(text2, stringBuilder.ToString());
-						ImpresionHelper.ImprimirHTMLToPrinter(text2);
+						string archivoHTML = PathCarpetaHTML("Cierre de Caja" + text);
+						File.WriteAllText(archivoHTML, stringBuilder.ToString());
+						ImpresionHelper.ImprimirHTMLToPrinter(archivoHTML);
 					}
 				}
 				// This question is asked only when a closing address is configured.
@@ -660,7 +660,7 @@ namespace PuntoDeVenta
 				{
 					using (StreamReader streamReader = File.OpenText(ObtenerPathPlantilla("ReporteCierreCaja")))
 					{
-					string text2 = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFecha)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
+					string cuerpoHTML = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFecha)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
 						.Replace("{{movimientosCaja}}", ObtenerListadoDeMovimientos(e.Identificador))
 						.Replace("{{tituloLineaSucursal}}", "<img src='/images/imagenes/control1/logo.jpg'/>")
 						.Replace("{{tituloLineaDetalle}}", "Movimientos de Caja Realizados")
@@ -670,10 +670,10 @@ namespace PuntoDeVenta
 					{
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = ConfiguracionEmails.emailCuentas,
-						HtmlMessage = text2,
+						HtmlMessage = cuerpoHTML,
 						Subject = EmailHelper.Subject("Cierre de Caja" + text)
 					});
-					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), text2);
+					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), cuerpoHTML);
 					}
 				}
 				// The per-seller report is a second e-mail sent only when the setting is exactly
