@@ -252,13 +252,13 @@ namespace PuntoDeVenta
 			}
 			else
 			{
-				string text = (cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Valor;
-				bool value = rbMovimientoIngreso.IsChecked.Value;
-				int num = 0;
+				string tipoMovimiento = (cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Valor;
+				bool esIngreso = rbMovimientoIngreso.IsChecked.Value;
+				int idCuenta = 0;
 				// The default branch uses the radio button direction, not the tipoCaja argument.
 				// The other branches pass tipoCaja through.
-				TipoCajaEnum tipoCaja2 = value ? TipoCajaEnum.Ingreso : TipoCajaEnum.Egreso;
-				switch (text)
+				TipoCajaEnum tipoCajaCuenta = esIngreso ? TipoCajaEnum.Ingreso : TipoCajaEnum.Egreso;
+				switch (tipoMovimiento)
 				{
 				case "Cuenta Corriente":
 					IngresarMovimientoCuentaCorriente(tipoCaja, Util.Parse(decimalMonto.Text));
@@ -279,8 +279,8 @@ namespace PuntoDeVenta
 					// Every fixed entry has its own case above, so the default branch only sees
 					// account rows, whose Clave is a numeric account id. The placeholder entry is
 					// rejected earlier by the caller.
-					num = int.Parse((cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Clave);
-					IngresarMovimientoGastoEnCuenta(tipoCaja2, Util.Parse(decimalMonto.Text), num);
+					idCuenta = int.Parse((cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Clave);
+					IngresarMovimientoGastoEnCuenta(tipoCajaCuenta, Util.Parse(decimalMonto.Text), idCuenta);
 					break;
 				}
 			}
@@ -318,21 +318,21 @@ namespace PuntoDeVenta
 
 		private void IngresarMovimientoCuentaCorriente(TipoCajaEnum tipoCaja, decimal monto)
 		{
-			decimal num = default(decimal);
+			decimal recargo = default(decimal);
 			if (Configuraciones.RecargoCtaCte)
 			{
 				InputWindow inputWindow = new InputWindow("Recargo", "Ingrese un porcentaje de recargo por el pago con Cta.Cte", "10");
 				bool? flag = inputWindow.ShowDialog();
 				if (flag.HasValue && flag.Value)
 				{
-					if ((!decimal.TryParse(inputWindow.GetInputField(), out num) || num < decimal.Zero) && !Util.ShowQuestion("El recargo no es un número válido, desea continuar? Se aplicará un recargo del 0%", "Error de Datos", null))
+					if ((!decimal.TryParse(inputWindow.GetInputField(), out recargo) || recargo < decimal.Zero) && !Util.ShowQuestion("El recargo no es un número válido, desea continuar? Se aplicará un recargo del 0%", "Error de Datos", null))
 					{
 						return;
 					}
 					// The surcharge is a percentage of monto. For example, 10 on 1000 gives 100. A
-					// failed parse leaves num at 0, and declining the question aborts before
+					// failed parse leaves recargo at 0, and declining the question aborts before
 					// anything is recorded.
-					num = monto * (num / 100m);
+					recargo = monto * (recargo / 100m);
 				}
 			}
 			BaseLibrary.ResultadoOperacion resultadoOperacion = null;
@@ -348,7 +348,7 @@ namespace PuntoDeVenta
 			string msgCaja = string.Format("{0}: {1} (detalle:{2})", "Cuenta-Corriente", clienteSeleccionado.razonSocial, txtMonto.Text);
 			// The surcharge is added only after the account movement is saved. The account is
 			// charged the base amount, while the till and the receipt carry base plus surcharge.
-			monto += num;
+			monto += recargo;
 			Caja aCaja = orquestadorCaja.CrearMovimientoCliente(monto, msgCaja, tipoCaja, clienteSeleccionado.id, aplicaBalanceDiario: false, puedeCerrarCtaCte: true, facturaEnCaja);
 			resultadoOperacion = orquestadorCaja.IngresarMovimiento(aCaja);
 			if (!Util.EvaluarResultadoOperacionSinOk(resultadoOperacion, "Control Caja"))
