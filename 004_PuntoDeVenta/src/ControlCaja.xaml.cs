@@ -156,33 +156,34 @@ namespace PuntoDeVenta
 			apDataGrid1.ItemsSource = resultadoOperacionGenerica.Valores;
 			try
 			{
-				// Rows with IdTipoCaja 3 are left out of every total below. Ingreso and egreso are
+				// Cierre rows are left out of every total below. Ingreso and egreso are
 				// stored as text, so they are parsed before summing, and empty strings are
 				// skipped.
-				lbTotalIngresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.ingreso)).ToString(BaseUtil.FormatoImporte);
-				lbTotalEgresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != 3).Sum((CajaVO c) => Util.ParseIntelligent(c.egreso)).ToString(BaseUtil.FormatoImporte);
-				IEnumerable<CajaVO> conCredito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCredito.HasValue && c.IdTipoCaja != 3);
-				IEnumerable<CajaVO> conDebito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoDebito.HasValue && c.IdTipoCaja != 3);
-				IEnumerable<CajaVO> conCheque = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCheque.HasValue && c.IdTipoCaja != 3);
-				// Card and cheque totals add types 1 and 4 and subtract type 2. For example,
-				// credit of 500 on a type 1 row, 200 on a type 4 row and 100 on a type 2 row shows
-				// 600.
-				lbVentaCredito.Text = (conCredito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCredito.Value) - conCredito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCredito.Value)).ToString(BaseUtil.FormatoImporte);
-				lbVentaDebito.Text = (conDebito.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoDebito.Value) - conDebito.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoDebito.Value)).ToString(BaseUtil.FormatoImporte);
-				lbVentaCheque.Text = (conCheque.Where((CajaVO c) => c.IdTipoCaja == 4 || c.IdTipoCaja == 1).Sum((CajaVO c) => c.MontoCheque.Value) - conCheque.Where((CajaVO c) => c.IdTipoCaja == 2).Sum((CajaVO c) => c.MontoCheque.Value)).ToString(BaseUtil.FormatoImporte);
+				lbTotalIngresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.ingreso) && c.IdTipoCaja != (int)TipoCajaEnum.Cierre).Sum((CajaVO c) => Util.ParseIntelligent(c.ingreso)).ToString(BaseUtil.FormatoImporte);
+				lbTotalEgresos.Text = resultadoOperacionGenerica.Valores.Where((CajaVO c) => !string.IsNullOrEmpty(c.egreso) && c.IdTipoCaja != (int)TipoCajaEnum.Cierre).Sum((CajaVO c) => Util.ParseIntelligent(c.egreso)).ToString(BaseUtil.FormatoImporte);
+				IEnumerable<CajaVO> conCredito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCredito.HasValue && c.IdTipoCaja != (int)TipoCajaEnum.Cierre);
+				IEnumerable<CajaVO> conDebito = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoDebito.HasValue && c.IdTipoCaja != (int)TipoCajaEnum.Cierre);
+				IEnumerable<CajaVO> conCheque = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.MontoCheque.HasValue && c.IdTipoCaja != (int)TipoCajaEnum.Cierre);
+				// Card and cheque totals add Ingreso and Apertura rows and subtract Egreso rows. For
+				// example, credit of 500 on an Ingreso row, 200 on an Apertura row and 100 on an Egreso
+				// row shows 600.
+				lbVentaCredito.Text = (conCredito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO c) => c.MontoCredito.Value) - conCredito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO c) => c.MontoCredito.Value)).ToString(BaseUtil.FormatoImporte);
+				lbVentaDebito.Text = (conDebito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO c) => c.MontoDebito.Value) - conDebito.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO c) => c.MontoDebito.Value)).ToString(BaseUtil.FormatoImporte);
+				lbVentaCheque.Text = (conCheque.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO c) => c.MontoCheque.Value) - conCheque.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO c) => c.MontoCheque.Value)).ToString(BaseUtil.FormatoImporte);
 				// Sales only count rows tied to an invoice. The row value is Monto plus cheque,
 				// credit and debit, with missing amounts taken as 0.
-				decimal val4 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == 1).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
-				decimal num = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == 2).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
-				// Cash total is types 1, 4 and 5 minus types 2 and 8. The outflows use Math.Abs,
-				// so they subtract the same whether they are stored as positive or negative. For
+				decimal ventasFacturadas = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == (int)TipoCajaEnum.Ingreso).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
+				decimal egresosFacturados = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.idFactura.HasValue && c.IdTipoCaja == (int)TipoCajaEnum.Egreso).Sum((CajaVO t) => t.Monto + t.MontoCheque.GetValueOrDefault() + t.MontoCredito.GetValueOrDefault() + t.MontoDebito.GetValueOrDefault());
+				// Cash total is Ingreso, Apertura and DiferenciaAFavor rows minus Egreso and Diferencia
+				// rows. The outflows use Math.Abs, so they subtract the same whether they are stored as
+				// positive or negative. For
 				// example, 1000 + 300 − |−200| − 50 gives 1050.
-				decimal val5 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == 1 || c.IdTipoCaja == 4 || c.IdTipoCaja == 5).Sum((CajaVO c) => c.Monto);
-				decimal num2 = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == 2 || c.IdTipoCaja == 8).Sum((CajaVO c) => Math.Abs(c.Monto));
-				// Sales are invoiced type 1 minus invoiced type 2. For example, 1500 − 200 gives
-				// 1300.
-				lbTotalVentas.Text = (val4 - num).ToString(BaseUtil.FormatoImporte);
-				lbTotalCaja.Text = (val5 - num2).ToString(BaseUtil.FormatoImporte);
+				decimal ingresosCaja = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Ingreso || c.IdTipoCaja == (int)TipoCajaEnum.Apertura || c.IdTipoCaja == (int)TipoCajaEnum.DiferenciaAFavor).Sum((CajaVO c) => c.Monto);
+				decimal egresosCaja = resultadoOperacionGenerica.Valores.Where((CajaVO c) => c.IdTipoCaja == (int)TipoCajaEnum.Egreso || c.IdTipoCaja == (int)TipoCajaEnum.Diferencia).Sum((CajaVO c) => Math.Abs(c.Monto));
+				// Sales are invoiced Ingreso rows minus invoiced Egreso rows. For example, 1500 − 200
+				// gives 1300.
+				lbTotalVentas.Text = (ventasFacturadas - egresosFacturados).ToString(BaseUtil.FormatoImporte);
+				lbTotalCaja.Text = (ingresosCaja - egresosCaja).ToString(BaseUtil.FormatoImporte);
 			}
 			catch (Exception ex)
 			{
@@ -251,13 +252,13 @@ namespace PuntoDeVenta
 			}
 			else
 			{
-				string text = (cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Valor;
-				bool value = rbMovimientoIngreso.IsChecked.Value;
-				int num = 0;
+				string tipoMovimiento = (cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Valor;
+				bool esIngreso = rbMovimientoIngreso.IsChecked.Value;
+				int idCuenta = 0;
 				// The default branch uses the radio button direction, not the tipoCaja argument.
 				// The other branches pass tipoCaja through.
-				TipoCajaEnum tipoCaja2 = value ? TipoCajaEnum.Ingreso : TipoCajaEnum.Egreso;
-				switch (text)
+				TipoCajaEnum tipoCajaCuenta = esIngreso ? TipoCajaEnum.Ingreso : TipoCajaEnum.Egreso;
+				switch (tipoMovimiento)
 				{
 				case "Cuenta Corriente":
 					IngresarMovimientoCuentaCorriente(tipoCaja, Util.Parse(decimalMonto.Text));
@@ -278,8 +279,8 @@ namespace PuntoDeVenta
 					// Every fixed entry has its own case above, so the default branch only sees
 					// account rows, whose Clave is a numeric account id. The placeholder entry is
 					// rejected earlier by the caller.
-					num = int.Parse((cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Clave);
-					IngresarMovimientoGastoEnCuenta(tipoCaja2, Util.Parse(decimalMonto.Text), num);
+					idCuenta = int.Parse((cbTipoMovimiento.SelectedValue as ElleVex.Entities.ValueObjects.GenericItemVO).Clave);
+					IngresarMovimientoGastoEnCuenta(tipoCajaCuenta, Util.Parse(decimalMonto.Text), idCuenta);
 					break;
 				}
 			}
@@ -317,21 +318,21 @@ namespace PuntoDeVenta
 
 		private void IngresarMovimientoCuentaCorriente(TipoCajaEnum tipoCaja, decimal monto)
 		{
-			decimal num = default(decimal);
+			decimal recargo = default(decimal);
 			if (Configuraciones.RecargoCtaCte)
 			{
 				InputWindow inputWindow = new InputWindow("Recargo", "Ingrese un porcentaje de recargo por el pago con Cta.Cte", "10");
 				bool? flag = inputWindow.ShowDialog();
 				if (flag.HasValue && flag.Value)
 				{
-					if ((!decimal.TryParse(inputWindow.GetInputField(), out num) || num < decimal.Zero) && !Util.ShowQuestion("El recargo no es un número válido, desea continuar? Se aplicará un recargo del 0%", "Error de Datos", null))
+					if ((!decimal.TryParse(inputWindow.GetInputField(), out recargo) || recargo < decimal.Zero) && !Util.ShowQuestion("El recargo no es un número válido, desea continuar? Se aplicará un recargo del 0%", "Error de Datos", null))
 					{
 						return;
 					}
 					// The surcharge is a percentage of monto. For example, 10 on 1000 gives 100. A
-					// failed parse leaves num at 0, and declining the question aborts before
+					// failed parse leaves recargo at 0, and declining the question aborts before
 					// anything is recorded.
-					num = monto * (num / 100m);
+					recargo = monto * (recargo / 100m);
 				}
 			}
 			BaseLibrary.ResultadoOperacion resultadoOperacion = null;
@@ -347,7 +348,7 @@ namespace PuntoDeVenta
 			string msgCaja = string.Format("{0}: {1} (detalle:{2})", "Cuenta-Corriente", clienteSeleccionado.razonSocial, txtMonto.Text);
 			// The surcharge is added only after the account movement is saved. The account is
 			// charged the base amount, while the till and the receipt carry base plus surcharge.
-			monto += num;
+			monto += recargo;
 			Caja aCaja = orquestadorCaja.CrearMovimientoCliente(monto, msgCaja, tipoCaja, clienteSeleccionado.id, aplicaBalanceDiario: false, puedeCerrarCtaCte: true, facturaEnCaja);
 			resultadoOperacion = orquestadorCaja.IngresarMovimiento(aCaja);
 			if (!Util.EvaluarResultadoOperacionSinOk(resultadoOperacion, "Control Caja"))
@@ -584,9 +585,9 @@ namespace PuntoDeVenta
 						stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", cierre.GetTotal(conSaldoInicial: false).ToString(BaseUtil.FormatoImporte));
 						stringBuilder.AppendFormat("<p>Diferencia: {0}", cierre.Diferencia.ToString(BaseUtil.FormatoImporte));
 						stringBuilder.Append("</ table></b>");
-						string text2 = PathCarpetaHTML("Cierre de Caja" + text);
-						File.WriteAllText(text2, stringBuilder.ToString());
-						ImpresionHelper.ImprimirHTMLToPrinter(text2);
+						string archivoHTML = PathCarpetaHTML("Cierre de Caja" + text);
+						File.WriteAllText(archivoHTML, stringBuilder.ToString());
+						ImpresionHelper.ImprimirHTMLToPrinter(archivoHTML);
 					}
 				}
 				// This question is asked only when a closing address is configured.
@@ -659,7 +660,7 @@ namespace PuntoDeVenta
 				{
 					using (StreamReader streamReader = File.OpenText(ObtenerPathPlantilla("ReporteCierreCaja")))
 					{
-					string text2 = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFecha)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
+					string cuerpoHTML = streamReader.ReadToEnd().Replace("{{fechaHoy}}", DateTime.Now.ToString(BaseUtil.FormatoFecha)).Replace("{{infoSucursales}}", (!Sucursales.Habilitado) ? string.Empty : (Sucursales.ObtenerSucursalActualNombre() + " - <br />"))
 						.Replace("{{movimientosCaja}}", ObtenerListadoDeMovimientos(e.Identificador))
 						.Replace("{{tituloLineaSucursal}}", "<img src='/images/imagenes/control1/logo.jpg'/>")
 						.Replace("{{tituloLineaDetalle}}", "Movimientos de Caja Realizados")
@@ -669,10 +670,10 @@ namespace PuntoDeVenta
 					{
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = ConfiguracionEmails.emailCuentas,
-						HtmlMessage = text2,
+						HtmlMessage = cuerpoHTML,
 						Subject = EmailHelper.Subject("Cierre de Caja" + text)
 					});
-					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), text2);
+					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), cuerpoHTML);
 					}
 				}
 				// The per-seller report is a second e-mail sent only when the setting is exactly
@@ -772,67 +773,67 @@ namespace PuntoDeVenta
 		{
 			StringBuilder stringBuilder = new StringBuilder("<table style='font-size:10px;text-align:center;' width = '100%' border = '1'><tr style='background-color: #e5e5e5'><th> Fecha            </th><th>Tipo Caja                 </th><th>Codigo                           </th><th>Cliente/Cuenta         </th><th>Importe</th><th> SubTotal</th></tr>");
 			OrquestadorEstrategias orquestadorEstrategias = new OrquestadorEstrategias();
-			List<Venta> list = orquestadorEstrategias.ObtenerMovimientosCajaChica(identificadorCierreCaja);
+			List<Venta> movimientos = orquestadorEstrategias.ObtenerMovimientosCajaChica(identificadorCierreCaja);
 			// A null or empty list returns a red notice instead of a table.
-			if (list == null || list.Count == 0)
+			if (movimientos == null || movimientos.Count == 0)
 			{
 				return "<p><span style='color: red'>No se generaron movimientos de caja</span>";
 			}
-			List<int> codigos = list.Select((Venta s) => s.IdFactura).Distinct().ToList();
-			List<Venta> list2 = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(codigos);
-			List<Venta> list3 = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(codigos);
-			bool flag = false;
-			int num = 0;
-			decimal num2 = default(decimal);
-			decimal num3 = default(decimal);
-			foreach (Venta r in list)
+			List<int> codigos = movimientos.Select((Venta s) => s.IdFactura).Distinct().ToList();
+			List<Venta> detalles = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(codigos);
+			List<Venta> descuentos = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(codigos);
+			bool anteriorEsFactura = false;
+			int idFacturaAnterior = 0;
+			decimal subtotal = default(decimal);
+			decimal saldo = default(decimal);
+			foreach (Venta r in movimientos)
 			{
 				// A subtotal row is written when the invoice id changes after an invoice row. Rows
 				// of one invoice are grouped only while they are consecutive in the list.
-				if (flag && num != r.IdFactura)
+				if (anteriorEsFactura && idFacturaAnterior != r.IdFactura)
 				{
 					stringBuilder.Append("<tr>");
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "Sub Total"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", num2.ToString(BaseUtil.FormatoImporte)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", subtotal.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 					stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
-					stringBuilder.Append(string.Format("<td>{0}</td>", num3.ToString(BaseUtil.FormatoImporte)));
+					stringBuilder.Append(string.Format("<td>{0}</td>", saldo.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append("</tr>");
 				}
 				if (r.IdFactura > 0)
 				{
-					int num4 = 0;
-					foreach (Venta r2 in from l in list2
+					int detallesEscritos = 0;
+					foreach (Venta detalle in from l in detalles
 						where l.IdFactura == r.IdFactura && l.Subtotal > decimal.Zero
 						select l)
 					{
-						string text2 = "<span style='color: #616161'> Cuenta Corriente </span>";
+						string formasPago = "<span style='color: #616161'> Cuenta Corriente </span>";
 						if (r.montoCredito > decimal.Zero)
 						{
-							text2 += "&nbsp;&nbsp;&nbsp;<span style='color:blue'> Crédito </span>";
+							formasPago += "&nbsp;&nbsp;&nbsp;<span style='color:blue'> Crédito </span>";
 						}
 						if (r.montoDebito > decimal.Zero)
 						{
-							text2 += "&nbsp;&nbsp;&nbsp;<span style='color:#4CAF50'> Débito </span>";
+							formasPago += "&nbsp;&nbsp;&nbsp;<span style='color:#4CAF50'> Débito </span>";
 						}
 						stringBuilder.Append("<tr>");
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Codigo : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 != 0) ? "---" : (r.Codigo.Contains("Factura") ? "Factura" : ((r.montoCredito > decimal.Zero || r.montoDebito > decimal.Zero) ? text2 : "Contado"))));
-						stringBuilder.Append(string.Format("<td>{0}</td>", r2.ObtenerTotal().ToString(BaseUtil.FormatoImporte)));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Nombre : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", (num4 == 0) ? r.Vendedor : "---"));
-						stringBuilder.Append(string.Format("<td>{0}</td>", r2.Unidades));
-						stringBuilder.Append(string.Format("<td>{0} {1}</td>", r2.Producto, (r2.descuento > decimal.Zero) ? ("&nbsp; <span style='color:red'>Descuento:  " + r2.descuentoString + " u.</span>") : string.Empty));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.Codigo : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos != 0) ? "---" : (r.Codigo.Contains("Factura") ? "Factura" : ((r.montoCredito > decimal.Zero || r.montoDebito > decimal.Zero) ? formasPago : "Contado"))));
+						stringBuilder.Append(string.Format("<td>{0}</td>", detalle.ObtenerTotal().ToString(BaseUtil.FormatoImporte)));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.Nombre : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", (detallesEscritos == 0) ? r.Vendedor : "---"));
+						stringBuilder.Append(string.Format("<td>{0}</td>", detalle.Unidades));
+						stringBuilder.Append(string.Format("<td>{0} {1}</td>", detalle.Producto, (detalle.descuento > decimal.Zero) ? ("&nbsp; <span style='color:red'>Descuento:  " + detalle.descuentoString + " u.</span>") : string.Empty));
 						stringBuilder.Append(string.Format("<td>{0}</td>", "---"));
 						stringBuilder.Append("</tr>");
-						num4++;
+						detallesEscritos++;
 					}
-					foreach (Venta item in from l in list3
+					foreach (Venta item in from l in descuentos
 						where l.IdFactura == r.IdFactura
 						select l)
 					{
@@ -865,19 +866,19 @@ namespace PuntoDeVenta
 					stringBuilder.Append(string.Format("<td>{0}</td>", r.Saldo.ToString(BaseUtil.FormatoImporte)));
 					stringBuilder.Append("</tr>");
 				}
-				num = r.IdFactura;
-				flag = r.IdFactura > 0;
+				idFacturaAnterior = r.IdFactura;
+				anteriorEsFactura = r.IdFactura > 0;
 				// For remote invoices, the subtotal is the sum of product amounts from the
 				// details. Other rows use their own amount.
-				if (flag && r.Descripcion.ToLower().Contains("remoto"))
+				if (anteriorEsFactura && r.Descripcion.ToLower().Contains("remoto"))
 				{
-					num2 = list2.Where((Venta tv) => tv.IdFactura == r.IdFactura).Sum((Venta t) => t.ImporteProducto);
+					subtotal = detalles.Where((Venta tv) => tv.IdFactura == r.IdFactura).Sum((Venta t) => t.ImporteProducto);
 				}
 				else
 				{
-					num2 = r.Importe;
+					subtotal = r.Importe;
 				}
-				num3 = r.Saldo;
+				saldo = r.Saldo;
 			}
 			stringBuilder.Append("</ table>");
 			return stringBuilder.ToString();
@@ -887,9 +888,9 @@ namespace PuntoDeVenta
 		{
 			switch (idTipoCaja)
 			{
-			case 1:
+			case (int)TipoCajaEnum.Ingreso:
 				return "Ingreso";
-			case 2:
+			case (int)TipoCajaEnum.Egreso:
 				return "Egreso";
 			default:
 				return string.Empty;
@@ -1296,7 +1297,7 @@ namespace PuntoDeVenta
 				// Details and discounts are loaded before the window opens so it can show them.
 				factura.Detalles.Load();
 				factura.Descuentos.Load();
-				Util.CrearPopup(string.Format("Detalle de {0}", (cajaVO.IdTipoCaja == 1) ? "Venta" : "Factura"), 800.0, 350.0, new ControlDetalleFactura(factura)).ShowDialog();
+				Util.CrearPopup(string.Format("Detalle de {0}", (cajaVO.IdTipoCaja == (int)TipoCajaEnum.Ingreso) ? "Venta" : "Factura"), 800.0, 350.0, new ControlDetalleFactura(factura)).ShowDialog();
 			}
 			catch (Exception ex)
 			{
