@@ -252,11 +252,11 @@ namespace PuntoDeVenta
 						List<string> infoFactura = new List<string>();
 						using (StreamReader sr = File.OpenText(BaseUtil.ArchivoCarpetaCC("info_factura.txt")))
 						{
-							string x = sr.ReadLine();
-							while (x != null)
+							string linea = sr.ReadLine();
+							while (linea != null)
 							{
-								infoFactura.Add(x);
-								x = sr.ReadLine();
+								infoFactura.Add(linea);
+								linea = sr.ReadLine();
 							}
 							// info_factura.txt needs at least seven lines. With fewer, the
 							// indexing throws, the catch logs the error, and the lines read before
@@ -664,11 +664,11 @@ namespace PuntoDeVenta
                         List<string> infoComandera = new List<string>();
                         using (StreamReader sr = File.OpenText(BaseUtil.ArchivoCarpetaCC("info_comandera.txt")))
                         {
-                            string x = sr.ReadLine();
-                            while (x != null)
+                            string linea = sr.ReadLine();
+                            while (linea != null)
                             {
-                                infoComandera.Add(x);
-                                x = sr.ReadLine();
+                                infoComandera.Add(linea);
+                                linea = sr.ReadLine();
                             }
                         }
                         reporte.ReportParameters["encabezado"].Value = string.Join(Environment.NewLine, infoComandera);
@@ -714,11 +714,11 @@ namespace PuntoDeVenta
                         List<string> infoComandera = new List<string>();
                         using (StreamReader sr = File.OpenText(BaseUtil.ArchivoCarpetaCC("info_comandera_pie.txt")))
                         {
-                            string x = sr.ReadLine();
-                            while (x != null)
+                            string linea = sr.ReadLine();
+                            while (linea != null)
                             {
-                                infoComandera.Add(x);
-                                x = sr.ReadLine();
+                                infoComandera.Add(linea);
+                                linea = sr.ReadLine();
                             }
                         }
                         reporte.ReportParameters["leyenda"].Value = reporte.ReportParameters["leyenda"].Value?.ToString() + Environment.NewLine + string.Join(Environment.NewLine, infoComandera);
@@ -1094,11 +1094,11 @@ namespace PuntoDeVenta
 					List<string> infoFactura = new List<string>();
 					using (StreamReader sr = File.OpenText(BaseUtil.ArchivoCarpetaCC("info_factura.txt")))
 					{
-						string x = sr.ReadLine();
-						while (x != null)
+						string linea = sr.ReadLine();
+						while (linea != null)
 						{
-							infoFactura.Add(x);
-							x = sr.ReadLine();
+							infoFactura.Add(linea);
+							linea = sr.ReadLine();
 						}
 						if (infoFactura.Count > 0)
 						{
@@ -1410,11 +1410,11 @@ namespace PuntoDeVenta
 						List<string> infoFactura = new List<string>();
 						using (StreamReader sr = File.OpenText(BaseUtil.ArchivoCarpetaCC("info_factura.txt")))
 						{
-							string x = sr.ReadLine();
-							while (x != null)
+							string linea = sr.ReadLine();
+							while (linea != null)
 							{
-								infoFactura.Add(x);
-								x = sr.ReadLine();
+								infoFactura.Add(linea);
+								linea = sr.ReadLine();
 							}
 						}
 						if (infoFactura.Count > 0)
