@@ -2409,9 +2409,9 @@ namespace PuntoDeVenta
 			}
 			else
 			{
-				PrintStringLine(Sting.Center("TICKET", _maxChars), renglon, g);
+				PrintStringLine(TextoTicket.Center("TICKET", _maxChars), renglon, g);
 				renglon++;
-				PrintStringLine(Sting.Center("NO VALIDO COMO FACTURA", _maxChars), renglon, g);
+				PrintStringLine(TextoTicket.Center("NO VALIDO COMO FACTURA", _maxChars), renglon, g);
 				renglon++;
 			}
 

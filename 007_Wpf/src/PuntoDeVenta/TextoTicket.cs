@@ -3,7 +3,7 @@ namespace PuntoDeVenta
 	/// <summary>
 	/// Text helpers for the fixed-width tickets.
 	/// </summary>
-	public static class Sting
+	public static class TextoTicket
 	{
 		/// <summary>
 		/// The text centred in a line of the given width; longer text is cut to the width.
