@@ -192,34 +192,33 @@ namespace BaseLibrary.MELI
 
         public IEnumerable<ListingType> GetAvailableListingTypes(string accessToken = null)
         {
-            MELIAuthentication mELIAuthentication = new MELIAuthentication();
-            MercadoLibre.SDK.Meli mErcadoLibre = mELIAuthentication.GetMeliAPI();
-            User myUser = mELIAuthentication.GetMyUser(accessToken);
+            MELIAuthentication authentication = new MELIAuthentication();
+            MercadoLibre.SDK.Meli meliApi = authentication.GetMeliAPI();
+            User myUser = authentication.GetMyUser(accessToken);
             // The category and token are already formatted into the query string; the UrlSegment
             // parameters only take effect if the path holds matching {name} placeholders.
-            IRestResponse restResponse = mErcadoLibre.Get(string.Format("/users/{0}/classifieds_promotion_packs?category_id={1}&access_token={2}", myUser.id, this.id, mELIAuthentication.AccessToken), new List<Parameter>()
+            IRestResponse restResponse = meliApi.Get(string.Format("/users/{0}/classifieds_promotion_packs?category_id={1}&access_token={2}", myUser.id, this.id, authentication.AccessToken), new List<Parameter>()
             {
                 new Parameter("category_id", this.id, ParameterType.UrlSegment),
-                new Parameter("access_token", mELIAuthentication.AccessToken, ParameterType.UrlSegment)
+                new Parameter("access_token", authentication.AccessToken, ParameterType.UrlSegment)
             });
             // Any status other than 200 throws rather than returning null, unlike the static
             // lookups below. The exception text carries the status code, transport exception,
             // error message and response body.
             if (restResponse.StatusCode != HttpStatusCode.OK)
             {
-                string[] str = new string[] { "Bad requets received : code :", null, null, null, null, null, null, null };
+                string[] messageParts = new string[] { "Bad requets received : code :", null, null, null, null, null, null, null };
                 // For an enum, GetHashCode yields its underlying value, so this is the numeric
                 // HTTP status.
                 int hashCode = restResponse.StatusCode.GetHashCode();
-                str[1] = hashCode.ToString();
-                str[2] = " Exception: ";
-                IRestResponse restResponse1 = restResponse;
-                str[3] = (restResponse1.ErrorException != null ? restResponse1.ErrorException.ToString() : null);
-                str[4] = "  Error: ";
-                str[5] = restResponse.ErrorMessage;
-                str[6] = "  Content: ";
-                str[7] = restResponse.Content;
-                throw new ApplicationException(string.Concat(str));
+                messageParts[1] = hashCode.ToString();
+                messageParts[2] = " Exception: ";
+                messageParts[3] = (restResponse.ErrorException != null ? restResponse.ErrorException.ToString() : null);
+                messageParts[4] = "  Error: ";
+                messageParts[5] = restResponse.ErrorMessage;
+                messageParts[6] = "  Content: ";
+                messageParts[7] = restResponse.Content;
+                throw new ApplicationException(string.Concat(messageParts));
             }
             // The pack response is read as a Category only to reach its available list, which is
             // null if the body has no such field.
@@ -233,8 +232,8 @@ namespace BaseLibrary.MELI
             // the last entry is this category and its name is appended below. For a path of A, B,
             // C where this is C, the result is "(A)-(B)-C". Throws if path_from_root is null, and
             // pathCount above the path length throws.
-            int num = (pathCount > 0 ? pathCount : this.path_from_root.Count - 1);
-            for (int i = 0; i < num; i++)
+            int entryCount = (pathCount > 0 ? pathCount : this.path_from_root.Count - 1);
+            for (int i = 0; i < entryCount; i++)
             {
                 stringBuilder.Append(string.Format("({0})-", this.path_from_root[i].name));
             }

@@ -137,17 +137,16 @@ namespace BaseLibrary.MELI
             IRestResponse restResponse = new MELIAuthentication().GetMeliAPI().Get("/classified_locations/countries");
             if (restResponse.StatusCode != HttpStatusCode.OK)
             {
-                string[] str = new string[] { "Bad requets received : code :", null, null, null, null, null, null, null };
+                string[] messageParts = new string[] { "Bad requets received : code :", null, null, null, null, null, null, null };
                 int hashCode = restResponse.StatusCode.GetHashCode();
-                str[1] = hashCode.ToString();
-                str[2] = " Exception: ";
-                IRestResponse restResponse1 = restResponse;
-                str[3] = (restResponse1.ErrorException != null ? restResponse1.ErrorException.ToString() : null);
-                str[4] = "  Error: ";
-                str[5] = restResponse.ErrorMessage;
-                str[6] = "  Content: ";
-                str[7] = restResponse.Content;
-                throw new ApplicationException(string.Concat(str));
+                messageParts[1] = hashCode.ToString();
+                messageParts[2] = " Exception: ";
+                messageParts[3] = (restResponse.ErrorException != null ? restResponse.ErrorException.ToString() : null);
+                messageParts[4] = "  Error: ";
+                messageParts[5] = restResponse.ErrorMessage;
+                messageParts[6] = "  Content: ";
+                messageParts[7] = restResponse.Content;
+                throw new ApplicationException(string.Concat(messageParts));
             }
             List<Country> countries = new List<Country>();
             foreach (Country country in JsonConvert.DeserializeObject<List<Country>>(restResponse.Content))
