@@ -392,16 +392,16 @@ namespace ElleVex.Modelo
                 if (producto.Talle != null && t != null)
                 {
                     //Si no exite el talle del producto dentro de los talles disponibles para MELI, queda en blanco
-                    Value tmp = producto.MELIAvailableTalles.Where(t1 => t1.name.ToLower() == producto.Talle.descripcion.ToLower()).FirstOrDefault();
-                    if (tmp != null)
-                        producto.MELITalle = tmp;
+                    Value talleMELI = producto.MELIAvailableTalles.Where(t1 => t1.name.ToLower() == producto.Talle.descripcion.ToLower()).FirstOrDefault();
+                    if (talleMELI != null)
+                        producto.MELITalle = talleMELI;
                 }
 
                 if (producto.Color != null && c != null)
                 {
-                    Value tmp = producto.MELIAvailableColores.Where(t1 => t1.name.ToLower() == producto.Color.descripcion.ToLower()).FirstOrDefault();
-                    if (tmp != null)
-                        producto.MELIColor = tmp;
+                    Value colorMELI = producto.MELIAvailableColores.Where(c1 => c1.name.ToLower() == producto.Color.descripcion.ToLower()).FirstOrDefault();
+                    if (colorMELI != null)
+                        producto.MELIColor = colorMELI;
                 }
             }
         }

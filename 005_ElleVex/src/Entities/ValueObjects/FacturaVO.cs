@@ -618,17 +618,17 @@ namespace ElleVex.Entities.ValueObjects
         /// </summary>
         private decimal ObtenerValorSinIVA(decimal importeTotal)
         {
-            decimal val = importeTotal;
+            decimal valorSinIVA = importeTotal;
             for (int i = 0; i < IVAs.Length; i++)
             {
                 if (IVAs[i] > 0)
                 {
                     decimal basePorcIva = importeTotal * porcBaseIVA[i];
                     decimal vsi = basePorcIva / (1 + (IVAs[i] / 100));
-                    val -= basePorcIva - vsi;
+                    valorSinIVA -= basePorcIva - vsi;
                 }
             }
-            return val;
+            return valorSinIVA;
         }
 
         /// <summary>
