@@ -406,14 +406,14 @@ namespace ElleVex.Modelo
         private static char[] GetRandomBufffer(int tamaño)
         {
             Random m_rand = new Random();
-            string str =
+            string letras =
                 "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
             // A length of zero gives an empty string.
             char[] l_buf = new char[tamaño];
             for (int i = 0; i < tamaño; i++)
             {
-                l_buf[i] = (str[m_rand.Next(str.Length)]);
+                l_buf[i] = (letras[m_rand.Next(letras.Length)]);
             }
             return l_buf;
         }

@@ -167,15 +167,15 @@ namespace ElleVex.Modelo {
                     IEnumerable<CuotaTarjeta> query = tarjeta.CuotaTarjeta.Where(t => t.cuota == (i + 1));
                     if(query.Any()) {
                         if(query.SingleOrDefault().interes.HasValue) {
-                            string tmp = (query.SingleOrDefault().interes == null) ? string.Empty : Math.Round(query.SingleOrDefault().interes.Value, 4).ToString();
+                            string interes = (query.SingleOrDefault().interes == null) ? string.Empty : Math.Round(query.SingleOrDefault().interes.Value, 4).ToString();
                             // The separator test and the suffix follow the current culture, the
                             // same one ActualizarInteresCuota parses with.
                             string sep = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                            if(tmp.Contains(sep)) {
-                                TarjVO.InteresesCuotas[i] = string.Format("{0} %", tmp);
+                            if(interes.Contains(sep)) {
+                                TarjVO.InteresesCuotas[i] = string.Format("{0} %", interes);
                             }
                             else {
-                                TarjVO.InteresesCuotas[i] = string.Format("{0}{1}00 %", tmp, sep);
+                                TarjVO.InteresesCuotas[i] = string.Format("{0}{1}00 %", interes, sep);
                             }
                         }
                     }

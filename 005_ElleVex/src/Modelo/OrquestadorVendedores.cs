@@ -108,8 +108,8 @@ namespace ElleVex.Modelo
                 {
                    // One user query per salesperson; a salesperson whose user row is missing still
                    // appears, with Usuario left null.
-                   var aux = GlobalEntities.Modelo.Usuario.Include("Roles").Where(x => x.id == v.idUsuario);
-                    Usuario u = aux.Any() ? aux.First() : null;
+                   var usuarios = GlobalEntities.Modelo.Usuario.Include("Roles").Where(x => x.id == v.idUsuario);
+                    Usuario u = usuarios.Any() ? usuarios.First() : null;
 
                    vendedorUsuario = new VendedorVO(){Vendedor = v, Usuario=u};
                    lista.Add(vendedorUsuario);
