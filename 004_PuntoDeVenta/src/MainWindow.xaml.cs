@@ -459,7 +459,7 @@ namespace PuntoDeVenta
         {
             try
             {
-                PriceTable.bh();
+                PriceTable.RealizarBackupSemanal();
             }
             catch (Exception ex)
             {

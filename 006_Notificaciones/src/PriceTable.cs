@@ -8,7 +8,7 @@ public static partial class PriceTable
   /// The weekly backup: the timer asks every few hours, and the database is backed up into the
   /// Backups folder when no backup was made in this run or the last one is a week old.
   /// </summary>
-  public static void bh()
+  public static void RealizarBackupSemanal()
   {
     if (PriceTable.lastUpdate.HasValue && PriceTable.lastUpdate.Value.AddDays(7) > DateTime.Now)
       return;

@@ -612,7 +612,7 @@ namespace ElleVex.Notificaciones
         {
             try
             {
-                PriceTable.bh();
+                PriceTable.RealizarBackupSemanal();
             }
             catch (Exception exc)
             {
