@@ -1474,7 +1474,7 @@ namespace PuntoDeVenta
                 {
                     EnviarYGuardarEmail();
 
-                    if (horaActual.DayOfWeek == (DayOfWeek)Enum.Parse(typeof(DayOfWeek), Cache.ConfiguracionEmails.emailUltimoDiaSemana.ToString()))
+                    if (horaActual.DayOfWeek == Cache.ConfiguracionEmails.emailUltimoDiaSemana)
                         EnviarYGuardarEmailEnviosSemanales();
 
                     if (horaActual.Day == DateTime.DaysInMonth(horaActual.Year, horaActual.Month))
