@@ -128,9 +128,9 @@ namespace PuntoDeVenta
                     cbxListaPreciosCambio.SelectedValue = int.Parse(Configuraciones.idListaPreciosPrincipal);
                 }
 
-                List<ListaPrecios> listasPrecios2 = new OrquestadorListaPrecios().ObtenerListasPrecios().Valores;
-                listasPrecios2.Insert(0, new ListaPrecios() { nombre = "-Cualquiera-" });
-                cbxListaPreciosDevolucion.ItemsSource = listasPrecios2;
+                List<ListaPrecios> listasPreciosDevolucion = new OrquestadorListaPrecios().ObtenerListasPrecios().Valores;
+                listasPreciosDevolucion.Insert(0, new ListaPrecios() { nombre = "-Cualquiera-" });
+                cbxListaPreciosDevolucion.ItemsSource = listasPreciosDevolucion;
                 cbxListaPreciosDevolucion.SelectedIndex = 0;
 
                 if (!string.IsNullOrEmpty(Configuraciones.idListaPreciosPrincipal))
@@ -1233,10 +1233,10 @@ namespace PuntoDeVenta
                     return;
                 }
 
-                InputWindow inputWindow2 = new InputWindow("Cantidad", "Ingrese la cantidad del producto", null, false);
-                if (inputWindow2.ShowDialog().Value)
+                InputWindow inputWindowCantidad = new InputWindow("Cantidad", "Ingrese la cantidad del producto", null, false);
+                if (inputWindowCantidad.ShowDialog().Value)
                 {
-                    decimal cantidad = Util.Parse(inputWindow2.GetInputField());
+                    decimal cantidad = Util.Parse(inputWindowCantidad.GetInputField());
                     if (cantidad <= 0)
                     {
                         Util.ShowWarning("Modificar cantidad", "La cantidad a ingresar debe ser mayor a cero");
@@ -1280,9 +1280,9 @@ namespace PuntoDeVenta
                         listaEliminar.Add(item as FacturaDetalleVO);
                     }
 
-                    foreach (var item2 in listaEliminar)
+                    foreach (var detalle in listaEliminar)
                     {
-                        EliminarProductoListadoCambio(item2);
+                        EliminarProductoListadoCambio(detalle);
                     }
                 }
             }
@@ -1315,9 +1315,9 @@ namespace PuntoDeVenta
                         listaEliminar.Add(item as FacturaDetalleVO);
                     }
 
-                    foreach (var item2 in listaEliminar)
+                    foreach (var detalle in listaEliminar)
                     {
-                        EliminarProductoListadoDevolucion(item2);
+                        EliminarProductoListadoDevolucion(detalle);
                     }
                 }
             }
@@ -1364,8 +1364,8 @@ namespace PuntoDeVenta
             // empty or numeric, so an invalid quantity keeps focus.
             if (e.Key == Key.Tab)
             {
-                decimal val;
-                if (txtCantidadDevolucion.Text.Trim().Length == 0 || decimal.TryParse(txtCantidadDevolucion.Text, out val))
+                decimal cantidad;
+                if (txtCantidadDevolucion.Text.Trim().Length == 0 || decimal.TryParse(txtCantidadDevolucion.Text, out cantidad))
                 {
                     this.UpdateLayout();
                     txtCodigoDevolucion.Focus();
@@ -1378,8 +1378,8 @@ namespace PuntoDeVenta
         {
             if (Util.Enter(e, txtCantidadDevolucion) || e.Key == Key.Tab)
             {
-                decimal val;
-                if (decimal.TryParse(txtCantidadDevolucion.Text, out val))
+                decimal cantidad;
+                if (decimal.TryParse(txtCantidadDevolucion.Text, out cantidad))
                 {
                     txtCodigoDevolucion.Focus();
                     return;
@@ -1423,8 +1423,8 @@ namespace PuntoDeVenta
         {
             if (Util.Enter(e, txtCantidadCambio) || e.Key == Key.Tab)
             {
-                decimal val;
-                if (decimal.TryParse(txtCantidadCambio.Text, out val))
+                decimal cantidad;
+                if (decimal.TryParse(txtCantidadCambio.Text, out cantidad))
                 {
                     txtCodigoCambio.Focus();
                     return;
@@ -1445,8 +1445,8 @@ namespace PuntoDeVenta
         {
             if (e.Key == Key.Tab)
             {
-                decimal val;
-                if (txtCantidadCambio.Text.Trim().Length == 0 || decimal.TryParse(txtCantidadCambio.Text, out val))
+                decimal cantidad;
+                if (txtCantidadCambio.Text.Trim().Length == 0 || decimal.TryParse(txtCantidadCambio.Text, out cantidad))
                 {
                     this.UpdateLayout();
                     txtCodigoCambio.Focus();
@@ -1740,26 +1740,26 @@ namespace PuntoDeVenta
         /// </summary>
         private void GenerarPagoSegunDiferenciaEnComprobantes()
         {
-            decimal total1 = _totalDev;
-            decimal total2 = _totalCam;
+            decimal totalDevolucion = _totalDev;
+            decimal totalCambio = _totalCam;
             string infoCredit = string.Empty;
 
-            if (total1 == total2)
+            if (totalDevolucion == totalCambio)
             {
                 Util.ShowInfo("Alta devolución", "El crédito es igual al importe de la factura.");
                 return;
             }
-            else if (total1 < total2)
+            else if (totalDevolucion < totalCambio)
             {
                 string tempString = "El cliente deberá abonar: {0}";
-                var diff = BaseUtil.Round(total2 - total1);
+                var diff = BaseUtil.Round(totalCambio - totalDevolucion);
                 infoCredit = String.Format(tempString, diff.ToString("N2"));
 
                 Util.ShowInfo("Alta devolución", infoCredit);
             }
-            else if (total1 > total2)
+            else if (totalDevolucion > totalCambio)
             {
-                decimal diff = total1 - total2;
+                decimal diff = totalDevolucion - totalCambio;
                 string tempString = "Existe un crédito a favor del cliente igual a: {0}, puede ser usado en futuras compras o bien puede ser devuelto en efectivo";
                 infoCredit = String.Format(tempString, BaseUtil.Round(diff).ToString("N2"));
                 if (Util.ShowQuestion("Crédito a favor", "¿Desea generar el comprobante de recibo por el crédito a favor del cliente?"))
@@ -1849,10 +1849,10 @@ namespace PuntoDeVenta
                     return;
                 }
 
-                InputWindow inputWindow2 = new InputWindow("Cantidad", "Ingrese la cantidad del producto", null, false);
-                if (inputWindow2.ShowDialog().Value)
+                InputWindow inputWindowCantidad = new InputWindow("Cantidad", "Ingrese la cantidad del producto", null, false);
+                if (inputWindowCantidad.ShowDialog().Value)
                 {
-                    decimal cantidad = Util.Parse(inputWindow2.GetInputField());
+                    decimal cantidad = Util.Parse(inputWindowCantidad.GetInputField());
                     if (cantidad <= 0)
                     {
                         Util.ShowWarning("Modificar cantidad", "La cantidad a ingresar debe ser mayor a cero");
