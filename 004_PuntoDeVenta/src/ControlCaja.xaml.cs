@@ -206,9 +206,9 @@ namespace PuntoDeVenta
 					rbMovimientoEgreso.Focus();
 				}
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -296,8 +296,8 @@ namespace PuntoDeVenta
 			Caja aCaja = orquestadorCaja.CrearMovimiento(crearCama: true, monto, "Extracción " + Global.Usuario.nombre, TipoCajaEnum.Ingreso, null);
 			if (Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimientoCajaGrande(aCaja, true), "Control Caja"))
 			{
-				Caja aCaja2 = orquestadorCaja.CrearMovimiento(crearCama: false, monto, txtMonto.Text, TipoCajaEnum.Egreso, null);
-				Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimiento(aCaja2), "Control Caja");
+				Caja aCajaEgreso = orquestadorCaja.CrearMovimiento(crearCama: false, monto, txtMonto.Text, TipoCajaEnum.Egreso, null);
+				Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.IngresarMovimiento(aCajaEgreso), "Control Caja");
 			}
 		}
 
@@ -322,8 +322,8 @@ namespace PuntoDeVenta
 			if (Configuraciones.RecargoCtaCte)
 			{
 				InputWindow inputWindow = new InputWindow("Recargo", "Ingrese un porcentaje de recargo por el pago con Cta.Cte", "10");
-				bool? flag = inputWindow.ShowDialog();
-				if (flag.HasValue && flag.Value)
+				bool? aceptado = inputWindow.ShowDialog();
+				if (aceptado.HasValue && aceptado.Value)
 				{
 					if ((!decimal.TryParse(inputWindow.GetInputField(), out recargo) || recargo < decimal.Zero) && !Util.ShowQuestion("El recargo no es un número válido, desea continuar? Se aplicará un recargo del 0%", "Error de Datos", null))
 					{
@@ -569,12 +569,12 @@ namespace PuntoDeVenta
 					else
 					{
 						StringBuilder stringBuilder = new StringBuilder();
-						string text = string.Empty;
+						string sufijoSucursal = string.Empty;
 						if (Sucursales.Habilitado)
 						{
-							text = $" de {Sucursales.ObtenerSucursalActualNombre()}";
+							sufijoSucursal = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 						}
-						stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} <p>{2}", text, Global.Usuario.nombre, DateTime.Now.ToString(BaseUtil.FormatoFecha));
+						stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} <p>{2}", sufijoSucursal, Global.Usuario.nombre, DateTime.Now.ToString(BaseUtil.FormatoFecha));
 						stringBuilder.AppendFormat("<p><h4>En Efectivo Ventas: {0}</h4>", OrquestadorCaja.ObtenerEfectivoVentasPorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatoImporte));
 						stringBuilder.AppendFormat("<p><h4>En Efectivo Gastos: {0}</h4>", OrquestadorCaja.ObtenerEfectivoEgresosPorTurnoDeCaja(cierre.Identificador).ToString(BaseUtil.FormatoImporte));
 						stringBuilder.AppendFormat("<p><h4>Total Efectivo: {0}</h4>", cierre.MontoEfectivo.Value.ToString(BaseUtil.FormatoImporte));
@@ -585,7 +585,7 @@ namespace PuntoDeVenta
 						stringBuilder.AppendFormat("<p><h4>Total: {0}</h4></b>", cierre.GetTotal(conSaldoInicial: false).ToString(BaseUtil.FormatoImporte));
 						stringBuilder.AppendFormat("<p>Diferencia: {0}", cierre.Diferencia.ToString(BaseUtil.FormatoImporte));
 						stringBuilder.Append("</ table></b>");
-						string archivoHTML = PathCarpetaHTML("Cierre de Caja" + text);
+						string archivoHTML = PathCarpetaHTML("Cierre de Caja" + sufijoSucursal);
 						File.WriteAllText(archivoHTML, stringBuilder.ToString());
 						ImpresionHelper.ImprimirHTMLToPrinter(archivoHTML);
 					}
@@ -593,14 +593,14 @@ namespace PuntoDeVenta
 				// This question is asked only when a closing address is configured.
 				if (!string.IsNullOrEmpty(Configuraciones.emailCierreIRSA) && Util.ShowQuestion("Desea imprimir el detalle de las rendiciones de cobro automático IRSA?", "Rendición IRSA - Prisma", null))
 				{
-					StringBuilder stringBuilder2 = new StringBuilder("Rendición de cobro automático IRSA <br> Datos para la rendición de cobro automático del día " + DateTime.Today.ToString(BaseUtil.FormatoFecha) + "<br>");
-					stringBuilder2.AppendLine(string.Format("Número de Datos Comercio: <b><u>{0}</b></u>", 10));
-					stringBuilder2.AppendLine(string.Format("Número de Comercio: <b><u>{0}</b></u>", 1));
+					StringBuilder detalleIRSA = new StringBuilder("Rendición de cobro automático IRSA <br> Datos para la rendición de cobro automático del día " + DateTime.Today.ToString(BaseUtil.FormatoFecha) + "<br>");
+					detalleIRSA.AppendLine(string.Format("Número de Datos Comercio: <b><u>{0}</b></u>", 10));
+					detalleIRSA.AppendLine(string.Format("Número de Comercio: <b><u>{0}</b></u>", 1));
 					EmailHelper.SendEmail(new Email
 					{
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = Configuraciones.emailCierreIRSA,
-						HtmlMessage = stringBuilder2.ToString(),
+						HtmlMessage = detalleIRSA.ToString(),
 						Subject = EmailHelper.Subject($"Datos de Prisma - {DateTime.Today.ToString(BaseUtil.FormatoFecha)}")
 					});
 				}
@@ -1365,9 +1365,9 @@ namespace PuntoDeVenta
 			{
 				BuscarCliente();
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -1386,9 +1386,9 @@ namespace PuntoDeVenta
 					txtMonto.Focus();
 				}
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -1428,9 +1428,9 @@ namespace PuntoDeVenta
 				content.LimpiarCampos += (s, a) => CargarListaMovimientos();
 				Util.CrearPopup("Cuentas Corrientes", Util.PopupMaxWidth * 0.8, Util.PopupMaxHeight * 0.8, content).ShowDialog();
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -1440,9 +1440,9 @@ namespace PuntoDeVenta
 			{
 				BuscarProveedor();
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -1481,9 +1481,9 @@ namespace PuntoDeVenta
 					txtMonto.Focus();
 				}
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -1501,9 +1501,9 @@ namespace PuntoDeVenta
 				content.LimpiarCampos += (s, a) => CargarListaMovimientos();
 				Util.CrearPopup("Cuentas Corrientes", 900.0, 550.0, content).ShowDialog();
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
@@ -1519,9 +1519,9 @@ namespace PuntoDeVenta
 
 		private void UsarPagoMultiple()
 		{
-			decimal num = Util.Parse(decimalMonto.Text);
+			decimal monto = Util.Parse(decimalMonto.Text);
 			// Amounts of 0 or less are refused before any invoice is created.
-			if (num <= decimal.Zero)
+			if (monto <= decimal.Zero)
 			{
 				Util.ShowWarning("Pago Múltiple - Atención", "Para usar pago multiple ingrese un monto mayor a 0");
 				return;
@@ -1534,9 +1534,9 @@ namespace PuntoDeVenta
 			// first amount, even if the typed amount changed.
 			if (facturaEnCaja.Detalles[0].precio == decimal.Zero)
 			{
-				facturaEnCaja.Detalles[0].SetPrecio(num, 0m);
-				facturaEnCaja.subtotal = num;
-				facturaEnCaja.total = num;
+				facturaEnCaja.Detalles[0].SetPrecio(monto, 0m);
+				facturaEnCaja.subtotal = monto;
+				facturaEnCaja.total = monto;
 			}
 			// Account payment is allowed only when a client or supplier is selected. Only the
 			// client is attached to the invoice.
@@ -1550,7 +1550,7 @@ namespace PuntoDeVenta
 			{
 				facturaEnCaja.PuedePagarCuentaCorriente = true;
 			}
-			ControlDetallesPago controlDetallesPago = new ControlDetallesPago(facturaEnCaja, num);
+			ControlDetallesPago controlDetallesPago = new ControlDetallesPago(facturaEnCaja, monto);
 			Util.CrearPopup("Cobros", 800.0, 640.0, controlDetallesPago).ShowDialog();
 			// The field is overwritten with the invoice total after the payment window closes, so
 			// the recorded movement uses that total.
@@ -1581,9 +1581,9 @@ namespace PuntoDeVenta
 			{
 				UsarPagoMultiple();
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				Util.HandleException(e2);
+				Util.HandleException(ex);
 			}
 		}
 
