@@ -112,23 +112,21 @@ namespace PuntoDeVenta
             using (FileStream stream = File.Open(ruta, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 SLDocument document = new SLDocument(stream);
-                Dictionary<int, int> source = new Dictionary<int, int>();
-                int num = 0;
-                int key = 0;
+                Dictionary<int, int> celdasLlenasPorFila = new Dictionary<int, int>();
+                int celdasLlenas = 0;
                 for (int i = 1; i < 10; i++)
                 {
                     for (char ch = 'a'; ch < 'j'; ch = (char) (ch + '\x0001'))
                     {
-                        key = i;
                         if (!string.IsNullOrEmpty(document.GetCellValueAsString(ch.ToString().ToUpper() + i.ToString())))
                         {
-                            num++;
+                            celdasLlenas++;
                         }
                     }
-                    source.Add(key, num);
-                    num = 0;
+                    celdasLlenasPorFila.Add(i, celdasLlenas);
+                    celdasLlenas = 0;
                 }
-                return (source.Where<KeyValuePair<int, int>>(fila => fila.Value >= 3).Any<KeyValuePair<int, int>>() && (source.Where<KeyValuePair<int, int>>(fila => fila.Value >= 3).Count<KeyValuePair<int, int>>() > 1));
+                return (celdasLlenasPorFila.Where<KeyValuePair<int, int>>(fila => fila.Value >= 3).Any<KeyValuePair<int, int>>() && (celdasLlenasPorFila.Where<KeyValuePair<int, int>>(fila => fila.Value >= 3).Count<KeyValuePair<int, int>>() > 1));
             }
         }
 
@@ -167,7 +165,7 @@ namespace PuntoDeVenta
                 int cantidad = 0;
                 int filasLeidas = 0;
                 decimal precio = 0M;
-                List<PedidoDetalle> source = new List<PedidoDetalle>();
+                List<PedidoDetalle> detalles = new List<PedidoDetalle>();
                 // Columns are fixed: A holds the product code, B the name and C the quantity. The
                 // "0" checks only skip a column if its letter is set to '0'.
                 char columnaCodigo = 'a';
@@ -199,7 +197,7 @@ namespace PuntoDeVenta
                             cantidad = document.GetCellValueAsInt32(columnaCantidad.ToString().ToUpper() + i.ToString());
                         }
                         precio = (producto == null) ? 0M : (producto.precio.HasValue ? producto.precio.Value : 0M);
-                        source.Add(new PedidoDetalle
+                        detalles.Add(new PedidoDetalle
                         {
                             cantidad = cantidad,
                             idProducto = (producto == null) ? 0 : producto.id,
@@ -228,9 +226,9 @@ namespace PuntoDeVenta
                             fecha = DateTime.Now,
                             idCliente = new int?(this.clienteSeleccionado.id),
                             numero = string.Format("{0}-{1}", this.clienteSeleccionado.nombre, DateTime.Now.ToString("yyyy/MM/dd HH:mm")),
-                            total = source.Sum<PedidoDetalle>(detalle => detalle.total)
+                            total = detalles.Sum<PedidoDetalle>(detalle => detalle.total)
                         };
-                        this.orquestadorPedidos.AgregarPedido(pedido, source);
+                        this.orquestadorPedidos.AgregarPedido(pedido, detalles);
                         base.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(this.FinalizarImportacion));
                     }
                 }
