@@ -733,35 +733,35 @@ namespace PuntoDeVenta
 
         private string ObtenerDescripcion()
         {
-            string text = null;
+            string descripcion = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                text = this.txtDescripcion.Text;
+                descripcion = this.txtDescripcion.Text;
             });
 
-            return text;
+            return descripcion;
         }
 
         private string ObtenerCuit()
         {
-            string text = null;
+            string cuit = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                text = this.txtCuit.Text;
+                cuit = this.txtCuit.Text;
             });
 
-            return text;
+            return cuit;
         }
 
         private string ObtenerPuntoVenta()
         {
-            string text = null;
+            string puntoVenta = null;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)    delegate()
             {
-                text = this.txtPuntoVenta.Text;
+                puntoVenta = this.txtPuntoVenta.Text;
             });
 
-            return text;
+            return puntoVenta;
         }
 
         private bool ObtenerSeleccionada()

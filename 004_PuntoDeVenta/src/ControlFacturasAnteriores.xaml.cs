@@ -204,8 +204,8 @@ namespace PuntoDeVenta
                     {
                         // The result is the count of shoppings processed, and it is shown to the
                         // user.
-                        int num = new OrquestadorFacturacion().RegenerarMovimientosShopping(this.dtpDesde.SelectedDate.Value, this.dtpHasta.SelectedDate.Value);
-                        Util.ShowInfo("Procesar Shopping", string.Format("Se Procesaron {0} Shoppings", num));
+                        int procesados = new OrquestadorFacturacion().RegenerarMovimientosShopping(this.dtpDesde.SelectedDate.Value, this.dtpHasta.SelectedDate.Value);
+                        Util.ShowInfo("Procesar Shopping", string.Format("Se Procesaron {0} Shoppings", procesados));
                     }
                 }
             }
