@@ -73,7 +73,7 @@ namespace PuntoDeVenta
             var listado = new List<TransferenciaVO>();
             foreach (var fi in archivos) {
                 var partes = fi.Name.Split('_');
-                var dt = new DateTime(int.Parse(partes[1].Substring(0, 4)),
+                var fecha = new DateTime(int.Parse(partes[1].Substring(0, 4)),
                                       int.Parse(partes[1].Substring(4, 2)),
                                       int.Parse(partes[1].Substring(6, 2)),
                                       int.Parse(partes[1].Substring(8, 2)),
@@ -87,7 +87,7 @@ namespace PuntoDeVenta
                 if (sucursal == destino || sucursal == partes[2]) {
                     listado.Add(new TransferenciaVO() {
                         Archivo = fi.FullName,
-                        FechaString = dt.ToString(p.hu(1172099918)),
+                        FechaString = fecha.ToString(p.hu(1172099918)),
                         Origen = nombreOrigen,
                         Cantidad = partes[4].Contains(p.hu(1172099952)) ? partes[4].Split('.')[0] : partes[4],
                         Log = Path.Combine(Configuraciones.dropbox, p.hu(1172100085), Path.ChangeExtension((partes[4].Contains(p.hu(1172099952)) ? fi.Name.Replace(p.hu(1172099952), p.hu(1172099940)) : fi.Name), p.hu(1172099865)))
@@ -164,11 +164,11 @@ namespace PuntoDeVenta
             Sucursales.ComenzarTransaccionSucursales(ruta, guid);
             var orq = new ElleVex.Notificaciones.Orquestadores();
             string dirBKP = Path.Combine(Configuraciones.dropbox, p.hu(1172100085), Configuraciones.nroSucursal);
-            var bytes = File.ReadAllText(ruta);
-            var ruta1 = Path.ChangeExtension(ruta, p.hu(1172099480));
-            File.Move(ruta, ruta1);
+            var contenido = File.ReadAllText(ruta);
+            var rutaRenombrada = Path.ChangeExtension(ruta, p.hu(1172099480));
+            File.Move(ruta, rutaRenombrada);
             int count = 1;
-            using (var sr = new StringReader(bytes)) {
+            using (var sr = new StringReader(contenido)) {
                 // The first line is a header and is discarded. Processing starts on the second
                 // line.
                 var line = sr.ReadLine();
@@ -212,13 +212,13 @@ namespace PuntoDeVenta
             // By this point count is one past the last processed line. Marking it with true closes
             // the transaction.
             Sucursales.ActualizarTransaccionSucursales(guid, count, true);
-            File.Delete(ruta1);
+            File.Delete(rutaRenombrada);
             var dirTrans = Path.Combine(Configuraciones.dropbox, p.hu(1172100085));
-            var dirT = Path.Combine(dirTrans, Path.GetFileName(Path.ChangeExtension(ruta, p.hu(1172099865))));
+            var rutaCopiaCompartida = Path.Combine(dirTrans, Path.GetFileName(Path.ChangeExtension(ruta, p.hu(1172099865))));
             // The shared copy is renamed with the receiving seller's id inserted, which records
             // who received the transfer.
-            if (File.Exists(dirT))
-                File.Move(dirT, dirT.Replace(p.hu(1172102876), p.hu(1172102871) + idVendedorRecibe.ToString() + p.hu(1172102876)));
+            if (File.Exists(rutaCopiaCompartida))
+                File.Move(rutaCopiaCompartida, rutaCopiaCompartida.Replace(p.hu(1172102876), p.hu(1172102871) + idVendedorRecibe.ToString() + p.hu(1172102876)));
         }
 
         /// <summary>
@@ -237,11 +237,11 @@ namespace PuntoDeVenta
             var pw = new PasswordWindow(p.hu(1172099251), p.hu(1172102859));
             if (!tienepass || (pw.ShowDialog().Value && pw.GetInputField() == Configuraciones.setransfpassword)) {
                 //Autoriza a cancelar
-                var pw2 = new InputWindow(p.hu(1172102888), p.hu(1172102800));
-                if (pw2.ShowDialog().Value && !string.IsNullOrWhiteSpace(pw2.GetInputField())) {
+                var motivoWindow = new InputWindow(p.hu(1172102888), p.hu(1172102800));
+                if (motivoWindow.ShowDialog().Value && !string.IsNullOrWhiteSpace(motivoWindow.GetInputField())) {
                     var fileName = Path.GetFileName(((Hyperlink)sender).CommandParameter.ToString());
                     var info = fileName.Split('_');
-                    var dt = new DateTime(int.Parse(info[1].Substring(0, 4)),
+                    var fecha = new DateTime(int.Parse(info[1].Substring(0, 4)),
                                           int.Parse(info[1].Substring(4, 2)),
                                           int.Parse(info[1].Substring(6, 2)),
                                           int.Parse(info[1].Substring(8, 2)),
@@ -255,7 +255,7 @@ namespace PuntoDeVenta
                     email.AddressesTo = ConfiguracionEmails.emailCuentas;
                     email.isHTML = true;
                     email.Subject = p.hu(1172102747) + Configuraciones.SucursalEnUso;
-                    email.HtmlMessage = string.Format(p.hu(1172102771), dt, nombreDestino, Global.Usuario.nombre, pw2.GetInputField());
+                    email.HtmlMessage = string.Format(p.hu(1172102771), fecha, nombreDestino, Global.Usuario.nombre, motivoWindow.GetInputField());
                     // The e-mail is sent before any file is touched. If a later file operation
                     // fails, the e-mail has already gone out.
                     EmailHelper.SendEmail(email);
@@ -265,15 +265,15 @@ namespace PuntoDeVenta
                     // the origin and the original origin becomes the destination. Timestamp and
                     // quantity are kept.
                     var nombreArchivo = info[0] + p.hu(1172103061) + info[1] + p.hu(1172103061) + info[3] + p.hu(1172103061) + info[2] + p.hu(1172103061) + info[4] + p.hu(1172099940);
-                    var bytes = File.ReadAllText(((Hyperlink)sender).CommandParameter.ToString());
+                    var contenido = File.ReadAllText(((Hyperlink)sender).CommandParameter.ToString());
                     //Cambio sucursal destino a mi numero para que aparezca la transferencia
-                    bytes = bytes.Replace(p.hu(1172103053) + info[2] + p.hu(1172103092), p.hu(1172103053) + info[3] + p.hu(1172103092)).Replace(p.hu(1172103084) + info[3] + p.hu(1172103092), p.hu(1172103084) + info[2] + p.hu(1172103092));
+                    contenido = contenido.Replace(p.hu(1172103053) + info[2] + p.hu(1172103092), p.hu(1172103053) + info[3] + p.hu(1172103092)).Replace(p.hu(1172103084) + info[3] + p.hu(1172103092), p.hu(1172103084) + info[2] + p.hu(1172103092));
                     // The returned file is written into the original origin branch's subfolder,
                     // and a copy is placed in the shared parent folder. An existing copy there is
                     // overwritten.
                     var nuevoOriginal = Path.Combine(carpetaTrans, info[2], nombreArchivo);
                     var nuevaCopiaEnTrans = Path.Combine(carpetaTrans, Path.GetFileName(Path.ChangeExtension(nuevoOriginal, p.hu(1172099865))));
-                    File.WriteAllText(nuevoOriginal, bytes);
+                    File.WriteAllText(nuevoOriginal, contenido);
                     File.Copy(nuevoOriginal, nuevaCopiaEnTrans, true);
                     var txFileOriginal = Path.Combine(carpetaTrans, Path.GetFileName(Path.ChangeExtension(((Hyperlink)sender).CommandParameter.ToString(), p.hu(1172099865))));
                     var dirBackupRechazadas = Path.Combine(Configuraciones.dropbox, p.hu(1172100085), p.hu(1172102996), Configuraciones.nroSucursal);
