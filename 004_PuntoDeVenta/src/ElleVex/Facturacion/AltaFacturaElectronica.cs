@@ -131,7 +131,6 @@ namespace ElleVex.Facturacion
                         pdv = puntoDeVenta
                     };
                     fEWeb.hash = RijndaelSimple.Encrypt(string.Format(p.hu(1172087137), DateTime.Now.ToString(p.hu(1172087054))));
-                    FEWeb fEWeb1 = fEWeb;
                     // baseIVA must hold at least three entries (indexes 0, 1, 2) and importeIVA at
                     // least three; index 0 of importeIVA is never sent.
                     FEWebFvo fEWebFvo = new FEWebFvo()
@@ -143,7 +142,6 @@ namespace ElleVex.Facturacion
                         subtotal = factura.subtotal,
                         total = factura.total
                     };
-                    FEWebFvo fEWebFvo1 = fEWebFvo;
                     var cliente = factura.Cliente;
                     // A null client is sent as null rather than as an empty object.
                     FEWebCliente fEWebCliente = (cliente == null ? null : new FEWebCliente()
@@ -152,23 +150,22 @@ namespace ElleVex.Facturacion
                             razonSocial = cliente.razonSocial,
                             idCondicionFiscal = cliente.idCondicionFiscal
                         });
-                    fEWebFvo1.Cliente = fEWebCliente;
+                    fEWebFvo.Cliente = fEWebCliente;
                     fEWebFvo.numero = factura.numero;
                     fEWebFvo.importeIva105 = factura.importeIVA[1];
                     fEWebFvo.importeIva = factura.importeIVA[2];
                     fEWebFvo.facturaMDesktop = Configuraciones.FacturaM;
                     fEWeb.fvo = fEWebFvo;
-                    FEWeb fEWeb2 = fEWeb;
                     restRequest.AddHeader(p.hu(1172087084), p.hu(1172090591));
                     // A fresh GUID per call, so a retried request is not recognised as the same
                     // one.
                     restRequest.AddHeader(p.hu(1172090454), Guid.NewGuid().ToString());
-                    string stackTrace = (new JavaScriptSerializer()).Serialize(fEWeb2);
-                    restRequest.AddParameter(p.hu(1172090591), stackTrace, ParameterType.RequestBody);
+                    string cuerpoJson = (new JavaScriptSerializer()).Serialize(fEWeb);
+                    restRequest.AddParameter(p.hu(1172090591), cuerpoJson, ParameterType.RequestBody);
                     IRestResponse restResponse = restClient.Post(restRequest);
                     if (restResponse.StatusCode != HttpStatusCode.OK)
                     {
-                        BaseUtil.LogText(p.hu(1172090439) + stackTrace, true);
+                        BaseUtil.LogText(p.hu(1172090439) + cuerpoJson, true);
                         BaseUtil.LogText(BaseUtil.GetJSONValue(restResponse), true);
                         throw new System.ApplicationException(string.Format(p.hu(1172090602), cuit, puntoDeVenta));
                     }
@@ -177,7 +174,7 @@ namespace ElleVex.Facturacion
                     // text, otherwise the message and data are thrown.
                     if (fERespuestum.Mensaje != p.hu(1172090481))
                     {
-                        BaseUtil.LogText(p.hu(1172090439) + stackTrace, true);
+                        BaseUtil.LogText(p.hu(1172090439) + cuerpoJson, true);
                         throw new System.ApplicationException(string.Concat(fERespuestum.Mensaje, p.hu(1172090474), fERespuestum.Datos));
                     }
                     // The code is computed after the gateway succeeds, so an unmapped type id
@@ -227,12 +224,12 @@ namespace ElleVex.Facturacion
         /// </summary>
         private int ObtenerTipoComprobante(int idTipoFactura)
         {
-            int num = (Configuraciones.FacturaM ? 50 : 0);
+            int desplazamientoFacturaM = (Configuraciones.FacturaM ? 50 : 0);
             switch (idTipoFactura)
             {
                 case 1:
                     {
-                        return num + 1;
+                        return desplazamientoFacturaM + 1;
                     }
                 case 2:
                     {
@@ -244,7 +241,7 @@ namespace ElleVex.Facturacion
                     }
                 case 7:
                     {
-                        return num + 3;
+                        return desplazamientoFacturaM + 3;
                     }
                 case 8:
                     {
@@ -256,7 +253,7 @@ namespace ElleVex.Facturacion
                     }
                 case 10:
                     {
-                        return num + 4;
+                        return desplazamientoFacturaM + 4;
                     }
                 case 11:
                     {
