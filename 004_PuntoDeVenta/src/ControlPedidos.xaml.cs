@@ -144,8 +144,8 @@ namespace PuntoDeVenta
         {
             var importacionPedidos = new ControlImportacionPedidos();
             importacionPedidos.DebeCerrar += ControlImportacionPedidos_DebeCerrar;
-            var popup1 = Util.CrearPopup("Importacion de pedidos", 640, 240, importacionPedidos, false, false);
-            popup1.Show();
+            var popup = Util.CrearPopup("Importacion de pedidos", 640, 240, importacionPedidos, false, false);
+            popup.Show();
         }
 
         /// <summary>
