@@ -625,12 +625,12 @@ namespace PuntoDeVenta
 			{
 				BaseUtil.LogText("Preparando envío de email [Cierre de Caja]\n", force: false);
 				StringBuilder stringBuilder = new StringBuilder();
-				string text = string.Empty;
+				string sufijoSucursal = string.Empty;
 				if (Sucursales.Habilitado)
 				{
-					text = $" de {Sucursales.ObtenerSucursalActualNombre()}";
+					sufijoSucursal = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 				}
-				stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} ", text, Global.Usuario.nombre);
+				stringBuilder.AppendFormat("<p><h1><center>Cierre Caja{0}</center></b><p>Usuario {1} ", sufijoSucursal, Global.Usuario.nombre);
 				stringBuilder.AppendFormat("<p><h4>Ventas: {0}</h4>", OrquestadorCaja.ObtenerVentasPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
 				stringBuilder.AppendFormat("<p><h4>En Efectivo Ventas: {0}</h4>", OrquestadorCaja.ObtenerEfectivoVentasPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
 				stringBuilder.AppendFormat("<p><h4>En Efectivo Gastos: {0}</h4>", OrquestadorCaja.ObtenerEfectivoEgresosPorTurnoDeCaja(e.Identificador).ToString(BaseUtil.FormatoImporte));
@@ -652,9 +652,9 @@ namespace PuntoDeVenta
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = ConfiguracionEmails.emailCuentas,
 						HtmlMessage = stringBuilder.ToString(),
-						Subject = EmailHelper.Subject("Cierre de Caja" + text)
+						Subject = EmailHelper.Subject("Cierre de Caja" + sufijoSucursal)
 					});
-					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), stringBuilder.ToString());
+					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + sufijoSucursal), stringBuilder.ToString());
 				}
 				else
 				{
@@ -671,9 +671,9 @@ namespace PuntoDeVenta
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = ConfiguracionEmails.emailCuentas,
 						HtmlMessage = cuerpoHTML,
-						Subject = EmailHelper.Subject("Cierre de Caja" + text)
+						Subject = EmailHelper.Subject("Cierre de Caja" + sufijoSucursal)
 					});
-					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), cuerpoHTML);
+					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + sufijoSucursal), cuerpoHTML);
 					}
 				}
 				// The per-seller report is a second e-mail sent only when the setting is exactly
@@ -697,9 +697,9 @@ namespace PuntoDeVenta
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = ConfiguracionEmails.emailCuentas,
 						HtmlMessage = report.htmlContent.ToString(),
-						Subject = EmailHelper.Subject("Cierre de Caja" + text)
+						Subject = EmailHelper.Subject("Cierre de Caja" + sufijoSucursal)
 					});
-					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + text), report.htmlContent.ToString());
+					File.WriteAllText(PathCarpetaHTML("Cierre de Caja" + sufijoSucursal), report.htmlContent.ToString());
 				}
 				BaseUtil.LogText("[Cierre de Caja] envío cancelado.\n", force: false);
 			}
@@ -1006,12 +1006,12 @@ namespace PuntoDeVenta
 			try
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				string text = string.Empty;
+				string sufijoSucursal = string.Empty;
 				if (Sucursales.Habilitado)
 				{
-					text = $" de {Sucursales.ObtenerSucursalActualNombre()}";
+					sufijoSucursal = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 				}
-				stringBuilder.AppendFormat("<p><h1><center>Retiro de dinero{0}</center></b><p>Usuario {1} ", text, Global.Usuario.nombre);
+				stringBuilder.AppendFormat("<p><h1><center>Retiro de dinero{0}</center></b><p>Usuario {1} ", sufijoSucursal, Global.Usuario.nombre);
 				stringBuilder.AppendFormat("<p><h4>Monto: {0}</ br>", monto.ToString(BaseUtil.FormatoImporte));
 				stringBuilder.Append("</ table></b>");
 				EmailHelper.SendEmail(new Email
@@ -1019,9 +1019,9 @@ namespace PuntoDeVenta
 					FriendlyFrom = Configuraciones.emailFriendlyFrom,
 					AddressesTo = ConfiguracionEmails.emailCuentas,
 					HtmlMessage = stringBuilder.ToString(),
-					Subject = EmailHelper.Subject("Retiro de dinero" + text)
+					Subject = EmailHelper.Subject("Retiro de dinero" + sufijoSucursal)
 				});
-				File.WriteAllText(PathCarpetaHTML("Retiro de dinero" + text), stringBuilder.ToString());
+				File.WriteAllText(PathCarpetaHTML("Retiro de dinero" + sufijoSucursal), stringBuilder.ToString());
 			}
 			catch (Exception ex)
 			{
@@ -1148,14 +1148,14 @@ namespace PuntoDeVenta
 			DirectoryInfo directoryInfo = new DirectoryInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 			// Reports go to a folder beside the application directory, which is created on first
 			// use.
-			string text = Path.Combine(directoryInfo.Parent.FullName, "C3CIERRECAJA");
-			if (!Directory.Exists(text))
+			string carpeta = Path.Combine(directoryInfo.Parent.FullName, "C3CIERRECAJA");
+			if (!Directory.Exists(carpeta))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(carpeta);
 			}
 			// Names carry a timestamp with second resolution. Two files with the same name in the
 			// same second overwrite each other.
-			return Path.Combine(text, string.Format("{0} - {1}.htm", DateTime.Now.ToString("ddMMyyyy_HHmmss"), nombreArchivo));
+			return Path.Combine(carpeta, string.Format("{0} - {1}.htm", DateTime.Now.ToString("ddMMyyyy_HHmmss"), nombreArchivo));
 		}
 
 		private void btnAnularUltimoMovimiento_Click(object sender, RoutedEventArgs e)
@@ -1188,10 +1188,10 @@ namespace PuntoDeVenta
 							return;
 						}
 					}
-					string str = string.Empty;
+					string sufijoSucursal = string.Empty;
 					if (Sucursales.Habilitado)
 					{
-						str = $" de {Sucursales.ObtenerSucursalActualNombre()}";
+						sufijoSucursal = $" de {Sucursales.ObtenerSucursalActualNombre()}";
 					}
 					orquestadorFacturacion.AnularFacturaManual(aFacturaEnAnulacion);
 					string aHtmlDeMensaje = $"Se anuló la Factura 0001-{aFacturaEnAnulacion.numero} por un importe total de {aFacturaEnAnulacion.total.ToString(BaseUtil.FormatoImporte)} desde {Global.Usuario.nombre} por motivos de pago en efectivo";
@@ -1200,9 +1200,9 @@ namespace PuntoDeVenta
 						FriendlyFrom = Configuraciones.emailFriendlyFrom,
 						AddressesTo = ConfiguracionEmails.emailCuentas,
 						HtmlMessage = aHtmlDeMensaje,
-						Subject = EmailHelper.Subject("Anular Factura por Pago en Efectivo" + str)
+						Subject = EmailHelper.Subject("Anular Factura por Pago en Efectivo" + sufijoSucursal)
 					});
-					File.WriteAllText(PathCarpetaHTML("Anular Factura por Pago en Efectivo" + str), aHtmlDeMensaje);
+					File.WriteAllText(PathCarpetaHTML("Anular Factura por Pago en Efectivo" + sufijoSucursal), aHtmlDeMensaje);
 				}
 				else if (!Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.AnularUltimoMovimiento(), "Control Caja"))
 				{
@@ -1246,14 +1246,14 @@ namespace PuntoDeVenta
 				bloqueado = false;
 				return;
 			}
-			string text = (cbTipoMovimiento.SelectedItem as ElleVex.Entities.ValueObjects.GenericItemVO).Valor;
+			string tipoMovimiento = (cbTipoMovimiento.SelectedItem as ElleVex.Entities.ValueObjects.GenericItemVO).Valor;
 			// Client and supplier entries send focus to the matching search box. Everything else
 			// goes straight to the reason field.
-			if (text == "Cuenta Corriente" || text == "Anticipo de cliente")
+			if (tipoMovimiento == "Cuenta Corriente" || tipoMovimiento == "Anticipo de cliente")
 			{
 				txtRazonSocialCliente.Focus();
 			}
-			else if (text == "Pago proveedor" || text == "Anticipo proveedor")
+			else if (tipoMovimiento == "Pago proveedor" || tipoMovimiento == "Anticipo proveedor")
 			{
 				txtNameProveedor.Focus();
 			}
