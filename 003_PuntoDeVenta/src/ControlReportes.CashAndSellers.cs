@@ -21,18 +21,18 @@ namespace PuntoDeVenta
         /// </summary>
         private DataTable BuildCashClosuresTable()
         {
-            DataTable item = new DataTable("{4FFBC7B4-B90F-450B-9090-98A6E28DA56A}");
+            DataTable dataTable = new DataTable("{4FFBC7B4-B90F-450B-9090-98A6E28DA56A}");
             OrquestadorUsuarios orquestadorUsuarios = new OrquestadorUsuarios();
-            item.Columns.Add("{76218236-C093-49F6-AB9B-A420A4607FFB}", typeof(string));
-            item.Columns.Add("{E3DF154E-5D97-45F2-A676-587EFF4A1635}", typeof(string));
-            item.Columns.Add("{25812A0C-ED33-4F96-AA6D-79F76DDA463E}", typeof(string));
-            item.Columns.Add("{A4CFEFCE-E9AB-403C-AB10-BB97A09D53D3}", typeof(string));
-            item.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
-            item.Columns.Add("{A647C612-7441-4936-8323-651E3694EDA3}", typeof(string));
-            item.Columns.Add("{611AE3FE-D36D-4191-95AC-479432A07C09}", typeof(string));
-            item.Columns.Add("{1178B13D-A347-4CA7-828A-78CBBD13C81E}", typeof(string));
-            item.Columns.Add("{2BF4314A-0A9C-42B0-9EC8-BD1535C61D73}", typeof(string));
-            item.Columns.Add("{02DF1DF3-8AC6-43C9-B0D6-B845BB865368}", typeof(decimal));
+            dataTable.Columns.Add("{76218236-C093-49F6-AB9B-A420A4607FFB}", typeof(string));
+            dataTable.Columns.Add("{E3DF154E-5D97-45F2-A676-587EFF4A1635}", typeof(string));
+            dataTable.Columns.Add("{25812A0C-ED33-4F96-AA6D-79F76DDA463E}", typeof(string));
+            dataTable.Columns.Add("{A4CFEFCE-E9AB-403C-AB10-BB97A09D53D3}", typeof(string));
+            dataTable.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
+            dataTable.Columns.Add("{A647C612-7441-4936-8323-651E3694EDA3}", typeof(string));
+            dataTable.Columns.Add("{611AE3FE-D36D-4191-95AC-479432A07C09}", typeof(string));
+            dataTable.Columns.Add("{1178B13D-A347-4CA7-828A-78CBBD13C81E}", typeof(string));
+            dataTable.Columns.Add("{2BF4314A-0A9C-42B0-9EC8-BD1535C61D73}", typeof(string));
+            dataTable.Columns.Add("{02DF1DF3-8AC6-43C9-B0D6-B845BB865368}", typeof(decimal));
             Usuario usuario = GetSelectedItem(null) as Usuario;
             if (usuario != null)
             {
@@ -40,7 +40,7 @@ namespace PuntoDeVenta
             }
             // Keeps the active branch as a string so it can be re-selected once the loop has moved
             // through all the others.
-            string text = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
+            string sucursalOriginal = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
             foreach (Sucursal sucursal in ElleVex.Modelo.Sucursales.ObtenerSucursales())
             {
                 // A failure in one branch is logged and skipped, so the table still holds the rows
@@ -50,11 +50,11 @@ namespace PuntoDeVenta
                     // Selecting a branch changes what the orchestrators created afterwards read.
                     // The OrquestadorCaja is therefore created inside the loop, after the switch.
                     ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
-                    foreach (CajaVO item2 in new OrquestadorCaja().ObtenerCierresCaja(GetFechaDesde(), GetFechaHasta()))
+                    foreach (CajaVO cierre in new OrquestadorCaja().ObtenerCierresCaja(GetFechaDesde(), GetFechaHasta()))
                     {
                         // The first column is left empty and the branch name goes in the second,
                         // so rows from different branches can be told apart in one table.
-                        item.Rows.Add(string.Empty, sucursal.NombreSucursal, item2.Fecha.ToString("{63574511-2BF7-4237-A863-7A6C905601F9}"), item2.Fecha.ToString("{D45390C3-F4E5-45F7-988B-9F8B4A18C6AC}"), item2.Usuario, item2.MontoEfectivo, item2.MontoDebito, item2.MontoCredito, item2.MontoCheque, item2.Total);
+                        dataTable.Rows.Add(string.Empty, sucursal.NombreSucursal, cierre.Fecha.ToString("{63574511-2BF7-4237-A863-7A6C905601F9}"), cierre.Fecha.ToString("{D45390C3-F4E5-45F7-988B-9F8B4A18C6AC}"), cierre.Usuario, cierre.MontoEfectivo, cierre.MontoDebito, cierre.MontoCredito, cierre.MontoCheque, cierre.Total);
                     }
                 }
                 catch (Exception exception)
@@ -64,8 +64,8 @@ namespace PuntoDeVenta
             }
             // Runs only after the loop ends. Every branch-dependent query above must stay between
             // the switch and this restore.
-            ElleVex.Modelo.Sucursales.SeleccionarSucursal(text);
-            return item;
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalOriginal);
+            return dataTable;
         }
 
         /// <summary>
@@ -74,22 +74,22 @@ namespace PuntoDeVenta
         /// </summary>
         private DataTable BuildCashDifferenceTable()
         {
-            DataTable item = new DataTable("{488CD96F-B06A-442F-87E2-003499758A09}");
+            DataTable dataTable = new DataTable("{488CD96F-B06A-442F-87E2-003499758A09}");
             OrquestadorUsuarios orquestadorUsuarios = new OrquestadorUsuarios();
-            item.Columns.Add("{76218236-C093-49F6-AB9B-A420A4607FFB}", typeof(string));
-            item.Columns.Add("{440F14E0-AC4C-4818-B896-7A41D58B7E17}", typeof(string));
-            item.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
-            item.Columns.Add("{68EFB08C-7E56-493E-9291-7D3C87A7CFF3}", typeof(string));
-            item.Columns.Add("{A647C612-7441-4936-8323-651E3694EDA3}", typeof(string));
-            item.Columns.Add("{611AE3FE-D36D-4191-95AC-479432A07C09}", typeof(string));
-            item.Columns.Add("{1178B13D-A347-4CA7-828A-78CBBD13C81E}", typeof(string));
-            item.Columns.Add("{2BF4314A-0A9C-42B0-9EC8-BD1535C61D73}", typeof(string));
-            item.Columns.Add("{02DF1DF3-8AC6-43C9-B0D6-B845BB865368}", typeof(decimal));
+            dataTable.Columns.Add("{76218236-C093-49F6-AB9B-A420A4607FFB}", typeof(string));
+            dataTable.Columns.Add("{440F14E0-AC4C-4818-B896-7A41D58B7E17}", typeof(string));
+            dataTable.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
+            dataTable.Columns.Add("{68EFB08C-7E56-493E-9291-7D3C87A7CFF3}", typeof(string));
+            dataTable.Columns.Add("{A647C612-7441-4936-8323-651E3694EDA3}", typeof(string));
+            dataTable.Columns.Add("{611AE3FE-D36D-4191-95AC-479432A07C09}", typeof(string));
+            dataTable.Columns.Add("{1178B13D-A347-4CA7-828A-78CBBD13C81E}", typeof(string));
+            dataTable.Columns.Add("{2BF4314A-0A9C-42B0-9EC8-BD1535C61D73}", typeof(string));
+            dataTable.Columns.Add("{02DF1DF3-8AC6-43C9-B0D6-B845BB865368}", typeof(decimal));
             Usuario usuario = GetSelectedItem(null) as Usuario;
             // With no user selected, the id is passed as null, which widens the query to all
             // users.
-            int? num = (usuario != null) ? new int?(usuario.id) : new int?();
-            ResultadoOperacionGenerica<List<Caja>> resultadoOperacionGenerica = new OrquestadorCaja().ObtenerDiferenciaCajaPorUsuario(GetFechaDesde(), GetFechaHasta(), num);
+            int? idUsuario = (usuario != null) ? new int?(usuario.id) : new int?();
+            ResultadoOperacionGenerica<List<Caja>> resultadoOperacionGenerica = new OrquestadorCaja().ObtenerDiferenciaCajaPorUsuario(GetFechaDesde(), GetFechaHasta(), idUsuario);
             if (!Util.EvaluarResultadoOperacionSinOk(resultadoOperacionGenerica, "{D8D4A0E0-4C64-453B-A87D-D59472920F5A}"))
             {
                 return null;
@@ -100,27 +100,27 @@ namespace PuntoDeVenta
                 // The running balance adds cheque, base amount, credit and debit. A null in the
                 // cheque, credit or debit amount counts as 0. Example: monto 100, montoDebito 20,
                 // montoCredito null, montoCheque 5 gives 125.
-                decimal? num2 = (montoCheque.HasValue ? valor.montoCheque : new decimal?(0m)) + valor.monto;
+                decimal? sumaChequeMonto = (montoCheque.HasValue ? valor.montoCheque : new decimal?(0m)) + valor.monto;
                 decimal? montoCredito = valor.montoCredito;
-                decimal? num3 = (montoCredito.HasValue ? valor.montoCredito : new decimal?(0m)) + num2;
+                decimal? sumaConCredito = (montoCredito.HasValue ? valor.montoCredito : new decimal?(0m)) + sumaChequeMonto;
                 decimal? montoDebito = valor.montoDebito;
-                decimal? saldoAcumulado = (montoDebito.HasValue ? valor.montoDebito : new decimal?(0m)) + num3;
-                string text = string.Empty;
+                decimal? saldoAcumulado = (montoDebito.HasValue ? valor.montoDebito : new decimal?(0m)) + sumaConCredito;
+                string nombreUsuario = string.Empty;
                 // Only positive user ids are looked up. Any other id, or a lookup that yields no
                 // user, leaves the name column empty.
                 if (valor.idUsuario > 0)
                 {
-                    Usuario usuario2 = orquestadorUsuarios.ObtenerUsuario(valor.idUsuario).Valores;
-                    if (usuario2 != null)
+                    Usuario usuarioMovimiento = orquestadorUsuarios.ObtenerUsuario(valor.idUsuario).Valores;
+                    if (usuarioMovimiento != null)
                     {
-                        text = usuario2.nombreUsuario;
+                        nombreUsuario = usuarioMovimiento.nombreUsuario;
                     }
                 }
                 // The raw nullable amounts are written as they are, so a null amount shows as an
                 // empty cell, while the balance column uses the zero-filled sum.
-                item.Rows.Add(string.Empty, valor.fecha, text, valor.descripcion, valor.monto, valor.montoDebito, valor.montoCredito, valor.montoCheque, saldoAcumulado);
+                dataTable.Rows.Add(string.Empty, valor.fecha, nombreUsuario, valor.descripcion, valor.monto, valor.montoDebito, valor.montoCredito, valor.montoCheque, saldoAcumulado);
             }
-            return item;
+            return dataTable;
         }
 
         /// <summary>
@@ -130,16 +130,16 @@ namespace PuntoDeVenta
         /// </summary>
         private DataTable BuildSmallCashMovementsTable()
         {
-            DataTable item = new DataTable("{488CD96F-B06A-442F-87E2-003499758A09}");
+            DataTable dataTable = new DataTable("{488CD96F-B06A-442F-87E2-003499758A09}");
             OrquestadorUsuarios orquestadorUsuarios = new OrquestadorUsuarios();
-            item.Columns.Add("{440F14E0-AC4C-4818-B896-7A41D58B7E17}", typeof(string));
-            item.Columns.Add("{3C9E2B71-5D48-4A06-B2F1-8E7A6C0D4F93}", typeof(string));
-            item.Columns.Add("{68EFB08C-7E56-493E-9291-7D3C87A7CFF3}", typeof(string));
-            item.Columns.Add("{913A9A6C-FD8D-4A8D-82E2-747781977C52}", typeof(decimal));
-            item.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
-            item.Columns.Add("{E35B206E-1933-457A-848C-D176485C406F}", typeof(string));
-            item.Columns.Add("{6903341F-198A-49BE-AA56-44108C9A0026}", typeof(string));
-            item.Columns.Add("{9A41D7C2-6E35-4B8F-A0C3-52F1E8B7D604}", typeof(string));
+            dataTable.Columns.Add("{440F14E0-AC4C-4818-B896-7A41D58B7E17}", typeof(string));
+            dataTable.Columns.Add("{3C9E2B71-5D48-4A06-B2F1-8E7A6C0D4F93}", typeof(string));
+            dataTable.Columns.Add("{68EFB08C-7E56-493E-9291-7D3C87A7CFF3}", typeof(string));
+            dataTable.Columns.Add("{913A9A6C-FD8D-4A8D-82E2-747781977C52}", typeof(decimal));
+            dataTable.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
+            dataTable.Columns.Add("{E35B206E-1933-457A-848C-D176485C406F}", typeof(string));
+            dataTable.Columns.Add("{6903341F-198A-49BE-AA56-44108C9A0026}", typeof(string));
+            dataTable.Columns.Add("{9A41D7C2-6E35-4B8F-A0C3-52F1E8B7D604}", typeof(string));
             OrquestadorEstrategias orquestadorEstrategias = new OrquestadorEstrategias();
             // Value is read from both date getters, so both dates must be set. A null date throws
             // InvalidOperationException before any query runs.
@@ -147,51 +147,51 @@ namespace PuntoDeVenta
             // Distinct invoice ids of all movements, including the non-positive ids of non-invoice
             // movements. Details and discounts are fetched once for the whole set and then matched
             // in memory.
-            List<int> list = (from item2 in movimientosCajaChica
-                              select item2.IdFactura into item2
-                              select item2).Distinct().ToList();
-            List<Venta> movimientosCajaChicaDetalles = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(list);
-            List<Venta> descuentosGeneralesFacturas = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(list);
+            List<int> idsFacturas = (from movimiento in movimientosCajaChica
+                              select movimiento.IdFactura into idFactura
+                              select idFactura).Distinct().ToList();
+            List<Venta> movimientosCajaChicaDetalles = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(idsFacturas);
+            List<Venta> descuentosGeneralesFacturas = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(idsFacturas);
             // State carried from the previous movement: whether it was an invoice, its
             // description, its subtotal, its balance and its invoice id. These drive when a
             // subtotal row is emitted.
-            bool flag = false;
-            string empty = string.Empty;
-            decimal num = 0m;
-            decimal num2 = 0m;
-            int num3 = 0;
+            bool anteriorEsFactura = false;
+            string descripcionAnterior = string.Empty;
+            decimal subtotalAnterior = 0m;
+            decimal saldoAnterior = 0m;
+            int idFacturaAnterior = 0;
             foreach (Venta movimiento in movimientosCajaChica)
             {
                 // A subtotal row is written when the previous movement was an invoice and either
                 // the description or the invoice id changes. Consecutive movements of the same
                 // invoice and description share one subtotal.
-                if (flag && (empty != movimiento.Descripcion || num3 != movimiento.IdFactura))
+                if (anteriorEsFactura && (descripcionAnterior != movimiento.Descripcion || idFacturaAnterior != movimiento.IdFactura))
                 {
                     // The subtotal uses the amount and balance stored from the previous movement,
                     // not the current one. That is why the carried state is updated only at the
                     // end of the loop body.
-                    item.Rows.Add(string.Empty, string.Empty, "{F8B8BF27-8473-4548-8C85-A5CB49FBFA99}" + ((empty.ToLower().Contains("{FBF7075B-7922-43AC-A8D3-AAD8680D98B1}")) ? "{527B9BF7-B677-4B17-A78D-3801AADF666A}" : string.Empty), BaseUtil.Round2(num), string.Empty, string.Empty, string.Empty, num2.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
+                    dataTable.Rows.Add(string.Empty, string.Empty, "{F8B8BF27-8473-4548-8C85-A5CB49FBFA99}" + ((descripcionAnterior.ToLower().Contains("{FBF7075B-7922-43AC-A8D3-AAD8680D98B1}")) ? "{527B9BF7-B677-4B17-A78D-3801AADF666A}" : string.Empty), BaseUtil.Round2(subtotalAnterior), string.Empty, string.Empty, string.Empty, saldoAnterior.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
                 }
                 if (movimiento.IdFactura > 0)
                 {
-                    int num4 = 0;
+                    int numeroLinea = 0;
                     // Product lines and discounts are matched on the movement's IdFactura, as the
                     // subtotal sum further down is (the detail query fills no Id).
-                    foreach (Venta item3 in from n in movimientosCajaChicaDetalles
+                    foreach (Venta detalle in from n in movimientosCajaChicaDetalles
                                             where n.IdFactura == movimiento.IdFactura
                                             select n)
                     {
                         // Only the first product line of a movement carries date, code, type and
                         // seller. Later lines leave those cells empty so the invoice reads as one
                         // block.
-                        item.Rows.Add(num4 == 0 ? movimiento.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : string.Empty, num4 == 0 ? movimiento.Codigo : string.Empty, num4 == 0 ? (movimiento.Codigo.Contains("{73626700-371B-45C6-9B36-EAF0F578563B}") ? "{73626700-371B-45C6-9B36-EAF0F578563B}" : "{C5E81F2A-47B9-4D30-9E6A-1B2F7D8C3A05}") : string.Empty, BaseUtil.Round2(item3.ImporteProducto), num4 == 0 ? movimiento.Vendedor : string.Empty, item3.Unidades, item3.Producto, string.Empty);
-                        num4++;
+                        dataTable.Rows.Add(numeroLinea == 0 ? movimiento.FechaDate.ToString(BaseUtil.FormatoFechaSegundos) : string.Empty, numeroLinea == 0 ? movimiento.Codigo : string.Empty, numeroLinea == 0 ? (movimiento.Codigo.Contains("{73626700-371B-45C6-9B36-EAF0F578563B}") ? "{73626700-371B-45C6-9B36-EAF0F578563B}" : "{C5E81F2A-47B9-4D30-9E6A-1B2F7D8C3A05}") : string.Empty, BaseUtil.Round2(detalle.ImporteProducto), numeroLinea == 0 ? movimiento.Vendedor : string.Empty, detalle.Unidades, detalle.Producto, string.Empty);
+                        numeroLinea++;
                     }
-                    foreach (Venta item4 in from n in descuentosGeneralesFacturas
+                    foreach (Venta descuento in from n in descuentosGeneralesFacturas
                                             where n.IdFactura == movimiento.IdFactura
                                             select n)
                     {
-                        item.Rows.Add(string.Empty, string.Empty, item4.Nombre, BaseUtil.Round2(item4.ImporteProducto), string.Empty, string.Empty, string.Empty, string.Empty);
+                        dataTable.Rows.Add(string.Empty, string.Empty, descuento.Nombre, BaseUtil.Round2(descuento.ImporteProducto), string.Empty, string.Empty, string.Empty, string.Empty);
                     }
                 }
                 else
@@ -201,34 +201,34 @@ namespace PuntoDeVenta
                     decimal monto = movimiento.Descripcion.Contains("{2711B556-95F5-430E-964C-B448B99CA687}") ? BaseUtil.Round2(movimiento.Saldo) : BaseUtil.Round2(movimiento.Importe);
                     string fecha = movimiento.FechaDate.ToString(BaseUtil.FormatoFechaSegundos);
                     string descripcion = movimiento.Descripcion;
-                    decimal monto2 = movimiento.Saldo;
-                    item.Rows.Add(fecha, string.Empty, descripcion, monto, movimiento.Vendedor, string.Empty, string.Empty, monto2.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
+                    decimal saldo = movimiento.Saldo;
+                    dataTable.Rows.Add(fecha, string.Empty, descripcion, monto, movimiento.Vendedor, string.Empty, string.Empty, saldo.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
                 }
                 // The carried state is overwritten here, after any subtotal for the previous group
                 // has already been written.
-                flag = (movimiento.IdFactura > 0);
-                empty = movimiento.Descripcion;
+                anteriorEsFactura = (movimiento.IdFactura > 0);
+                descripcionAnterior = movimiento.Descripcion;
                 // For invoice movements whose description contains this marker, the subtotal is
                 // the sum of all detail amounts of the same invoice. Otherwise it is the
                 // movement's own amount.
-                if (flag && movimiento.Descripcion.ToLower().Contains("{25BBEA33-3A44-432A-A9A8-24DC1140E31A}"))
+                if (anteriorEsFactura && movimiento.Descripcion.ToLower().Contains("{25BBEA33-3A44-432A-A9A8-24DC1140E31A}"))
                 {
-                    num = (from t in movimientosCajaChicaDetalles
+                    subtotalAnterior = (from t in movimientosCajaChicaDetalles
                            where t.IdFactura == movimiento.IdFactura
                            select t).Sum((Venta n) => n.Importe);
                 }
                 else
                 {
-                    num = movimiento.Importe;
+                    subtotalAnterior = movimiento.Importe;
                 }
-                num2 = movimiento.Saldo;
-                num3 = movimiento.IdFactura;
+                saldoAnterior = movimiento.Saldo;
+                idFacturaAnterior = movimiento.IdFactura;
             }
-            if (flag)
+            if (anteriorEsFactura)
             {
-                item.Rows.Add(string.Empty, string.Empty, "{F8B8BF27-8473-4548-8C85-A5CB49FBFA99}" + ((empty.ToLower().Contains("{FBF7075B-7922-43AC-A8D3-AAD8680D98B1}")) ? "{527B9BF7-B677-4B17-A78D-3801AADF666A}" : string.Empty), BaseUtil.Round2(num), string.Empty, string.Empty, string.Empty, num2.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
+                dataTable.Rows.Add(string.Empty, string.Empty, "{F8B8BF27-8473-4548-8C85-A5CB49FBFA99}" + ((descripcionAnterior.ToLower().Contains("{FBF7075B-7922-43AC-A8D3-AAD8680D98B1}")) ? "{527B9BF7-B677-4B17-A78D-3801AADF666A}" : string.Empty), BaseUtil.Round2(subtotalAnterior), string.Empty, string.Empty, string.Empty, saldoAnterior.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}"));
             }
-            return item;
+            return dataTable;
         }
 
         /// <summary>
@@ -237,121 +237,117 @@ namespace PuntoDeVenta
         /// </summary>
         private DataTable BuildCashMovementDetailTable()
         {
-            DataTable item = new DataTable("{2F49D934-AF88-4D17-B5F3-564CDC73B7DA}");
+            DataTable dataTable = new DataTable("{2F49D934-AF88-4D17-B5F3-564CDC73B7DA}");
             OrquestadorUsuarios orquestadorUsuarios = new OrquestadorUsuarios();
-            item.Columns.Add("{76218236-C093-49F6-AB9B-A420A4607FFB}", typeof(string));
-            item.Columns.Add("{440F14E0-AC4C-4818-B896-7A41D58B7E17}", typeof(string));
-            item.Columns.Add("{68EFB08C-7E56-493E-9291-7D3C87A7CFF3}", typeof(string));
-            item.Columns.Add("{3C9E2B71-5D48-4A06-B2F1-8E7A6C0D4F93}", typeof(string));
-            item.Columns.Add("{A647C612-7441-4936-8323-651E3694EDA3}", typeof(string));
-            item.Columns.Add("{611AE3FE-D36D-4191-95AC-479432A07C09}", typeof(string));
-            item.Columns.Add("{1178B13D-A347-4CA7-828A-78CBBD13C81E}", typeof(string));
-            item.Columns.Add("{8064CAED-303C-4E5A-949E-D4341AA44C83}", typeof(string));
-            item.Columns.Add("{6903341F-198A-49BE-AA56-44108C9A0026}", typeof(string));
-            item.Columns.Add("{913A9A6C-FD8D-4A8D-82E2-747781977C52}", typeof(decimal));
-            item.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
-            item.Columns.Add("{9A41D7C2-6E35-4B8F-A0C3-52F1E8B7D604}", typeof(decimal));
+            dataTable.Columns.Add("{76218236-C093-49F6-AB9B-A420A4607FFB}", typeof(string));
+            dataTable.Columns.Add("{440F14E0-AC4C-4818-B896-7A41D58B7E17}", typeof(string));
+            dataTable.Columns.Add("{68EFB08C-7E56-493E-9291-7D3C87A7CFF3}", typeof(string));
+            dataTable.Columns.Add("{3C9E2B71-5D48-4A06-B2F1-8E7A6C0D4F93}", typeof(string));
+            dataTable.Columns.Add("{A647C612-7441-4936-8323-651E3694EDA3}", typeof(string));
+            dataTable.Columns.Add("{611AE3FE-D36D-4191-95AC-479432A07C09}", typeof(string));
+            dataTable.Columns.Add("{1178B13D-A347-4CA7-828A-78CBBD13C81E}", typeof(string));
+            dataTable.Columns.Add("{8064CAED-303C-4E5A-949E-D4341AA44C83}", typeof(string));
+            dataTable.Columns.Add("{6903341F-198A-49BE-AA56-44108C9A0026}", typeof(string));
+            dataTable.Columns.Add("{913A9A6C-FD8D-4A8D-82E2-747781977C52}", typeof(decimal));
+            dataTable.Columns.Add("{558D084D-0817-468A-BF16-56FF6DAEB746}", typeof(string));
+            dataTable.Columns.Add("{9A41D7C2-6E35-4B8F-A0C3-52F1E8B7D604}", typeof(decimal));
             OrquestadorEstrategias orquestadorEstrategias = new OrquestadorEstrategias();
             // Both dates must be set, as in the summary table, because Value is read directly.
             List<Venta> movimientosCajaChica = orquestadorEstrategias.ObtenerMovimientosCajaChica(GetFechaDesde().Value, GetFechaHasta().Value);
-            List<int> list = (from item2 in movimientosCajaChica
-                              select item2.IdFactura into item2
-                              select item2).Distinct().ToList();
-            List<Venta> movimientosCajaChicaDetalles = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(list);
-            List<Venta> descuentosGeneralesFacturas = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(list);
+            List<int> idsFacturas = (from movimiento in movimientosCajaChica
+                              select movimiento.IdFactura into idFactura
+                              select idFactura).Distinct().ToList();
+            List<Venta> movimientosCajaChicaDetalles = orquestadorEstrategias.ObtenerMovimientosCajaChicaDetalles(idsFacturas);
+            List<Venta> descuentosGeneralesFacturas = orquestadorEstrategias.ObtenerDescuentosGeneralesFacturas(idsFacturas);
             foreach (Venta movimiento in movimientosCajaChica)
             {
                 if (movimiento.IdFactura > 0)
                 {
-                    string text = movimiento.Descripcion;
+                    string descripcion = movimiento.Descripcion;
                     if (!string.IsNullOrEmpty(movimiento.Nombre))
                     {
-                        text = text + "{A09459F8-ABCD-4215-8A5F-D82A105AEA4F}" + movimiento.Nombre;
+                        descripcion = descripcion + "{A09459F8-ABCD-4215-8A5F-D82A105AEA4F}" + movimiento.Nombre;
                     }
                     // Index 0 and indexes 7 and 8 stay empty in header rows. Units and product go
                     // in 7 and 8 only on detail rows.
-                    object[] array = new object[12]
+                    object[] filaFactura = new object[12]
                     {
                         string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
                         string.Empty, string.Empty
                     };
-                    DateTime fecha;
-                    array[1] = ((fecha = movimiento.FechaDate).ToString(BaseUtil.FormatoFechaSegundos));
-                    array[2] = text;
-                    array[3] = movimiento.Codigo;
-                    array[4] = movimiento.monto.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
-                    array[5] = movimiento.montoDebito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
-                    array[6] = movimiento.montoCredito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
-                    array[9] = BaseUtil.Round2(movimiento.Importe);
-                    array[10] = movimiento.Vendedor;
-                    array[11] = BaseUtil.Round2(movimiento.Saldo);
-                    item.Rows.Add(array);
-                    using (IEnumerator<Venta> enumerator2 = (from n in movimientosCajaChicaDetalles
+                    filaFactura[1] = movimiento.FechaDate.ToString(BaseUtil.FormatoFechaSegundos);
+                    filaFactura[2] = descripcion;
+                    filaFactura[3] = movimiento.Codigo;
+                    filaFactura[4] = movimiento.monto.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
+                    filaFactura[5] = movimiento.montoDebito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
+                    filaFactura[6] = movimiento.montoCredito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
+                    filaFactura[9] = BaseUtil.Round2(movimiento.Importe);
+                    filaFactura[10] = movimiento.Vendedor;
+                    filaFactura[11] = BaseUtil.Round2(movimiento.Saldo);
+                    dataTable.Rows.Add(filaFactura);
+                    using (IEnumerator<Venta> detalles = (from n in movimientosCajaChicaDetalles
                                                              where n.IdFactura == movimiento.IdFactura
                                                              select n).GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (detalles.MoveNext())
                         {
-                            Venta detalle = enumerator2.Current;
-                            string text2 = detalle.Producto;
+                            Venta detalle = detalles.Current;
+                            string producto = detalle.Producto;
                             if (detalle.descuento > 0m)
                             {
-                                string text3 = text2;
-                                decimal num = detalle.descuento;
                                 // A positive line discount is appended to the product text. Zero
                                 // or negative discounts leave the text unchanged.
-                                text2 = text3 + "{95E053C3-CD40-46A2-A2BD-3B3E6350F934}" + num.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}") + "{512CE9D4-F002-492C-AE53-1EB4E58455BE}";
+                                producto = producto + "{95E053C3-CD40-46A2-A2BD-3B3E6350F934}" + detalle.descuento.ToString("{BAAF3289-FE15-486E-BF95-FEC69712DCF4}") + "{512CE9D4-F002-492C-AE53-1EB4E58455BE}";
                             }
                             // Detail rows repeat the seller and balance of their movement, so each
                             // row can be read without its header row.
-                            item.Rows.Add(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, detalle.Unidades, text2, BaseUtil.Round2(detalle.ImporteProducto), movimiento.Vendedor, BaseUtil.Round2(movimiento.Saldo));
+                            dataTable.Rows.Add(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, detalle.Unidades, producto, BaseUtil.Round2(detalle.ImporteProducto), movimiento.Vendedor, BaseUtil.Round2(movimiento.Saldo));
                         }
                     }
-                    using (IEnumerator<Venta> enumerator3 = (from n in descuentosGeneralesFacturas
+                    using (IEnumerator<Venta> descuentos = (from n in descuentosGeneralesFacturas
                                                              where n.IdFactura == movimiento.IdFactura
                                                              select n).GetEnumerator())
                     {
-                        while (enumerator3.MoveNext())
+                        while (descuentos.MoveNext())
                         {
-                            Venta venta = enumerator3.Current;
-                            object[] array2 = new object[12]
+                            Venta descuento = descuentos.Current;
+                            object[] filaDescuento = new object[12]
                             {
                                 string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
                                 string.Empty, string.Empty
                             };
                             // Discount rows repeat the movement date but place the discount name
                             // in the product column, index 8.
-                            array2[1] = ((fecha = movimiento.FechaDate).ToString(BaseUtil.FormatoFechaSegundos));
-                            array2[8] = venta.Nombre;
-                            array2[9] = BaseUtil.Round2(venta.ImporteProducto);
-                            array2[10] = movimiento.Vendedor;
-                            array2[11] = BaseUtil.Round2(movimiento.Saldo);
-                            item.Rows.Add(array2);
+                            filaDescuento[1] = movimiento.FechaDate.ToString(BaseUtil.FormatoFechaSegundos);
+                            filaDescuento[8] = descuento.Nombre;
+                            filaDescuento[9] = BaseUtil.Round2(descuento.ImporteProducto);
+                            filaDescuento[10] = movimiento.Vendedor;
+                            filaDescuento[11] = BaseUtil.Round2(movimiento.Saldo);
+                            dataTable.Rows.Add(filaDescuento);
                         }
                     }
                 }
                 else
                 {
-                    object[] array3 = new object[12]
+                    object[] filaMovimiento = new object[12]
                     {
                         string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
                         string.Empty, string.Empty
                     };
-                    DateTime fecha;
-                    array3[1] = ((fecha = movimiento.FechaDate).ToString(BaseUtil.FormatoFechaSegundos));
-                    array3[2] = movimiento.Descripcion;
-                    array3[4] = movimiento.monto.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
-                    array3[5] = movimiento.montoDebito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
-                    array3[6] = movimiento.montoCredito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
+                    filaMovimiento[1] = movimiento.FechaDate.ToString(BaseUtil.FormatoFechaSegundos);
+                    filaMovimiento[2] = movimiento.Descripcion;
+                    filaMovimiento[4] = movimiento.monto.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
+                    filaMovimiento[5] = movimiento.montoDebito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
+                    filaMovimiento[6] = movimiento.montoCredito.ToString("{4702E63A-37BE-4491-A298-A70B629205D9}");
                     // Same rule as the summary table: the description marker selects the balance
                     // instead of the amount.
-                    array3[9] = (movimiento.Descripcion.Contains("{2711B556-95F5-430E-964C-B448B99CA687}") ? BaseUtil.Round2(movimiento.Saldo) : BaseUtil.Round2(movimiento.Importe));
-                    array3[10] = movimiento.Vendedor;
-                    array3[11] = BaseUtil.Round2(movimiento.Saldo);
-                    item.Rows.Add(array3);
+                    filaMovimiento[9] = (movimiento.Descripcion.Contains("{2711B556-95F5-430E-964C-B448B99CA687}") ? BaseUtil.Round2(movimiento.Saldo) : BaseUtil.Round2(movimiento.Importe));
+                    filaMovimiento[10] = movimiento.Vendedor;
+                    filaMovimiento[11] = BaseUtil.Round2(movimiento.Saldo);
+                    dataTable.Rows.Add(filaMovimiento);
                 }
             }
-            return item;
+            return dataTable;
         }
 
         /// <summary>
@@ -386,31 +382,31 @@ namespace PuntoDeVenta
             dataTable.Columns.Add("{E3DF154E-5D97-45F2-A676-587EFF4A1635}", typeof(string));
             dataTable.Columns.Add("{B7DB995C-1D3C-4136-A9A7-9D3C5B0DEA98}", typeof(string));
             dataTable.Columns.Add("{913A9A6C-FD8D-4A8D-82E2-747781977C52}", typeof(decimal));
-            string text = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-            List<Sucursal> list = ElleVex.Modelo.Sucursales.ObtenerSucursales();
+            string sucursalOriginal = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
+            List<Sucursal> sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
             // Set for the duration of the multi-branch loop and cleared before the original branch
             // is restored. Queries run in between see it as true.
             GlobalEntities.Sucursales = true;
-            foreach (Sucursal item in list)
+            foreach (Sucursal sucursal in sucursales)
             {
                 try
                 {
-                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(item.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
                     ResultadoOperacionGenerica<List<FacturacionVendedorVO>> resultadoOperacionGenerica = new OrquestadorFacturacion().VentasPorVendedores(GetFechaDesde(), GetFechaHasta(), GetIncludeFlag());
-                    foreach (FacturacionVendedorVO item2 in resultadoOperacionGenerica.Valores)
+                    foreach (FacturacionVendedorVO ventasVendedor in resultadoOperacionGenerica.Valores)
                     {
-                        dataTable.Rows.Add(item.NombreSucursal, item2.NombreVendedor, item2.Importe);
+                        dataTable.Rows.Add(sucursal.NombreSucursal, ventasVendedor.NombreVendedor, ventasVendedor.Importe);
                     }
                 }
                 catch (Exception ex)
                 {
                     // Per-branch failures are logged with the branch name and message, and the
                     // remaining branches are still processed.
-                    BaseUtil.LogText(string.Format("{2C09202D-E223-46E2-A81A-E09D417249FB}", item.NombreSucursal, ex.Message), true);
+                    BaseUtil.LogText(string.Format("{2C09202D-E223-46E2-A81A-E09D417249FB}", sucursal.NombreSucursal, ex.Message), true);
                 }
             }
             GlobalEntities.Sucursales = false;
-            ElleVex.Modelo.Sucursales.SeleccionarSucursal(text);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalOriginal);
             return dataTable;
         }
 
@@ -478,29 +474,29 @@ namespace PuntoDeVenta
             dataTable.Columns.Add("{71C71D91-0AD3-4313-A7BD-FB0D030CC719}", typeof(string));
             dataTable.Columns.Add("{4AD40672-6F4D-4CE4-B063-6C2F287443B2}", typeof(string));
             Vendedor vendedor = GetSelectedItem(null) as Vendedor;
-            string text = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
-            List<Sucursal> list = ElleVex.Modelo.Sucursales.ObtenerSucursales();
+            string sucursalOriginal = Cache.Configuraciones.SucursalEnUso.Clone().ToString();
+            List<Sucursal> sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
             GlobalEntities.Sucursales = true;
-            foreach (Sucursal item in list)
+            foreach (Sucursal sucursal in sucursales)
             {
                 try
                 {
-                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(item.Id.ToString());
+                    ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursal.Id.ToString());
                     // The orchestrator is created after each branch switch so that it queries the
                     // newly selected branch.
                     ResultadoOperacionGenerica<List<FacturacionVendedorVO>> resultadoOperacionGenerica = new OrquestadorFacturacion().ComisionesPorVendedor(GetFechaDesde(), GetFechaHasta(), vendedor, GetIncludeFlag(), mostrarNoCalculadas);
-                    foreach (FacturacionVendedorVO item2 in resultadoOperacionGenerica.Valores)
+                    foreach (FacturacionVendedorVO comisionVendedor in resultadoOperacionGenerica.Valores)
                     {
-                        dataTable.Rows.Add(item.NombreSucursal, item2.NombreVendedor, item2.RazonSocial, item2.Comision, item2.Importe, item2.TotalConsolidado);
+                        dataTable.Rows.Add(sucursal.NombreSucursal, comisionVendedor.NombreVendedor, comisionVendedor.RazonSocial, comisionVendedor.Comision, comisionVendedor.Importe, comisionVendedor.TotalConsolidado);
                     }
                 }
                 catch (Exception ex)
                 {
-                    BaseUtil.LogText(string.Format("{2C09202D-E223-46E2-A81A-E09D417249FB}", item.NombreSucursal, ex.Message), true);
+                    BaseUtil.LogText(string.Format("{2C09202D-E223-46E2-A81A-E09D417249FB}", sucursal.NombreSucursal, ex.Message), true);
                 }
             }
             GlobalEntities.Sucursales = false;
-            ElleVex.Modelo.Sucursales.SeleccionarSucursal(text);
+            ElleVex.Modelo.Sucursales.SeleccionarSucursal(sucursalOriginal);
             return dataTable;
         }
 
