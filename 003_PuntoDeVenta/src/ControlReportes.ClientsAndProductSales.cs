@@ -36,8 +36,8 @@ namespace PuntoDeVenta
             {
                 idVendedor = vendedor.id;
             }
-            List<ClienteVendedorVO> list = new OrquestadorClientes().ObtenerClientesConListasyVendedores(idVendedor).ToList();
-            foreach (ClienteVendedorVO current in list)
+            List<ClienteVendedorVO> clientesVendedores = new OrquestadorClientes().ObtenerClientesConListasyVendedores(idVendedor).ToList();
+            foreach (ClienteVendedorVO current in clientesVendedores)
             {
                 dataTable.Rows.Add(new object[]
                 {
@@ -176,16 +176,16 @@ namespace PuntoDeVenta
             // negative stock never subtracts from the total. For example, price 2.5 and stock 4
             // give 10, while stock -3 gives 0.
             dataTable.Columns.Add("TotalPrecio", typeof(decimal));
-            int num = 0;
+            int idListaPrecios = 0;
             if (!string.IsNullOrEmpty(Cache.Configuraciones.idListaPreciosPrincipal))
             {
                 // This column is added only when a main price list is configured, so code that
                 // reads the table by column count or position must allow for both shapes.
                 dataTable.Columns.Add("PreciosLista", typeof(decimal));
                 // int.Parse throws on a value that is not an integer. A configured value of zero
-                // or less leaves num at 0, so the table gets PreciosLista but the rows take the
+                // or less leaves idListaPrecios at 0, so the table gets PreciosLista but the rows take the
                 // branch that leaves that cell empty.
-                num = int.Parse(Cache.Configuraciones.idListaPreciosPrincipal);
+                idListaPrecios = int.Parse(Cache.Configuraciones.idListaPreciosPrincipal);
             }
             ResultadoOperacionGenerica<List<Producto>> resultadoOperacionGenerica = new OrquestadorProductos().ObtenerProductosConCategoria(string.Empty);
             if (!Util.EvaluarResultadoOperacionSinOk(resultadoOperacionGenerica, "Generar Reporte de Artículos"))
@@ -198,16 +198,16 @@ namespace PuntoDeVenta
                 orderby producto.CategoriaDescripcion
                 select producto)
             {
-                // num is above zero only when a main price list id is configured, and that is the
+                // idListaPrecios is above zero only when a main price list id is configured, and that is the
                 // case in which the PreciosLista column exists. Both branches must stay in step
                 // with that column, or Rows.Add will get a different number of values than there
                 // are columns.
-                if (num > 0)
+                if (idListaPrecios > 0)
                 {
                     // The list price can be null, for example when the product has no price on
                     // this list. In that case, and when stock is missing or not positive,
                     // PreciosLista is 0.
-                    var precios_ListaPrecios = Cache.GetPrecioLista(current.id, num, true);
+                    var precios_ListaPrecios = Cache.GetPrecioLista(current.id, idListaPrecios, true);
                     dataTable.Rows.Add(new object[]
                     {
                         string.Empty,
