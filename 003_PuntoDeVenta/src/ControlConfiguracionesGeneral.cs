@@ -144,15 +144,15 @@ namespace PuntoDeVenta
         /// </summary>
         public void AddConfigurationChangedHandler(EventHandler<GenericEventArgs<bool>> handler)
         {
-            EventHandler<GenericEventArgs<bool>> eventHandler = this.configurationChanged;
-            EventHandler<GenericEventArgs<bool>> eventHandler2;
+            EventHandler<GenericEventArgs<bool>> actual = this.configurationChanged;
+            EventHandler<GenericEventArgs<bool>> esperado;
             do
             {
-                eventHandler2 = eventHandler;
-                EventHandler<GenericEventArgs<bool>> value = (EventHandler<GenericEventArgs<bool>>)Delegate.Combine(eventHandler2, handler);
-                eventHandler = Interlocked.CompareExchange<EventHandler<GenericEventArgs<bool>>>(ref this.configurationChanged, value, eventHandler2);
+                esperado = actual;
+                EventHandler<GenericEventArgs<bool>> nuevo = (EventHandler<GenericEventArgs<bool>>)Delegate.Combine(esperado, handler);
+                actual = Interlocked.CompareExchange<EventHandler<GenericEventArgs<bool>>>(ref this.configurationChanged, nuevo, esperado);
             }
-            while ((object)eventHandler != eventHandler2);
+            while ((object)actual != esperado);
         }
 
         /// <summary>
@@ -161,15 +161,15 @@ namespace PuntoDeVenta
         /// </summary>
         public void RemoveConfigurationChangedHandler(EventHandler<GenericEventArgs<bool>> handler)
         {
-            EventHandler<GenericEventArgs<bool>> eventHandler = this.configurationChanged;
-            EventHandler<GenericEventArgs<bool>> eventHandler2;
+            EventHandler<GenericEventArgs<bool>> actual = this.configurationChanged;
+            EventHandler<GenericEventArgs<bool>> esperado;
             do
             {
-                eventHandler2 = eventHandler;
-                EventHandler<GenericEventArgs<bool>> value = (EventHandler<GenericEventArgs<bool>>)Delegate.Remove(eventHandler2, handler);
-                eventHandler = Interlocked.CompareExchange<EventHandler<GenericEventArgs<bool>>>(ref this.configurationChanged, value, eventHandler2);
+                esperado = actual;
+                EventHandler<GenericEventArgs<bool>> nuevo = (EventHandler<GenericEventArgs<bool>>)Delegate.Remove(esperado, handler);
+                actual = Interlocked.CompareExchange<EventHandler<GenericEventArgs<bool>>>(ref this.configurationChanged, nuevo, esperado);
             }
-            while ((object)eventHandler != eventHandler2);
+            while ((object)actual != esperado);
         }
 
         /// <summary>
@@ -202,8 +202,8 @@ namespace PuntoDeVenta
             // The branch folder is <dropbox>\ElleVex\<nroSucursal>. For example, dropbox
             // "D:\Box" and nroSucursal "3" give "D:\Box\ElleVex\3". A null part makes
             // Path.Combine throw, which the caller logs, and the branch list is then skipped.
-            string text = Path.Combine(Cache.Configuraciones.dropbox, ElleVex.Modelo.Sucursales.CarpetaSucursales, Cache.Configuraciones.nroSucursal);
-            if (Directory.Exists(text) && HasBranchConfiguration(text))
+            string carpetaSucursal = Path.Combine(Cache.Configuraciones.dropbox, ElleVex.Modelo.Sucursales.CarpetaSucursales, Cache.Configuraciones.nroSucursal);
+            if (Directory.Exists(carpetaSucursal) && HasBranchConfiguration(carpetaSucursal))
             {
                 CopyrightTextBlock.Foreground = new SolidColorBrush(Colors.DarkGreen);
                 CopyrightTextBlock.Text = "Config Sucursal OK";
@@ -211,40 +211,40 @@ namespace PuntoDeVenta
             else
             {
                 CopyrightTextBlock.Foreground = new SolidColorBrush(Colors.Red);
-                CopyrightTextBlock.Text = string.Format("Error al Buscar el inicio de sistema que monitorea la sucursal: {0}.", text);
+                CopyrightTextBlock.Text = string.Format("Error al Buscar el inicio de sistema que monitorea la sucursal: {0}.", carpetaSucursal);
             }
 
             // Each branch has its own try, so one unreadable folder does not stop the others from
             // being listed. A missing file keeps its placeholder text.
-            foreach (Sucursal item in ElleVex.Modelo.Sucursales.ObtenerSucursales())
+            foreach (Sucursal sucursal in ElleVex.Modelo.Sucursales.ObtenerSucursales())
             {
                 try
                 {
-                    string text2 = Path.Combine(item.Carpeta, "ipv4.txt");
-                    string text3 = Path.Combine(item.Carpeta, "ipv6.txt");
-                    string text4 = Path.Combine(item.Carpeta, "puerto.txt");
-                    string text5 = "sin ip";
-                    string text6 = string.Empty;
-                    string text7 = "sin puerto";
-                    if (File.Exists(text2))
+                    string archivoIpv4 = Path.Combine(sucursal.Carpeta, "ipv4.txt");
+                    string archivoIpv6 = Path.Combine(sucursal.Carpeta, "ipv6.txt");
+                    string archivoPuerto = Path.Combine(sucursal.Carpeta, "puerto.txt");
+                    string ipv4 = "sin ip";
+                    string ipv6 = string.Empty;
+                    string puerto = "sin puerto";
+                    if (File.Exists(archivoIpv4))
                     {
                         // The file text is shown as read, including any trailing newline.
-                        text5 = File.ReadAllText(text2);
+                        ipv4 = File.ReadAllText(archivoIpv4);
                     }
 
-                    if (File.Exists(text3))
+                    if (File.Exists(archivoIpv6))
                     {
-                        text6 = "IPv6: " + File.ReadAllText(text3);
+                        ipv6 = "IPv6: " + File.ReadAllText(archivoIpv6);
                     }
 
-                    if (File.Exists(text4))
+                    if (File.Exists(archivoPuerto))
                     {
-                        text7 = File.ReadAllText(text4);
+                        puerto = File.ReadAllText(archivoPuerto);
                     }
 
                     LinksPanel.Children.Add(new TextBlock
                     {
-                        Text = $"Sucursal: {item.NombreSucursal}    |    IPv4: {text5}    |    PORT: {text7}"
+                        Text = $"Sucursal: {sucursal.NombreSucursal}    |    IPv4: {ipv4}    |    PORT: {puerto}"
                     });
                 }
                 catch (Exception ex)
