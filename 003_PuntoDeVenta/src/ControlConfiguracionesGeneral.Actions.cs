@@ -282,14 +282,14 @@ namespace PuntoDeVenta
                         // The email is typed twice. It is saved only when both dialogs are
                         // accepted and the two entries are equal.
                         var pwo1 = new PasswordWindow("Email Cuenta Principal", "Seguridad Extendida");
-                        bool? flag1 = pwo1.ShowDialog();
-                        if (!flag1.Value)
+                        bool? emailAceptado = pwo1.ShowDialog();
+                        if (!emailAceptado.Value)
                             break;
                         var unEmail = pwo1.GetInputField();
 
                         var pwo2 = new PasswordWindow("Email Cuenta Principal", "Seguridad Extendida");
-                        bool? flag2 = pwo2.ShowDialog();
-                        if (flag2.Value == true && unEmail == pwo2.GetInputField())
+                        bool? emailRepetidoAceptado = pwo2.ShowDialog();
+                        if (emailRepetidoAceptado.Value == true && unEmail == pwo2.GetInputField())
                         {
                             OrquestadorParametros.GuardarConfiguracion("Activar.SeguridadExtendida.Con.Email", "si");
                             OrquestadorParametros.GuardarConfiguracion("emailtransaccional", unEmail);
@@ -305,14 +305,14 @@ namespace PuntoDeVenta
                         // Same two-entry confirmation as the email. The first entry is stored as
                         // verprecioscosto only if the second matches it.
                         var pwo3 = new PasswordWindow("Password Precios de Costo", "Parámetro Precio Costo");
-                        bool? flag3 = pwo3.ShowDialog();
-                        if (!flag3.Value)
+                        bool? passwordAceptado = pwo3.ShowDialog();
+                        if (!passwordAceptado.Value)
                             break;
                         var unPasswordEmail = pwo3.GetInputField();
 
                         var pwo4 = new PasswordWindow("Password Precios de Costo", "Parámetro Precio Costo");
-                        bool? flag4 = pwo4.ShowDialog();
-                        if (flag4.Value == true && unPasswordEmail == pwo4.GetInputField())
+                        bool? passwordRepetidoAceptado = pwo4.ShowDialog();
+                        if (passwordRepetidoAceptado.Value == true && unPasswordEmail == pwo4.GetInputField())
                         {
                             OrquestadorParametros.GuardarConfiguracion("activa.pricecosto.password", "si");
                             OrquestadorParametros.GuardarConfiguracion("verprecioscosto", unPasswordEmail);
@@ -397,8 +397,8 @@ namespace PuntoDeVenta
                         OrquestadorParametros.GuardarConfiguracion("activa.rangos.alicuotas.por.percepcion", "si");
                         var yo = new InputWindow("Ingrese 13 o 17", "Rango de Alicuotas Percepción", string.Empty, false);
                         todoBien = false;
-                        bool? flag = yo.ShowDialog();
-                        if (flag.Value)
+                        bool? rangoAceptado = yo.ShowDialog();
+                        if (rangoAceptado.Value)
                         {
                             // Any value greater than 0 is accepted; the prompt's 13 or 17 is not
                             // enforced. That value is passed straight to
@@ -755,17 +755,17 @@ namespace PuntoDeVenta
                         var montoRetencion = new InputWindow("Determina el monto del producto", "Monto", null, false);
                         var porcentajeRetencion = new InputWindow("Determina el porcentaje de retención sobre producto", "Porcentaje", null, false);
 
-                        bool? result1 = montoRetencion.ShowDialog();
+                        bool? montoAceptado = montoRetencion.ShowDialog();
                         // The second dialog is shown only after a valid amount. Example: amount
                         // 1500 and percentage 3.5 are stored as "1500.00" and "3.50" under a
                         // culture that uses a dot for decimals.
-                        if (result1.Value && !string.IsNullOrEmpty(montoRetencion.GetInputField()))
+                        if (montoAceptado.Value && !string.IsNullOrEmpty(montoRetencion.GetInputField()))
                         {
                             decimal monto = Util.ParseIntelligent(montoRetencion.GetInputField());
                             if (monto > 0)
                             {
-                                bool? result2 = porcentajeRetencion.ShowDialog();
-                                if (result2.Value && !string.IsNullOrEmpty(porcentajeRetencion.GetInputField()))
+                                bool? porcentajeAceptado = porcentajeRetencion.ShowDialog();
+                                if (porcentajeAceptado.Value && !string.IsNullOrEmpty(porcentajeRetencion.GetInputField()))
                                 {
                                     decimal porcentaje = Util.ParseIntelligent(porcentajeRetencion.GetInputField());
                                     // Both bounds are exclusive, so 0 and 100 are rejected.
