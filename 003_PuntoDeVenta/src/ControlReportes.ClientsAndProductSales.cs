@@ -97,8 +97,8 @@ namespace PuntoDeVenta
             // The day counts come straight from DeudaVO and are not worked out here.
             dataTable.Columns.Add("Días Desde Último Movimiento", typeof(int));
             dataTable.Columns.Add("Días Desde Último Pago", typeof(int));
-            List<DeudaVO> list = new OrquestadorCtaCte().ListarDeudaClientes().ToList();
-            foreach (DeudaVO current in list)
+            List<DeudaVO> deudas = new OrquestadorCtaCte().ListarDeudaClientes().ToList();
+            foreach (DeudaVO current in deudas)
             {
                 dataTable.Rows.Add(new object[]
                 {
@@ -121,8 +121,8 @@ namespace PuntoDeVenta
             dataTable.Columns.Add("Cliente", typeof(string));
             dataTable.Columns.Add("Cantidad", typeof(decimal));
             dataTable.Columns.Add("Total", typeof(decimal));
-            List<ClienteProductoVO> list = new OrquestadorEstrategias().ObtenerProductosPorCliente(GetFechaDesde(), GetFechaHasta());
-            foreach (ClienteProductoVO current in list)
+            List<ClienteProductoVO> productosCliente = new OrquestadorEstrategias().ObtenerProductosPorCliente(GetFechaDesde(), GetFechaHasta());
+            foreach (ClienteProductoVO current in productosCliente)
             {
                 dataTable.Rows.Add(new object[]
                 {
@@ -146,8 +146,8 @@ namespace PuntoDeVenta
             dataTable.Columns.Add("Total", typeof(decimal));
             // This uses the same query as LoadProductosClienteCantidad, with the Cliente and
             // Producto columns in the opposite order.
-            List<ClienteProductoVO> list = new OrquestadorEstrategias().ObtenerProductosPorCliente(GetFechaDesde(), GetFechaHasta());
-            foreach (ClienteProductoVO current in list)
+            List<ClienteProductoVO> productosCliente = new OrquestadorEstrategias().ObtenerProductosPorCliente(GetFechaDesde(), GetFechaHasta());
+            foreach (ClienteProductoVO current in productosCliente)
             {
                 dataTable.Rows.Add(new object[]
                 {

@@ -93,7 +93,7 @@ namespace PuntoDeVenta
             {
                 try
                 {
-                    List<object[]> varaiosProd = varios.Where((arr1) => arr1[2].Equals(idPuntoVenta)).ToList();
+                    List<object[]> varaiosProd = varios.Where((fila) => fila[2].Equals(idPuntoVenta)).ToList();
                     if (varaiosProd.Count > 0)
                     {
                         List<object> filaDatos = new List<object>();
@@ -101,7 +101,7 @@ namespace PuntoDeVenta
                         filaDatos.Add(varaiosProd.FirstOrDefault()[3]);
                         foreach (Sucursal sucursal in sucursalesList)
                         {
-                            var valores = varaiosProd.Where((arr1) => arr1[0].Equals(sucursal.Id)).FirstOrDefault();
+                            var valores = varaiosProd.Where((fila) => fila[0].Equals(sucursal.Id)).FirstOrDefault();
                             // A branch with no matching entry gets 0 in its column. This keeps
                             // each row the same width as the column set.
                             filaDatos.Add(valores?[4] ?? 0);
@@ -175,7 +175,7 @@ namespace PuntoDeVenta
             {
                 try
                 {
-                    List<object[]> varaiosProd = varios.Where((arr1) => arr1[2].Equals(idPuntoVenta)).ToList();
+                    List<object[]> varaiosProd = varios.Where((fila) => fila[2].Equals(idPuntoVenta)).ToList();
                     if (varaiosProd.Count > 0)
                     {
                         List<object> filaDatos = new List<object>();
@@ -183,7 +183,7 @@ namespace PuntoDeVenta
                         filaDatos.Add(varaiosProd.FirstOrDefault()[2]);
                         foreach (Sucursal sucursal in sucursales)
                         {
-                            var valores = varaiosProd.Where((arr1) => arr1[0].Equals(sucursal.Id)).FirstOrDefault();
+                            var valores = varaiosProd.Where((fila) => fila[0].Equals(sucursal.Id)).FirstOrDefault();
                             filaDatos.Add(valores?[3] ?? 0);
                         }
                         dt.Rows.Add(filaDatos.ToArray());

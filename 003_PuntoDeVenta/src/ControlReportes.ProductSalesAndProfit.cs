@@ -519,8 +519,8 @@ namespace PuntoDeVenta {
 			dt.Columns.Add("Código", typeof(string));
 			dt.Columns.Add("Producto", typeof(string));
 			
-			var list = new OrquestadorStock().ObtenerStockProductosCero(this.GetFechaDesde(), this.GetFechaHasta());
-			foreach (var producto in list) {
+			var productosStockCero = new OrquestadorStock().ObtenerStockProductosCero(this.GetFechaDesde(), this.GetFechaHasta());
+			foreach (var producto in productosStockCero) {
 				dt.Rows.Add(new object[] {producto.codigo,producto.descripcion});
 			}
 
@@ -534,8 +534,8 @@ namespace PuntoDeVenta {
 			dt.Columns.Add("Stock", typeof(decimal));
 
 			// Stock is taken at the "hasta" date only; the start date is not used.
-			var list = new OrquestadorStock().ObtenerStockAFecha(this.GetFechaHasta());
-			foreach (var producto in list) {
+			var stockAFecha = new OrquestadorStock().ObtenerStockAFecha(this.GetFechaHasta());
+			foreach (var producto in stockAFecha) {
 				dt.Rows.Add(new object[] { string.Empty,producto.codigo, producto.descripcion, producto.stock.GetValueOrDefault() });
 			}
 

@@ -941,9 +941,9 @@ namespace PuntoDeVenta
                     dataSet.Tables.Add(table);
                     // The total columns here are branch display names rather than fixed keys.
                     // Their number and order follow whatever ObtenerSucursales returns.
-                    var list = ElleVex.Modelo.Sucursales.ObtenerSucursales();
+                    var sucursales = ElleVex.Modelo.Sucursales.ObtenerSucursales();
                     var branchNames = new List<string>();
-                    foreach (var sucursal in list)
+                    foreach (var sucursal in sucursales)
                     {
                         branchNames.Add(sucursal.NombreSucursal);
                     }
@@ -1736,9 +1736,9 @@ namespace PuntoDeVenta
                     // As in the previous case, the total columns come from the table's own
                     // columns, filtered by a cached predicate, with "j252" appended at the end.
                     var columnNames = new List<string>();
-                    foreach (DataColumn dataColumn2 in table.Columns)
+                    foreach (DataColumn dataColumn in table.Columns)
                     {
-                        columnNames.Add(dataColumn2.ColumnName);
+                        columnNames.Add(dataColumn.ColumnName);
                     }
                     dataSet.Tables.Add(table);
                     var sumColumns = columnNames.Where(new Func<string, bool>(ControlReportes.DelegateCache.ColumnPredicates.IncludeSupplierColumn)).ToList<string>();
