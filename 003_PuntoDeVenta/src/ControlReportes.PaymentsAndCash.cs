@@ -538,7 +538,7 @@ namespace PuntoDeVenta
             var cajaList = new OrquestadorCaja().ObtenerMovimientosCajaPorUsuario(GetFechaDesde(), GetFechaHasta(), idUsuario);
             // Movement types in this list have their total sign-flipped, so the Importe column can
             // be summed as a net figure.
-            int[] operacionesNegativas = new int[] { (int)TipoCajaEnum.Egreso, 6 };
+            int[] operacionesNegativas = new int[] { (int)TipoCajaEnum.Egreso, (int)TipoCajaEnum.DiferenciaEnContra };
 
             foreach (var caja in cajaList)
             {
