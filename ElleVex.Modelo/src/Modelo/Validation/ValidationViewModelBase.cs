@@ -51,7 +51,7 @@ namespace ElleVex.Modelo.Validation
                     validators.SelectMany(validator => validator.Value,
                                           (validator, attribute) => new { validator, attribute })
                         .Where(a => !a.attribute.IsValid(propertyGetters[a.validator.Key](this)))
-                        .Select(a => a.attribute.ErrorMessage);
+                        .Select(a => a.attribute.FormatErrorMessage(a.validator.Key));
 
                 return String.Join(Environment.NewLine, errors.ToArray());
             }
