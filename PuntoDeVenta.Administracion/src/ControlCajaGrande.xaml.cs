@@ -175,7 +175,7 @@ namespace PuntoDeVenta
 
         /// <summary>
         /// Client and supplier rows are always hidden here. When the box is open, the combo is
-        /// reloaded with the expense list and set to the placeholder. When it is closed, the combo
+        /// reloaded with the list of the selected direction and set to the placeholder. When it is closed, the combo
         /// keeps its items but is disabled along with the entry fields.
         /// </summary>
         private void ActualizarInterfaz()

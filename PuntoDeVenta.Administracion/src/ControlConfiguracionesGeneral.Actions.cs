@@ -771,8 +771,8 @@ namespace PuntoDeVenta
                                     // Both bounds are exclusive, so 0 and 100 are rejected.
                                     if (porcentaje > 0 && porcentaje < 100)
                                     {
-                                        // "##0.00" has no grouping separator, so any comma removed
-                                        // here could only be a culture decimal separator.
+                                        // "##0.00" in the invariant culture writes a dot and no
+                                        // comma, whatever the current culture.
                                         OrquestadorParametros.GuardarConfiguracion("retencion.por.monto.monto", monto.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty));
                                         OrquestadorParametros.GuardarConfiguracion("retencion.por.monto.porcentaje", porcentaje.ToString("##0.00", CultureInfo.InvariantCulture).Replace(",", string.Empty));
                                         OrquestadorParametros.GuardarConfiguracion("retencion.por.monto", "si");

@@ -13,7 +13,7 @@ using Wpf.Library;
 namespace PuntoDeVenta
 {
     /// <summary>
-    /// Interaction logic for ControlListaSeña.xaml
+    /// Interaction logic for ControlListaSenia.xaml
     /// </summary>
     public partial class ControlListaSenia : UserControl, IPopupChild
     {

@@ -130,8 +130,8 @@ namespace ElleVex.Modelo
                     // 1 invoice with total 100 and VAT 21, plus a type 8 line of 50, gives a
                     // category Importe of 121 - 50 = 71. The inner query groups by the invoice's
                     // importeIva value so that this case can be decided per group, and the outer
-                    // query folds the groups back into one row per category. BETWEEN includes both
-                    // bounds.
+                    // query folds the groups back into one row per category. Both bounds are
+                    // included, and a missing bound leaves that side open.
                     ventas = cnn.Query<Venta>(@"select categoria, sum(importe) importe, sum(unidades) unidades
                         from
                         (select fd.idtipofactura, c.descripcion categoria, 
