@@ -48,8 +48,8 @@ namespace PuntoDeVenta
                         e.descripcion,
                         e.Talle != null ? e.Talle.descripcion : "",
                         e.Color != null ? e.Color.descripcion : "",
-                        e.stockMinimo,
                         e.stock,
+                        e.stockMinimo,
                         e.stockMinimo - e.stock);
                 }
                 else
@@ -57,8 +57,8 @@ namespace PuntoDeVenta
                     _dataTable.Rows.Add(e.Proveedor.razonSocial,
                         e.codigo,
                         e.descripcion,
-                        e.stockMinimo,
                         e.stock,
+                        e.stockMinimo,
                         e.stockMinimo - e.stock);
                 }
             }
