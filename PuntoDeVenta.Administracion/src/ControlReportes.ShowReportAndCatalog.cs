@@ -513,7 +513,18 @@ namespace PuntoDeVenta
             // returns.
             foreach (var prod in productos.OrderBy(i => i.CategoriaDescripcion).ThenBy(i => i.descripcion))
             {
-                if (conCosto)
+                if (conCosto && conStock)
+                {
+                    dtProductos.Rows.Add(
+                        prod.CategoriaDescripcion,
+                        prod.ProveedorDescripcion,
+                        prod.codigo,
+                        prod.descripcion,
+                        prod.costoPromedio,
+                        prod.stock,
+                        prod.AnioString);
+                }
+                else if (conCosto)
                 {
                     dtProductos.Rows.Add(
                         prod.CategoriaDescripcion,
