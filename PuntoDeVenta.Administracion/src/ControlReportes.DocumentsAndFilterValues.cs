@@ -42,10 +42,11 @@ namespace PuntoDeVenta
             List<TransferenciaProdVO> listaProds = new List<TransferenciaProdVO>();
             foreach (TransferenciaVO transf in listaTransferencias) {
                 // Each transfer file is read whole into memory before it is parsed. If a file
-                // fails, the outer catch at line 75 logs it and moves on to the next transfer.
-                // Products already added from that file before the failure stay in the list.
-                using (StreamReader fs = File.OpenText(transf.Archivo)) {
-                    try {
+                // cannot be opened or fails, the outer catch logs it and moves on to the next
+                // transfer. Products already added from that file before the failure stay in the
+                // list.
+                try {
+                    using (StreamReader fs = File.OpenText(transf.Archivo)) {
                         string xMLPrueba = fs.ReadToEnd();
                         XmlDocument doc = new XmlDocument();
                         // With XmlResolver set to null, no external DTDs or entities are fetched
@@ -87,9 +88,9 @@ namespace PuntoDeVenta
                             #endregion
                             listaProds.Add(prod);
                         }
-                    } catch (Exception ex) {
-                        BaseUtil.LogException(ex);
                     }
+                } catch (Exception ex) {
+                    BaseUtil.LogException(ex);
                 }
             }
             // Grouping by titulo puts rows with the same title next to each other, in the order
