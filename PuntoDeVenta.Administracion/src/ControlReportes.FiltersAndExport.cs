@@ -201,7 +201,7 @@ namespace PuntoDeVenta
 
         private void ConfigureAccountFilter()
         {
-            FilterComboBox.DisplayMemberPath = "RazonSocial";
+            FilterComboBox.DisplayMemberPath = "Descripcion";
             FilterLabel.Text = Constantes.SELECCION_COMPROBANTE;
             FilterComboBox.ItemsSource =
                 new OrquestadorCuentas().ListarCuentasCombo().Valores;
