@@ -535,7 +535,7 @@ namespace PuntoDeVenta
                         product.Color != null ? product.Color.descripcion : "",
                         product.Proveedor == null ? "Sin Dato" : string.IsNullOrEmpty(product.Proveedor.razonSocial) ? product.Proveedor.nombre : product.Proveedor.razonSocial,
                         product.Categoria == null ? "S/D" : product.Categoria.descripcion,
-                        !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Verano" : "Invierno",
+                        !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Invierno" : "Verano",
                         product.stock.GetValueOrDefault());
                 }
                 else
@@ -545,7 +545,7 @@ namespace PuntoDeVenta
                         product.descripcion,
                         product.Proveedor == null ? "Sin Dato" : string.IsNullOrEmpty(product.Proveedor.razonSocial) ? product.Proveedor.nombre : product.Proveedor.razonSocial,
                         product.Categoria == null ? "S/D" : product.Categoria.descripcion,
-                        !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Verano" : "Invierno",
+                        !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Invierno" : "Verano",
                         product.stock.GetValueOrDefault());
                 }
             }
@@ -588,7 +588,7 @@ namespace PuntoDeVenta
                     {
                         _dataTable.Rows.Add(string.Empty,
                             !product.anio.HasValue ? "S/D" : product.anio.Value.ToString(),
-                            !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Verano" : "Invierno",
+                            !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Invierno" : "Verano",
                             product.NombreCompleto,
                             product.Talle != null ? product.Talle.descripcion : "",
                             product.Color != null ? product.Color.descripcion : "",
@@ -599,7 +599,7 @@ namespace PuntoDeVenta
                     {
                         _dataTable.Rows.Add(string.Empty,
                             !product.anio.HasValue ? "S/D" : product.anio.Value.ToString(),
-                            !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Verano" : "Invierno",
+                            !product.temporada.HasValue ? "S/D" : product.temporada.Value == 1 ? "Invierno" : "Verano",
                             product.NombreCompleto,
                             product.Proveedor == null ? "Sin Dato" : string.IsNullOrEmpty(product.Proveedor.razonSocial) ? product.Proveedor.nombre : product.Proveedor.razonSocial,
                             product.stock.GetValueOrDefault());
