@@ -290,7 +290,7 @@ namespace PuntoDeVenta
 
                 SendEmails();
 
-                Util.ShowInfo("Envío de Campañía", "La campaña se envio correctamente a todos los suscriptores");
+                Util.ShowInfo("Envío de Campañía", "La campaña se envio correctamente al email de prueba");
 
                 Clear();
             }
