@@ -667,13 +667,13 @@ namespace PuntoDeVenta
                 if (proveedorSeleccionado.idTipoPago.HasValue)
                     paymentTypeBox.SelectedIndex = proveedorSeleccionado.idTipoPago.Value - 1;
 
-                // Selects invoice types by position, so the combo order must follow
-                // TipoFacturaEnum values starting at 1. Changing the index raises SelectionChanged
-                // and recalculates the totals.
+                // Selects invoice types by id, so a type filtered from the combo leaves the
+                // selection as it was. Changing the selection raises SelectionChanged and
+                // recalculates the totals.
                 if (proveedorSeleccionado.CondicionFiscal != null && proveedorSeleccionado.CondicionFiscal.id == (int)CondicionFiscalEnum.Responsable)
-                    invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.A - 1;
+                    invoiceTypeBox.SelectedItem = (invoiceTypeBox.ItemsSource as List<TipoFactura>).FirstOrDefault(tf => tf.id == (int)TipoFacturaEnum.A) ?? invoiceTypeBox.SelectedItem;
                 else
-                    invoiceTypeBox.SelectedIndex = (int)TipoFacturaEnum.B - 1;
+                    invoiceTypeBox.SelectedItem = (invoiceTypeBox.ItemsSource as List<TipoFactura>).FirstOrDefault(tf => tf.id == (int)TipoFacturaEnum.B) ?? invoiceTypeBox.SelectedItem;
             }
             catch (Exception ex)
             {
