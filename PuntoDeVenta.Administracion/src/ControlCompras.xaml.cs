@@ -1321,8 +1321,10 @@ namespace PuntoDeVenta
             if (ipvoConTAGsOpcionales == null)
                 return;
             ipvoConTAGsOpcionales.TagsRFID = e.Valor;
-            // Quantity follows the tag count, one unit per tag.
+            // Quantity follows the tag count, one unit per tag, and the totals and grid follow it.
             ipvoConTAGsOpcionales.Cantidad = e.Valor.Count;
+            RecalculatePrecioCompra();
+            ReloadDataGrid();
         }
 
         private void btnPercepciones_Click(object sender, RoutedEventArgs e)
