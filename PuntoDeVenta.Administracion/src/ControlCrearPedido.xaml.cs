@@ -436,7 +436,8 @@ namespace PuntoDeVenta
                         cantidad = (int)o.Cantidad,
                         idProducto = o.producto.id,
                         precio = o.PrecioUnitario,
-                        total = o.PrecioTotal
+                        // The stored quantity is whole units, so the line total is taken from it.
+                        total = (int)o.Cantidad * o.PrecioUnitario
                     });
             }
             return res;
