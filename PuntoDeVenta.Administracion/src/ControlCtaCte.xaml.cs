@@ -139,14 +139,19 @@ namespace PuntoDeVenta
                     comentario = string.Format(Trans.IngresoDesde, OptionOneRadio.IsChecked.Value ? Trans.Pago : Trans.NotaCredito_, this.cliente.nombre);
                 
                 OrquestadorCaja o = new OrquestadorCaja();
-                // If the cash book is closed and the user declines to open it, this returns before
-                // payments, cheques, SaveChanges and clearing the form.
+                // If the cash book is closed and the user declines to open it, the pending movement
+                // and its owner's new balance are undone, and this returns before payments,
+                // cheques, SaveChanges and clearing the form.
                 if (!o.EstaCajaGrandeAbierta())
                 {
                     if (Util.ShowQuestion(Trans.CajaCerrada, Trans.DeseaAbrir))
                         new ControlCajaGrande().RegisterOpeningCash();
                     else
+                    {
+                        GlobalEntities.DeshacerCambios(movCtaCte);
+                        GlobalEntities.DeshacerCambios(cliente);
                         return;
+                    }
                 }
 
 
