@@ -337,12 +337,12 @@ namespace PuntoDeVenta
                     // Selecting the row raises SelectionChanged, which shows the saved provider
                     // read only again.
                     this.providersGrid.SelectedItem = proveedor;
-                }
 
-                // This is raised after any save that passed validation, whatever the result. Only
-                // an instance built with the bool constructor raises it, so its host popup closes.
-                if (m_evn_OcultarControl != null && _abmCondicionesFiscales)
-                    m_evn_OcultarControl(this, new GenericEventArgs<bool>(true));
+                    // This is raised only after a successful save. Only an instance built with
+                    // the bool constructor raises it, so its host popup closes.
+                    if (m_evn_OcultarControl != null && _abmCondicionesFiscales)
+                        m_evn_OcultarControl(this, new GenericEventArgs<bool>(true));
+                }
             }
             catch (Exception ex)
             {
