@@ -899,8 +899,8 @@ namespace PuntoDeVenta
 
 		private string ObtenerPathPlantilla(string nombrePlantilla)
 		{
-			// CodeBase is a file URI, so the prefix is stripped to get a file system path.
-			return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase.Replace("file:\\", string.Empty)), nombrePlantilla + ".htm");
+			// The template stands beside the program, found by its file system path as PathCarpetaHTML does.
+			return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), nombrePlantilla + ".htm");
 		}
 
 		public void CierreParcialCaja()
