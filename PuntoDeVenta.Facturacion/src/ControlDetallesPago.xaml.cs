@@ -477,7 +477,7 @@ namespace PuntoDeVenta
                 TipoPago tipoPagoSelectedItem = this.cboTipoPagos.SelectedItem as TipoPago;
 
                 //Id del proximo pago .ASCENDING - order by
-                int idPago = this.factura.Pagos.Any() ? this.factura.Pagos.First().ItemPagoNumero + 1 : 0;
+                int idPago = this.factura.Pagos.Any() ? this.factura.Pagos.Max(p => p.ItemPagoNumero) + 1 : 1;
                 int tipoPago = tipoPagoSelectedItem.id;
                 decimal importe;
 
@@ -647,8 +647,8 @@ namespace PuntoDeVenta
             //Mientras el pago tenga recargo provocado por una cuota o debito, ELIMINAR EL RECARGO de AMBAS propiedades: PAGO Y DETALLE
             if (detallePagoVO.Recargo != null)
             {
-                IEnumerable<FacturaDetalleVO> lstPagosRecargos = this.factura.RecargosFacturaDetalle.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo);
-                IEnumerable<FacturaDetalleVO> factDet = this.factura.Detalles.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo);
+                IEnumerable<FacturaDetalleVO> lstPagosRecargos = this.factura.RecargosFacturaDetalle.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo && _f.ItemPagoNumero == detallePagoVO.ItemPagoNumero);
+                IEnumerable<FacturaDetalleVO> factDet = this.factura.Detalles.Where(_f => _f.codigoProducto == Constantes.GenericoCuotaCodigo && _f.ItemPagoNumero == detallePagoVO.ItemPagoNumero);
 
                 if (lstPagosRecargos.Any())
                 {
