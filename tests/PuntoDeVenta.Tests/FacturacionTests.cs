@@ -200,6 +200,15 @@ namespace PuntoDeVenta.Tests
         }
 
         [Fact]
+        public void LasNotasDeCreditoSonLasDeCadaLetraYNoLasDeDebito()
+        {
+            foreach (TipoFacturaEnum tipo in new[] { TipoFacturaEnum.NCA, TipoFacturaEnum.NCB, TipoFacturaEnum.NCC })
+                Assert.True(facturacion.CrearFactura((int)tipo).EsNotaCredito(), tipo.ToString());
+            foreach (TipoFacturaEnum tipo in new[] { TipoFacturaEnum.B, TipoFacturaEnum.NDA, TipoFacturaEnum.NDB })
+                Assert.False(facturacion.CrearFactura((int)tipo).EsNotaCredito(), tipo.ToString());
+        }
+
+        [Fact]
         public void UnCambioNoCuentaLaNotaDeCreditoComoEfectivo()
         {
             AbrirCaja(0);

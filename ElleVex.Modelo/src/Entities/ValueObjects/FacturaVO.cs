@@ -1218,9 +1218,9 @@ namespace ElleVex.Entities.ValueObjects
 
         public bool EsNotaCredito()
         {
-            return idTipoFactura != 0 && (idTipoFactura == TipoFacturaEnum.NDA.GetHashCode() ||
+            return idTipoFactura != 0 && (idTipoFactura == TipoFacturaEnum.NCA.GetHashCode() ||
                 idTipoFactura == TipoFacturaEnum.NCB.GetHashCode() ||
-                idTipoFactura == TipoFacturaEnum.NDB.GetHashCode());
+                idTipoFactura == TipoFacturaEnum.NCC.GetHashCode());
         }
 
         /// <summary>
