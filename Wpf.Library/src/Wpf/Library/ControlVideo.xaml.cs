@@ -94,20 +94,20 @@ namespace Wpf.Library
       lblPausa.Visibility = Visibility.Hidden;
       _playing = false;
       _timerVideo.Stop();
-      // The tick handler is removed here and added again by SetVideoSource, which keeps exactly
-      // one subscription.
-      _timerVideo.Tick -= _timerVideo_Tick;
       ChangeSliderPosition(0);
       imgPlayPause.Source = Util.GetImage("play.png");
 
       // An optional fin.mp4 in the same folder plays as an outro, with the end and open handlers
-      // removed so its end does not trigger this method again.
+      // removed so its end does not trigger this method again. The tick handler goes with them,
+      // since pressing play after the outro reloads the main video through SetVideoSource, which
+      // adds all three again; without an outro the main video stays loaded and keeps its handlers.
       string path = System.IO.Path.Combine(Path.GetDirectoryName(_uriPath), "fin.mp4");
       if (File.Exists(path))
       {
         medVideo.Source = new Uri(path, UriKind.Relative);
         medVideo.MediaEnded -= medVideo_MediaEnded;
         medVideo.MediaOpened -= medVideo_MediaOpened;
+        _timerVideo.Tick -= _timerVideo_Tick;
         medVideo.Play();
       }
     }
