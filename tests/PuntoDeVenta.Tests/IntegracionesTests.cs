@@ -31,14 +31,15 @@ namespace PuntoDeVenta.Tests
             this.db = db;
         }
 
-        /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer.</summary>
+        /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer
+        /// (a 404 to a request whose path starts with rutaFallida).</summary>
         sealed class Servidor : IDisposable
         {
             readonly HttpListener listener = new HttpListener();
             public readonly List<string> Pedidos = new List<string>();
             public readonly string Url;
 
-            public Servidor(int estado, string respuesta)
+            public Servidor(int estado, string respuesta, string rutaFallida = null)
             {
                 var libre = new TcpListener(IPAddress.Loopback, 0);
                 libre.Start();
@@ -54,7 +55,7 @@ namespace PuntoDeVenta.Tests
                         using (var lector = new StreamReader(c.Request.InputStream))
                             lock (Pedidos) Pedidos.Add(c.Request.HttpMethod + " " + c.Request.RawUrl + "\n" + lector.ReadToEnd());
                         byte[] cuerpo = Encoding.UTF8.GetBytes(respuesta);
-                        c.Response.StatusCode = estado;
+                        c.Response.StatusCode = rutaFallida != null && c.Request.RawUrl.StartsWith(rutaFallida) ? 404 : estado;
                         c.Response.OutputStream.Write(cuerpo, 0, cuerpo.Length);
                         c.Response.Close();
                     }
@@ -82,6 +83,19 @@ namespace PuntoDeVenta.Tests
                 Assert.Contains("\"price\":1500", pedido);
                 Assert.Contains("\"listing_type_id\":\"gold_special\"", pedido);
                 Assert.Contains("\"category_id\":\"MLA1234\"", pedido);
+            }
+        }
+
+        /// <summary>MercadoLibre category tree: a subcategory whose request fails fails the walk as a failed root does.</summary>
+        [Fact]
+        public void ArbolCategoriasMELI_UnaSubcategoriaFallidaDevuelveNullComoLaRaiz()
+        {
+            using (var servidor = new Servidor(200, "{\"id\":\"MLA1\",\"children_categories\":[{\"id\":\"MLA2\"}]}", "/categories/MLA2"))
+            {
+                MercadoLibre.SDK.Meli.ApiUrl = servidor.Url.TrimEnd('/');
+
+                Assert.Null(Category.GetCategoryTree("MLA1", null));
+                Assert.Equal(2, servidor.Pedidos.Count);
             }
         }
 

@@ -267,7 +267,8 @@ namespace BaseLibrary.MELI
         /// <summary>
         /// Recursive depth-first walk; each node costs one request, so a large tree means many
         /// sequential calls. The parent id and name stamped here come from the next-to-last entry
-        /// of path_from_root, and are null for a top-level category.
+        /// of path_from_root, and are null for a top-level category. Returns null if any request of
+        /// the walk fails.
         /// </summary>
         public static List<Category> GetCategoryTree(string parentId, string parentName)
         {
@@ -275,8 +276,8 @@ namespace BaseLibrary.MELI
             IRestResponse restResponse = new MELIAuthentication().GetMeliAPI().Get(string.Format("/categories/{0}", parentId));
             if (restResponse.StatusCode != HttpStatusCode.OK)
             {
-                // A failed node returns null, and the AddRange at the caller then throws, so one
-                // failed request aborts the whole walk.
+                // A failed node returns null, and each level above returns null in turn, so one
+                // failed request fails the whole walk as a failed top request does.
                 return null;
             }
             Category category = JsonConvert.DeserializeObject<Category>(restResponse.Content);
@@ -288,7 +289,12 @@ namespace BaseLibrary.MELI
             {
                 foreach (Category childrenCategory in category.children_categories)
                 {
-                    categories.AddRange(Category.GetCategoryTree(childrenCategory.id, childrenCategory.name));
+                    List<Category> childCategories = Category.GetCategoryTree(childrenCategory.id, childrenCategory.name);
+                    if (childCategories == null)
+                    {
+                        return null;
+                    }
+                    categories.AddRange(childCategories);
                 }
             }
             return categories;
