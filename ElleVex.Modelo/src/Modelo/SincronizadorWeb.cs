@@ -237,7 +237,7 @@ namespace ElleVex.Modelo {
                         // Stock backlog files are the ones GuardarArchivo names with a leading
                         // "stock". Any other .ejson file is read back as an invoice.
                         if (file.Contains("stock")) {
-                            dynamic st = BaseUtil.GetJSONDecryptedValueFromFile<dynamic>(file);
+                            StockSincronizacionVO st = BaseUtil.GetJSONDecryptedValueFromFile<StockSincronizacionVO>(file);
 
                             // The file is deleted before the retry starts because a retry that fails
                             // again is saved under a new timestamped name by the upload thread.
