@@ -31,14 +31,15 @@ namespace PuntoDeVenta.Tests
             this.db = db;
         }
 
-        /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer.</summary>
+        /// <summary>An HTTP listener on 127.0.0.1 that keeps each request (line and body) and gives one answer
+        /// (a 404 to a request whose path starts with rutaFallida).</summary>
         sealed class Servidor : IDisposable
         {
             readonly HttpListener listener = new HttpListener();
             public readonly List<string> Pedidos = new List<string>();
             public readonly string Url;
 
-            public Servidor(int estado, string respuesta)
+            public Servidor(int estado, string respuesta, string rutaFallida = null)
             {
                 var libre = new TcpListener(IPAddress.Loopback, 0);
                 libre.Start();
@@ -54,7 +55,7 @@ namespace PuntoDeVenta.Tests
                         using (var lector = new StreamReader(c.Request.InputStream))
                             lock (Pedidos) Pedidos.Add(c.Request.HttpMethod + " " + c.Request.RawUrl + "\n" + lector.ReadToEnd());
                         byte[] cuerpo = Encoding.UTF8.GetBytes(respuesta);
-                        c.Response.StatusCode = estado;
+                        c.Response.StatusCode = rutaFallida != null && c.Request.RawUrl.StartsWith(rutaFallida) ? 404 : estado;
                         c.Response.OutputStream.Write(cuerpo, 0, cuerpo.Length);
                         c.Response.Close();
                     }
@@ -83,6 +84,36 @@ namespace PuntoDeVenta.Tests
                 Assert.Contains("\"listing_type_id\":\"gold_special\"", pedido);
                 Assert.Contains("\"category_id\":\"MLA1234\"", pedido);
             }
+        }
+
+        /// <summary>MercadoLibre category tree: a subcategory whose request fails fails the walk as a failed root does.</summary>
+        [Fact]
+        public void ArbolCategoriasMELI_UnaSubcategoriaFallidaDevuelveNullComoLaRaiz()
+        {
+            using (var servidor = new Servidor(200, "{\"id\":\"MLA1\",\"children_categories\":[{\"id\":\"MLA2\"}]}", "/categories/MLA2"))
+            {
+                MercadoLibre.SDK.Meli.ApiUrl = servidor.Url.TrimEnd('/');
+
+                Assert.Null(Category.GetCategoryTree("MLA1", null));
+                Assert.Equal(2, servidor.Pedidos.Count);
+            }
+        }
+
+        /// <summary>Web sync backlog: a saved stock change that CheckFiles takes up for a retry is saved again when the retry fails, not lost.</summary>
+        [Fact]
+        public void SincronizacionWeb_ElStockPendienteSigueGuardadoTrasElReintento()
+        {
+            var sincronizador = new SincronizadorWeb();
+            string carpeta = BaseUtil.ArchivoCarpetaCC("sincronizacion");
+            foreach (string archivo in Directory.GetFiles(carpeta)) File.Delete(archivo);
+            BaseUtil.SaveJSONEncryptedValueToFile(Path.Combine(carpeta, "stock R-1 2020-01-01-00-00-00.ejson"), new StockSincronizacionVO { codigo = "R-1", stock = 5 });
+
+            typeof(SincronizadorWeb).GetMethod("CheckFiles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(sincronizador, null);
+
+            string[] pendientes = new string[0];
+            for (int i = 0; i < 300 && pendientes.Length == 0; i++, System.Threading.Thread.Sleep(100))
+                pendientes = Directory.GetFiles(carpeta, "stock R-1 *.ejson");
+            Assert.Equal(5m, BaseUtil.GetJSONDecryptedValueFromFile<StockSincronizacionVO>(pendientes.Single()).stock);
         }
 
         [Fact]
