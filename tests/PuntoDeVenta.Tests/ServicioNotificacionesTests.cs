@@ -181,14 +181,17 @@ namespace PuntoDeVenta.Tests
             Assert.Equal(new FileInfo(Path.Combine(dropbox, "Datos_v2.sdf")).Length, copia.Length);
         }
 
-        /// <summary>A branch file's change (action 1) to this branch's own product 621, as ProcesadorSucursales hands it on.</summary>
+        /// <summary>
+        /// A branch file's change (action 1) to this branch's own product 621, as ProcesadorSucursales hands it on,
+        /// naming a size, colour and material this branch does not have.
+        /// </summary>
         [Fact]
         public void ProcProducto_ChangesTheOwnProductAndAddsNone()
         {
             Servicio();
             GlobalEntities.Modelo.Producto.Single(p => p.id == 621).stock = 3;
             GlobalEntities.SaveChanges();
-            var linea = new Producto { prodSucId = "1-621", codigo = "P621", descripcion = "Remera lisa", stock = 7, sucursalOrigen = "1" };
+            var linea = new Producto { prodSucId = "1-621", codigo = "P621", descripcion = "Remera lisa", stock = 7, sucursalOrigen = "1", talleSucId = "2-1", colSucId = "2-1", matSucId = "2-1" };
 
             new Orquestadores().ProcProducto(linea, 1, "1", new ElleVex.Modelo.Entities.ValueObjects.StatusSucursalesProductos());
 

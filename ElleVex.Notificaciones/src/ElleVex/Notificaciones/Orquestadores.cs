@@ -636,15 +636,15 @@ namespace ElleVex.Notificaciones {
             }
             if (!String.IsNullOrEmpty(producto.talleSucId)) {
                 Talle talleG = new OrquestadorTalles().ObtenerTalleBySucId(producto.talleSucId);
-                productoG.idTalle = talleG.id;
+                if (talleG != null) { productoG.idTalle = talleG.id; }
             }
             if (!String.IsNullOrEmpty(producto.colSucId)) {
                 ElleVex.Entities.Color colorG = new OrquestadorColores().ObtenerColorBySucId(producto.colSucId);
-                productoG.idColor = colorG.id;
+                if (colorG != null) { productoG.idColor = colorG.id; }
             }
             if (!String.IsNullOrEmpty(producto.matSucId)) {
                 Material matG = new OrquestadorMateriales().ObtenerMaterialBySucId(producto.matSucId);
-                productoG.idMaterial = matG.id;
+                if (matG != null) { productoG.idMaterial = matG.id; }
             }
             OrquestadorParametros.GuardarFechaCache(h.bu(-2082098991));
         }
