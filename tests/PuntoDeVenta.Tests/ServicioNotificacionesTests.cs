@@ -117,6 +117,10 @@ namespace PuntoDeVenta.Tests
             File.WriteAllText(archivo, "<Talle Accion=\"0\" descripcion=\"XL\" />\n");
             string logs = Directory.CreateDirectory(Path.Combine(dropbox, "ElleVex", "Logs", "1")).FullName;
 
+            // While the sync still holds the file, the tick cannot read it: it stays for the next tick.
+            using (new FileStream(archivo, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Llamar(servicio, "DataTimerElapsed");
+            Assert.True(File.Exists(archivo));
             Llamar(servicio, "DataTimerElapsed");
 
             Assert.False(File.Exists(archivo));

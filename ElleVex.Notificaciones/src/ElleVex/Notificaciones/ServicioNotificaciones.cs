@@ -770,8 +770,8 @@ namespace ElleVex.Notificaciones
 
                         lock (lockObject)
                         {
-                            // Entries are added to procesados but never removed here, so a given
-                            // path is taken at most once per service run, even if a file with the
+                            // Entries are removed only when the file fails, so a path taken whole
+                            // is taken at most once per service run, even if a file with the
                             // same name shows up again later.
                             if (procesados.Contains(filePath)) continue;
                             procesados.Add(filePath);
@@ -909,18 +909,22 @@ namespace ElleVex.Notificaciones
 
                     catch (Exception et)
                     {
-                        // An error for one file is logged and the loop moves on. The file stays in
-                        // procesados and is not retried during this run.
+                        // An error for one file is logged and the loop moves on. The file is taken
+                        // out of procesados, so it is neither archived nor deleted and the next tick
+                        // takes it again from its recorded line.
                         BaseUtil.LogText(string.Format("La sucursal {0} NO procesó {1} debido al siguiente error: {2}.", Cache.Configuraciones.nroSucursal, filePath, et.Message), false);
+                        procesados.Remove(filePath);
                     }
                     #endregion
                 }
 
-                // The log workbook and zip are produced only when at least one file was listed.
-                // Files skipped through procesados still count.
-                if (filePaths.Count() > 0)
+                // The log workbook and zip are produced only when at least one listed file is in
+                // procesados, i.e. was taken in this run without failing. Files skipped through
+                // procesados still count.
+                List<string> tomados = filePaths.Where(procesados.Contains).ToList();
+                if (tomados.Count > 0)
                 {
-                    CrearLogTransaccionesSucursales(filePaths);
+                    CrearLogTransaccionesSucursales(tomados);
                 }
 
                 BaseUtil.LogText(string.Format("La sucursal {0} procesó {1} archivos.", Cache.Configuraciones.nroSucursal, filePaths.Count()), false);
