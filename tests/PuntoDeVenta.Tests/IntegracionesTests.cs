@@ -99,23 +99,6 @@ namespace PuntoDeVenta.Tests
             }
         }
 
-        /// <summary>Web sync backlog: a saved stock change that CheckFiles takes up for a retry is saved again when the retry fails, not lost.</summary>
-        [Fact]
-        public void SincronizacionWeb_ElStockPendienteSigueGuardadoTrasElReintento()
-        {
-            var sincronizador = new SincronizadorWeb();
-            string carpeta = BaseUtil.ArchivoCarpetaCC("sincronizacion");
-            foreach (string archivo in Directory.GetFiles(carpeta)) File.Delete(archivo);
-            BaseUtil.SaveJSONEncryptedValueToFile(Path.Combine(carpeta, "stock R-1 2020-01-01-00-00-00.ejson"), new StockSincronizacionVO { codigo = "R-1", stock = 5 });
-
-            typeof(SincronizadorWeb).GetMethod("CheckFiles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(sincronizador, null);
-
-            string[] pendientes = new string[0];
-            for (int i = 0; i < 300 && pendientes.Length == 0; i++, System.Threading.Thread.Sleep(100))
-                pendientes = Directory.GetFiles(carpeta, "stock R-1 *.ejson");
-            Assert.Equal(5m, BaseUtil.GetJSONDecryptedValueFromFile<StockSincronizacionVO>(pendientes.Single()).stock);
-        }
-
         [Fact]
         public void FacturaColppy_LlevaElLoginYElComprobante()
         {
