@@ -115,11 +115,12 @@ namespace PuntoDeVenta
             // Shared across all branches and passed to every export call, so the item, regime and
             // payment exports see the invoice ids gathered by the invoice export.
             List<Int32> listaIdsFactura = new List<int>();
+            bool exportoTodas = true;
 
             foreach (String id in ids)
             {
-                // A failing branch is only logged and skipped, so the final message still reports
-                // success for the branches that did export.
+                // A failing branch is logged and marks the export as failed, so no file is written
+                // after the loop and no success is reported.
                 try
                 {
                     ElleVex.Modelo.Sucursales.SeleccionarSucursal(id);
@@ -136,12 +137,18 @@ namespace PuntoDeVenta
                 catch (Exception exception)
                 {
                     BaseUtil.LogText(String.Format("Sucursal {0} {1}", id, exception.Message), true);
+                    exportoTodas = false;
                 }
             }//fin foreach
             // Must run after the loop to restore the original branch; an exception outside the
             // per-branch try would leave the other branch selected.
             GlobalEntities.Sucursales = false;
             ElleVex.Modelo.Sucursales.SeleccionarSucursal(idSucursalOriginal);
+            if (!exportoTodas)
+            {
+                Util.ShowWarning("Bejerman", "No se pudieron exportar todas las tiendas seleccionadas; no se generaron los TXT");
+                return;
+            }
 
             
             // A single empty id means one combined file set with all branches; the per-branch

@@ -278,7 +278,7 @@ namespace PuntoDeVenta
                                        PathLogo = LogoPath
                                    };
 
-                CreateListOfEmailToSend(true);
+                if (!CreateListOfEmailToSend(true)) return;
 
                 campania.PathEmailClientes = PathEmailClientes;
                 campania.PathImage = PromoPath;
@@ -320,7 +320,7 @@ namespace PuntoDeVenta
                     PathLogo = LogoPath
                 };
 
-                CreateListOfEmailToSend(false);
+                if (!CreateListOfEmailToSend(false)) return;
 
                 campania.PathEmailClientes = PathEmailClientes;
                 campania.PathEmailHTML = string.Empty;
@@ -468,9 +468,10 @@ namespace PuntoDeVenta
         }
         /// <summary>
         /// When esProduccion is true, only the test address is used, both in the file and in the
-        /// emails list. Otherwise the file holds every address joined by "|".
+        /// emails list. Otherwise the file holds every address joined by "|". Returns false, after
+        /// showing the error, when the list or its file could not be made.
         /// </summary>
-        private void CreateListOfEmailToSend(bool esProduccion)
+        private bool CreateListOfEmailToSend(bool esProduccion)
         {
             try
             {
@@ -497,10 +498,12 @@ namespace PuntoDeVenta
                 sw.Close();
 
                 PathEmailClientes = path;
+                return true;
             }
             catch (Exception ex)
             {
                 Util.HandleException(ex);
+                return false;
             }
         }
         /// <summary>

@@ -174,7 +174,8 @@ namespace PuntoDeVenta
                 }
 
                 // The duplicate check runs only when an existing account's description changes. A
-                // new account (null) goes on to saving without it.
+                // new account (null) goes on to saving without it; GuardarCuenta checks every save
+                // again (trimmed, case-insensitive) and rejects a duplicate.
                 if (_cuentaEditada != null && _cuentaEditada.Descripcion != descriptionTextBox.Text)
                 {
                     if (_orquestador.ExisteCuenta(descriptionTextBox.Text))
@@ -193,9 +194,16 @@ namespace PuntoDeVenta
                 _cuentaEditada.EsVisibleCajaVendedor = (sellerBoxComboBox.SelectedItem as GenericItemVO).Clave == "true";
 
                 // The form resets only on success. On failure the entered values stay for another
-                // try, and _cuentaEditada keeps the assigned values.
+                // try, while the account's unsaved changes are undone (a new one is forgotten), so
+                // the retry saves again.
                 if (Util.EvaluarResultadoOperacion(_orquestador.GuardarCuenta(_cuentaEditada), Captions.Cuentas))
                     BtnCancelarClick();
+                else
+                {
+                    GlobalEntities.DeshacerCambios(_cuentaEditada);
+                    if (_cuentaEditada.Id == 0)
+                        _cuentaEditada = null;
+                }
             }
             catch (Exception ex)
             {
@@ -262,7 +270,7 @@ namespace PuntoDeVenta
             {
                 // The text must start with a letter. An invalid value only shows a warning and
                 // sets a flag; focus is not pulled back here.
-                if (!Regex.IsMatch(descriptionTextBox.Text, @"^[a-zA-Z]+(([' 0-9a-zA-Z][ 0-9a-zA-Z])?[0-9a-zA-Z 0-9a-zA-z]*)*$"))
+                if (!Regex.IsMatch(descriptionTextBox.Text, @"^[a-zA-Z]('[ 0-9a-zA-Z]|[ 0-9a-zA-z])*$"))
                 {
                     // The type combo's GotFocus reads this flag and sends focus back to the
                     // description.
