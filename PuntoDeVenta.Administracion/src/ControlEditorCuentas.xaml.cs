@@ -174,8 +174,7 @@ namespace PuntoDeVenta
                 }
 
                 // The duplicate check runs only when an existing account's description changes. A
-                // new account (null) goes on to saving without it; GuardarCuenta checks every save
-                // again (trimmed, case-insensitive) and rejects a duplicate.
+                // new account (null) goes on to saving without it.
                 if (_cuentaEditada != null && _cuentaEditada.Descripcion != descriptionTextBox.Text)
                 {
                     if (_orquestador.ExisteCuenta(descriptionTextBox.Text))
