@@ -145,6 +145,12 @@ namespace PuntoDeVenta
         }
         private DataTable CardCollectionsReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Gestion Cobro");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Criterios Aplicados", typeof(string));
@@ -176,6 +182,12 @@ namespace PuntoDeVenta
         }
         private DataTable ReceivablesReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Gestion Cobrar");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Criterios Aplicados", typeof(string));
@@ -241,6 +253,12 @@ namespace PuntoDeVenta
 
         private DataTable PurchaseInvoicesReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Percepciones y Retenciones");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Fecha", typeof(string));
@@ -273,13 +291,19 @@ namespace PuntoDeVenta
                                             (item.importeIva.HasValue ? item.importeIva.Value.ToString() : string.Empty),
                                             (item.otrosImpuestos.HasValue ? item.otrosImpuestos.Value.ToString() : string.Empty),
                                             (item.descuento.HasValue ? item.descuento.Value.ToString() : string.Empty),
-                                            (item.total.HasValue ? (item.total.Value - item.importeIva.Value).ToString() : string.Empty)});
+                                            (item.total.HasValue ? (item.total.Value - item.importeIva.GetValueOrDefault()).ToString() : string.Empty)});
             }
             return dt;
         }
 
         private DataTable SupplierCreditNotesReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Percepciones y Retenciones");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Fecha", typeof(string));
@@ -301,13 +325,19 @@ namespace PuntoDeVenta
                                             (item.importeIva.HasValue ? item.importeIva.Value.ToString() : string.Empty),
                                             (item.otrosImpuestos.HasValue ? item.otrosImpuestos.Value.ToString() : string.Empty),
                                             (item.descuento.HasValue ? item.descuento.Value.ToString() : string.Empty),
-                                            (item.total.HasValue ? (item.total.Value - item.importeIva.Value).ToString() : string.Empty)});
+                                            (item.total.HasValue ? (item.total.Value - item.importeIva.GetValueOrDefault()).ToString() : string.Empty)});
             }
             return dt;
         }
 
         private DataTable PurchaseInvoiceTotalsReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Totales Compras Mercaderia");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Criterios Aplicados", typeof(string));
@@ -331,6 +361,12 @@ namespace PuntoDeVenta
 
         private DataTable PurchaseInvoiceTypesReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Totales Compras Mercaderia");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Criterios Aplicados", typeof(string));
@@ -344,7 +380,6 @@ namespace PuntoDeVenta
             decimal importe = 0;
             decimal iva = 0;
             decimal total = 0;
-            // There is no check on the dates, so an unset date throws on .Value.
             List<FacturaCompraVO> ret = new OrquestadorCompra().ObtenerFacturasCompraTipo(GetFechaDesde().Value, GetFechaHasta().Value).ToList();
 
 
@@ -435,6 +470,12 @@ namespace PuntoDeVenta
 
         private DataTable PurchaseInvoiceTaxReport()
         {
+            if (!GetFechaDesde().HasValue || !GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Rango de Fechas", "Por favor ingrese ambas Fechas");
+                return null;
+            }
+
             DataTable dt = new DataTable("Gestion Cobrar");
             OrquestadorUsuarios ousu = new OrquestadorUsuarios();
             dt.Columns.Add("Fecha", typeof(string));
@@ -470,7 +511,7 @@ namespace PuntoDeVenta
                     (item.importeIva.HasValue ? item.importeIva.Value.ToString() : string.Empty), 
                     (item.otrosImpuestos.HasValue ? item.otrosImpuestos.Value.ToString() : string.Empty),
                     (item.descuento.HasValue ? item.descuento.Value.ToString() : string.Empty),
-                    (item.total.HasValue ? (item.TipoFactura != null && item.TipoFactura.codigo.Contains("NC") ? (item.total.Value - item.importeIva.Value) * -1 : item.total.Value - item.importeIva.Value).ToString() : string.Empty)
+                    (item.total.HasValue ? (item.TipoFactura != null && item.TipoFactura.codigo.Contains("NC") ? (item.total.Value - item.importeIva.GetValueOrDefault()) * -1 : item.total.Value - item.importeIva.GetValueOrDefault()).ToString() : string.Empty)
                 });
             }
             return dt;

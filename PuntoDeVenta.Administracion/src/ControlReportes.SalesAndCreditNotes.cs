@@ -254,12 +254,14 @@ namespace PuntoDeVenta
             return resultado;
         }
 
-        /// <summary>
-        /// There is no date check here. If either date is missing, .Value throws
-        /// InvalidOperationException.
-        /// </summary>
         private DataTable BuildCreditNotesByClientReport()
         {
+            if (!this.GetFechaDesde().HasValue || !this.GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Debe ingresar un rango de fechas", "Advertencia");
+                return null;
+            }
+
             try
             {
 
@@ -309,11 +311,14 @@ namespace PuntoDeVenta
             }
         }
 
-        /// <summary>
-        /// There is no date check here either, so a missing date throws on .Value.
-        /// </summary>
         private DataTable BuildCreditNotesByUserReport()
         {
+            if (!this.GetFechaDesde().HasValue || !this.GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Debe ingresar un rango de fechas", "Advertencia");
+                return null;
+            }
+
             try
             {
                 //crear resultado
@@ -365,11 +370,16 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// The date values are read without a check, so a missing date throws
-        /// InvalidOperationException. The Codigo column is filled from v.Nombre.
+        /// The Codigo column is filled from v.Nombre.
         /// </summary>
         public DataTable BuildDetailedSalesCostReport()
         {
+            if (!this.GetFechaDesde().HasValue || !this.GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Debe ingresar un rango de fechas", "Advertencia");
+                return null;
+            }
+
             DataTable resultado = new DataTable("resultado");
             OrquestadorUsuarios orqCli = new OrquestadorUsuarios();
             resultado.Columns.Add("Sucursal", typeof(string));
@@ -393,10 +403,16 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// Average sales per day, rounded to 2 decimals. A missing date throws on .Value.
+        /// Average sales per day, rounded to 2 decimals.
         /// </summary>
         public DataTable BuildAverageDailySalesReport()
         {
+            if (!this.GetFechaDesde().HasValue || !this.GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Debe ingresar un rango de fechas", "Advertencia");
+                return null;
+            }
+
             DataTable resultado = new DataTable("resultado");
             OrquestadorUsuarios orqCli = new OrquestadorUsuarios();
             resultado.Columns.Add("Sucursal", typeof(string));
@@ -422,6 +438,12 @@ namespace PuntoDeVenta
         /// </summary>
         public DataTable BuildAverageDailyUnitsReport()
         {
+            if (!this.GetFechaDesde().HasValue || !this.GetFechaHasta().HasValue)
+            {
+                Util.ShowWarning("Debe ingresar un rango de fechas", "Advertencia");
+                return null;
+            }
+
             DataTable resultado = new DataTable("resultado");
             OrquestadorUsuarios orqCli = new OrquestadorUsuarios();
             resultado.Columns.Add("Sucursal", typeof(string));
