@@ -275,13 +275,15 @@ namespace PuntoDeVenta
                                 // 9. Other lines are ignored.
                                 if (detalle.Length > 10 && !string.IsNullOrEmpty(detalle[9]))
                                 {
-                                    int nroClienteCbu = int.Parse(detalle[2]);
+                                    int nroClienteCbu;
+                                    bool nroClienteValido = int.TryParse(detalle[2], out nroClienteCbu);
                                     string cbu = detalle[3];
                                     string importeEnCentavos = detalle[9];
 
                                     // Only the first customer with this number is matched. Later
-                                    // duplicates in the customer list never receive debits.
-                                    FacturaVO buscar = this.lista.Where(f => f.Cliente.nroCliente == nroClienteCbu).FirstOrDefault();
+                                    // duplicates in the customer list never receive debits. A number
+                                    // that does not parse matches no customer.
+                                    FacturaVO buscar = !nroClienteValido ? null : this.lista.Where(f => f.Cliente.nroCliente == nroClienteCbu).FirstOrDefault();
                             
                                     // The amount comes in cents, so a separator is inserted before
                                     // the last two digits: "123456" becomes 1234.56. A value
@@ -304,7 +306,7 @@ namespace PuntoDeVenta
                                     {
                                         // Unmatched debits are kept with a shortened account
                                         // number for the error spreadsheet.
-                                        this.listaErrores.Add(new Debito() { cliente = nroClienteCbu.ToString(), cbu = this.FormatearCbu(cbu), importe = importe, error = Cadenas.Obtener(-458484320) });
+                                        this.listaErrores.Add(new Debito() { cliente = nroClienteValido ? nroClienteCbu.ToString() : detalle[2], cbu = this.FormatearCbu(cbu), importe = importe, error = Cadenas.Obtener(-458484320) });
                                     }
                                 }
                             }
@@ -358,13 +360,13 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// Drops the first character and characters 9 to 11 of the trimmed text. The text needs at
-        /// least 12 characters or Substring throws.
+        /// Drops the first character and characters 9 to 11 of the trimmed text. Text shorter than
+        /// 12 characters is returned trimmed but otherwise unchanged.
         /// </summary>
         private string FormatearCbu(string texto)
         {
             texto = texto.Trim();
-            return texto.Substring(1, 8) + texto.Substring(12);
+            return texto.Length < 12 ? texto : texto.Substring(1, 8) + texto.Substring(12);
         }
 
         private string ArmarCbu(string texto)
@@ -495,6 +497,14 @@ namespace PuntoDeVenta
 
                         for (int i = 1; i <= cantidad; i++)
                         {
+                            // Every piece after the first is a voucher of its own, so it drops the
+                            // previous piece's number and CAE and requests new ones.
+                            if (i > 1)
+                            {
+                                factura.numero = null;
+                                factura.CAE = null;
+                            }
+
                             // Numbers that came in with the customer list are kept. Only empty
                             // numbers take the next sequential one.
                             if (string.IsNullOrEmpty(factura.numero))
@@ -534,10 +544,11 @@ namespace PuntoDeVenta
                                 resultadoOperacion = this.SolicitarCae(factura);
                             }
 
-                            // Printing, logging and advancing the counter happen only when a CAE
-                            // exists. A failed request leaves the counter where it is, so the next
+                            // Printing and logging happen only when a CAE exists. The counter
+                            // advances only when the CAE was requested here: a failed request, or
+                            // an invoice imported with its CAE, leaves it where it is, so the next
                             // invoice reuses the number.
-                            if (factura.CAE != null)
+                            if (!string.IsNullOrEmpty(factura.CAE))
                             {
                                 ImpresionHelper.ImprimirReporteTelerik(factura);
                                 string resultado = ImpresionHelper.resultado.Clone().ToString();
@@ -549,8 +560,11 @@ namespace PuntoDeVenta
                                 // field 0 is the number and field 6 is the email.
                                 File.AppendAllText(Cadenas.Obtener(-458484502), string.Format(Cadenas.Obtener(-458484520), factura.numero, factura.Cliente.razonSocial, factura.Cliente.cuit, factura.total, factura.CAE, factura.CAEVto, factura.Cliente.email, Environment.NewLine));
 
-                                numeroAfip++;
-                                numeroElleVex = this.ObtenerPuntoVenta().PadLeft(4, '0') + Cadenas.Obtener(-458473230) + numeroAfip.ToString().PadLeft(8, '0');
+                                if (resultadoOperacion != null)
+                                {
+                                    numeroAfip++;
+                                    numeroElleVex = this.ObtenerPuntoVenta().PadLeft(4, '0') + Cadenas.Obtener(-458473230) + numeroAfip.ToString().PadLeft(8, '0');
+                                }
                             }
                             else if (resultadoOperacion != null && resultadoOperacion.HuboError)
                             {
