@@ -1195,13 +1195,16 @@ namespace PuntoDeVenta
 					}
 					orquestadorFacturacion.AnularFacturaManual(aFacturaEnAnulacion);
 					string aHtmlDeMensaje = $"Se anuló la Factura 0001-{aFacturaEnAnulacion.numero} por un importe total de {aFacturaEnAnulacion.total.ToString(BaseUtil.FormatoImporte)} desde {Global.Usuario.nombre} por motivos de pago en efectivo";
-					EmailHelper.SendEmail(new Email
+					if (ConfiguracionEmails != null && ConfiguracionEmails.emailHabilitado)
 					{
-						FriendlyFrom = Configuraciones.emailFriendlyFrom,
-						AddressesTo = ConfiguracionEmails.emailCuentas,
-						HtmlMessage = aHtmlDeMensaje,
-						Subject = EmailHelper.Subject("Anular Factura por Pago en Efectivo" + sufijoSucursal)
-					});
+						EmailHelper.SendEmail(new Email
+						{
+							FriendlyFrom = Configuraciones.emailFriendlyFrom,
+							AddressesTo = ConfiguracionEmails.emailCuentas,
+							HtmlMessage = aHtmlDeMensaje,
+							Subject = EmailHelper.Subject("Anular Factura por Pago en Efectivo" + sufijoSucursal)
+						});
+					}
 					File.WriteAllText(PathCarpetaHTML("Anular Factura por Pago en Efectivo" + sufijoSucursal), aHtmlDeMensaje);
 				}
 				else if (!Util.EvaluarResultadoOperacionSinOk(orquestadorCaja.AnularUltimoMovimiento(), "Control Caja"))

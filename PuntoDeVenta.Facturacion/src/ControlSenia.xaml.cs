@@ -604,8 +604,9 @@ namespace PuntoDeVenta
         }
 
         /// <summary>
-        /// Prints factura, not the senia argument. The last used number is stored only after
-        /// printing, against the same counter that produced it.
+        /// Prints factura, not the senia argument. The last used number is stored before
+        /// printing, against the same counter that produced it, since the stored invoice already
+        /// took it; a fiscal print then stores the number the printer gave.
         /// </summary>
         private void Imprimir(ElleVex.Entities.Senia senia)
         {
@@ -614,13 +615,13 @@ namespace PuntoDeVenta
                 var OrquestadorImpresion = new OrquestadorFacturacion();
                 if (this.ImprimeFiscal())
                 {
-                    OrquestadorImpresion.ImprimirFiscal(factura);
                     OrquestadorImpresion.GuardarUltimoNroFacturaImpresoraFiscal(factura.numero, factura.TipoFactura.codigo);
+                    OrquestadorImpresion.ImprimirFiscal(factura);
                 }
                 else
                 {
-                    ImpresionHelper.ImprimirSeniaTelerik(factura);
                     OrquestadorImpresion.GuardarUltimoNroFactura(factura.numero, factura.TipoFactura.codigo);
+                    ImpresionHelper.ImprimirSeniaTelerik(factura);
                 }
             }
             catch (Exception ex)

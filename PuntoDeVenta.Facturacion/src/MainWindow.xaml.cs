@@ -218,7 +218,7 @@ namespace PuntoDeVenta
                 using (StreamWriter sr = File.CreateText(path))
                 {
                     foreach (Producto p in productos)
-                        sr.WriteLine(string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", p.prodSucId, p.codigo, p.descripcion, p.stock, p.anio, p.temporada, p.Proveedor != null ? p.Proveedor.provSucId : string.Empty, p.precio.HasValue ? p.precio.Value.ToString("C") : string.Empty));
+                        sr.WriteLine(string.Format("{0};{1};\"{2}\";{3};{4};{5};{6};{7}", p.prodSucId, p.codigo, p.descripcion, p.stock, p.anio, p.temporada, p.Proveedor != null ? p.Proveedor.provSucId : string.Empty, p.precio.HasValue ? p.precio.Value.ToString("C") : string.Empty));
                 }
             }
             catch (Exception ex)
